@@ -1,0 +1,50 @@
+using System;
+using WpfFormsLib.forms;
+using System.Xml;
+using WpfFormsLib.classes;
+using WpfFormsLib.classes.nabivalka.panelext;
+
+namespace WpfFormsRes.forms.fns.on
+{
+    /// <summary>
+    /// Common base for the international group forms: legal-entity filers only and a fixed date
+    /// format for the reporting period.
+    /// </summary>
+    public abstract class StranUchGeneric : proc2018_generic
+
+    {
+        public override void init(XmlDocument doc)
+        {
+            base.init(doc);
+
+        }
+
+
+        public override bool IsGoodAbonentType(Abonent a)
+        {
+            return a.isUl();
+        }
+
+        protected override void createResBefore()
+        {
+
+            base.createResBefore();
+            String fORMAT = "yyyy-MM-dd";
+            PanelLight fp = getFirstPanel().getPanelOwnByTagName("ОтчПер");
+            PanelAtribDate patr = fp.getAtribByTagname("ДатаОконч") as PanelAtribDate;
+            // Both period dates are written as yyyy-MM-dd; the cast assumes both attributes are
+            // PanelAtribDate, otherwise patr is null here.
+            patr.DateFormat = fORMAT;
+            patr = fp.getAtribByTagname("ДатаНач") as PanelAtribDate;
+            patr.DateFormat = fORMAT;
+        }
+
+    }
+
+
+
+
+
+
+
+}

@@ -1,0 +1,16 @@
+using WpfFormsLib.classes.nabivalka.panelext;
+using System.Windows;
+using System.Windows.Controls;
+using WpfFormsLib.manual;
+using RennefenUchet;
+using WpfFormsLib.forms.proc2018_hierar;
+
+namespace WpfFormsRes.forms.fns.prib
+{
+    /// <summary>
+    /// Adds no behaviour of its own; this form version uses all the rules of NoPrib510.
+    /// </summary>
+    public class NoPrib511 : NoPrib510
+    {
+    }
+}

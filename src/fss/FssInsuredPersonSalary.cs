@@ -1,0 +1,57 @@
+using System.Collections.Generic;
+using WpfFormsLib.classes;
+using WpfFormsLib.designerForms;
+using WpfFormsLib.classes.nabivalka;
+using System.Windows.Controls;
+using Microsoft.Win32;
+using CommonLib.util;
+using RennefenUchetLib.classes.util;
+using System.Windows;
+using CommonWpfLib.util;
+using WpfFormsLib.forms;
+using WpfFormsLib.blocks;
+using System.Windows.Documents;
+using WpfFormsLib.classes.nabivalka.panelext;
+using WpfFormsLib.classes.util;
+
+namespace WpfFormsRes.forms.fss
+{
+    class fssInsuredPersonSalary : proc2018_hierar
+    {
+        public fssInsuredPersonSalary()
+            : base()
+        {
+        }
+
+        protected override void controlManual(List<PanelError> res)
+        {
+            base.controlManual(res);
+
+            // Runs after the base checks, so this error is appended to theirs.
+            checkCountRazdelTwoPrevYears(res);
+
+        }
+
+        private void checkCountRazdelTwoPrevYears(List<PanelError> a)
+        {
+            var root2 = getCurPanelLight();
+            var pl1 = root2.getPanelOwnByTagName("periodInfo");
+            var pl2 = pl1.getPanelOwnByTagName("twoPrevYears");
+            // Counts only the year panels directly inside twoPrevYears.
+            var cntYear = pl2.getPanelsOwnByTagNameFull("year").Count;
+
+            // Fewer than two years is an error; the message asks for exactly two, but a third year
+            // is not flagged here.
+            if (cntYear < 2)
+            {
+                addErrorHierarObjects(a, root2,
+                    new object[]{pl2, "необходимо указать два предшествующих года" }
+                    );
+            }
+
+
+        }
+
+
+    }
+}

@@ -1,0 +1,60 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using WpfFormsLib;
+using WpfFormsLib.classes;
+using WpfFormsLib.classes.nabivalka;
+using WpfFormsLib.classes.nabivalka.panelext;
+using WpfFormsLib.forms;
+
+namespace WpfFormsRes.forms.pfr.szv_m_h
+{
+    /// <summary>
+    /// Monthly staff list; recalculation stamps the creation time, sets the month and renumbers
+    /// people.
+    /// </summary>
+    public class PfrSzvMh : proc2018_hierar
+    {
+        protected override void calcManual(List<PanelError> res)
+        {
+            base.calcManual(res);
+            var hr = hierarMain;
+            var panel = hierarMain.Light;
+
+            // найти атрибуты, которые нужно высчитывать вручную - дата и время формирования
+            var tt = panel.findAtribByXpath("СлужебнаяИнформация/@АФ:ДатаВремя");
+            var ts = TimeZone.CurrentTimeZone;
+            // Offset is the local zone's UTC offset for the current moment, so daylight time is
+            // included.
+            var tsp = ts.GetUtcOffset(DateTime.Now);
+            var sDt = System.DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss");
+            // The suffix always uses a minus sign and only the hour part, e.g. 3 hours gives
+            // "-03:00"; minutes are dropped.
+            var sFinal = String.Format("-0{0}:00", tsp.Hours);
+            sDt += sFinal;
+            tt.Value = sDt;
+
+            // записать отчетный период, как следует
+            var ttd = panel.findAtribByXpath("СЗВ-М/ОтчетныйПериод/Месяц/@Месяц");
+            ttd.Value = FormInfo.PeriodOnForm.getSubPeriodNumber();
+
+            // вычислять нумерацию
+            var panels = panel.getPanelsByXPathFull(@"СЗВ-М/СписокЗЛ/ЗЛ");
+            // Numbers are rewritten 1..n in list order on every recalculation, so removed or
+            // reordered people leave no gaps.
+            for (var ii = 0; ii < panels.Count; ii++)
+            {
+                var pi = panels[ii];
+                pi.setAtrValueByTag("НомерПП", (ii + 1).ToString());
+            }
+            panels.ForEach(delegate (PanelLight p)
+            {
+            });
+        }
+
+        protected override void afterPanelClone(PanelMul panelOld, PanelMul panelNew)
+        {
+            base.afterPanelClone(panelOld, panelNew);
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using WpfFormsLib.forms;
+
+namespace WpfFormsRes.forms.rs
+{
+    /// <summary>
+    /// Statistics form using all base behaviour unchanged.
+    /// </summary>
+    class q_zp_obrazovanie : generic_rosstat
+    {
+    }
+}
