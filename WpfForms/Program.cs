@@ -1,0 +1,78 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using WpfFormsLib;
+using WpfFormsLib.classes;
+using WpfFormsLib.forms;
+
+namespace WpfForms
+{
+    /// <summary>
+    /// The start: WpfForms.exe [FormClass] [settings file]. Without a form class the user picks one
+    /// from the forms that are active and meant for the abonent of the settings.
+    /// </summary>
+    public static class Program
+    {
+        [STAThread]
+        public static int Main(string[] args)
+        {
+            // The form list is a dialog of its own: closing it must not end the application.
+            Application app = new Application { ShutdownMode = ShutdownMode.OnExplicitShutdown };
+            try
+            {
+                string settings = args.Length > 1 ? args[1] : Path.Combine(FormStart.getBaseDir(), FormStart.SETTINGS_FILE);
+                Abonent abn;
+                FormInfo info;
+                FormStart.readSettings(settings, out abn, out info);
+                List<Type> types = FormStart.getFormTypes(typeof(WpfFormsRes.forms.rs.un_p2_1).Assembly, abn);
+                Type t;
+                if (args.Length > 0)
+                {
+                    t = types.FirstOrDefault(x => x.Name == args[0]);
+                    if (t == null) throw new ArgumentException("Нет доступной формы " + args[0]);
+                }
+                else
+                {
+                    t = pickForm(types);
+                    if (t == null) return 0;
+                }
+                FormProcGeneric proc = FormStart.createForm(t, abn, info);
+                proc.init(FormStart.loadLayout(proc, FormStart.getBaseDir()));
+                PanelNabivalka nab = new PanelNabivalka(proc, proc.getAbn());
+                Window w = new Window
+                {
+                    Title = t.Name + " - " + abn.NaimOrg + ", " + info.PeriodOnForm,
+                    Content = nab,
+                    Width = 1100,
+                    Height = 800
+                };
+                app.MainWindow = w;
+                app.ShutdownMode = ShutdownMode.OnMainWindowClose;
+                return app.Run(w);
+            }
+            catch (Exception ex)
+            {
+                engineLib.runEx(ex);
+                return 1;
+            }
+        }
+
+        /// <summary>A list of the forms; a double click or OK takes one.</summary>
+        static Type pickForm(List<Type> types)
+        {
+            ListBox list = new ListBox { ItemsSource = types, DisplayMemberPath = "Name" };
+            Button ok = new Button { Content = "Открыть", Margin = new Thickness(4), IsDefault = true };
+            DockPanel dock = new DockPanel();
+            DockPanel.SetDock(ok, Dock.Bottom);
+            dock.Children.Add(ok);
+            dock.Children.Add(list);
+            Window win = new Window { Title = "Выбор формы", Content = dock, Width = 400, Height = 500 };
+            ok.Click += (s, e) => { if (list.SelectedItem != null) win.DialogResult = true; };
+            list.MouseDoubleClick += (s, e) => { if (list.SelectedItem != null) win.DialogResult = true; };
+            return win.ShowDialog() == true ? (Type)list.SelectedItem : null;
+        }
+    }
+}

@@ -1,0 +1,157 @@
+using System.Collections.Generic;
+using System.Text;
+using System.Windows;
+using System.Windows.Controls;
+using System.Xml;
+using WpfFormsLib.classes;
+using WpfFormsLib.classes.fake;
+using WpfFormsLib.classes.nabivalka;
+using WpfFormsLib.forms;
+
+namespace WpfFormsLib
+{
+    /// <summary>
+    /// A panel of a form, made from a GridSplittered2 of the layout: a bordered grid whose rows hold
+    /// cells (labels and fields), nested panels and page sets. Written as the element TagName.
+    /// </summary>
+    public class PanelMul : Border, ITagablePanel
+    {
+        public string Id { get; set; }
+        public string TagName { get; set; }
+        public string Descr { get; set; }
+        /// <summary>Fixed attributes of the panel's element, from the layout.</summary>
+        public Dictionary<string, string> Atribs { get; private set; }
+        /// <summary>The panel and all inside it are not written or checked.</summary>
+        public bool Pass { get; set; }
+        public FormProcGeneric proc;
+        /// <summary>The inner grid: one row for each layout row.</summary>
+        public Grid child;
+        /// <summary>Fields, nested panels and page sets in layout order.</summary>
+        readonly List<FrameworkElement> items = new List<FrameworkElement>();
+
+        public PanelMul()
+        {
+            Atribs = new Dictionary<string, string>();
+            child = new Grid();
+            Child = child;
+            BorderThickness = new Thickness(1);
+            BorderBrush = System.Windows.Media.Brushes.LightGray;
+            Margin = new Thickness(2);
+            Padding = new Thickness(2);
+        }
+
+        /// <summary>Fills the panel from its layout: each row of cells becomes a line of the grid.</summary>
+        public void initFromFake(GridSplittered2 g, FormProcGeneric proc)
+        {
+            this.proc = proc;
+            Id = g.Id;
+            TagName = g.TagName;
+            Descr = g.Descr;
+            Atribs = g.Atribs;
+            foreach (List<IFake> row in g.Rows)
+            {
+                StackPanel line = new StackPanel { Orientation = Orientation.Horizontal };
+                string label = null;
+                foreach (IFake f in row)
+                {
+                    FrameworkElement e = proc.getElementFromIFake(f);
+                    if (e == null) continue;
+                    AttribFakeGeneric a = f as AttribFakeGeneric;
+                    if (a != null && a.Kind == AttribFakeGeneric.KIND_LABEL)
+                        label = a.Text;
+                    else
+                    {
+                        if (e is TextBox1 tb) tb.RefErrDescr = label;
+                        else if (e is DatePicker1 dp) dp.RefErrDescr = label;
+                        items.Add(e);
+                    }
+                    line.Children.Add(proc.wrapCell(e, f));
+                }
+                child.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+                Grid.SetRow(line, child.RowDefinitions.Count - 1);
+                child.Children.Add(line);
+            }
+        }
+
+        public List<PanelMul> getPanels()
+        {
+            List<PanelMul> res = new List<PanelMul>();
+            foreach (FrameworkElement e in items)
+            {
+                if (e is PanelMul p) res.Add(p);
+                else if (e is TabControl1 t) res.AddRange(t.getPanels());
+            }
+            return res;
+        }
+
+        /// <summary>Fields of this panel only, not of the nested ones.</summary>
+        public List<IEditableAtrib> getOwnAtribs()
+        {
+            List<IEditableAtrib> res = new List<IEditableAtrib>();
+            foreach (FrameworkElement e in items)
+                if (e is IEditableAtrib a) res.Add(a);
+            return res;
+        }
+
+        /// <summary>Fields of this panel and of all nested panels.</summary>
+        public List<IEditableAtrib> getAllAtribs1()
+        {
+            List<IEditableAtrib> res = getOwnAtribs();
+            foreach (PanelMul p in getPanels()) res.AddRange(p.getAllAtribs1());
+            return res;
+        }
+
+        /// <summary>This panel, if its tag fits, and the nested panels with that tag, at any depth.</summary>
+        public List<PanelMul> findPanelsByTagName(string tag)
+        {
+            List<PanelMul> res = new List<PanelMul>();
+            if (TagName == tag) res.Add(this);
+            foreach (PanelMul p in getPanels()) res.AddRange(p.findPanelsByTagName(tag));
+            return res;
+        }
+
+        public TextBox1 findTextBoxByTagName(string tag)
+        {
+            foreach (IEditableAtrib a in getAllAtribs1())
+                if (a is TextBox1 && a.TagName == tag) return (TextBox1)a;
+            return null;
+        }
+
+        public void setValueToTextBoxByTagName(string tag, string val)
+        {
+            TextBox1 tb = findTextBoxByTagName(tag);
+            if (tb != null) tb.setText(val);
+        }
+
+        /// <summary>
+        /// Writes the panel as the element TagName: its fields through proc.writeTagableAttrib
+        /// (the form decides attribute or element), then the nested panels and page sets. A panel
+        /// without a TagName writes its content into the enclosing element.
+        /// </summary>
+        public virtual void procTags(XmlTextWriter w, FormProcGeneric proc, StringBuilder sb, string ofs = "")
+        {
+            if (Pass) return;
+            bool tagged = !string.IsNullOrEmpty(TagName);
+            if (tagged)
+            {
+                proc.start(w, TagName);
+                proc.afterOpenTagWriting(w, this, TagName);
+            }
+            foreach (IEditableAtrib a in getOwnAtribs())
+                if (!a.Pass && !string.IsNullOrEmpty(a.TagName))
+                    proc.writeTagableAttrib(w, a);
+            foreach (FrameworkElement e in items)
+            {
+                if (e is PanelMul p) p.procTags(w, proc, sb, ofs + "  ");
+                else if (e is TabControl1 t)
+                    foreach (PanelMul tp in t.getPanels()) tp.procTags(w, proc, sb, ofs + "  ");
+            }
+            if (tagged) proc.end(w);
+        }
+
+        /// <summary>The panel's own checks beyond those of its fields.</summary>
+        public virtual void check(List<ErrorItem> res, FormProcGeneric proc)
+        {
+        }
+    }
+}

@@ -1,0 +1,43 @@
+using System;
+using System.Globalization;
+using System.Windows.Controls;
+using WpfFormsLib.classes.nabivalka;
+
+namespace WpfFormsLib.classes
+{
+    /// <summary>
+    /// A date field of a form, made from a DatePicker1 cell of the layout; its text is dd.MM.yyyy.
+    /// </summary>
+    public class DatePicker1 : DatePicker, IEditableAtrib
+    {
+        public const string FORMAT = "dd.MM.yyyy";
+
+        public string Id { get; set; }
+        public string TagName { get; set; }
+        public string Descr { get; set; }
+        public bool Pass { get; set; }
+        public bool Required { get; set; }
+        public string RefText { get; set; }
+        public string restr { get; set; }
+        public string RefErrDescr { get; set; }
+
+        public bool IsEmpty
+        {
+            get { return SelectedDate == null; }
+        }
+
+        public string getText()
+        {
+            return SelectedDate == null ? "" : SelectedDate.Value.ToString(FORMAT, CultureInfo.InvariantCulture);
+        }
+
+        public void setText(string s)
+        {
+            DateTime d;
+            if (DateTime.TryParseExact(s, FORMAT, CultureInfo.InvariantCulture, DateTimeStyles.None, out d))
+                SelectedDate = d;
+            else
+                SelectedDate = null;
+        }
+    }
+}

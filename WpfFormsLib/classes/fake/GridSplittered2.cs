@@ -1,0 +1,90 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Xml;
+using WpfFormsLib.classes.nabivalka;
+using WpfFormsLib.forms;
+
+namespace WpfFormsLib.classes.fake
+{
+    /// <summary>
+    /// A panel of a layout: "row" nodes of cells (TextBlock1, TextBox1, DatePicker1), nested
+    /// GridSplittered2 panels and TabControlFake page sets, each nested one taking a whole row.
+    /// </summary>
+    public class GridSplittered2 : IFake, ITagablePanel
+    {
+        public string Id { get; set; }
+        public string TagName { get; set; }
+        public string Descr { get; set; }
+        /// <summary>
+        /// Fixed attributes of the panel's element, from the layout's Atribs="name=value;name=value".
+        /// </summary>
+        public Dictionary<string, string> Atribs { get; private set; }
+        /// <summary>Each row: its cells, or a single nested panel or page set.</summary>
+        public List<List<IFake>> Rows { get; private set; }
+
+        public GridSplittered2()
+        {
+            Rows = new List<List<IFake>>();
+            Atribs = new Dictionary<string, string>();
+        }
+
+        public void initFromXml(XmlNode node)
+        {
+            Id = AttribFakeGeneric.readAttr(node, "Id");
+            TagName = AttribFakeGeneric.readAttr(node, "TagName");
+            Descr = AttribFakeGeneric.readAttr(node, "Descr");
+            Atribs.Clear();
+            string atribs = AttribFakeGeneric.readAttr(node, "Atribs");
+            if (atribs != null)
+                foreach (string pair in atribs.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    int pos = pair.IndexOf('=');
+                    if (pos <= 0) throw new XmlException("Неверный атрибут панели в макете: " + pair);
+                    Atribs[pair.Substring(0, pos).Trim()] = pair.Substring(pos + 1).Trim();
+                }
+            Rows.Clear();
+            foreach (XmlNode child in node.ChildNodes)
+            {
+                if (child.NodeType != XmlNodeType.Element) continue;
+                List<IFake> row = new List<IFake>();
+                if (child.Name == "row")
+                {
+                    foreach (XmlNode cell in child.ChildNodes)
+                        if (cell.NodeType == XmlNodeType.Element)
+                            row.Add(readOne(cell));
+                }
+                else
+                    row.Add(readOne(child));
+                Rows.Add(row);
+            }
+        }
+
+        static IFake readOne(XmlNode node)
+        {
+            switch (node.Name)
+            {
+                case "GridSplittered2":
+                    GridSplittered2 g = new GridSplittered2();
+                    g.initFromXml(node);
+                    return g;
+                case "TabControlFake":
+                    TabControlFake t = new TabControlFake();
+                    t.initFromXml(node);
+                    return t;
+                case "TextBlock1":
+                case "TextBox1":
+                case "DatePicker1":
+                    return new AttribFakeGeneric(node);
+                default:
+                    throw new XmlException("Неизвестный элемент макета: " + node.Name);
+            }
+        }
+
+        /// <summary>The panel the form makes of this layout part.</summary>
+        public FrameworkElement getElement(FormProcGeneric proc)
+        {
+            return proc.getElementFromIFake(this);
+        }
+    }
+}

@@ -1,0 +1,32 @@
+using System.Collections.Generic;
+using System.Windows.Controls;
+using WpfFormsLib.forms;
+
+namespace WpfFormsLib.classes.fake
+{
+    /// <summary>
+    /// A set of pages inside a form, made from a TabControlFake of the layout.
+    /// </summary>
+    public class TabControl1 : TabControl
+    {
+        public FormProcGeneric proc;
+
+        public void initFromFake(TabControlFake fake, FormProcGeneric proc)
+        {
+            this.proc = proc;
+            for (int i = 0; i < fake.Pages.Count; i++)
+                Items.Add(proc.addTabPure(fake.Titles[i], fake.Pages[i].getElement(proc)));
+        }
+
+        public List<PanelMul> getPanels()
+        {
+            List<PanelMul> res = new List<PanelMul>();
+            foreach (TabItem ti in Items)
+            {
+                PanelMul p = FormProcGeneric.getMainElementOfTabItem(ti) as PanelMul;
+                if (p != null) res.Add(p);
+            }
+            return res;
+        }
+    }
+}

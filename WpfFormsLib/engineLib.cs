@@ -1,0 +1,42 @@
+using System;
+using System.Diagnostics;
+using System.Windows;
+
+namespace WpfFormsLib
+{
+    /// <summary>
+    /// What the engine offers every form: messages to the user, questions and the log.
+    /// </summary>
+    public static class engineLib
+    {
+        /// <summary>The developer's mode: dialogs skip the user's checks.</summary>
+        public static bool IsDevMode;
+
+        public static void tell(string s)
+        {
+            MessageBox.Show(s, getProgName());
+        }
+
+        public static bool ask(string s)
+        {
+            return MessageBox.Show(s, getProgName(), MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes;
+        }
+
+        public static void log(string s)
+        {
+            Trace.WriteLine(DateTime.Now.ToString("s") + " " + s);
+        }
+
+        /// <summary>Logs an exception and shows its message.</summary>
+        public static void runEx(Exception ex)
+        {
+            log(ex.ToString());
+            tell("Ошибка: " + ex.Message);
+        }
+
+        public static string getProgName()
+        {
+            return "Отчетность";
+        }
+    }
+}

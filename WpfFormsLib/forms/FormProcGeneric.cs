@@ -1,0 +1,534 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using System.Windows;
+using System.Windows.Controls;
+using System.Xml;
+using WpfFormsLib.classes;
+using WpfFormsLib.classes.fake;
+using WpfFormsLib.classes.nabivalka;
+
+namespace WpfFormsLib.forms
+{
+    /// <summary>
+    /// The base of every form: reads the form's layout into pages of panels and fields, checks the
+    /// fields, writes them to XML through the writing hooks and reads such a file back.
+    /// The lifecycle: a parameterless constructor, setFormInfo, setAbonent, init(layout), then
+    /// new PanelNabivalka(proc, abn), which calls setNabivalka and shows getElementToPutInNabivalka().
+    /// Members whose signatures name WPF types are not virtual: a form class then loads, and its
+    /// names and rules can be asked for, where no WPF runtime is present.
+    /// </summary>
+    public abstract class FormProcGeneric
+    {
+        // The controls are kept in object fields so that a form can be created and asked for its
+        // names and rules where no WPF runtime is present.
+        object tab1Obj;
+        object pageFirstObj;
+        object nabiObj;
+
+        /// <summary>The form's pages.</summary>
+        public TabControl tab1
+        {
+            get { return (TabControl)tab1Obj; }
+            set { tab1Obj = value; }
+        }
+
+        /// <summary>The panel of the first page.</summary>
+        protected FrameworkElement pageFirst
+        {
+            get { return (FrameworkElement)pageFirstObj; }
+            set { pageFirstObj = value; }
+        }
+
+        public FrameworkElement PageFirst
+        {
+            get { return pageFirst; }
+        }
+
+        protected PanelNabivalka nabi
+        {
+            get { return (PanelNabivalka)nabiObj; }
+            set { nabiObj = value; }
+        }
+
+        public PanelNabivalka Nabivalka
+        {
+            get { return nabi; }
+        }
+
+        protected Abonent abn;
+        public FormInfo FormInfo { get; private set; }
+        /// <summary>The path of the file the form was last imported from.</summary>
+        protected internal string importedFromWay;
+        /// <summary>The layout's reference lists by name, each "code-text" line by line.</summary>
+        protected Dictionary<string, string> mapRefsLocal = new Dictionary<string, string>();
+        protected XmlDocument doc1;
+        protected StringBuilder sb = new StringBuilder();
+
+        public Abonent getAbn()
+        {
+            return abn;
+        }
+
+        public void setAbonent(Abonent a)
+        {
+            abn = a;
+        }
+
+        public void setFormInfo(FormInfo info)
+        {
+            FormInfo = info;
+        }
+
+        public XmlDocument getDoc()
+        {
+            return doc1;
+        }
+
+        /// <summary>The name of the form's layout file, without ".xml".</summary>
+        public virtual string getFormFilename()
+        {
+            return GetType().Name;
+        }
+
+        /// <summary>Whether the form is offered to the user at all.</summary>
+        public virtual bool IsActive()
+        {
+            return true;
+        }
+
+        /// <summary>Whether the form is offered to this abonent.</summary>
+        public virtual bool IsGoodAbonentType(Abonent a)
+        {
+            return true;
+        }
+
+        #region layout
+
+        /// <summary>
+        /// Builds the pages from the layout's tabs/tab/GridSplittered2 nodes, then loads the
+        /// reference lists and fills in what the abonent gives.
+        /// </summary>
+        public virtual void init(XmlDocument doc)
+        {
+            doc1 = doc;
+            XmlNode tabsNode = doc.DocumentElement.SelectSingleNode("tabs");
+            if (tabsNode == null) throw new XmlException("В макете формы нет раздела tabs");
+            TabControlFake tabs = new TabControlFake();
+            tabs.initFromXml(tabsNode);
+            tab1 = new TabControl();
+            for (int i = 0; i < tabs.Pages.Count; i++)
+                tab1.Items.Add(addTabPure(tabs.Titles[i], tabs.Pages[i].getElement(this)));
+            pageFirst = tab1.Items.Count > 0 ? getMainElementOfTabItem((TabItem)tab1.Items[0]) : null;
+            loadReferencesPure();
+            setAbonentInfo();
+        }
+
+        /// <summary>Makes the control for a layout element.</summary>
+        public FrameworkElement getElementFromIFake(IFake fake)
+        {
+            if (fake is GridSplittered2 g)
+            {
+                PanelMul p = new PanelMul();
+                p.initFromFake(g, this);
+                return p;
+            }
+            if (fake is TabControlFake t)
+            {
+                TabControl1 tc = new TabControl1();
+                tc.initFromFake(t, this);
+                return tc;
+            }
+            AttribFakeGeneric a = (AttribFakeGeneric)fake;
+            switch (a.Kind)
+            {
+                case AttribFakeGeneric.KIND_LABEL:
+                    return new TextBlock1 { Id = a.Id, Text = a.Text, TextWrapping = TextWrapping.Wrap };
+                case AttribFakeGeneric.KIND_DATE:
+                    return new DatePicker1 { Id = a.Id, TagName = a.TagName, Descr = a.Descr, Required = a.Required };
+                default:
+                    return getTextBox(a);
+            }
+        }
+
+        /// <summary>Makes a text field.</summary>
+        public FrameworkElement getTextBox(AttribFakeGeneric a)
+        {
+            return new TextBox1
+            {
+                Id = a.Id,
+                TagName = a.TagName,
+                Descr = a.Descr,
+                Required = a.Required,
+                RefText = a.RefText,
+                restr = a.restr
+            };
+        }
+
+        /// <summary>
+        /// Puts a control into a row cell of the layout's width; a field with a reference list gets
+        /// a button that opens the list.
+        /// </summary>
+        public FrameworkElement wrapCell(FrameworkElement e, IFake fake)
+        {
+            AttribFakeGeneric a = fake as AttribFakeGeneric;
+            if (a == null) return e;
+            FrameworkElement content = e;
+            TextBox1 tb = e as TextBox1;
+            if (tb != null && !string.IsNullOrEmpty(tb.RefText))
+            {
+                DockPanel dock = new DockPanel();
+                Button b = new Button { Content = "...", Width = 24 };
+                b.Click += (s, ev) => selectFromReference(tb);
+                DockPanel.SetDock(b, Dock.Right);
+                dock.Children.Add(b);
+                dock.Children.Add(tb);
+                content = dock;
+            }
+            Border cell = new Border { Child = content, Padding = new Thickness(2) };
+            if (a.Width > 0) cell.Width = a.Width;
+            return cell;
+        }
+
+        /// <summary>A page holding the element, scrolled.</summary>
+        public TabItem addTabPure(string title, FrameworkElement e)
+        {
+            return new TabItem { Header = title, Content = new ScrollViewer { Content = e } };
+        }
+
+        /// <summary>The panel shown by a page made with addTabPure.</summary>
+        public static FrameworkElement getMainElementOfTabItem(TabItem ti)
+        {
+            ScrollViewer sv = ti.Content as ScrollViewer;
+            return (sv != null ? sv.Content : ti.Content) as FrameworkElement;
+        }
+
+        /// <summary>The page panels of the form, in page order.</summary>
+        public List<PanelMul> getPages()
+        {
+            List<PanelMul> res = new List<PanelMul>();
+            foreach (TabItem ti in tab1.Items)
+            {
+                PanelMul p = getMainElementOfTabItem(ti) as PanelMul;
+                if (p != null) res.Add(p);
+            }
+            return res;
+        }
+
+        #endregion
+
+        #region references
+
+        /// <summary>
+        /// Rebuilds mapRefsLocal from the layout's lists/list[@name] nodes.
+        /// </summary>
+        public virtual void loadReferencesPure()
+        {
+            mapRefsLocal = new Dictionary<string, string>();
+            if (doc1 == null) return;
+            foreach (XmlNode n in doc1.DocumentElement.SelectNodes("lists/list"))
+                mapRefsLocal[AttribFakeGeneric.readAttr(n, "name")] = n.InnerText;
+        }
+
+        /// <summary>The "code-text" lines of a reference list as (code, text) pairs.</summary>
+        public List<string[]> getReferenceRows(string refName)
+        {
+            List<string[]> rows = new List<string[]>();
+            string content;
+            if (refName == null || !mapRefsLocal.TryGetValue(refName, out content)) return rows;
+            foreach (string line in content.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                string s = line.Trim();
+                if (s.Length == 0) continue;
+                int pos = s.IndexOf('-');
+                rows.Add(pos < 0 ? new[] { s, "" } : new[] { s.Substring(0, pos).Trim(), s.Substring(pos + 1).Trim() });
+            }
+            return rows;
+        }
+
+        /// <summary>Shows the field's reference list and puts the chosen code into the field.</summary>
+        void selectFromReference(TextBox1 tb)
+        {
+            List<string[]> rows = getReferenceRows(tb.RefText);
+            if (rows.Count == 0)
+            {
+                engineLib.tell("Справочник \"" + tb.RefText + "\" пуст или не найден");
+                return;
+            }
+            ListBox list = new ListBox();
+            foreach (string[] r in rows)
+                list.Items.Add(new ListBoxItem { Content = r[0] + " - " + r[1], Tag = r[0] });
+            Window win = new Window
+            {
+                Title = "Выбор значения: " + tb.RefErrDescr,
+                Content = list,
+                Width = 500,
+                Height = 400,
+                WindowStartupLocation = WindowStartupLocation.CenterOwner,
+                Owner = Window.GetWindow(tb)
+            };
+            list.MouseDoubleClick += (s, e) =>
+            {
+                ListBoxItem item = list.SelectedItem as ListBoxItem;
+                if (item == null) return;
+                tb.setText((string)item.Tag);
+                win.DialogResult = true;
+            };
+            win.ShowDialog();
+        }
+
+        /// <summary>Fills the fields that the abonent's requisites give.</summary>
+        protected virtual void setAbonentInfo()
+        {
+        }
+
+        #endregion
+
+        #region host
+
+        /// <summary>What the host panel shows.</summary>
+        public UIElement getElementToPutInNabivalka()
+        {
+            return tab1;
+        }
+
+        public void setNabivalka(PanelNabivalka nab)
+        {
+            nabi = nab;
+        }
+
+        #endregion
+
+        #region calc and check
+
+        /// <summary>Recalculates the calculated fields (calc1, the form's own code).</summary>
+        public virtual void calc(bool isManual)
+        {
+            calc1();
+        }
+
+        protected virtual void calc1()
+        {
+        }
+
+        /// <summary>Checks every field and panel of every page that is not passed.</summary>
+        public virtual List<ErrorItem> check()
+        {
+            List<ErrorItem> res = new List<ErrorItem>();
+            foreach (PanelMul p in getPages()) checkPanel(p, res);
+            return res;
+        }
+
+        void checkPanel(PanelMul p, List<ErrorItem> res)
+        {
+            if (p.Pass) return;
+            foreach (IEditableAtrib a in p.getOwnAtribs())
+                if (!a.Pass) checkOneElem((UIElement)a, res);
+            p.check(res, this);
+            foreach (PanelMul inner in p.getPanels()) checkPanel(inner, res);
+        }
+
+        /// <summary>Required and restriction of one field.</summary>
+        void checkOneElem(UIElement ui, List<ErrorItem> res)
+        {
+            string msg = null;
+            string name = null;
+            if (ui is TextBox1 tb)
+            {
+                msg = tb.check();
+                name = tb.RefErrDescr;
+            }
+            else if (ui is DatePicker1 dp)
+            {
+                if (dp.Required && dp.IsEmpty) msg = "Не заполнено обязательное поле";
+                name = dp.RefErrDescr;
+            }
+            if (msg != null)
+                addError(res, ui, string.IsNullOrEmpty(name) ? msg : msg + ": " + name);
+        }
+
+        /// <summary>
+        /// Adds an error leading to target; a first part ErrorItem.LVL_WARN or LVL_ERROR sets the level.
+        /// </summary>
+        public void addError(List<ErrorItem> res, UIElement target, params object[] parts)
+        {
+            int level = ErrorItem.LVL_ERROR;
+            if (parts.Length > 0 && parts[0] is int)
+            {
+                level = (int)parts[0];
+                object[] rest = new object[parts.Length - 1];
+                Array.Copy(parts, 1, rest, 0, rest.Length);
+                parts = rest;
+            }
+            ErrorItem e = ErrorItem.create(target, parts);
+            e.Level = level;
+            res.Add(e);
+        }
+
+        #endregion
+
+        #region write
+
+        /// <summary>The exported file's name.</summary>
+        public virtual string getFilename()
+        {
+            return getFormFilename() + "_" + abn.Inn + "_" + FormInfo.PeriodOnForm.getFull() + ".xml";
+        }
+
+        public virtual Encoding getEncoding()
+        {
+            return Encoding.GetEncoding(1251);
+        }
+
+        public virtual string getRootTagName()
+        {
+            return "Файл";
+        }
+
+        public virtual void writeRootAttribs(XmlTextWriter w)
+        {
+        }
+
+        protected virtual void beginInfo(XmlTextWriter w)
+        {
+        }
+
+        protected virtual void endInfo(XmlTextWriter w)
+        {
+        }
+
+        /// <summary>Writes one page.</summary>
+        protected void processTags(XmlTextWriter w, UIElement ui)
+        {
+            PanelMul p = ui as PanelMul;
+            if (p != null) p.procTags(w, this, sb);
+        }
+
+        /// <summary>
+        /// Writes the form: root element with its attributes, beginInfo, every page, endInfo.
+        /// </summary>
+        public virtual void createRes1(Stream targetStream, bool isPreview)
+        {
+            XmlTextWriter w = new XmlTextWriter(targetStream, getEncoding());
+            w.Formatting = Formatting.Indented;
+            w.WriteStartDocument();
+            start(w, getRootTagName());
+            writeRootAttribs(w);
+            beginInfo(w);
+            foreach (PanelMul p in getPages()) processTags(w, p);
+            endInfo(w);
+            w.WriteEndDocument();
+            w.Flush();
+        }
+
+        /// <summary>Runs after the file has been written to the path.</summary>
+        public virtual void afterUpload(string full)
+        {
+        }
+
+        public void start(XmlTextWriter w, string tag)
+        {
+            w.WriteStartElement(tag);
+        }
+
+        public void end(XmlTextWriter w)
+        {
+            w.WriteEndElement();
+        }
+
+        public void attr(XmlTextWriter w, string name, string val)
+        {
+            w.WriteAttributeString(name, val);
+        }
+
+        /// <summary>
+        /// Runs right after a panel's element has been opened: writes the panel's fixed attributes.
+        /// </summary>
+        public void afterOpenTagWriting(XmlTextWriter w, UIElement ui, string tag)
+        {
+            PanelMul p = ui as PanelMul;
+            if (p != null)
+                foreach (KeyValuePair<string, string> a in p.Atribs) attr(w, a.Key, a.Value);
+        }
+
+        /// <summary>Writes a field: as the attribute TagName, when it has text.</summary>
+        public virtual void writeTagableAttrib(XmlTextWriter w, ITagableAttrib a)
+        {
+            string text = a.getText().Trim();
+            if (text.Length > 0) attr(w, a.TagName, text);
+        }
+
+        #endregion
+
+        #region read
+
+        public virtual string getFilterForImportFile(Abonent a)
+        {
+            return "Файлы XML|*.xml";
+        }
+
+        /// <summary>What in the file does not fit this form; empty when it may be loaded.</summary>
+        public virtual List<ImportCheckItem> checkImportingFormat(XmlDocument doc)
+        {
+            List<ImportCheckItem> res = new List<ImportCheckItem>();
+            if (doc.DocumentElement == null || doc.DocumentElement.Name != getRootTagName())
+                res.Add(new ImportCheckItem("корневой элемент", getRootTagName()));
+            return res;
+        }
+
+        /// <summary>The abonent the file was written for, as far as the file tells.</summary>
+        public virtual Abonent readAbonentDataFromXml(XmlDocument doc)
+        {
+            Abonent a = new Abonent();
+            foreach (XmlAttribute at in doc.DocumentElement.SelectNodes("//@ИННЮЛ | //@ИННФЛ"))
+            {
+                a.Inn = at.Value;
+                break;
+            }
+            return a;
+        }
+
+        /// <summary>False when the file's abonent is another one; a file that names none fits.</summary>
+        public virtual bool compareAbonents(Abonent fromFile, Abonent current)
+        {
+            if (string.IsNullOrEmpty(fromFile.Inn)) return true;
+            return fromFile.Inn == current.Inn;
+        }
+
+        /// <summary>
+        /// Loads a file written by createRes1: each page panel from the root's child element of its
+        /// tag, nested panels from child elements of theirs in order, fields from attributes.
+        /// </summary>
+        public virtual void xmlLoadFromDoc(XmlDocument doc)
+        {
+            XmlNode root = doc.DocumentElement;
+            Dictionary<string, int> used = new Dictionary<string, int>();
+            foreach (PanelMul p in getPages())
+                loadPanel(p, root, used);
+        }
+
+        void loadPanel(PanelMul p, XmlNode parent, Dictionary<string, int> used)
+        {
+            XmlNode node = parent;
+            if (!string.IsNullOrEmpty(p.TagName))
+            {
+                string key = parent.GetHashCode() + "/" + p.TagName;
+                int i;
+                used.TryGetValue(key, out i);
+                used[key] = i + 1;
+                XmlNodeList nodes = parent.SelectNodes(p.TagName);
+                node = i < nodes.Count ? nodes[i] : null;
+            }
+            foreach (IEditableAtrib a in p.getOwnAtribs())
+            {
+                XmlAttribute at = node == null || string.IsNullOrEmpty(a.TagName) ? null : node.Attributes[a.TagName];
+                a.setText(at == null ? "" : at.Value);
+            }
+            foreach (PanelMul inner in p.getPanels())
+                loadPanel(inner, node ?? parent, used);
+        }
+
+        #endregion
+    }
+}

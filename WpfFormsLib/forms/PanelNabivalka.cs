@@ -1,0 +1,140 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Xml;
+using Microsoft.Win32;
+using WpfFormsLib.classes;
+using WpfFormsLib.classes.nabivalka;
+
+namespace WpfFormsLib.forms
+{
+    /// <summary>
+    /// The host of a form: the form's pages with the commands calculate, check, export to XML and
+    /// import from XML, and the list of errors of the last check, each leading to its field.
+    /// </summary>
+    public class PanelNabivalka : DockPanel
+    {
+        readonly FormProcGeneric proc;
+        readonly Abonent abn;
+        readonly ListBox listErrors = new ListBox { MaxHeight = 160 };
+
+        public PanelNabivalka(FormProcGeneric proc, Abonent abn)
+        {
+            this.proc = proc;
+            this.abn = abn;
+            ToolBar bar = new ToolBar();
+            addButton(bar, "Рассчитать", () => proc.calc(true));
+            addButton(bar, "Проверить", () => check());
+            addButton(bar, "Выгрузить XML", upload);
+            addButton(bar, "Загрузить XML", import);
+            SetDock(bar, Dock.Top);
+            Children.Add(bar);
+            listErrors.Visibility = Visibility.Collapsed;
+            listErrors.MouseDoubleClick += (s, e) => navigateToError(listErrors.SelectedItem as ErrorItem);
+            SetDock(listErrors, Dock.Bottom);
+            Children.Add(listErrors);
+            proc.setNabivalka(this);
+            Children.Add(proc.getElementToPutInNabivalka());
+        }
+
+        static void addButton(ToolBar bar, string text, Action action)
+        {
+            Button b = new Button { Content = text, Margin = new Thickness(2) };
+            b.Click += (s, e) =>
+            {
+                try
+                {
+                    action();
+                }
+                catch (Exception ex)
+                {
+                    engineLib.runEx(ex);
+                }
+            };
+            bar.Items.Add(b);
+        }
+
+        public FormProcGeneric getProc()
+        {
+            return proc;
+        }
+
+        /// <summary>Runs the form's check and shows its errors; an empty list is hidden.</summary>
+        public List<ErrorItem> check()
+        {
+            List<ErrorItem> res = proc.check();
+            listErrors.ItemsSource = res;
+            listErrors.Visibility = res.Count > 0 ? Visibility.Visible : Visibility.Collapsed;
+            return res;
+        }
+
+        /// <summary>Opens the page that holds the error's field and puts the cursor into it.</summary>
+        void navigateToError(ErrorItem e)
+        {
+            FrameworkElement target = e == null ? null : e.Target as FrameworkElement;
+            if (target == null) return;
+            foreach (TabItem ti in proc.tab1.Items)
+            {
+                FrameworkElement page = FormProcGeneric.getMainElementOfTabItem(ti);
+                if (page != null && target.IsDescendantOf(page))
+                {
+                    ti.IsSelected = true;
+                    break;
+                }
+            }
+            target.Dispatcher.BeginInvoke(new Action(() => target.Focus()),
+                System.Windows.Threading.DispatcherPriority.Loaded);
+        }
+
+        /// <summary>
+        /// Checks the form, asks before writing one with errors, then writes the file under the
+        /// form's name into the folder the user picks.
+        /// </summary>
+        void upload()
+        {
+            List<ErrorItem> errs = check();
+            if (errs.Any(e => e.Level == ErrorItem.LVL_ERROR)
+                && !engineLib.ask("Форма содержит ошибки. Все равно выгрузить файл?"))
+                return;
+            SaveFileDialog dlg = new SaveFileDialog { FileName = proc.getFilename(), Filter = "Файлы XML|*.xml" };
+            if (dlg.ShowDialog() != true) return;
+            using (FileStream fs = File.Create(dlg.FileName))
+                proc.createRes1(fs, false);
+            proc.afterUpload(dlg.FileName);
+            engineLib.tell("Файл выгружен: " + dlg.FileName);
+        }
+
+        /// <summary>
+        /// Reads a file, refuses one that does not fit the form or the abonent's type, asks before
+        /// loading one of another abonent, then loads it.
+        /// </summary>
+        void import()
+        {
+            OpenFileDialog dlg = new OpenFileDialog { Filter = proc.getFilterForImportFile(abn) };
+            if (dlg.ShowDialog() != true) return;
+            XmlDocument doc = new XmlDocument();
+            doc.Load(dlg.FileName);
+            List<ImportCheckItem> bad = proc.checkImportingFormat(doc);
+            if (bad.Count > 0)
+            {
+                engineLib.tell("Файл не подходит для этой формы:\n" + string.Join("\n", bad));
+                return;
+            }
+            Abonent fromFile = proc.readAbonentDataFromXml(doc);
+            if (!proc.IsGoodAbonentType(fromFile))
+            {
+                engineLib.tell("Файл составлен для абонента, которому эта форма не предназначена");
+                return;
+            }
+            if (!proc.compareAbonents(fromFile, abn)
+                && !engineLib.ask("Файл составлен для другой организации (" + fromFile.NaimOrg + "). Все равно загрузить?"))
+                return;
+            proc.xmlLoadFromDoc(doc);
+            proc.importedFromWay = dlg.FileName;
+            check();
+        }
+    }
+}
