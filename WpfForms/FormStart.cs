@@ -35,7 +35,11 @@ namespace WpfForms
                 Kpp = a.GetAttribute("Kpp"),
                 NaimOrg = a.GetAttribute("NaimOrg"),
                 Okpo = a.GetAttribute("Okpo"),
-                Phone = a.GetAttribute("Phone")
+                Phone = a.GetAttribute("Phone"),
+                Taxcode1 = a.GetAttribute("Taxcode1"),
+                Taxcode2 = a.GetAttribute("Taxcode2"),
+                PfrRegNom = a.GetAttribute("PfrRegNom"),
+                FssRegNom = a.GetAttribute("FssRegNom")
             };
             XmlNode p = doc.DocumentElement.SelectSingleNode("period");
             PeriodInfo period = PeriodInfo.parse(p == null ? null : p.InnerText.Trim());

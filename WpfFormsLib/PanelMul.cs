@@ -40,7 +40,10 @@ namespace WpfFormsLib
             Padding = new Thickness(2);
         }
 
-        /// <summary>Fills the panel from its layout: each row of cells becomes a line of the grid.</summary>
+        /// <summary>
+        /// Fills the panel from its layout: each row of cells becomes a line of the grid; the
+        /// row's first label names its fields in error messages.
+        /// </summary>
         public void initFromFake(GridSplittered2 g, FormProcGeneric proc)
         {
             this.proc = proc;
@@ -58,7 +61,9 @@ namespace WpfFormsLib
                     if (e == null) continue;
                     AttribFakeGeneric a = f as AttribFakeGeneric;
                     if (a != null && a.Kind == AttribFakeGeneric.KIND_LABEL)
-                        label = a.Text;
+                    {
+                        if (label == null) label = a.Text;
+                    }
                     else
                     {
                         if (e is TextBox1 tb) tb.RefErrDescr = label;
@@ -98,15 +103,6 @@ namespace WpfFormsLib
         {
             List<IEditableAtrib> res = getOwnAtribs();
             foreach (PanelMul p in getPanels()) res.AddRange(p.getAllAtribs1());
-            return res;
-        }
-
-        /// <summary>This panel, if its tag fits, and the nested panels with that tag, at any depth.</summary>
-        public List<PanelMul> findPanelsByTagName(string tag)
-        {
-            List<PanelMul> res = new List<PanelMul>();
-            if (TagName == tag) res.Add(this);
-            foreach (PanelMul p in getPanels()) res.AddRange(p.findPanelsByTagName(tag));
             return res;
         }
 

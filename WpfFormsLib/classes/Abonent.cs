@@ -11,6 +11,11 @@ namespace WpfFormsLib.classes
         public string NaimOrg { get; set; }
         public string Okpo { get; set; }
         public string Phone { get; set; }
+        /// <summary>Codes of the tax office the abonent reports to and of the one it is registered with.</summary>
+        public string Taxcode1 { get; set; }
+        public string Taxcode2 { get; set; }
+        public string PfrRegNom { get; set; }
+        public string FssRegNom { get; set; }
 
         /// <summary>
         /// A legal entity has a 10-digit INN; an individual has 12 digits.

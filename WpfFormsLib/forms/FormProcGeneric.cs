@@ -497,36 +497,36 @@ namespace WpfFormsLib.forms
         }
 
         /// <summary>
-        /// Loads a file written by createRes1: each page panel from the root's child element of its
-        /// tag, nested panels from child elements of theirs in order, fields from attributes.
+        /// Loads a file written by createRes1: a panel from the next child element of its tag
+        /// (an untagged panel from the enclosing one), fields from attributes; what the file lacks
+        /// is cleared.
         /// </summary>
         public virtual void xmlLoadFromDoc(XmlDocument doc)
         {
-            XmlNode root = doc.DocumentElement;
-            Dictionary<string, int> used = new Dictionary<string, int>();
-            foreach (PanelMul p in getPages())
-                loadPanel(p, root, used);
+            loadPanels(getPages(), doc.DocumentElement);
         }
 
-        void loadPanel(PanelMul p, XmlNode parent, Dictionary<string, int> used)
+        void loadPanels(List<PanelMul> panels, XmlNode parent)
         {
-            XmlNode node = parent;
-            if (!string.IsNullOrEmpty(p.TagName))
+            Dictionary<string, int> used = new Dictionary<string, int>();
+            foreach (PanelMul p in panels)
             {
-                string key = parent.GetHashCode() + "/" + p.TagName;
-                int i;
-                used.TryGetValue(key, out i);
-                used[key] = i + 1;
-                XmlNodeList nodes = parent.SelectNodes(p.TagName);
-                node = i < nodes.Count ? nodes[i] : null;
+                XmlNode node = parent;
+                if (parent != null && !string.IsNullOrEmpty(p.TagName))
+                {
+                    int i;
+                    used.TryGetValue(p.TagName, out i);
+                    used[p.TagName] = i + 1;
+                    XmlNodeList nodes = parent.SelectNodes(p.TagName);
+                    node = i < nodes.Count ? nodes[i] : null;
+                }
+                foreach (IEditableAtrib a in p.getOwnAtribs())
+                {
+                    XmlAttribute at = node == null || string.IsNullOrEmpty(a.TagName) ? null : node.Attributes[a.TagName];
+                    a.setText(at == null ? "" : at.Value);
+                }
+                loadPanels(p.getPanels(), node);
             }
-            foreach (IEditableAtrib a in p.getOwnAtribs())
-            {
-                XmlAttribute at = node == null || string.IsNullOrEmpty(a.TagName) ? null : node.Attributes[a.TagName];
-                a.setText(at == null ? "" : at.Value);
-            }
-            foreach (PanelMul inner in p.getPanels())
-                loadPanel(inner, node ?? parent, used);
         }
 
         #endregion

@@ -23,13 +23,6 @@ namespace WpfFormsLib.classes.nabivalka
             return new ErrorItem { Level = LVL_ERROR, Target = target, Text = join(parts) };
         }
 
-        public static ErrorItem createWarn(object target, params object[] parts)
-        {
-            ErrorItem e = create(target, parts);
-            e.Level = LVL_WARN;
-            return e;
-        }
-
         static string join(object[] parts)
         {
             StringBuilder sb = new StringBuilder();
