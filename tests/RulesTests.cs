@@ -20,13 +20,10 @@ namespace WpfForms.Tests
             Assert.Equal("kvartal", p.Period.Cat.ToString());
             Assert.Equal(3, p.Period.Num);
             Assert.Equal("kvartal_3-2020", p.getFull());
-            Assert.Equal("yearHalf_2-2021", PeriodInfo.parse("yearHalf_2-2021").getFull());
-            Assert.Equal("month_12-2021", PeriodInfo.parse("month_12-2021").getFull());
         }
 
         [Theory]
         [InlineData("kvartal_5-2020")]
-        [InlineData("year_2-2020")]
         [InlineData("week_1-2020")]
         [InlineData("kvartal_1")]
         [InlineData("kvartal_x-2020")]

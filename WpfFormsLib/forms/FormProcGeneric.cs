@@ -194,7 +194,11 @@ namespace WpfFormsLib.forms
         /// <summary>A page holding the element, scrolled.</summary>
         public TabItem addTabPure(string title, FrameworkElement e)
         {
-            return new TabItem { Header = title, Content = new ScrollViewer { Content = e } };
+            return new TabItem
+            {
+                Header = title,
+                Content = new ScrollViewer { Content = e, HorizontalScrollBarVisibility = ScrollBarVisibility.Auto }
+            };
         }
 
         /// <summary>The panel shown by a page made with addTabPure.</summary>
