@@ -394,14 +394,6 @@ namespace WpfFormsLib.forms
         {
         }
 
-        protected virtual void beginInfo(XmlTextWriter w)
-        {
-        }
-
-        protected virtual void endInfo(XmlTextWriter w)
-        {
-        }
-
         /// <summary>Writes one page.</summary>
         protected void processTags(XmlTextWriter w, UIElement ui)
         {
@@ -410,7 +402,7 @@ namespace WpfFormsLib.forms
         }
 
         /// <summary>
-        /// Writes the form: root element with its attributes, beginInfo, every page, endInfo.
+        /// Writes the form: the root element with its attributes, then every page.
         /// </summary>
         public virtual void createRes1(Stream targetStream, bool isPreview)
         {
@@ -419,9 +411,7 @@ namespace WpfFormsLib.forms
             w.WriteStartDocument();
             start(w, getRootTagName());
             writeRootAttribs(w);
-            beginInfo(w);
             foreach (PanelMul p in getPages()) processTags(w, p);
-            endInfo(w);
             w.WriteEndDocument();
             w.Flush();
         }
@@ -429,6 +419,7 @@ namespace WpfFormsLib.forms
         /// <summary>Runs after the file has been written to the path.</summary>
         public virtual void afterUpload(string full)
         {
+            engineLib.log("Выгружен файл " + full);
         }
 
         public void start(XmlTextWriter w, string tag)
