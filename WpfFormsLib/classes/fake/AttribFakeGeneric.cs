@@ -13,7 +13,6 @@ namespace WpfFormsLib.classes.fake
     public class AttribFakeGeneric : IFake
     {
         public const string KIND_LABEL = "TextBlock1";
-        public const string KIND_TEXT = "TextBox1";
         public const string KIND_DATE = "DatePicker1";
 
         /// <summary>The layout element name: one of the KIND_ constants.</summary>
