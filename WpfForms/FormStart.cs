@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Xml;
+using CommonDataProviderLib;
 using WpfFormsLib.classes;
 using WpfFormsLib.forms;
 
@@ -22,7 +23,10 @@ namespace WpfForms
             return AppDomain.CurrentDomain.BaseDirectory;
         }
 
-        /// <summary>Reads the abonent and the form info (period, correction) from a settings file.</summary>
+        /// <summary>
+        /// Reads the abonent and the form info (period, correction; the database and the file store
+        /// when the settings have the element db) from a settings file.
+        /// </summary>
         public static void readSettings(string path, out Abonent abn, out FormInfo info)
         {
             XmlDocument doc = new XmlDocument();
@@ -31,6 +35,7 @@ namespace WpfForms
             if (a == null) throw new XmlException("В настройках нет элемента abonent");
             abn = new Abonent
             {
+                Id = a.HasAttribute("Id") ? int.Parse(a.GetAttribute("Id")) : 0,
                 Inn = a.GetAttribute("Inn"),
                 Kpp = a.GetAttribute("Kpp"),
                 NaimOrg = a.GetAttribute("NaimOrg"),
@@ -46,6 +51,12 @@ namespace WpfForms
             if (period == null) throw new XmlException("В настройках неверный период (пример: kvartal_1-2026)");
             XmlNode c = doc.DocumentElement.SelectSingleNode("corr");
             info = new FormInfo { PeriodOnForm = period, Corr = c == null ? 0 : int.Parse(c.InnerText.Trim()) };
+            XmlElement db = (XmlElement)doc.DocumentElement.SelectSingleNode("db");
+            if (db != null)
+            {
+                info.setSql(new SqlProvider(db.GetAttribute("connection")));
+                info.FilePath = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(path)), db.GetAttribute("store"));
+            }
         }
 
         /// <summary>

@@ -42,6 +42,7 @@ namespace WpfForms
                 FormProcGeneric proc = FormStart.createForm(t, abn, info);
                 proc.init(FormStart.loadLayout(proc, FormStart.getBaseDir()));
                 PanelNabivalka nab = new PanelNabivalka(proc, proc.getAbn());
+                if (info.Sql != null) nab.restore();
                 Window w = new Window
                 {
                     Title = t.Name + " - " + abn.NaimOrg + ", " + info.PeriodOnForm,

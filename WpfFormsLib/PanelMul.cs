@@ -23,6 +23,8 @@ namespace WpfFormsLib
         public Dictionary<string, string> Atribs { get; private set; }
         /// <summary>The panel and all inside it are not written or checked.</summary>
         public bool Pass { get; set; }
+        /// <summary>The panel is switched off: not checked, and written only for the database.</summary>
+        public bool Excluded { get; set; }
         public FormProcGeneric proc;
         /// <summary>The inner grid: one row for each layout row.</summary>
         public Grid child;
@@ -126,7 +128,7 @@ namespace WpfFormsLib
         /// </summary>
         public virtual void procTags(XmlTextWriter w, FormProcGeneric proc, StringBuilder sb, string ofs = "")
         {
-            if (Pass) return;
+            if (Pass || (Excluded && !proc.IsDatabaseSaveLoad)) return;
             bool tagged = !string.IsNullOrEmpty(TagName);
             if (tagged)
             {

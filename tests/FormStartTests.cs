@@ -45,6 +45,20 @@ namespace WpfForms.Tests
         }
 
         [Fact]
+        public void SettingsWithDbGiveAbonentIdSqlAndStoreBesideThem()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(dir);
+            string path = Path.Combine(dir, "s.xml");
+            File.WriteAllText(path, "<settings><abonent Id='3' Inn='7701234567'/><period>year_1-2025</period>"
+                + "<db connection='Server=localhost' store='saved'/></settings>");
+            FormStart.readSettings(path, out Abonent abn, out FormInfo info);
+            Assert.Equal(3, abn.Id);
+            Assert.NotNull(info.Sql);
+            Assert.Equal(Path.Combine(dir, "saved"), info.FilePath);
+        }
+
+        [Fact]
         public void AllRosstatFormsAreOfferedAndHaveALayout()
         {
             readShippedSettings(out Abonent abn, out FormInfo info);

@@ -65,6 +65,11 @@ namespace WpfFormsLib.forms
         protected Dictionary<string, string> mapRefsLocal = new Dictionary<string, string>();
         protected XmlDocument doc1;
         protected StringBuilder sb = new StringBuilder();
+        /// <summary>
+        /// Writing or loading for the database: the writer keeps what a file leaves out (excluded
+        /// pages, the extra node of writeExtraInfo).
+        /// </summary>
+        public bool IsDatabaseSaveLoad { get; set; }
 
         public Abonent getAbn()
         {
@@ -79,6 +84,7 @@ namespace WpfFormsLib.forms
         public void setFormInfo(FormInfo info)
         {
             FormInfo = info;
+            info.Proc = this;
         }
 
         public XmlDocument getDoc()
@@ -326,7 +332,7 @@ namespace WpfFormsLib.forms
 
         void checkPanel(PanelMul p, List<ErrorItem> res)
         {
-            if (p.Pass) return;
+            if (p.Pass || p.Excluded) return;
             foreach (IEditableAtrib a in p.getOwnAtribs())
                 if (!a.Pass) checkOneElem((UIElement)a, res);
             p.check(res, this);
@@ -402,7 +408,8 @@ namespace WpfFormsLib.forms
         }
 
         /// <summary>
-        /// Writes the form: the root element with its attributes, then every page.
+        /// Writes the form: the root element with its attributes, then every page; for the database
+        /// also the element extra_node_rennefen_uchet with what writeExtraInfo writes.
         /// </summary>
         public virtual void createRes1(Stream targetStream, bool isPreview)
         {
@@ -412,8 +419,26 @@ namespace WpfFormsLib.forms
             start(w, getRootTagName());
             writeRootAttribs(w);
             foreach (PanelMul p in getPages()) processTags(w, p);
+            if (IsDatabaseSaveLoad)
+            {
+                start(w, TAG_EXTRA);
+                writeExtraInfo(w);
+                end(w);
+            }
             w.WriteEndDocument();
             w.Flush();
+        }
+
+        const string TAG_EXTRA = "extra_node_rennefen_uchet";
+
+        /// <summary>Writes excludedPages: the number of each excluded page, from 0, as a page element.</summary>
+        protected virtual void writeExtraInfo(XmlTextWriter w)
+        {
+            start(w, "excludedPages");
+            List<PanelMul> pages = getPages();
+            for (int i = 0; i < pages.Count; i++)
+                if (pages[i].Excluded) w.WriteElementString("page", i.ToString());
+            end(w);
         }
 
         /// <summary>Runs after the file has been written to the path.</summary>
@@ -499,6 +524,29 @@ namespace WpfFormsLib.forms
         public virtual void xmlLoadFromDoc(XmlDocument doc)
         {
             loadPanels(getPages(), doc.DocumentElement);
+        }
+
+        /// <summary>The excludedPages element that writeExtraInfo wrote; null when the document has none.</summary>
+        protected virtual XmlNode getNodeViaNsm(XmlDocument doc)
+        {
+            return doc.DocumentElement.SelectSingleNode(TAG_EXTRA + "/excludedPages");
+        }
+
+        /// <summary>Excludes the pages the saved document lists and includes the others.</summary>
+        public virtual void loadExcludedPagesInfo(XmlDocument doc)
+        {
+            XmlNode node = getNodeViaNsm(doc);
+            List<string> excluded = new List<string>();
+            if (node != null)
+                foreach (XmlNode n in node.ChildNodes) excluded.Add(n.InnerText.Trim());
+            List<PanelMul> pages = getPages();
+            for (int i = 0; i < pages.Count; i++)
+                pages[i].Excluded = excluded.Contains(i.ToString());
+        }
+
+        /// <summary>Runs after a saved filing has been loaded back from the database.</summary>
+        public virtual void afterRestore()
+        {
         }
 
         void loadPanels(List<PanelMul> panels, XmlNode parent)

@@ -12,8 +12,9 @@ using WpfFormsLib.classes.nabivalka;
 namespace WpfFormsLib.forms
 {
     /// <summary>
-    /// The host of a form: the form's pages with the commands calculate, check, export to XML and
-    /// import from XML, and the list of errors of the last check, each leading to its field.
+    /// The host of a form: the form's pages with the commands calculate, check, save to the
+    /// database, export to XML and import from XML, and the list of errors of the last check, each
+    /// leading to its field.
     /// </summary>
     public class PanelNabivalka : DockPanel
     {
@@ -28,6 +29,7 @@ namespace WpfFormsLib.forms
             ToolBar bar = new ToolBar();
             addButton(bar, "Рассчитать", () => proc.calc(true));
             addButton(bar, "Проверить", () => check());
+            addButton(bar, "Сохранить", save);
             addButton(bar, "Выгрузить XML", upload);
             addButton(bar, "Загрузить XML", import);
             SetDock(bar, Dock.Top);
@@ -87,6 +89,52 @@ namespace WpfFormsLib.forms
             }
             target.Dispatcher.BeginInvoke(new Action(() => target.Focus()),
                 System.Windows.Threading.DispatcherPriority.Loaded);
+        }
+
+        /// <summary>Writes the form for the database and saves it as a filing of its period and correction.</summary>
+        void save()
+        {
+            if (proc.FormInfo.Sql == null)
+            {
+                engineLib.tell("В настройках не задана база данных (элемент db)");
+                return;
+            }
+            MemoryStream ms = new MemoryStream();
+            proc.IsDatabaseSaveLoad = true;
+            try
+            {
+                proc.createRes1(ms, false);
+            }
+            finally
+            {
+                proc.IsDatabaseSaveLoad = false;
+            }
+            proc.FormInfo.save(ms.ToArray());
+            engineLib.tell("Форма сохранена");
+        }
+
+        /// <summary>
+        /// Loads the last saved filing of the form's period and correction back into the form;
+        /// false when none is saved.
+        /// </summary>
+        public bool restore()
+        {
+            Stream st = proc.FormInfo.readLastSaved();
+            if (st == null) return false;
+            XmlDocument doc = new XmlDocument();
+            using (st) doc.Load(st);
+            proc.IsDatabaseSaveLoad = true;
+            try
+            {
+                proc.xmlLoadFromDoc(doc);
+                proc.loadExcludedPagesInfo(doc);
+                proc.afterRestore();
+            }
+            finally
+            {
+                proc.IsDatabaseSaveLoad = false;
+            }
+            return true;
         }
 
         /// <summary>
