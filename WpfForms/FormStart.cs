@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -24,7 +25,8 @@ namespace WpfForms
         }
 
         /// <summary>
-        /// Reads the abonent and the form info (period, correction; the database and the file store
+        /// Reads the abonent (each attribute of the element abonent is the Abonent property of that
+        /// name; flags are true or false) and the form info (period, correction; the database and the file store
         /// when the settings have the element db) from a settings file.
         /// </summary>
         public static void readSettings(string path, out Abonent abn, out FormInfo info)
@@ -33,19 +35,13 @@ namespace WpfForms
             doc.Load(path);
             XmlElement a = (XmlElement)doc.DocumentElement.SelectSingleNode("abonent");
             if (a == null) throw new XmlException("В настройках нет элемента abonent");
-            abn = new Abonent
+            abn = new Abonent();
+            foreach (XmlAttribute at in a.Attributes)
             {
-                Id = a.HasAttribute("Id") ? int.Parse(a.GetAttribute("Id")) : 0,
-                Inn = a.GetAttribute("Inn"),
-                Kpp = a.GetAttribute("Kpp"),
-                NaimOrg = a.GetAttribute("NaimOrg"),
-                Okpo = a.GetAttribute("Okpo"),
-                Phone = a.GetAttribute("Phone"),
-                Taxcode1 = a.GetAttribute("Taxcode1"),
-                Taxcode2 = a.GetAttribute("Taxcode2"),
-                PfrRegNom = a.GetAttribute("PfrRegNom"),
-                FssRegNom = a.GetAttribute("FssRegNom")
-            };
+                PropertyInfo pi = typeof(Abonent).GetProperty(at.Name);
+                if (pi == null || !pi.CanWrite) throw new XmlException("Неизвестный реквизит абонента: " + at.Name);
+                pi.SetValue(abn, Convert.ChangeType(at.Value, pi.PropertyType, CultureInfo.InvariantCulture));
+            }
             XmlNode p = doc.DocumentElement.SelectSingleNode("period");
             PeriodInfo period = PeriodInfo.parse(p == null ? null : p.InnerText.Trim());
             if (period == null) throw new XmlException("В настройках неверный период (пример: kvartal_1-2026)");

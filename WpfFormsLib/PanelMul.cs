@@ -25,6 +25,8 @@ namespace WpfFormsLib
         public bool Pass { get; set; }
         /// <summary>The panel is switched off: not checked, and written only for the database.</summary>
         public bool Excluded { get; set; }
+        /// <summary>At least one field of the panel must be filled.</summary>
+        public bool Required { get; set; }
         public FormProcGeneric proc;
         /// <summary>The inner grid: one row for each layout row.</summary>
         public Grid child;
@@ -53,6 +55,7 @@ namespace WpfFormsLib
             TagName = g.TagName;
             Descr = g.Descr;
             Atribs = g.Atribs;
+            Required = g.Required;
             foreach (List<IFake> row in g.Rows)
             {
                 StackPanel line = new StackPanel { Orientation = Orientation.Horizontal };
@@ -91,6 +94,28 @@ namespace WpfFormsLib
             return res;
         }
 
+        /// <summary>All nested panels, depth first.</summary>
+        public List<PanelMul> getAllPanels()
+        {
+            List<PanelMul> res = new List<PanelMul>();
+            foreach (PanelMul p in getPanels())
+            {
+                res.Add(p);
+                res.AddRange(p.getAllPanels());
+            }
+            return res;
+        }
+
+        public PanelMul findPanelById(string id)
+        {
+            return getAllPanels().Find(p => p.Id == id);
+        }
+
+        public PanelMul findPanelByTagName(string tag)
+        {
+            return getAllPanels().Find(p => p.TagName == tag);
+        }
+
         /// <summary>Fields of this panel only, not of the nested ones.</summary>
         public List<IEditableAtrib> getOwnAtribs()
         {
@@ -121,6 +146,12 @@ namespace WpfFormsLib
             if (tb != null) tb.setText(val);
         }
 
+        public void setValueToTextBoxById(string id, string val)
+        {
+            foreach (IEditableAtrib a in getAllAtribs1())
+                if (a is TextBox1 && a.Id == id) a.setText(val);
+        }
+
         /// <summary>
         /// Writes the panel as the element TagName: its fields through proc.writeTagableAttrib
         /// (the form decides attribute or element), then the nested panels and page sets. A panel
@@ -135,6 +166,17 @@ namespace WpfFormsLib
                 proc.start(w, TagName);
                 proc.afterOpenTagWriting(w, this, TagName);
             }
+            procContent(w, proc, sb, ofs);
+            if (tagged)
+            {
+                proc.beforeElementEnding(w, this);
+                proc.end(w);
+            }
+        }
+
+        /// <summary>Writes the panel's fields and nested panels into the current element.</summary>
+        public void procContent(XmlTextWriter w, FormProcGeneric proc, StringBuilder sb, string ofs)
+        {
             foreach (IEditableAtrib a in getOwnAtribs())
                 if (!a.Pass && !string.IsNullOrEmpty(a.TagName))
                     proc.writeTagableAttrib(w, a);
@@ -144,7 +186,6 @@ namespace WpfFormsLib
                 else if (e is TabControl1 t)
                     foreach (PanelMul tp in t.getPanels()) tp.procTags(w, proc, sb, ofs + "  ");
             }
-            if (tagged) proc.end(w);
         }
 
         /// <summary>The panel's own checks beyond those of its fields.</summary>

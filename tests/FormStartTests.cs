@@ -63,8 +63,9 @@ namespace WpfForms.Tests
         {
             readShippedSettings(out Abonent abn, out FormInfo info);
             List<Type> types = getForms(abn);
-            Assert.Equal(13, types.Count(t => t.Namespace == "WpfFormsRes.forms.rs"));
-            foreach (Type t in types)
+            List<Type> rosstat = types.Where(t => t.Namespace == "WpfFormsRes.forms.rs").ToList();
+            Assert.Equal(13, rosstat.Count);
+            foreach (Type t in rosstat)
             {
                 FormProcGeneric proc = FormStart.createForm(t, abn, info);
                 XmlDocument layout = FormStart.loadLayout(proc, baseDir);

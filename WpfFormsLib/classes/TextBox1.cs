@@ -18,6 +18,10 @@ namespace WpfFormsLib.classes
         public string restr { get; set; }
         /// <summary>The field's name in error messages: the label beside it in the layout.</summary>
         public string RefErrDescr { get; set; }
+        /// <summary>The field may be calculated or filled by the program.</summary>
+        public bool CanAC { get; set; }
+        /// <summary>The field is calculated or filled by the program; typing into it turns this off.</summary>
+        public bool AC { get; set; }
 
         public bool IsEmpty
         {
@@ -34,7 +38,19 @@ namespace WpfFormsLib.classes
             Text = s ?? "";
         }
 
-        /// <summary>The message of the first rule the text breaks, or null.</summary>
+        /// <summary>Sets the text while the field is still calculated.</summary>
+        public void setTextIfAC(string s)
+        {
+            if (AC) setText(s);
+        }
+
+        protected override void OnTextChanged(TextChangedEventArgs e)
+        {
+            base.OnTextChanged(e);
+            if (CanAC && IsKeyboardFocusWithin) AC = false;
+        }
+
+                /// <summary>The message of the first rule the text breaks, or null.</summary>
         public string check()
         {
             return AttribFakeGeneric.checkValue(restr, Required, Text.Trim());

@@ -65,11 +65,21 @@ namespace WpfFormsLib.forms
         protected Dictionary<string, string> mapRefsLocal = new Dictionary<string, string>();
         protected XmlDocument doc1;
         protected StringBuilder sb = new StringBuilder();
+        /// <summary>What the writer logs while writing the form.</summary>
+        protected StringBuilder sbResLog = new StringBuilder();
         /// <summary>
         /// Writing or loading for the database: the writer keeps what a file leaves out (excluded
         /// pages, the extra node of writeExtraInfo).
         /// </summary>
         public bool IsDatabaseSaveLoad { get; set; }
+        /// <summary>Writing for the print sheet.</summary>
+        public bool IsPrint { get; set; }
+
+        /// <summary>Who signs the form: name, position, document of authority and organisation.</summary>
+        public struct PODPISANT
+        {
+            public string f, i, o, dolgnost, doc, org;
+        }
 
         public Abonent getAbn()
         {
@@ -128,6 +138,7 @@ namespace WpfFormsLib.forms
                 tab1.Items.Add(addTabPure(tabs.Titles[i], tabs.Pages[i].getElement(this)));
             pageFirst = tab1.Items.Count > 0 ? getMainElementOfTabItem((TabItem)tab1.Items[0]) : null;
             loadReferencesPure();
+            loadReferences();
             setAbonentInfo();
         }
 
@@ -168,7 +179,9 @@ namespace WpfFormsLib.forms
                 Descr = a.Descr,
                 Required = a.Required,
                 RefText = a.RefText,
-                restr = a.restr
+                restr = a.restr,
+                CanAC = a.AC,
+                AC = a.AC
             };
         }
 
@@ -224,6 +237,74 @@ namespace WpfFormsLib.forms
                 if (p != null) res.Add(p);
             }
             return res;
+        }
+
+        /// <summary>The panels under root: root itself when it is a panel, the pages of a page set, and all nested.</summary>
+        public List<PanelMul> getPanelsUnder(FrameworkElement root)
+        {
+            List<PanelMul> res = new List<PanelMul>();
+            if (root is TabItem ti) root = getMainElementOfTabItem(ti);
+            if (root is PanelMul p)
+            {
+                res.Add(p);
+                res.AddRange(p.getAllPanels());
+            }
+            else if (root is TabControl tc)
+                foreach (TabItem item in tc.Items)
+                    res.AddRange(getPanelsUnder(getMainElementOfTabItem(item)));
+            return res;
+        }
+
+        public PanelMul findFirstPanelMulById(FrameworkElement root, string id)
+        {
+            return getPanelsUnder(root).Find(p => p.Id == id);
+        }
+
+        public PanelMul findFirstPanelMulById(string id)
+        {
+            return findFirstPanelMulById(tab1, id);
+        }
+
+        public PanelMul findFirstPanelMulByTagname(FrameworkElement root, string tag)
+        {
+            return getPanelsUnder(root).Find(p => p.TagName == tag);
+        }
+
+        /// <summary>The field with the Id under root; null when there is none.</summary>
+        public ITagableAttrib findAtribById(FrameworkElement root, string id)
+        {
+            foreach (PanelMul p in getPanelsUnder(root))
+                foreach (IEditableAtrib a in p.getOwnAtribs())
+                    if (a.Id == id) return a;
+            return null;
+        }
+
+        public TextBox1 findTextBoxByIdFree(FrameworkElement root, string id)
+        {
+            return findAtribById(root, id) as TextBox1;
+        }
+
+        /// <summary>The text field with the Id; the layout must have it.</summary>
+        public TextBox1 findTextBoxById(string id)
+        {
+            TextBox1 tb = findTextBoxByIdFree(tab1, id);
+            if (tb == null) throw new InvalidOperationException("В макете формы нет поля " + id);
+            return tb;
+        }
+
+        /// <summary>The date field with the Id; the layout must have it.</summary>
+        public DatePicker1 findDatePickerById(string id)
+        {
+            DatePicker1 dp = findAtribById(tab1, id) as DatePicker1;
+            if (dp == null) throw new InvalidOperationException("В макете формы нет поля даты " + id);
+            return dp;
+        }
+
+        /// <summary>Puts the value into the field with the Id under root, when there is one.</summary>
+        public void setCustomValueFree(FrameworkElement root, string id, string val)
+        {
+            IEditableAtrib a = findAtribById(root, id) as IEditableAtrib;
+            if (a != null) a.setText(val);
         }
 
         #endregion
@@ -288,9 +369,22 @@ namespace WpfFormsLib.forms
             win.ShowDialog();
         }
 
+        /// <summary>Sets up the form's own fields and references once the pages are built.</summary>
+        protected virtual void loadReferences()
+        {
+        }
+
         /// <summary>Fills the fields that the abonent's requisites give.</summary>
         protected virtual void setAbonentInfo()
         {
+        }
+
+        /// <summary>The signer: the abonent's representative when it signs through one, else the abonent (its head).</summary>
+        public PODPISANT getPodpisantData()
+        {
+            if (abn.isUP)
+                return new PODPISANT { f = abn.PredstFam, i = abn.PredstIma, o = abn.PredstOtch, doc = abn.PredstDoc, org = abn.PredstNaimOrg };
+            return new PODPISANT { f = abn.Fam, i = abn.Ima, o = abn.Otch, dolgnost = abn.Dolgnost };
         }
 
         #endregion
@@ -333,6 +427,8 @@ namespace WpfFormsLib.forms
         void checkPanel(PanelMul p, List<ErrorItem> res)
         {
             if (p.Pass || p.Excluded) return;
+            if (p.Required && p.getAllAtribs1().TrueForAll(a => a.Pass || a.IsEmpty))
+                addError(res, p, "Не заполнен обязательный блок", p.Descr ?? p.TagName);
             foreach (IEditableAtrib a in p.getOwnAtribs())
                 if (!a.Pass) checkOneElem((UIElement)a, res);
             p.check(res, this);
@@ -356,6 +452,15 @@ namespace WpfFormsLib.forms
             }
             if (msg != null)
                 addError(res, ui, string.IsNullOrEmpty(name) ? msg : msg + ": " + name);
+        }
+
+        /// <summary>Adds a warning leading to target.</summary>
+        public void addErrorWarn(List<ErrorItem> res, UIElement target, params object[] parts)
+        {
+            object[] all = new object[parts.Length + 1];
+            all[0] = ErrorItem.LVL_WARN;
+            Array.Copy(parts, 0, all, 1, parts.Length);
+            addError(res, target, all);
         }
 
         /// <summary>
@@ -400,11 +505,65 @@ namespace WpfFormsLib.forms
         {
         }
 
-        /// <summary>Writes one page.</summary>
+        /// <summary>
+        /// Writes a panel; given a panel's inner grid, writes what the panel holds into the current
+        /// element.
+        /// </summary>
         protected void processTags(XmlTextWriter w, UIElement ui)
         {
             PanelMul p = ui as PanelMul;
             if (p != null) p.procTags(w, this, sb);
+            else if (ui is Grid g && g.Parent is PanelMul owner && owner.child == g)
+                owner.procContent(w, this, sb, "");
+        }
+
+        /// <summary>Writes the panel with the TagName under root.</summary>
+        public void writePanelByTagName(FrameworkElement root, string tag, XmlTextWriter w)
+        {
+            PanelMul p = findFirstPanelMulByTagname(root, tag);
+            if (p != null) p.procTags(w, this, sbResLog);
+        }
+
+        /// <summary>Writes the field with the Id as an attribute of the current element.</summary>
+        public void writeAttrFoundedById(XmlTextWriter w, string id)
+        {
+            writeAttrFoundedById(tab1, w, id);
+        }
+
+        public void writeAttrFoundedById(FrameworkElement root, XmlTextWriter w, string id)
+        {
+            ITagableAttrib a = findAtribById(root, id);
+            if (a != null && !a.Pass) writeTagableAttrib(w, a);
+        }
+
+        /// <summary>Writes the fields of the first panel with the Id, not of its nested ones, into the current element.</summary>
+        public void processAtribsOnlyFirstPanelById(string id, XmlTextWriter w)
+        {
+            PanelMul p = findFirstPanelMulById(id);
+            if (p == null) return;
+            foreach (IEditableAtrib a in p.getOwnAtribs())
+                if (!a.Pass && !string.IsNullOrEmpty(a.TagName)) writeTagableAttrib(w, a);
+        }
+
+        /// <summary>Pages written through beginInfo instead of the page loop: none by default.</summary>
+        protected virtual bool isPageFirstWrittenByInfo()
+        {
+            return false;
+        }
+
+        /// <summary>Writes what comes before the pages, inside the root.</summary>
+        public virtual void beginInfo(XmlTextWriter w)
+        {
+        }
+
+        /// <summary>Closes what beginInfo opened.</summary>
+        public virtual void endInfo(XmlTextWriter w)
+        {
+        }
+
+        /// <summary>Runs before a panel's element is closed.</summary>
+        protected internal virtual void beforeElementEnding(XmlTextWriter w, ITagablePanel pm)
+        {
         }
 
         /// <summary>
@@ -418,7 +577,10 @@ namespace WpfFormsLib.forms
             w.WriteStartDocument();
             start(w, getRootTagName());
             writeRootAttribs(w);
-            foreach (PanelMul p in getPages()) processTags(w, p);
+            beginInfo(w);
+            foreach (PanelMul p in getPages())
+                if (p != pageFirst || !isPageFirstWrittenByInfo()) processTags(w, p);
+            endInfo(w);
             if (IsDatabaseSaveLoad)
             {
                 start(w, TAG_EXTRA);
@@ -430,6 +592,8 @@ namespace WpfFormsLib.forms
         }
 
         const string TAG_EXTRA = "extra_node_rennefen_uchet";
+        /// <summary>Ends the name of the attribute that keeps a text field's calculated state in a database save.</summary>
+        const string TAG_AC = "_AC_";
 
         /// <summary>Writes excludedPages: the number of each excluded page, from 0, as a page element.</summary>
         protected virtual void writeExtraInfo(XmlTextWriter w)
@@ -452,6 +616,12 @@ namespace WpfFormsLib.forms
             w.WriteStartElement(tag);
         }
 
+        public void start(XmlTextWriter w, string tag, string attrName, string val)
+        {
+            w.WriteStartElement(tag);
+            attr(w, attrName, val);
+        }
+
         public void end(XmlTextWriter w)
         {
             w.WriteEndElement();
@@ -472,11 +642,23 @@ namespace WpfFormsLib.forms
                 foreach (KeyValuePair<string, string> a in p.Atribs) attr(w, a.Key, a.Value);
         }
 
-        /// <summary>Writes a field: as the attribute TagName, when it has text.</summary>
+        /// <summary>A field of this TagName is the text of its panel's element (the panel's only field).</summary>
+        public const string TAG_TEXT = "#text";
+
+        /// <summary>
+        /// Writes a field: as the attribute TagName, when it has text, or as the element's text; for
+        /// the database also the calculated state of a field that can be calculated.
+        /// </summary>
         public virtual void writeTagableAttrib(XmlTextWriter w, ITagableAttrib a)
         {
             string text = a.getText().Trim();
+            if (a.TagName == TAG_TEXT)
+            {
+                w.WriteString(text);
+                return;
+            }
             if (text.Length > 0) attr(w, a.TagName, text);
+            if (IsDatabaseSaveLoad && a is TextBox1 tb && tb.CanAC) attr(w, a.TagName + TAG_AC, tb.AC ? "1" : "0");
         }
 
         #endregion
@@ -549,7 +731,55 @@ namespace WpfFormsLib.forms
         {
         }
 
-        void loadPanels(List<PanelMul> panels, XmlNode parent)
+        /// <summary>
+        /// Sets the panel's own fields from the node's attributes by TagName (a missing attribute
+        /// clears the field) and, from a database save, the calculated state of each text field;
+        /// a missing node changes nothing.
+        /// </summary>
+        public void setValuesToPanelWithStates(PanelMul p, XmlNode node)
+        {
+            if (p == null || node == null) return;
+            foreach (IEditableAtrib a in p.getOwnAtribs())
+            {
+                if (string.IsNullOrEmpty(a.TagName)) continue;
+                XmlAttribute at = node.Attributes[a.TagName];
+                a.setText(a.TagName == TAG_TEXT ? node.InnerText : at == null ? "" : at.Value);
+                XmlAttribute ac = node.Attributes[a.TagName + TAG_AC];
+                if (ac != null && a is TextBox1 tb) tb.AC = ac.Value == "1";
+            }
+        }
+
+        /// <summary>The panel and all nested panels, each from the child element of its TagName.</summary>
+        public void setValuesToPanelWithStatesFull(PanelMul p, XmlNode node)
+        {
+            if (p == null || node == null) return;
+            setValuesToPanelWithStates(p, node);
+            loadPanels(p.getPanels(), node);
+        }
+
+        public void setValuesToPanelWithStatesByTag(FrameworkElement root, string tag, XmlNode node)
+        {
+            setValuesToPanelWithStates(findFirstPanelMulByTagname(root, tag), node);
+        }
+
+        /// <summary>
+        /// Sets the field with the Id under root from the node's attribute; with userValue the
+        /// loaded value is the user's own and is no longer calculated.
+        /// </summary>
+        public void xmlSetVal(FrameworkElement root, XmlNode node, string attrName, string id, bool userValue)
+        {
+            IEditableAtrib a = findAtribById(root, id) as IEditableAtrib;
+            if (a == null || node == null) return;
+            XmlAttribute at = node.Attributes[attrName];
+            a.setText(at == null ? "" : at.Value);
+            if (userValue && a is TextBox1 tb) tb.AC = false;
+        }
+
+        /// <summary>
+        /// Loads each panel from the next child element of its tag (an untagged panel from parent
+        /// itself); a panel the file lacks is cleared.
+        /// </summary>
+        protected void loadPanels(List<PanelMul> panels, XmlNode parent)
         {
             Dictionary<string, int> used = new Dictionary<string, int>();
             foreach (PanelMul p in panels)
@@ -563,11 +793,10 @@ namespace WpfFormsLib.forms
                     XmlNodeList nodes = parent.SelectNodes(p.TagName);
                     node = i < nodes.Count ? nodes[i] : null;
                 }
-                foreach (IEditableAtrib a in p.getOwnAtribs())
-                {
-                    XmlAttribute at = node == null || string.IsNullOrEmpty(a.TagName) ? null : node.Attributes[a.TagName];
-                    a.setText(at == null ? "" : at.Value);
-                }
+                if (node == null)
+                    foreach (IEditableAtrib a in p.getOwnAtribs()) a.setText("");
+                else
+                    setValuesToPanelWithStates(p, node);
                 loadPanels(p.getPanels(), node);
             }
         }

@@ -23,6 +23,8 @@ namespace WpfFormsLib.classes.fake
         /// <summary>The label's text.</summary>
         public string Text { get; private set; }
         public bool Required { get; private set; }
+        /// <summary>The field is calculated or filled by the program until the user types into it (layout AC="1").</summary>
+        public bool AC { get; private set; }
         public string RefText { get; private set; }
         public string restr { get; private set; }
         /// <summary>Width in pixels; 0 when the layout gives none.</summary>
@@ -37,6 +39,8 @@ namespace WpfFormsLib.classes.fake
             Text = readAttr(node, "text");
             string req = readAttr(node, "Required");
             Required = req == "1" || req == "true";
+            string ac = readAttr(node, "AC");
+            AC = ac == "1" || ac == "true";
             RefText = readAttr(node, "RefText");
             restr = readAttr(node, "restr");
             double w;

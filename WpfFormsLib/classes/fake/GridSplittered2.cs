@@ -16,6 +16,8 @@ namespace WpfFormsLib.classes.fake
         public string Id { get; set; }
         public string TagName { get; set; }
         public string Descr { get; set; }
+        /// <summary>At least one field of the panel must be filled (layout Required="1").</summary>
+        public bool Required { get; set; }
         /// <summary>
         /// Fixed attributes of the panel's element, from the layout's Atribs="name=value;name=value".
         /// </summary>
@@ -34,6 +36,8 @@ namespace WpfFormsLib.classes.fake
             Id = AttribFakeGeneric.readAttr(node, "Id");
             TagName = AttribFakeGeneric.readAttr(node, "TagName");
             Descr = AttribFakeGeneric.readAttr(node, "Descr");
+            string req = AttribFakeGeneric.readAttr(node, "Required");
+            Required = req == "1" || req == "true";
             Atribs.Clear();
             string atribs = AttribFakeGeneric.readAttr(node, "Atribs");
             if (atribs != null)
