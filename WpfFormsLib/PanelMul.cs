@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Windows;
@@ -14,7 +15,7 @@ namespace WpfFormsLib
     /// A panel of a form, made from a GridSplittered2 of the layout: a bordered grid whose rows hold
     /// cells (labels and fields), nested panels and page sets. Written as the element TagName.
     /// </summary>
-    public class PanelMul : Border, ITagablePanel
+    public partial class PanelMul : Border, ITagablePanel
     {
         public string Id { get; set; }
         public string TagName { get; set; }
@@ -23,8 +24,30 @@ namespace WpfFormsLib
         public Dictionary<string, string> Atribs { get; private set; }
         /// <summary>The panel and all inside it are not written or checked.</summary>
         public bool Pass { get; set; }
-        /// <summary>The panel is switched off: not checked, and written only for the database.</summary>
-        public bool Excluded { get; set; }
+        bool excluded;
+
+        /// <summary>
+        /// The panel is switched off: not checked, written only for the database, its fields
+        /// disabled.
+        /// </summary>
+        public bool Excluded
+        {
+            get { return excluded; }
+            set
+            {
+                excluded = value;
+                child.IsEnabled = !value;
+            }
+        }
+
+        /// <summary>The user may add, copy and delete panels like this one.</summary>
+        public bool IsClonable { get; set; }
+        /// <summary>The user may switch the panel off and on.</summary>
+        public bool IsExcludable { get; set; }
+        /// <summary>The layout part the panel was made from; copies are made from it.</summary>
+        public GridSplittered2 Fake { get; private set; }
+        /// <summary>The panel this one is nested in; null for a page or a page of a page set.</summary>
+        public PanelMul ParentPanel { get; private set; }
         /// <summary>At least one field of the panel must be filled.</summary>
         public bool Required { get; set; }
         public FormProcGeneric proc;
@@ -45,8 +68,9 @@ namespace WpfFormsLib
         }
 
         /// <summary>
-        /// Fills the panel from its layout: each row of cells becomes a line of the grid; the
-        /// row's first label names its fields in error messages.
+        /// Fills the panel from its layout: the grid gets a row for each layout row and a column
+        /// for each cell, a nested panel or page set spanning the row; the row's first label names
+        /// its fields in error messages.
         /// </summary>
         public void initFromFake(GridSplittered2 g, FormProcGeneric proc)
         {
@@ -56,12 +80,22 @@ namespace WpfFormsLib
             Descr = g.Descr;
             Atribs = g.Atribs;
             Required = g.Required;
+            Fake = g;
+            IsClonable = g.IsClonable;
+            IsExcludable = g.IsExcludable;
+            Excluded = g.Excluded;
+            int cols = 1;
+            foreach (List<IFake> row in g.Rows) cols = Math.Max(cols, row.Count);
+            for (int c = 0; c < cols; c++)
+                child.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
             foreach (List<IFake> row in g.Rows)
             {
-                StackPanel line = new StackPanel { Orientation = Orientation.Horizontal };
+                int r = child.RowDefinitions.Count;
+                child.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
                 string label = null;
-                foreach (IFake f in row)
+                for (int c = 0; c < row.Count; c++)
                 {
+                    IFake f = row[c];
                     FrameworkElement e = proc.getElementFromIFake(f);
                     if (e == null) continue;
                     AttribFakeGeneric a = f as AttribFakeGeneric;
@@ -71,15 +105,21 @@ namespace WpfFormsLib
                     }
                     else
                     {
-                        if (e is TextBox1 tb) tb.RefErrDescr = label;
+                        if (e is TextBox1 tb)
+                        {
+                            tb.RefErrDescr = label;
+                            tb.proc = proc;
+                        }
                         else if (e is DatePicker1 dp) dp.RefErrDescr = label;
+                        else if (e is PanelMul inner) inner.ParentPanel = this;
                         items.Add(e);
                     }
-                    line.Children.Add(proc.wrapCell(e, f));
+                    FrameworkElement cell = proc.wrapCell(e, f);
+                    Grid.SetRow(cell, r);
+                    Grid.SetColumn(cell, c);
+                    if (a == null) Grid.SetColumnSpan(cell, cols);
+                    child.Children.Add(cell);
                 }
-                child.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
-                Grid.SetRow(line, child.RowDefinitions.Count - 1);
-                child.Children.Add(line);
             }
         }
 
@@ -104,6 +144,38 @@ namespace WpfFormsLib
                 res.AddRange(p.getAllPanels());
             }
             return res;
+        }
+
+        /// <summary>Puts the panel on a row of its own right after p, one of this panel's own.</summary>
+        public void insertPanelAfter(PanelMul p, PanelMul added)
+        {
+            int row = Grid.GetRow(p);
+            foreach (UIElement c in child.Children)
+                if (Grid.GetRow(c) > row) Grid.SetRow(c, Grid.GetRow(c) + 1);
+            child.RowDefinitions.Insert(row + 1, new RowDefinition { Height = GridLength.Auto });
+            Grid.SetRow(added, row + 1);
+            Grid.SetColumnSpan(added, child.ColumnDefinitions.Count);
+            child.Children.Add(added);
+            items.Insert(items.IndexOf(p) + 1, added);
+            added.ParentPanel = this;
+        }
+
+        /// <summary>Takes one of this panel's own panels away, with its row.</summary>
+        public void removePanel(PanelMul p)
+        {
+            int row = Grid.GetRow(p);
+            child.Children.Remove(p);
+            child.RowDefinitions.RemoveAt(row);
+            foreach (UIElement c in child.Children)
+                if (Grid.GetRow(c) > row) Grid.SetRow(c, Grid.GetRow(c) - 1);
+            items.Remove(p);
+        }
+
+        public TextBox1 findTextBoxById(string id)
+        {
+            foreach (IEditableAtrib a in getAllAtribs1())
+                if (a is TextBox1 && a.Id == id) return (TextBox1)a;
+            return null;
         }
 
         public PanelMul findPanelById(string id)

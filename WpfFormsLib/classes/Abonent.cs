@@ -9,6 +9,10 @@ namespace WpfFormsLib.classes
         public string Inn { get; set; }
         public string Kpp { get; set; }
         public string NaimOrg { get; set; }
+        /// <summary>The short name; empty when the organisation has none.</summary>
+        public string NaimOrgShort { get; set; }
+        /// <summary>The OKTMO codes of the abonent's territories, ";" between them.</summary>
+        public string Oktmo { get; set; }
         public string Okpo { get; set; }
         public string Phone { get; set; }
         /// <summary>Codes of the tax office the abonent reports to and of the one it is registered with.</summary>

@@ -20,6 +20,8 @@ namespace WpfFormsLib.classes
         public string RefText { get; set; }
         public string restr { get; set; }
         public string RefErrDescr { get; set; }
+        /// <summary>What an empty field is written as; nothing by default.</summary>
+        public string ValueInsteadEmpty { get; set; }
 
         public bool IsEmpty
         {
@@ -28,7 +30,7 @@ namespace WpfFormsLib.classes
 
         public string getText()
         {
-            return SelectedDate == null ? "" : SelectedDate.Value.ToString(FORMAT, CultureInfo.InvariantCulture);
+            return SelectedDate == null ? ValueInsteadEmpty ?? "" : SelectedDate.Value.ToString(FORMAT, CultureInfo.InvariantCulture);
         }
 
         public void setText(string s)

@@ -16,10 +16,10 @@ namespace WpfFormsLib.forms
     /// fields, writes them to XML through the writing hooks and reads such a file back.
     /// The lifecycle: a parameterless constructor, setFormInfo, setAbonent, init(layout), then
     /// new PanelNabivalka(proc, abn), which calls setNabivalka and shows getElementToPutInNabivalka().
-    /// Members whose signatures name WPF types are not virtual: a form class then loads, and its
-    /// names and rules can be asked for, where no WPF runtime is present.
+    /// The fields are kept in object fields; hooks whose signatures name WPF types need the WPF
+    /// assemblies' metadata to load (the tests give Mono metadata-only copies, see .ci/run).
     /// </summary>
-    public abstract class FormProcGeneric
+    public abstract partial class FormProcGeneric
     {
         // The controls are kept in object fields so that a form can be created and asked for its
         // names and rules where no WPF runtime is present.
@@ -137,9 +137,15 @@ namespace WpfFormsLib.forms
             for (int i = 0; i < tabs.Pages.Count; i++)
                 tab1.Items.Add(addTabPure(tabs.Titles[i], tabs.Pages[i].getElement(this)));
             pageFirst = tab1.Items.Count > 0 ? getMainElementOfTabItem((TabItem)tab1.Items[0]) : null;
+            setHandlers(tab1);
             loadReferencesPure();
             loadReferences();
             setAbonentInfo();
+        }
+
+        /// <summary>Sets up the controls under uiTarget: the form's pages, and each panel added later.</summary>
+        public virtual void setHandlers(UIElement uiTarget)
+        {
         }
 
         /// <summary>Makes the control for a layout element.</summary>
@@ -170,7 +176,7 @@ namespace WpfFormsLib.forms
         }
 
         /// <summary>Makes a text field.</summary>
-        public FrameworkElement getTextBox(AttribFakeGeneric a)
+        public virtual FrameworkElement getTextBox(AttribFakeGeneric a)
         {
             return new TextBox1
             {
@@ -186,26 +192,31 @@ namespace WpfFormsLib.forms
         }
 
         /// <summary>
-        /// Puts a control into a row cell of the layout's width; a field with a reference list gets
-        /// a button that opens the list.
+        /// A cell of a panel's grid for a layout cell: a border of the layout's width around a
+        /// panel that holds the control; a text field sits in a grid with the button that opens
+        /// its reference list, shown while the field has one. A nested panel is its own cell.
         /// </summary>
         public FrameworkElement wrapCell(FrameworkElement e, IFake fake)
         {
             AttribFakeGeneric a = fake as AttribFakeGeneric;
             if (a == null) return e;
             FrameworkElement content = e;
-            TextBox1 tb = e as TextBox1;
-            if (tb != null && !string.IsNullOrEmpty(tb.RefText))
+            if (e is TextBox1 tb)
             {
-                DockPanel dock = new DockPanel();
+                Grid g = new Grid();
+                g.ColumnDefinitions.Add(new ColumnDefinition());
+                g.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
                 Button b = new Button { Content = "...", Width = 24 };
                 b.Click += (s, ev) => selectFromReference(tb);
-                DockPanel.SetDock(b, Dock.Right);
-                dock.Children.Add(b);
-                dock.Children.Add(tb);
-                content = dock;
+                tb.Loaded += (s, ev) => b.Visibility = string.IsNullOrEmpty(tb.RefText) ? Visibility.Collapsed : Visibility.Visible;
+                Grid.SetColumn(b, 1);
+                g.Children.Add(tb);
+                g.Children.Add(b);
+                content = g;
             }
-            Border cell = new Border { Child = content, Padding = new Thickness(2) };
+            StackPanel holder = new StackPanel();
+            holder.Children.Add(content);
+            Border cell = new Border { Child = holder, Padding = new Thickness(2) };
             if (a.Width > 0) cell.Width = a.Width;
             return cell;
         }
@@ -312,36 +323,54 @@ namespace WpfFormsLib.forms
         #region references
 
         /// <summary>
-        /// Rebuilds mapRefsLocal from the layout's lists/list[@name] nodes.
+        /// Rebuilds mapRefsLocal from the layout's lists/list[@name] nodes and the abonent's OKTMO
+        /// codes ("ОКТМОabn").
         /// </summary>
         public virtual void loadReferencesPure()
         {
             mapRefsLocal = new Dictionary<string, string>();
+            if (abn != null && !string.IsNullOrEmpty(abn.Oktmo))
+                mapRefsLocal["ОКТМОabn"] = abn.Oktmo.Replace(";", "\r\n");
             if (doc1 == null) return;
             foreach (XmlNode n in doc1.DocumentElement.SelectNodes("lists/list"))
                 mapRefsLocal[AttribFakeGeneric.readAttr(n, "name")] = n.InnerText;
         }
 
-        /// <summary>The "code-text" lines of a reference list as (code, text) pairs.</summary>
-        public List<string[]> getReferenceRows(string refName)
+        /// <summary>The non-empty lines of a reference list, trimmed.</summary>
+        public string[] getReferenceLines(string refName)
         {
-            List<string[]> rows = new List<string[]>();
             string content;
-            if (refName == null || !mapRefsLocal.TryGetValue(refName, out content)) return rows;
-            foreach (string line in content.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
-            {
-                string s = line.Trim();
-                if (s.Length == 0) continue;
-                int pos = s.IndexOf('-');
-                rows.Add(pos < 0 ? new[] { s, "" } : new[] { s.Substring(0, pos).Trim(), s.Substring(pos + 1).Trim() });
-            }
-            return rows;
+            if (refName == null || !mapRefsLocal.TryGetValue(refName, out content)) return new string[0];
+            return getRefStringFromFreeStrings(content).Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+        }
+
+        /// <summary>A "code-text" line as (code, text); the dash may also be "–".</summary>
+        public static string[] splitReferenceLine(string s)
+        {
+            int pos = s.IndexOfAny(new[] { '-', '–' });
+            return pos < 0 ? new[] { s, "" } : new[] { s.Substring(0, pos).Trim(), s.Substring(pos + 1).Trim() };
+        }
+
+        /// <summary>Free text as a reference list: the non-empty lines, trimmed, joined by CR LF.</summary>
+        public static string getRefStringFromFreeStrings(string s)
+        {
+            List<string> res = new List<string>();
+            foreach (string line in s.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
+                if (line.Trim().Length > 0) res.Add(line.Trim());
+            return string.Join("\r\n", res);
+        }
+
+        /// <summary>The reference lines the field offers; all of them by default.</summary>
+        public virtual string[] filterRef(string[] lines, TextBox1 tb)
+        {
+            return lines;
         }
 
         /// <summary>Shows the field's reference list and puts the chosen code into the field.</summary>
         void selectFromReference(TextBox1 tb)
         {
-            List<string[]> rows = getReferenceRows(tb.RefText);
+            List<string[]> rows = new List<string[]>();
+            foreach (string line in filterRef(getReferenceLines(tb.RefText), tb)) rows.Add(splitReferenceLine(line));
             if (rows.Count == 0)
             {
                 engineLib.tell("Справочник \"" + tb.RefText + "\" пуст или не найден");
@@ -391,7 +420,13 @@ namespace WpfFormsLib.forms
 
         #region host
 
-        /// <summary>What the host panel shows.</summary>
+        /// <summary>What the host shows above the pages, to be settled first; nothing by default.</summary>
+        public virtual UIElement getElementToAsk()
+        {
+            return null;
+        }
+
+                /// <summary>What the host panel shows.</summary>
         public UIElement getElementToPutInNabivalka()
         {
             return tab1;
@@ -536,6 +571,11 @@ namespace WpfFormsLib.forms
             if (a != null && !a.Pass) writeTagableAttrib(w, a);
         }
 
+        public void writeTagableAttribById(string id, XmlTextWriter w)
+        {
+            writeAttrFoundedById(w, id);
+        }
+
         /// <summary>Writes the fields of the first panel with the Id, not of its nested ones, into the current element.</summary>
         public void processAtribsOnlyFirstPanelById(string id, XmlTextWriter w)
         {
@@ -635,7 +675,7 @@ namespace WpfFormsLib.forms
         /// <summary>
         /// Runs right after a panel's element has been opened: writes the panel's fixed attributes.
         /// </summary>
-        public void afterOpenTagWriting(XmlTextWriter w, UIElement ui, string tag)
+        protected internal virtual void afterOpenTagWriting(XmlTextWriter w, UIElement ui, string tag)
         {
             PanelMul p = ui as PanelMul;
             if (p != null)

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Media;
 using System.Xml;
 using Microsoft.Win32;
 using WpfFormsLib.classes;
@@ -13,14 +14,17 @@ namespace WpfFormsLib.forms
 {
     /// <summary>
     /// The host of a form: the form's pages with the commands calculate, check, save to the
-    /// database, export to XML and import from XML, and the list of errors of the last check, each
-    /// leading to its field.
+    /// database, export to XML and import from XML; the commands on the picked panels (add, copy,
+    /// delete, switch off and on); and the list of errors of the last check, each leading to its
+    /// field.
     /// </summary>
     public class PanelNabivalka : DockPanel
     {
         readonly FormProcGeneric proc;
         readonly Abonent abn;
         readonly ListBox listErrors = new ListBox { MaxHeight = 160 };
+        /// <summary>The panels the user has picked by a click (and those the form picks with them).</summary>
+        readonly List<PanelMul> selected = new List<PanelMul>();
 
         public PanelNabivalka(FormProcGeneric proc, Abonent abn)
         {
@@ -32,8 +36,20 @@ namespace WpfFormsLib.forms
             addButton(bar, "Сохранить", save);
             addButton(bar, "Выгрузить XML", upload);
             addButton(bar, "Загрузить XML", import);
+            bar.Items.Add(new Separator());
+            addButton(bar, "Добавить", () => addPanels(false));
+            addButton(bar, "Копировать", () => addPanels(true));
+            addButton(bar, "Удалить", deletePanels);
+            addButton(bar, "Вкл/Откл", excludePanels);
             SetDock(bar, Dock.Top);
             Children.Add(bar);
+            UIElement ask = proc.getElementToAsk();
+            if (ask != null)
+            {
+                SetDock(ask, Dock.Top);
+                Children.Add(ask);
+            }
+            PreviewMouseLeftButtonDown += (s, e) => pickPanel(e.OriginalSource as DependencyObject);
             listErrors.Visibility = Visibility.Collapsed;
             listErrors.MouseDoubleClick += (s, e) => navigateToError(listErrors.SelectedItem as ErrorItem);
             SetDock(listErrors, Dock.Bottom);
@@ -63,6 +79,73 @@ namespace WpfFormsLib.forms
         {
             return proc;
         }
+
+        #region picked panels
+
+        /// <summary>Picks the nearest panel that can be copied or switched off, and lets the form add to the pick.</summary>
+        void pickPanel(DependencyObject d)
+        {
+            while (d != null && !(d is PanelMul p && (p.IsClonable || p.IsExcludable)))
+                d = d is Visual ? VisualTreeHelper.GetParent(d) : LogicalTreeHelper.GetParent(d);
+            if (d == null) return;
+            clearPanelList();
+            AddPanelMulToSelectedList((PanelMul)d);
+            proc.panelClick((PanelMul)d, this);
+        }
+
+        public void clearPanelList()
+        {
+            foreach (PanelMul p in selected) p.BorderBrush = Brushes.LightGray;
+            selected.Clear();
+        }
+
+        public void AddPanelMulToSelectedList(PanelMul p)
+        {
+            if (selected.Contains(p)) return;
+            selected.Add(p);
+            p.BorderBrush = Brushes.RoyalBlue;
+        }
+
+        /// <summary>An empty panel, or a copy with the values, after each picked repeatable panel.</summary>
+        void addPanels(bool copy)
+        {
+            foreach (PanelMul p in selected.Where(x => x.IsClonable).ToList())
+            {
+                PanelMul clone = proc.clonePanelPure(p);
+                if (!copy) continue;
+                List<IEditableAtrib> from = p.getAllAtribs1();
+                List<IEditableAtrib> to = clone.getAllAtribs1();
+                for (int i = 0; i < from.Count; i++) to[i].setText(from[i].getText());
+            }
+        }
+
+        /// <summary>Deletes each picked repeatable panel that the form lets go.</summary>
+        void deletePanels()
+        {
+            foreach (PanelMul p in selected.Where(x => x.IsClonable).ToList())
+            {
+                string why = proc.isPanelCanBeDeleted(p);
+                if (why != null)
+                {
+                    engineLib.tell(why);
+                    continue;
+                }
+                p.ParentPanel.removePanel(p);
+                selected.Remove(p);
+            }
+        }
+
+        /// <summary>Switches each picked panel that may be switched off, off or on.</summary>
+        void excludePanels()
+        {
+            foreach (PanelMul p in selected.Where(x => x.IsExcludable).ToList())
+            {
+                p.Excluded = !p.Excluded;
+                proc.OnPanelExcluding(p);
+            }
+        }
+
+        #endregion
 
         /// <summary>Runs the form's check and shows its errors; an empty list is hidden.</summary>
         public List<ErrorItem> check()

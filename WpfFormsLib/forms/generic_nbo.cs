@@ -91,6 +91,55 @@ namespace WpfFormsLib.forms
             return getIdFile() + ".xml";
         }
 
+        #region references
+
+        /// <summary>The reference lists of the document's codes: "periods" (Период) and "po_mestu" (ПоМесту).</summary>
+        protected override void loadReferences()
+        {
+            base.loadReferences();
+            mapRefsLocal["periods"] = getRefContentPeriods();
+            mapRefsLocal["po_mestu"] = getRefContentPoMestu();
+        }
+
+        /// <summary>The codes of Период: the quarters' and those at a reorganisation.</summary>
+        protected virtual string getRefContentPeriods()
+        {
+            return getPerContKvart() + "\r\n" + getRefContentPeriodsReorg();
+        }
+
+        /// <summary>The period codes of the quarters, by the number of the quarter; the last one is the year's.</summary>
+        protected virtual string getPerContKvart()
+        {
+            return "21-первый квартал\r\n31-полугодие\r\n33-девять месяцев\r\n34-календарный год";
+        }
+
+        protected virtual string getRefContentPeriodsReorg()
+        {
+            return "51-первый квартал при реорганизации (ликвидации) организации\r\n"
+                + "52-полугодие при реорганизации (ликвидации) организации\r\n"
+                + "53-девять месяцев при реорганизации (ликвидации) организации\r\n"
+                + "90-последний налоговый период при реорганизации (ликвидации) организации";
+        }
+
+        /// <summary>The codes of ПоМесту, where the document is filed.</summary>
+        protected virtual string getRefContentPoMestu()
+        {
+            return "213-по месту учета в качестве крупнейшего налогоплательщика\r\n"
+                + "214-по месту нахождения российской организации\r\n"
+                + "120-по месту жительства индивидуального предпринимателя";
+        }
+
+        /// <summary>The code of Период for the form's period: the quarter's, or the last one for a year.</summary>
+        public string getPeriodCode()
+        {
+            string[] lines = getRefStringFromFreeStrings(getPerContKvart()).Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+            PeriodItem p = FormInfo.PeriodOnForm.Period;
+            int i = p.Cat == PerCat.Kvart ? p.Num - 1 : p.Cat == PerCat.Year ? lines.Length - 1 : -1;
+            return i < 0 || i >= lines.Length ? "" : splitReferenceLine(lines[i])[0];
+        }
+
+        #endregion
+
         #region abonent
 
         /// <summary>The taxpayer's panel: НПЮЛ for an organisation, TAG_NPFL for an individual.</summary>
@@ -126,14 +175,16 @@ namespace WpfFormsLib.forms
             }
             setCustomValueFree(pageFirst, "КодНО", abn.Taxcode2Anyway);
             setCustomValueFree(pageFirst, "Тлф", abn.Phone);
+            setCustomValueFree(pageFirst, "НомКорр", FormInfo.Corr.ToString());
             setActualPeriod();
             setFioPodpisanta();
         }
 
-        /// <summary>The reporting year into the field ОтчетГод.</summary>
+        /// <summary>The reporting year into the field ОтчетГод, the period's code into Период.</summary>
         public virtual void setActualPeriod()
         {
             setCustomValueFree(pageFirst, "ОтчетГод", FormInfo.PeriodOnForm.Year.ToString());
+            setCustomValueFree(pageFirst, "Период", getPeriodCode());
         }
 
         /// <summary>The signer's patronymic as it is put on the form.</summary>
@@ -142,7 +193,7 @@ namespace WpfFormsLib.forms
             return getPodpisantData().o;
         }
 
-        /// <summary>Fills the panel Подписант: ПрПодп, ФИО and, for a representative, СвПред.</summary>
+        /// <summary>Fills the panel Подписант: ПрПодп, ФИО and СвПред, which is written only for a representative.</summary>
         protected virtual void setFioPodpisanta()
         {
             PanelMul p = findFirstPanelMulById(pageFirst, ID_PODPISANT);
@@ -159,6 +210,7 @@ namespace WpfFormsLib.forms
             PanelMul pred = p.findPanelByTagName("СвПред");
             if (pred != null)
             {
+                pred.Pass = !abn.isUP;
                 pred.setValueToTextBoxByTagName("НаимДок", s.doc);
                 pred.setValueToTextBoxByTagName("НаимОрг", s.org);
             }
@@ -303,11 +355,27 @@ namespace WpfFormsLib.forms
             List<PanelMul> pages = getPages();
             pages.Remove(pageFirst as PanelMul);
             loadPanels(pages, main);
+            if (!IsDatabaseSaveLoad)
+            {
+                List<string> tags = getListTagsToClearAC();
+                foreach (PanelMul p in getPanelsUnder(tab1))
+                    foreach (IEditableAtrib a in p.getOwnAtribs())
+                        if (a is TextBox1 tb && tags.Contains(a.TagName)) tb.AC = false;
+            }
         }
 
         /// <summary>Prepares a filing that is to be loaded as the start of a new one.</summary>
         public virtual void correctBeforeCloneIfNeeded(XmlDocument doc)
         {
+        }
+
+        /// <summary>
+        /// The tags of the fields the program fills that keep a loaded file's value: the
+        /// taxpayer's requisites.
+        /// </summary>
+        protected virtual List<string> getListTagsToClearAC()
+        {
+            return new List<string> { "НаимОрг", "ИННЮЛ", "КПП", getInnFlAtribName(), "Тлф" };
         }
 
         protected virtual void loadPodpisant(XmlNode docNode)

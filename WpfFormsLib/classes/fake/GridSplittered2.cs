@@ -18,6 +18,11 @@ namespace WpfFormsLib.classes.fake
         public string Descr { get; set; }
         /// <summary>At least one field of the panel must be filled (layout Required="1").</summary>
         public bool Required { get; set; }
+        /// <summary>Layout IsClonable="1": the user may add, copy and delete panels like this one.</summary>
+        public bool IsClonable { get; set; }
+        /// <summary>Layout IsExcludable="1": the user may switch the panel off; Excluded="1": it starts off.</summary>
+        public bool IsExcludable { get; set; }
+        public bool Excluded { get; set; }
         /// <summary>
         /// Fixed attributes of the panel's element, from the layout's Atribs="name=value;name=value".
         /// </summary>
@@ -36,8 +41,10 @@ namespace WpfFormsLib.classes.fake
             Id = AttribFakeGeneric.readAttr(node, "Id");
             TagName = AttribFakeGeneric.readAttr(node, "TagName");
             Descr = AttribFakeGeneric.readAttr(node, "Descr");
-            string req = AttribFakeGeneric.readAttr(node, "Required");
-            Required = req == "1" || req == "true";
+            Required = readFlag(node, "Required");
+            IsClonable = readFlag(node, "IsClonable");
+            IsExcludable = readFlag(node, "IsExcludable");
+            Excluded = readFlag(node, "Excluded");
             Atribs.Clear();
             string atribs = AttribFakeGeneric.readAttr(node, "Atribs");
             if (atribs != null)
@@ -62,6 +69,12 @@ namespace WpfFormsLib.classes.fake
                     row.Add(readOne(child));
                 Rows.Add(row);
             }
+        }
+
+        static bool readFlag(XmlNode node, string name)
+        {
+            string v = AttribFakeGeneric.readAttr(node, name);
+            return v == "1" || v == "true";
         }
 
         static IFake readOne(XmlNode node)

@@ -11,7 +11,6 @@ using CommonWpfLib.utils;
 using WpfFormsLib.classes;
 using WpfFormsLib.forms;
 using WpfFormsLib.classes.nabivalka;
-using WpfFormsLib.classes.nabivalka.panelext;
 using System.Xml.Schema;
 
 namespace WpfFormsRes.forms.fns.ndfl
