@@ -12,10 +12,10 @@ namespace WpfForms.Tests
     /// <summary>Tax (FNS) forms: the file's name and ИдФайл, and what an imported file must be.</summary>
     public class FnsTests
     {
-        static generic_nbo open(string name, Abonent abn)
+        static generic_nbo open(string name, Abonent abn, string period = "year_1-2025")
         {
             Type t = FormStart.getFormTypes(typeof(WpfFormsRes.forms.rs.un_p2_1).Assembly, abn).Find(x => x.Name == name);
-            return (generic_nbo)FormStart.createForm(t, abn, new FormInfo { PeriodOnForm = PeriodInfo.parse("year_1-2025") });
+            return (generic_nbo)FormStart.createForm(t, abn, new FormInfo { PeriodOnForm = PeriodInfo.parse(period) });
         }
 
         static XmlDocument rootAttribs(generic_nbo proc)
@@ -43,6 +43,15 @@ namespace WpfForms.Tests
             generic_nbo fl = open("NoSrchis401", new Abonent { Inn = "770123456789", Kpp = "770101001", Taxcode1 = "7701" });
             Assert.Matches(new Regex(@"^NO_SRCHIS_7701_7701_770123456789_\d{8}_"), fl.getFilename());
             Assert.Equal("СВЕДСРСПИСЧИСЛ", rootAttribs(fl).DocumentElement.GetAttribute("ТипИнф"));
+        }
+
+        [Fact]
+        public void PeriodCodeIsTheQuartersOrTheYears()
+        {
+            Abonent abn = new Abonent { Inn = "7701234567" };
+            Assert.Equal("33", open("ndfl_6", abn, "kvartal_3-2025").getPeriodCode());
+            Assert.Equal("34", open("ndfl_6_502", abn, "year_1-2025").getPeriodCode());
+            Assert.Equal("", open("ndfl_6", abn, "month_2-2025").getPeriodCode());
         }
 
         static XmlDocument file(string idFile, string vers, string np)
