@@ -112,6 +112,14 @@ namespace WpfForms.Tests
         }
 
         [Fact]
+        public void WithoutDatabaseThereAreNoFilings()
+        {
+            FormInfo info = new FormInfo { PeriodOnForm = PeriodInfo.parse("kvartal_2-2026") };
+            Assert.Empty(info.getListHistory());
+            Assert.Null(info.getPreviosDocHard());
+        }
+
+        [Fact]
         public void SavingAddsARowForThePeriodAndStoresTheFileUnderItsCode()
         {
             DataTable code = new DataTable();

@@ -34,9 +34,13 @@ namespace WpfFormsLib.classes
             return Proc.GetType().Name;
         }
 
-        /// <summary>The saved filings of this form for the abonent, not deleted, of every period.</summary>
+        /// <summary>
+        /// The saved filings of this form for the abonent, not deleted, of every period; none
+        /// without a database.
+        /// </summary>
         public List<FormHistoryInfo> getListHistory()
         {
+            if (Sql == null) return new List<FormHistoryInfo>();
             return FormHistoryInfo.getList(Sql.ExecuteQuery(
                 "select h.* from history h join form f on h.fh_form_id = f.form_id"
                 + " where h.fh_abn_id = @abn and f.form_name = @name and h.fh_date_delete is null",
