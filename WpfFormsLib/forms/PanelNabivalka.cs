@@ -106,10 +106,23 @@ namespace WpfFormsLib.forms
             p.BorderBrush = Brushes.RoyalBlue;
         }
 
+        /// <summary>For each picked panel, itself or the nearest panel around it that can do it.</summary>
+        List<PanelMul> getTargets(Func<PanelMul, bool> can)
+        {
+            List<PanelMul> res = new List<PanelMul>();
+            foreach (PanelMul picked in selected)
+            {
+                PanelMul p = picked;
+                while (p != null && !can(p)) p = p.ParentPanel;
+                if (p != null && !res.Contains(p)) res.Add(p);
+            }
+            return res;
+        }
+
         /// <summary>An empty panel, or a copy with the values, after each picked repeatable panel.</summary>
         void addPanels(bool copy)
         {
-            foreach (PanelMul p in selected.Where(x => x.IsClonable).ToList())
+            foreach (PanelMul p in getTargets(x => x.IsClonable))
             {
                 PanelMul clone = proc.clonePanelPure(p);
                 if (!copy) continue;
@@ -122,7 +135,7 @@ namespace WpfFormsLib.forms
         /// <summary>Deletes each picked repeatable panel that the form lets go.</summary>
         void deletePanels()
         {
-            foreach (PanelMul p in selected.Where(x => x.IsClonable).ToList())
+            foreach (PanelMul p in getTargets(x => x.IsClonable))
             {
                 string why = proc.isPanelCanBeDeleted(p);
                 if (why != null)
@@ -135,10 +148,10 @@ namespace WpfFormsLib.forms
             }
         }
 
-        /// <summary>Switches each picked panel that may be switched off, off or on.</summary>
+        /// <summary>Switches each picked panel that may be switched off (or the one around it), off or on.</summary>
         void excludePanels()
         {
-            foreach (PanelMul p in selected.Where(x => x.IsExcludable).ToList())
+            foreach (PanelMul p in getTargets(x => x.IsExcludable))
             {
                 p.Excluded = !p.Excluded;
                 proc.OnPanelExcluding(p);
