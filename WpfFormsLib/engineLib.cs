@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Windows;
 
 namespace WpfFormsLib
@@ -32,6 +33,14 @@ namespace WpfFormsLib
         {
             log(ex.ToString());
             tell("Ошибка: " + ex.Message);
+        }
+
+        /// <summary>The program's folder for passing files, made when missing.</summary>
+        public static string getTmpDir()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "WpfForms");
+            Directory.CreateDirectory(dir);
+            return dir;
         }
 
         public static string getProgName()

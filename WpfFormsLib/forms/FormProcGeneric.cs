@@ -645,6 +645,15 @@ namespace WpfFormsLib.forms
             end(w);
         }
 
+        /// <summary>
+        /// The print sheet: a name ending in ".xsl" is in forms\ beside the program, the others in
+        /// xml\; print.xsl lays out any form.
+        /// </summary>
+        public virtual string getSaxonFilename()
+        {
+            return "print.xsl";
+        }
+
         /// <summary>Runs after the file has been written to the path.</summary>
         public virtual void afterUpload(string full)
         {

@@ -6,6 +6,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Xml;
+using System.Xml.Xsl;
+using CommonLib.forms;
+using CommonWpfLib.forms;
 using Microsoft.Win32;
 using WpfFormsLib.classes;
 using WpfFormsLib.classes.nabivalka;
@@ -14,7 +17,7 @@ namespace WpfFormsLib.forms
 {
     /// <summary>
     /// The host of a form: the form's pages with the commands calculate, check, save to the
-    /// database, export to XML and import from XML; the commands on the picked panels (add, copy,
+    /// database, export to XML, import from XML and print; the commands on the picked panels (add, copy,
     /// delete, switch off and on); and the list of errors of the last check, each leading to its
     /// field.
     /// </summary>
@@ -36,6 +39,7 @@ namespace WpfFormsLib.forms
             addButton(bar, "Сохранить", save);
             addButton(bar, "Выгрузить XML", upload);
             addButton(bar, "Загрузить XML", import);
+            addButton(bar, "Печать", print);
             bar.Items.Add(new Separator());
             addButton(bar, "Добавить", () => addPanels(false));
             addButton(bar, "Копировать", () => addPanels(true));
@@ -249,6 +253,48 @@ namespace WpfFormsLib.forms
                 proc.createRes1(fs, false);
             proc.afterUpload(dlg.FileName);
             engineLib.tell("Файл выгружен: " + dlg.FileName);
+        }
+
+        /// <summary>
+        /// Calculates the form, writes it for printing, lays it out through the form's print sheet
+        /// (forms\ beside the program for a name ending in ".xsl", xml\ for the others) and shows
+        /// the page with its barcodes.
+        /// </summary>
+        void print()
+        {
+            string sheet = proc.getSaxonFilename();
+            string fullXsl = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, sheet.EndsWith(".xsl") ? "forms" : "xml", sheet);
+            if (!File.Exists(fullXsl))
+            {
+                engineLib.tell("Не найден шаблон " + fullXsl);
+                return;
+            }
+            proc.calc(false);
+            string file = Path.Combine(engineLib.getTmpDir(), proc.getFilename());
+            proc.IsPrint = true;
+            try
+            {
+                using (FileStream fs = File.Create(file))
+                    proc.createRes1(fs, true);
+            }
+            finally
+            {
+                proc.IsPrint = false;
+            }
+            string html = Visualize(file, fullXsl);
+            new BarcodeCreator(html).generate();
+            FormShowHtml.showHtml(html, Path.GetFileName(file));
+        }
+
+        /// <summary>Transforms the form's file through the sheet into a page beside it; returns the page's path.</summary>
+        public static string Visualize(string xmlFile, string xsl)
+        {
+            XslCompiledTransform t = new XslCompiledTransform();
+            t.Load(xsl, XsltSettings.Default, new XmlUrlResolver());
+            string html = Path.ChangeExtension(xmlFile, ".html");
+            using (XmlWriter w = XmlWriter.Create(html, t.OutputSettings))
+                t.Transform(xmlFile, w);
+            return html;
         }
 
         /// <summary>
