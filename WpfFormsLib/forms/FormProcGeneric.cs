@@ -426,7 +426,7 @@ namespace WpfFormsLib.forms
             return null;
         }
 
-                /// <summary>What the host panel shows.</summary>
+        /// <summary>What the host panel shows.</summary>
         public UIElement getElementToPutInNabivalka()
         {
             return tab1;
@@ -585,7 +585,7 @@ namespace WpfFormsLib.forms
                 if (!a.Pass && !string.IsNullOrEmpty(a.TagName)) writeTagableAttrib(w, a);
         }
 
-        /// <summary>Pages written through beginInfo instead of the page loop: none by default.</summary>
+        /// <summary>The first page is written by beginInfo, not by the page loop; not by default.</summary>
         protected virtual bool isPageFirstWrittenByInfo()
         {
             return false;
