@@ -84,6 +84,9 @@ namespace WpfFormsLib
             IsClonable = g.IsClonable;
             IsExcludable = g.IsExcludable;
             Excluded = g.Excluded;
+            NameRef = g.NameRef;
+            Ref = g.Ref;
+            PassHalf = g.PassHalf;
             int cols = 1;
             foreach (List<IFake> row in g.Rows) cols = Math.Max(cols, row.Count);
             for (int c = 0; c < cols; c++)
@@ -225,39 +228,37 @@ namespace WpfFormsLib
         }
 
         /// <summary>
-        /// Writes the panel as the element TagName: its fields through proc.writeTagableAttrib
-        /// (the form decides attribute or element), then the nested panels and page sets. A panel
-        /// without a TagName writes its content into the enclosing element.
+        /// Writes the panel as the element proc.processTagNameOfNode gives: the fields through
+        /// proc.writeTagableAttrib (the form decides attribute or element), then the nested panels
+        /// and page sets. An inline panel (PassHalf or without a TagName) writes its content into
+        /// the enclosing element.
         /// </summary>
         public virtual void procTags(XmlTextWriter w, FormProcGeneric proc, StringBuilder sb, string ofs = "")
         {
-            if (Pass || (Excluded && !proc.IsDatabaseSaveLoad)) return;
-            bool tagged = !string.IsNullOrEmpty(TagName);
-            if (tagged)
+            if (!isWritten(proc)) return;
+            if (IsInline)
+                procContent(w, proc, sb, ofs);
+            else
             {
-                proc.start(w, TagName);
-                proc.afterOpenTagWriting(w, this, TagName);
-            }
-            procContent(w, proc, sb, ofs);
-            if (tagged)
-            {
+                string tag = proc.processTagNameOfNode(this);
+                proc.start(w, tag);
+                proc.afterOpenTagWriting(w, this, tag);
+                if (Excluded) proc.attr(w, ATTR_EXCL, "1");
+                procContent(w, proc, sb, ofs);
                 proc.beforeElementEnding(w, this);
                 proc.end(w);
             }
+            proc.afterPanelWriting(w, this);
         }
 
-        /// <summary>Writes the panel's fields and nested panels into the current element.</summary>
+        /// <summary>
+        /// Writes the panel's content into the current element: all the attributes first (its
+        /// inline panels' too), then the elements.
+        /// </summary>
         public void procContent(XmlTextWriter w, FormProcGeneric proc, StringBuilder sb, string ofs)
         {
-            foreach (IEditableAtrib a in getOwnAtribs())
-                if (!a.Pass && !string.IsNullOrEmpty(a.TagName))
-                    proc.writeTagableAttrib(w, a);
-            foreach (FrameworkElement e in items)
-            {
-                if (e is PanelMul p) p.procTags(w, proc, sb, ofs + "  ");
-                else if (e is TabControl1 t)
-                    foreach (PanelMul tp in t.getPanels()) tp.procTags(w, proc, sb, ofs + "  ");
-            }
+            procAttribs(w, proc);
+            procElements(w, proc, sb, ofs);
         }
 
         /// <summary>The panel's own checks beyond those of its fields.</summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Windows;
@@ -12,6 +13,9 @@ namespace WpfFormsLib
     {
         /// <summary>The developer's mode: dialogs skip the user's checks.</summary>
         public static bool IsDevMode;
+
+        /// <summary>Reference lists by name that every form may name besides its own.</summary>
+        public static readonly Dictionary<string, string> mapRefsLocal = new Dictionary<string, string>();
 
         public static void tell(string s)
         {

@@ -14,6 +14,9 @@ namespace WpfFormsLib.classes
         /// <summary>The OKTMO codes of the abonent's territories, ";" between them.</summary>
         public string Oktmo { get; set; }
         public string Okpo { get; set; }
+        /// <summary>The abonent's ОКОПФ and ОКФС entries from its classifiers, "code-text" each, ";" between them.</summary>
+        public string OkopfList { get; set; }
+        public string OkfsList { get; set; }
         public string Phone { get; set; }
         /// <summary>Codes of the tax office the abonent reports to and of the one it is registered with.</summary>
         public string Taxcode1 { get; set; }

@@ -107,6 +107,11 @@ namespace WpfFormsLib.classes
         public bool CanAC { get; set; }
         /// <summary>The field is calculated or filled by the program; typing into it turns this off.</summary>
         public bool AC { get; set; }
+        /// <summary>A formula of the layout calculates the field; the engine reads no formulas yet.</summary>
+        public bool IsHasFormula
+        {
+            get { return false; }
+        }
 
         public bool IsEmpty
         {

@@ -170,25 +170,31 @@ namespace WpfFormsLib.forms
                     return new TextBlock1 { Id = a.Id, Text = a.Text, TextWrapping = TextWrapping.Wrap };
                 case AttribFakeGeneric.KIND_DATE:
                     return new DatePicker1 { Id = a.Id, TagName = a.TagName, Descr = a.Descr, Required = a.Required };
-                default:
-                    return getTextBox(a);
+                case AttribFakeGeneric.KIND_BARCODE:
+                    return new Barcode1 { Id = a.Id, TagName = a.TagName };
             }
+            FrameworkElement e = getTextBox(a);
+            if (e is TextBox1 tb)
+            {
+                tb.Id = a.Id;
+                tb.TagName = a.TagName;
+                tb.Descr = a.Descr;
+                tb.Required = a.Required;
+                tb.RefText = a.RefText;
+                tb.restr = a.restr ?? tb.restr;
+                tb.CanAC = a.AC;
+                tb.AC = a.AC;
+            }
+            return e;
         }
 
-        /// <summary>Makes a text field.</summary>
+        /// <summary>
+        /// Makes a text field; the engine then gives it the layout cell's attributes (a restriction
+        /// the field has stays when the cell gives none).
+        /// </summary>
         public virtual FrameworkElement getTextBox(AttribFakeGeneric a)
         {
-            return new TextBox1
-            {
-                Id = a.Id,
-                TagName = a.TagName,
-                Descr = a.Descr,
-                Required = a.Required,
-                RefText = a.RefText,
-                restr = a.restr,
-                CanAC = a.AC,
-                AC = a.AC
-            };
+            return new TextBox1();
         }
 
         /// <summary>
@@ -285,7 +291,7 @@ namespace WpfFormsLib.forms
         public ITagableAttrib findAtribById(FrameworkElement root, string id)
         {
             foreach (PanelMul p in getPanelsUnder(root))
-                foreach (IEditableAtrib a in p.getOwnAtribs())
+                foreach (ITagableAttrib a in p.getOwnTagables())
                     if (a.Id == id) return a;
             return null;
         }
@@ -340,7 +346,8 @@ namespace WpfFormsLib.forms
         public string[] getReferenceLines(string refName)
         {
             string content;
-            if (refName == null || !mapRefsLocal.TryGetValue(refName, out content)) return new string[0];
+            if (refName == null || !mapRefsLocal.TryGetValue(refName, out content)
+                && !engineLib.mapRefsLocal.TryGetValue(refName, out content)) return new string[0];
             return getRefStringFromFreeStrings(content).Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
         }
 
@@ -781,17 +788,23 @@ namespace WpfFormsLib.forms
         }
 
         /// <summary>
-        /// Sets the panel's own fields from the node's attributes by TagName (a missing attribute
-        /// clears the field) and, from a database save, the calculated state of each text field;
-        /// a missing node changes nothing.
+        /// Sets the fields of the panel's element (PanelMul.getElementAtribs) from the node's
+        /// attributes by TagName and, from a database save, the calculated state of each text field
+        /// and whether the panel is switched off. A missing attribute clears the field when the node
+        /// is the panel's own element; a node of another name sets only what it has. A missing node
+        /// changes nothing.
         /// </summary>
         public void setValuesToPanelWithStates(PanelMul p, XmlNode node)
         {
             if (p == null || node == null) return;
-            foreach (IEditableAtrib a in p.getOwnAtribs())
+            bool own = p.IsInline || node.Name == p.TagName;
+            if (IsDatabaseSaveLoad && p.IsExcludable && !p.IsInline && own)
+                p.Excluded = node.Attributes[PanelMul.ATTR_EXCL] != null;
+            foreach (IEditableAtrib a in p.getElementAtribs())
             {
                 if (string.IsNullOrEmpty(a.TagName)) continue;
                 XmlAttribute at = node.Attributes[a.TagName];
+                if (at == null && !own && a.TagName != TAG_TEXT) continue;
                 a.setText(a.TagName == TAG_TEXT ? node.InnerText : at == null ? "" : at.Value);
                 XmlAttribute ac = node.Attributes[a.TagName + TAG_AC];
                 if (ac != null && a is TextBox1 tb) tb.AC = ac.Value == "1";
@@ -825,7 +838,7 @@ namespace WpfFormsLib.forms
         }
 
         /// <summary>
-        /// Loads each panel from the next child element of its tag (an untagged panel from parent
+        /// Loads each panel from the next child element of its tag (an inline panel from parent
         /// itself); a panel the file lacks is cleared.
         /// </summary>
         protected void loadPanels(List<PanelMul> panels, XmlNode parent)
@@ -834,7 +847,7 @@ namespace WpfFormsLib.forms
             foreach (PanelMul p in panels)
             {
                 XmlNode node = parent;
-                if (parent != null && !string.IsNullOrEmpty(p.TagName))
+                if (parent != null && !p.IsInline)
                 {
                     int i;
                     used.TryGetValue(p.TagName, out i);

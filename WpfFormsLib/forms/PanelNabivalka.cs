@@ -322,8 +322,8 @@ namespace WpfFormsLib.forms
             if (!proc.compareAbonents(fromFile, abn)
                 && !engineLib.ask("Файл составлен для другой организации (" + fromFile.NaimOrg + "). Все равно загрузить?"))
                 return;
-            proc.xmlLoadFromDoc(doc);
             proc.importedFromWay = dlg.FileName;
+            proc.xmlLoadFromDoc(doc);
             check();
         }
     }

@@ -7,13 +7,15 @@ using System.Xml;
 namespace WpfFormsLib.classes.fake
 {
     /// <summary>
-    /// A cell of a layout row: a label (TextBlock1) or a field (TextBox1, DatePicker1) with the
-    /// attributes the field is made and checked with.
+    /// A cell of a layout row: a label (TextBlock1), a page's barcode (Barcode1) or a field
+    /// (TextBox1, DatePicker1) with the attributes the field is made and checked with.
     /// </summary>
     public class AttribFakeGeneric : IFake
     {
         public const string KIND_LABEL = "TextBlock1";
         public const string KIND_DATE = "DatePicker1";
+        /// <summary>A page's barcode: its code is the TagName.</summary>
+        public const string KIND_BARCODE = "Barcode1";
 
         /// <summary>The layout element name: one of the KIND_ constants.</summary>
         public string Kind { get; private set; }

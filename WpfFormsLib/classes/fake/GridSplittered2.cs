@@ -8,8 +8,8 @@ using WpfFormsLib.forms;
 namespace WpfFormsLib.classes.fake
 {
     /// <summary>
-    /// A panel of a layout: "row" nodes of cells (TextBlock1, TextBox1, DatePicker1), nested
-    /// GridSplittered2 panels and TabControlFake page sets, each nested one taking a whole row.
+    /// A panel of a layout: "row" nodes of cells (TextBlock1, TextBox1, DatePicker1, Barcode1),
+    /// nested GridSplittered2 panels and TabControlFake page sets, each nested one taking a whole row.
     /// </summary>
     public class GridSplittered2 : IFake, ITagablePanel
     {
@@ -23,6 +23,21 @@ namespace WpfFormsLib.classes.fake
         /// <summary>Layout IsExcludable="1": the user may switch the panel off; Excluded="1": it starts off.</summary>
         public bool IsExcludable { get; set; }
         public bool Excluded { get; set; }
+        /// <summary>
+        /// Layout NameRef: the panels whose Ref is this name are written inside this panel's
+        /// content (breakdown rows kept on another page).
+        /// </summary>
+        public string NameRef { get; set; }
+        /// <summary>
+        /// Layout Ref: the panel is not written where it sits but inside the content of the panel
+        /// whose NameRef is this name, or where the form's code writes it.
+        /// </summary>
+        public string Ref { get; set; }
+        /// <summary>
+        /// Layout PassHalf="1": the panel has no element of its own; its content goes into the
+        /// enclosing element.
+        /// </summary>
+        public bool PassHalf { get; set; }
         /// <summary>
         /// Fixed attributes of the panel's element, from the layout's Atribs="name=value;name=value".
         /// </summary>
@@ -45,6 +60,9 @@ namespace WpfFormsLib.classes.fake
             IsClonable = readFlag(node, "IsClonable");
             IsExcludable = readFlag(node, "IsExcludable");
             Excluded = readFlag(node, "Excluded");
+            NameRef = AttribFakeGeneric.readAttr(node, "NameRef");
+            Ref = AttribFakeGeneric.readAttr(node, "Ref");
+            PassHalf = readFlag(node, "PassHalf");
             Atribs.Clear();
             string atribs = AttribFakeGeneric.readAttr(node, "Atribs");
             if (atribs != null)
@@ -92,6 +110,7 @@ namespace WpfFormsLib.classes.fake
                 case "TextBlock1":
                 case "TextBox1":
                 case "DatePicker1":
+                case AttribFakeGeneric.KIND_BARCODE:
                     return new AttribFakeGeneric(node);
                 default:
                     throw new XmlException("Неизвестный элемент макета: " + node.Name);

@@ -1,5 +1,8 @@
 using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
 using System.Xml;
+using WpfFormsLib.forms;
 
 namespace WpfFormsLib.classes.fake
 {
@@ -35,6 +38,20 @@ namespace WpfFormsLib.classes.fake
         public GridSplittered2 getPanelFirst()
         {
             return Pages.Count > 0 ? Pages[0] : null;
+        }
+
+        /// <summary>
+        /// A page's content for an element a form makes in code: it sits at the page's top left and
+        /// gets the form's handlers as the layout's pages do.
+        /// </summary>
+        public static FrameworkElement getGridForPage(FrameworkElement e, FormProcGeneric proc)
+        {
+            Grid g = new Grid { Margin = new Thickness(4) };
+            e.HorizontalAlignment = HorizontalAlignment.Left;
+            e.VerticalAlignment = VerticalAlignment.Top;
+            g.Children.Add(e);
+            proc.setHandlers(g);
+            return g;
         }
     }
 }

@@ -4,17 +4,14 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using CommonLib;
-using WpfFormsEditor.classes;
 using WpfFormsLib;
 using WpfFormsLib.classes;
 using WpfFormsLib.classes.fake;
 using WpfFormsLib.classes.nabivalka;
 using WpfFormsLib.forms;
 using WpfFormsRes.compo;
-using WpfFormsRes.GetButts;
 using System.Xml;
 using System;
-using CommonLib.File2;
 using CommonWpfLib;
 
 namespace WpfFormsRes.forms.fns.buhotch {

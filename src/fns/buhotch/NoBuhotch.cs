@@ -7,16 +7,11 @@ using System;
 using WpfFormsLib.classes;
 using WpfFormsLib;
 using CommonWpfLib.utils;
-using WpfFormsLib.classes.idCounter;
 using CommonLib;
 using CommonLib.forms;
 using WpfFormsLib.classes.nabivalka;
-using WpfFormsLib.classes.nabivalka.validation;
-using WpfFormsRes.forms.fns.ext;
 using Microsoft.Win32;
-using WpfFormsLib.classes.nabivalka.xml_load;
 using CommonLib.util;
-using CommonLib.math;
 
 namespace WpfFormsRes.forms.fns.buhotch {
    public class NoBuhotch506 : BuhOtchGeneric {
@@ -136,10 +131,9 @@ namespace WpfFormsRes.forms.fns.buhotch {
          this.sumElemsAndAddToIdOneString("b1c", "sum11c sum12c");
 
          string kapRezOrCelevFin, kapRezOrCelevFin1;
-         // Only one of the two liability blocks is active. The targeted-funding block writes its
-         // totals into fields with a "1" suffix, so the sums below must pick the same suffix as
-         // the block chosen here.
-         if (isKapRez()) { kapRezOrCelevFin = KAP_RES; kapRezOrCelevFin1 = ""; } else { kapRezOrCelevFin = CELEV_FIN; kapRezOrCelevFin1 = "1"; }
+         // Only one of the two liability blocks is active. calcBlock writes the totals of either
+         // block into sum13a..c, so the sums below read those.
+         if (isKapRez()) { kapRezOrCelevFin = KAP_RES; kapRezOrCelevFin1 = ""; } else { kapRezOrCelevFin = CELEV_FIN; kapRezOrCelevFin1 = ""; }
 
 
          double[] m3 = calcBlock(bal, kapRezOrCelevFin, 3);
