@@ -155,11 +155,11 @@ namespace WpfFormsLib.forms
         {
         }
 
-        /// <summary>An empty copy of the panel, made from its layout, put right after it.</summary>
+        /// <summary>An empty copy of the panel, made from its layout, put after the last panel of its Id.</summary>
         public PanelMul clonePanelPure(PanelMul p)
         {
             PanelMul clone = (PanelMul)getElementFromIFake(p.Fake);
-            p.ParentPanel.insertPanelAfter(p, clone);
+            p.ParentPanel.insertPanelAfter(p.ParentPanel.getPanels().Last(x => x.Id == p.Id && x.ParentPanel == p.ParentPanel), clone);
             setHandlers(clone);
             return clone;
         }
