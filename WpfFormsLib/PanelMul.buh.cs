@@ -37,7 +37,7 @@ namespace WpfFormsLib
 
         bool isWritten(FormProcGeneric proc)
         {
-            return !Pass && (!Excluded || proc.IsDatabaseSaveLoad);
+            return (!Pass || IsWrittenByForm && proc.IsDatabaseSaveLoad) && (!Excluded || proc.IsDatabaseSaveLoad);
         }
 
         /// <summary>The fields of the panel's element, its own and those of its inline panels, as attributes.</summary>
@@ -57,7 +57,7 @@ namespace WpfFormsLib
         /// </summary>
         void procElements(XmlTextWriter w, FormProcGeneric proc, StringBuilder sb, string ofs)
         {
-            foreach (PanelMul p in getPanels())
+            foreach (PanelMul p in getPanelsOfElement())
             {
                 if (!string.IsNullOrEmpty(p.Ref) || !p.isWritten(proc)) continue;
                 if (!p.IsInline)

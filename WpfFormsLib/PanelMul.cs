@@ -37,6 +37,8 @@ namespace WpfFormsLib
             {
                 excluded = value;
                 child.IsEnabled = !value;
+                if (value)
+                    foreach (PanelMul u in getUnionPages()) u.Excluded = true;
             }
         }
 
@@ -87,6 +89,7 @@ namespace WpfFormsLib
             NameRef = g.NameRef;
             Ref = g.Ref;
             PassHalf = g.PassHalf;
+            Pass = g.Pass;
             int cols = 1;
             foreach (List<IFake> row in g.Rows) cols = Math.Max(cols, row.Count);
             for (int c = 0; c < cols; c++)
@@ -240,6 +243,7 @@ namespace WpfFormsLib
                 procContent(w, proc, sb, ofs);
             else
             {
+                proc.beforeOpenTagWriting(w, this);
                 string tag = proc.processTagNameOfNode(this);
                 proc.start(w, tag);
                 proc.afterOpenTagWriting(w, this, tag);
@@ -247,6 +251,7 @@ namespace WpfFormsLib
                 procContent(w, proc, sb, ofs);
                 proc.beforeElementEnding(w, this);
                 proc.end(w);
+                proc.afterElementEnding(w, this);
             }
             proc.afterPanelWriting(w, this);
         }

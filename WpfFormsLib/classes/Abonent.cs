@@ -17,6 +17,8 @@ namespace WpfFormsLib.classes
         /// <summary>The abonent's ОКОПФ and ОКФС entries from its classifiers, "code-text" each, ";" between them.</summary>
         public string OkopfList { get; set; }
         public string OkfsList { get; set; }
+        /// <summary>The abonent's separate subdivisions, "KPP-name" each, ";" between them.</summary>
+        public string ObosobList { get; set; }
         public string Phone { get; set; }
         /// <summary>Codes of the tax office the abonent reports to and of the one it is registered with.</summary>
         public string Taxcode1 { get; set; }

@@ -107,15 +107,23 @@ namespace WpfFormsLib.classes
         public bool CanAC { get; set; }
         /// <summary>The field is calculated or filled by the program; typing into it turns this off.</summary>
         public bool AC { get; set; }
-        /// <summary>A formula of the layout calculates the field; the engine reads no formulas yet.</summary>
+        /// <summary>The layout's formula of the field (CalcedItemGeneric); null when it has none.</summary>
+        public string Formula { get; set; }
+
+        /// <summary>A formula of the layout calculates the field.</summary>
         public bool IsHasFormula
         {
-            get { return false; }
+            get { return !string.IsNullOrEmpty(Formula); }
         }
 
         public bool IsEmpty
         {
             get { return string.IsNullOrWhiteSpace(Text); }
+        }
+
+        public bool IsNonEmpty
+        {
+            get { return !IsEmpty; }
         }
 
         public string getText()

@@ -8,6 +8,7 @@ using System.Xml;
 using WpfFormsLib.classes;
 using WpfFormsLib.classes.fake;
 using WpfFormsLib.classes.nabivalka;
+using WpfFormsLib.classes.refplugins;
 
 namespace WpfFormsLib.forms
 {
@@ -137,6 +138,7 @@ namespace WpfFormsLib.forms
             for (int i = 0; i < tabs.Pages.Count; i++)
                 tab1.Items.Add(addTabPure(tabs.Titles[i], tabs.Pages[i].getElement(this)));
             pageFirst = tab1.Items.Count > 0 ? getMainElementOfTabItem((TabItem)tab1.Items[0]) : null;
+            getPages().ForEach(createBarcodes);
             setHandlers(tab1);
             loadReferencesPure();
             loadReferences();
@@ -182,6 +184,7 @@ namespace WpfFormsLib.forms
                 tb.Required = a.Required;
                 tb.RefText = a.RefText;
                 tb.restr = a.restr ?? tb.restr;
+                tb.Formula = a.Formula;
                 tb.CanAC = a.AC;
                 tb.AC = a.AC;
             }
@@ -213,7 +216,7 @@ namespace WpfFormsLib.forms
                 g.ColumnDefinitions.Add(new ColumnDefinition());
                 g.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
                 Button b = new Button { Content = "...", Width = 24 };
-                b.Click += (s, ev) => selectFromReference(tb);
+                b.Click += (s, ev) => selectFromReference(tb, b);
                 tb.Loaded += (s, ev) => b.Visibility = string.IsNullOrEmpty(tb.RefText) ? Visibility.Collapsed : Visibility.Visible;
                 Grid.SetColumn(b, 1);
                 g.Children.Add(tb);
@@ -248,7 +251,7 @@ namespace WpfFormsLib.forms
         public List<PanelMul> getPages()
         {
             List<PanelMul> res = new List<PanelMul>();
-            foreach (TabItem ti in tab1.Items)
+            foreach (TabItem ti in getTabItems())
             {
                 PanelMul p = getMainElementOfTabItem(ti) as PanelMul;
                 if (p != null) res.Add(p);
@@ -373,9 +376,15 @@ namespace WpfFormsLib.forms
             return lines;
         }
 
-        /// <summary>Shows the field's reference list and puts the chosen code into the field.</summary>
-        void selectFromReference(TextBox1 tb)
+        /// <summary>Shows the field's reference list (or plugin) and puts the chosen code into the field.</summary>
+        void selectFromReference(TextBox1 tb, Button b)
         {
+            RefPluginGeneric plugin = RefPluginGeneric.create(tb.RefText, this);
+            if (plugin != null)
+            {
+                selectFromPlugin(tb, b, plugin);
+                return;
+            }
             List<string[]> rows = new List<string[]>();
             foreach (string line in filterRef(getReferenceLines(tb.RefText), tb)) rows.Add(splitReferenceLine(line));
             if (rows.Count == 0)
@@ -385,7 +394,7 @@ namespace WpfFormsLib.forms
             }
             ListBox list = new ListBox();
             foreach (string[] r in rows)
-                list.Items.Add(new ListBoxItem { Content = r[0] + " - " + r[1], Tag = r[0] });
+                list.Items.Add(new ListBoxItem { Content = r[0] + " - " + r[1], Tag = r });
             Window win = new Window
             {
                 Title = "Выбор значения: " + tb.RefErrDescr,
@@ -399,8 +408,11 @@ namespace WpfFormsLib.forms
             {
                 ListBoxItem item = list.SelectedItem as ListBoxItem;
                 if (item == null) return;
-                tb.setText((string)item.Tag);
+                string[] row = (string[])item.Tag;
+                string old = tb.getText();
+                tb.setText(row[0]);
                 win.DialogResult = true;
+                afterRefPressed(tb, b, row[0], old, row);
             };
             win.ShowDialog();
         }
@@ -448,10 +460,11 @@ namespace WpfFormsLib.forms
 
         #region calc and check
 
-        /// <summary>Recalculates the calculated fields (calc1, the form's own code).</summary>
+        /// <summary>Recalculates the calculated fields: calc1 (the form's own code), then the layout's formulas.</summary>
         public virtual void calc(bool isManual)
         {
             calc1();
+            calcFormulas();
         }
 
         protected virtual void calc1()
@@ -551,7 +564,7 @@ namespace WpfFormsLib.forms
         /// Writes a panel; given a panel's inner grid, writes what the panel holds into the current
         /// element.
         /// </summary>
-        protected void processTags(XmlTextWriter w, UIElement ui)
+        public virtual void processTags(XmlTextWriter w, UIElement ui)
         {
             PanelMul p = ui as PanelMul;
             if (p != null) p.procTags(w, this, sb);
@@ -621,12 +634,13 @@ namespace WpfFormsLib.forms
         {
             XmlTextWriter w = new XmlTextWriter(targetStream, getEncoding());
             w.Formatting = Formatting.Indented;
+            beforeUploadActions();
             w.WriteStartDocument();
             start(w, getRootTagName());
             writeRootAttribs(w);
             beginInfo(w);
             foreach (PanelMul p in getPages())
-                if (p != pageFirst || !isPageFirstWrittenByInfo()) processTags(w, p);
+                if ((p != pageFirst || !isPageFirstWrittenByInfo()) && string.IsNullOrEmpty(p.Ref)) processTags(w, p);
             endInfo(w);
             if (IsDatabaseSaveLoad)
             {
@@ -702,19 +716,24 @@ namespace WpfFormsLib.forms
         public const string TAG_TEXT = "#text";
 
         /// <summary>
-        /// Writes a field: as the attribute TagName, when it has text, or as the element's text; for
-        /// the database also the calculated state of a field that can be calculated.
+        /// Writes a field: as the attribute processTagName, when processAtrValue gives text, or as the
+        /// element's text; for the database also the calculated state of a field that can be
+        /// calculated (an element text's as the element's attribute _AC_).
         /// </summary>
         public virtual void writeTagableAttrib(XmlTextWriter w, ITagableAttrib a)
         {
-            string text = a.getText().Trim();
+            TextBox1 tb = a as TextBox1;
+            string text = tb != null ? processAtrValue(tb) : a.getText().Trim();
+            bool ac = IsDatabaseSaveLoad && tb != null && tb.CanAC;
             if (a.TagName == TAG_TEXT)
             {
+                if (ac) attr(w, TAG_AC, tb.AC ? "1" : "0");
                 w.WriteString(text);
                 return;
             }
-            if (text.Length > 0) attr(w, a.TagName, text);
-            if (IsDatabaseSaveLoad && a is TextBox1 tb && tb.CanAC) attr(w, a.TagName + TAG_AC, tb.AC ? "1" : "0");
+            string name = processTagName(a);
+            if (text.Length > 0) attr(w, name, text);
+            if (ac) attr(w, name + TAG_AC, tb.AC ? "1" : "0");
         }
 
         #endregion
@@ -790,16 +809,16 @@ namespace WpfFormsLib.forms
         /// <summary>
         /// Sets the fields of the panel's element (PanelMul.getElementAtribs) from the node's
         /// attributes by TagName and, from a database save, the calculated state of each text field
-        /// and whether the panel is switched off. A missing attribute clears the field when the node
-        /// is the panel's own element; a node of another name sets only what it has. A missing node
-        /// changes nothing.
+        /// and whether the panel is switched off (from a file's own element it is on). A missing
+        /// attribute clears the field when the node is the panel's own element; a node of another
+        /// name sets only what it has. A missing node changes nothing.
         /// </summary>
         public void setValuesToPanelWithStates(PanelMul p, XmlNode node)
         {
             if (p == null || node == null) return;
             bool own = p.IsInline || node.Name == p.TagName;
-            if (IsDatabaseSaveLoad && p.IsExcludable && !p.IsInline && own)
-                p.Excluded = node.Attributes[PanelMul.ATTR_EXCL] != null;
+            if (p.IsExcludable && !p.IsInline && own)
+                p.Excluded = IsDatabaseSaveLoad && node.Attributes[PanelMul.ATTR_EXCL] != null;
             foreach (IEditableAtrib a in p.getElementAtribs())
             {
                 if (string.IsNullOrEmpty(a.TagName)) continue;
@@ -816,7 +835,7 @@ namespace WpfFormsLib.forms
         {
             if (p == null || node == null) return;
             setValuesToPanelWithStates(p, node);
-            loadPanels(p.getPanels(), node);
+            loadPanels(p.getPanelsOfElement(), node);
         }
 
         public void setValuesToPanelWithStatesByTag(FrameworkElement root, string tag, XmlNode node)
@@ -846,6 +865,7 @@ namespace WpfFormsLib.forms
             Dictionary<string, int> used = new Dictionary<string, int>();
             foreach (PanelMul p in panels)
             {
+                if (p.IsPage && !isLoadPage(p)) continue;
                 XmlNode node = parent;
                 if (parent != null && !p.IsInline)
                 {
@@ -859,7 +879,7 @@ namespace WpfFormsLib.forms
                     foreach (IEditableAtrib a in p.getOwnAtribs()) a.setText("");
                 else
                     setValuesToPanelWithStates(p, node);
-                loadPanels(p.getPanels(), node);
+                loadPanels(p.getPanelsOfElement(), node);
             }
         }
 

@@ -139,8 +139,7 @@ namespace WpfFormsLib.forms
         public string cantDeleteSinglePanel(string id, PanelMul pm)
         {
             if (pm.Id != id) return null;
-            PanelMul parent = pm.ParentPanel;
-            if (parent == null || parent.getPanels().Count(p => p.Id == id) <= 1)
+            if (pm.getSiblings().Count(p => p.Id == id) <= 1)
                 return "Нельзя удалить единственный блок \"" + (pm.Descr ?? id) + "\"";
             return null;
         }
@@ -159,7 +158,15 @@ namespace WpfFormsLib.forms
         public PanelMul clonePanelPure(PanelMul p)
         {
             PanelMul clone = (PanelMul)getElementFromIFake(p.Fake);
-            p.ParentPanel.insertPanelAfter(p.ParentPanel.getPanels().Last(x => x.Id == p.Id && x.ParentPanel == p.ParentPanel), clone);
+            PanelMul last = p.getSiblings().Last(x => x.Id == p.Id);
+            if (p.OwnerTabs != null) p.OwnerTabs.insertPageAfter(last, clone);
+            else if (p.IsPage)
+            {
+                TabItem after = getTabItemByElement(last);
+                tab1.Items.Insert(tab1.Items.IndexOf(after) + 1, addTabPure((string)after.Header, clone));
+            }
+            else p.ParentPanel.insertPanelAfter(last, clone);
+            createBarcodes(clone);
             setHandlers(clone);
             return clone;
         }
@@ -170,13 +177,13 @@ namespace WpfFormsLib.forms
         /// </summary>
         public List<PanelMul> xmlClonePanelsFromNodesList(PanelMul template, XmlNodeList nodes)
         {
-            List<PanelMul> res = template.ParentPanel.getPanels().Where(p => p.Id == template.Id).ToList();
+            List<PanelMul> res = template.getSiblings().Where(p => p.Id == template.Id).ToList();
             res = res.Skip(res.IndexOf(template)).ToList();
             while (res.Count < nodes.Count) res.Add(clonePanelPure(res[res.Count - 1]));
             while (res.Count > Math.Max(nodes.Count, 1))
             {
                 PanelMul last = res[res.Count - 1];
-                last.ParentPanel.removePanel(last);
+                last.removeFromOwner();
                 res.Remove(last);
             }
             return res;

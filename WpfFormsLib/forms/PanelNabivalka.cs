@@ -128,11 +128,20 @@ namespace WpfFormsLib.forms
         {
             foreach (PanelMul p in getTargets(x => x.IsClonable))
             {
+                string why = proc.isPanelCanBeCloned(p);
+                if (why != null)
+                {
+                    engineLib.tell(why);
+                    continue;
+                }
                 PanelMul clone = proc.clonePanelPure(p);
-                if (!copy) continue;
-                List<IEditableAtrib> from = p.getAllAtribs1();
-                List<IEditableAtrib> to = clone.getAllAtribs1();
-                for (int i = 0; i < from.Count; i++) to[i].setText(from[i].getText());
+                if (copy && proc.isRazdelCanBeCopyWhileAdded(p))
+                {
+                    List<IEditableAtrib> from = p.getAllAtribs1();
+                    List<IEditableAtrib> to = clone.getAllAtribs1();
+                    for (int i = 0; i < from.Count; i++) to[i].setText(from[i].getText());
+                }
+                proc.afterPanelClone(p, clone);
             }
         }
 
@@ -140,16 +149,7 @@ namespace WpfFormsLib.forms
         void deletePanels()
         {
             foreach (PanelMul p in getTargets(x => x.IsClonable))
-            {
-                string why = proc.isPanelCanBeDeleted(p);
-                if (why != null)
-                {
-                    engineLib.tell(why);
-                    continue;
-                }
-                p.ParentPanel.removePanel(p);
-                selected.Remove(p);
-            }
+                if (proc.deletePanelByUser(p)) selected.Remove(p);
         }
 
         /// <summary>Switches each picked panel that may be switched off (or the one around it), off or on.</summary>

@@ -187,10 +187,10 @@ namespace WpfFormsLib.forms
             setCustomValueFree(pageFirst, "Период", getPeriodCode());
         }
 
-        /// <summary>The signer's patronymic as it is put on the form.</summary>
+        /// <summary>The form's note on the signer's patronymic ("* отчество при наличии"), the tip of its field; none by default.</summary>
         protected virtual string getOtchestvo()
         {
-            return getPodpisantData().o;
+            return null;
         }
 
         /// <summary>Fills the panel Подписант: ПрПодп, ФИО and СвПред, which is written only for a representative.</summary>
@@ -205,7 +205,9 @@ namespace WpfFormsLib.forms
             {
                 fio.setValueToTextBoxByTagName("Фамилия", s.f);
                 fio.setValueToTextBoxByTagName("Имя", s.i);
-                fio.setValueToTextBoxByTagName("Отчество", getOtchestvo());
+                fio.setValueToTextBoxByTagName("Отчество", s.o);
+                TextBox1 otch = fio.findTextBoxByTagName("Отчество");
+                if (otch != null && !string.IsNullOrEmpty(getOtchestvo())) otch.ToolTip = getOtchestvo();
             }
             PanelMul pred = p.findPanelByTagName("СвПред");
             if (pred != null)

@@ -29,6 +29,8 @@ namespace WpfFormsLib.classes.fake
         public bool AC { get; private set; }
         public string RefText { get; private set; }
         public string restr { get; private set; }
+        /// <summary>The formula that calculates the field (CalcedItemGeneric).</summary>
+        public string Formula { get; private set; }
         /// <summary>Width in pixels; 0 when the layout gives none.</summary>
         public double Width { get; private set; }
 
@@ -45,6 +47,7 @@ namespace WpfFormsLib.classes.fake
             AC = ac == "1" || ac == "true";
             RefText = readAttr(node, "RefText");
             restr = readAttr(node, "restr");
+            Formula = readAttr(node, "formula");
             double w;
             if (double.TryParse(readAttr(node, "width"), NumberStyles.Float, CultureInfo.InvariantCulture, out w))
                 Width = w;

@@ -38,6 +38,12 @@ namespace WpfFormsLib.classes.fake
         /// enclosing element.
         /// </summary>
         public bool PassHalf { get; set; }
+        /// <summary>Layout Pass="1": in a file the panel is written by the form's code only (PanelMul.IsWrittenByForm).</summary>
+        public bool Pass { get; set; }
+        /// <summary>Layout Barcode: the code of the page's barcode (FormProcGeneric.createBarcodes).</summary>
+        public string Barcode { get; set; }
+        /// <summary>The layout node the panel was read from.</summary>
+        public XmlNode Node { get; private set; }
         /// <summary>
         /// Fixed attributes of the panel's element, from the layout's Atribs="name=value;name=value".
         /// </summary>
@@ -63,6 +69,9 @@ namespace WpfFormsLib.classes.fake
             NameRef = AttribFakeGeneric.readAttr(node, "NameRef");
             Ref = AttribFakeGeneric.readAttr(node, "Ref");
             PassHalf = readFlag(node, "PassHalf");
+            Pass = readFlag(node, "Pass");
+            Barcode = AttribFakeGeneric.readAttr(node, "Barcode");
+            Node = node;
             Atribs.Clear();
             string atribs = AttribFakeGeneric.readAttr(node, "Atribs");
             if (atribs != null)

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Windows;
 using System.Windows.Controls;
 using WpfFormsLib.forms;
 
@@ -7,15 +8,21 @@ namespace WpfFormsLib.classes.fake
     /// <summary>
     /// A set of pages inside a form, made from a TabControlFake of the layout.
     /// </summary>
-    public class TabControl1 : TabControl
+    public partial class TabControl1 : TabControl
     {
         public FormProcGeneric proc;
 
         public void initFromFake(TabControlFake fake, FormProcGeneric proc)
         {
             this.proc = proc;
+            IsHasUnion = fake.Union;
             for (int i = 0; i < fake.Pages.Count; i++)
-                Items.Add(proc.addTabPure(fake.Titles[i], fake.Pages[i].getElement(proc)));
+            {
+                FrameworkElement page = fake.Pages[i].getElement(proc);
+                if (page is PanelMul p) p.OwnerTabs = this;
+                Items.Add(proc.addTabPure(fake.Titles[i], page));
+            }
+            if (IsHasUnion && PanelFirst != null && PanelFirst.Excluded) PanelFirst.Excluded = true;
         }
 
         public List<PanelMul> getPanels()

@@ -14,6 +14,8 @@ namespace WpfFormsLib.classes.fake
     {
         public List<string> Titles { get; private set; }
         public List<GridSplittered2> Pages { get; private set; }
+        /// <summary>Layout Union="1": the pages after the first are the first's content (TabControl1.IsHasUnion).</summary>
+        public bool Union { get; private set; }
 
         public TabControlFake()
         {
@@ -23,6 +25,7 @@ namespace WpfFormsLib.classes.fake
 
         public void initFromXml(XmlNode node)
         {
+            Union = AttribFakeGeneric.readAttr(node, "Union") == "1";
             foreach (XmlNode tab in node.SelectNodes("tab"))
             {
                 XmlNode gridNode = tab.SelectSingleNode("GridSplittered2");

@@ -9,7 +9,6 @@ using WpfFormsLib;
 using WpfFormsLib.classes;
 using WpfFormsLib.classes.fake;
 using WpfFormsLib.classes.nabivalka;
-using WpfFormsLib.classes.nabivalka.panelext;
 using WpfFormsLib.forms;
 
 #endregion

@@ -2,8 +2,6 @@ using WpfFormsLib;
 using WpfFormsLib.classes;
 using System.Windows.Controls;
 using System.Windows;
-using WpfFormsLib.forms.proc2018;
-using WpfFormsLib.zakazan_contracts;
 
 namespace WpfFormsRes.forms.fns.prib
 {

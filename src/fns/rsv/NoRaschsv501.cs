@@ -9,10 +9,7 @@ using System.Windows;
 using WpfFormsLib.forms;
 using WpfFormsLib;
 using WpfFormsLib.classes;
-using DebugLib;
 using CommonLib;
-using RennefenLib.doc;
-using RennefenLib;
 using WpfFormsLib.classes.nabivalka;
 
 namespace WpfFormsRes.forms.fns.rsv

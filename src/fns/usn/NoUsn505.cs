@@ -291,6 +291,7 @@ namespace WpfFormsRes.forms.fns.usn
 				//в случае отрицательного числа загружаем его не в атрибут наличия убытка, а в атрибут отсутствия убытка
 				if(atribsAlter.Contains(a.Name)) {
 					if(a.Value.StartsWith("-")) {
+						p1.setValueToTextBoxByTagName(name, "");
 						name += "1";
 					}
 				}

@@ -1,0 +1,42 @@
+using System.Linq;
+using System.Windows.Controls;
+using WpfFormsLib.forms;
+
+namespace WpfFormsLib.classes.fake
+{
+    /// <summary>The first page, the pages a form adds and takes away, and the set switched off.</summary>
+    public partial class TabControl1
+    {
+        /// <summary>Layout Union="1": the pages after the first are written inside the first page's element.</summary>
+        public bool IsHasUnion { get; set; }
+
+        public PanelMul PanelFirst
+        {
+            get { return getPanels().FirstOrDefault(); }
+        }
+
+        /// <summary>The set is switched off: its first page with Union, else all its pages.</summary>
+        public bool Excluded
+        {
+            get { return IsHasUnion ? PanelFirst.Excluded : getPanels().All(p => p.Excluded); }
+        }
+
+        TabItem getTabItem(PanelMul page)
+        {
+            return Items.Cast<TabItem>().First(ti => FormProcGeneric.getMainElementOfTabItem(ti) == page);
+        }
+
+        /// <summary>Puts the page after the page after, under its title.</summary>
+        public void insertPageAfter(PanelMul after, PanelMul page)
+        {
+            TabItem ti = getTabItem(after);
+            Items.Insert(Items.IndexOf(ti) + 1, proc.addTabPure((string)ti.Header, page));
+            page.OwnerTabs = this;
+        }
+
+        public void removePage(PanelMul page)
+        {
+            Items.Remove(getTabItem(page));
+        }
+    }
+}
