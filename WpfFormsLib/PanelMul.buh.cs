@@ -44,7 +44,7 @@ namespace WpfFormsLib
         void procAttribs(XmlTextWriter w, FormProcGeneric proc)
         {
             foreach (IEditableAtrib a in getOwnAtribs())
-                if (!a.Pass && !string.IsNullOrEmpty(a.TagName))
+                if (!a.Pass && !string.IsNullOrEmpty(a.TagName) && (proc.IsDatabaseSaveLoad || !passedTags.Contains(a.TagName)))
                     proc.writeTagableAttrib(w, a);
             foreach (PanelMul p in getPanels())
                 if (p.IsInline && string.IsNullOrEmpty(p.Ref) && p.isWritten(proc))
@@ -68,6 +68,8 @@ namespace WpfFormsLib
                     proc.afterPanelWriting(w, p);
                 }
             }
+            foreach (classes.fake.TabControl1 t in items.OfType<classes.fake.TabControl1>())
+                if (t.IsSeparate) proc.writeInnerTab(t, w, sb);
             if (string.IsNullOrEmpty(NameRef)) return;
             foreach (PanelMul r in proc.getPanelsUnder(proc.tab1))
                 if (r.Ref == NameRef && !r.IsEmptyText)
@@ -166,7 +168,7 @@ namespace WpfFormsLib
         /// </summary>
         public void restoreExcl(XmlNode node)
         {
-            if (IsExcludable) Excluded = node == null || XmlUtils.ReadAttr(node, ATTR_EXCL) == "1";
+            if (IsExcludable && AutoActive) Excluded = node == null || XmlUtils.ReadAttr(node, ATTR_EXCL) == "1";
         }
     }
 }

@@ -102,8 +102,8 @@ namespace WpfFormsLib
                 for (int c = 0; c < row.Count; c++)
                 {
                     IFake f = row[c];
-                    FrameworkElement e = proc.getElementFromIFake(f);
-                    if (e == null) continue;
+                    FrameworkElement e = proc.getElementFromIFake(f) ?? proc.makeElement(f);
+                    if (e is TabControl1 tc && tc.proc == null) tc.initFromFake((TabControlFake)f, proc);
                     AttribFakeGeneric a = f as AttribFakeGeneric;
                     if (a != null && a.Kind == AttribFakeGeneric.KIND_LABEL)
                     {
@@ -127,6 +127,7 @@ namespace WpfFormsLib
                     child.Children.Add(cell);
                 }
             }
+            afterSetChild();
         }
 
         public List<PanelMul> getPanels()

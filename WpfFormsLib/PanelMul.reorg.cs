@@ -20,20 +20,21 @@ namespace WpfFormsLib
         /// <summary>A page after the first of a page set with Union: it is the first page's content.</summary>
         public bool IsUnionMember
         {
-            get { return OwnerTabs != null && OwnerTabs.IsHasUnion && OwnerTabs.PanelFirst != this; }
+            get { return OwnerTabs != null && OwnerTabs.IsUnionInFirst && OwnerTabs.PanelFirst != this; }
         }
 
         /// <summary>The pages after this one when it is the first page of a page set with Union.</summary>
         public List<PanelMul> getUnionPages()
         {
-            if (OwnerTabs == null || !OwnerTabs.IsHasUnion || OwnerTabs.PanelFirst != this) return new List<PanelMul>();
+            if (OwnerTabs == null || !OwnerTabs.IsUnionInFirst || OwnerTabs.PanelFirst != this) return new List<PanelMul>();
             return OwnerTabs.getPanels().Skip(1).ToList();
         }
 
         /// <summary>The panels whose elements are inside this panel's element, in order.</summary>
         public List<PanelMul> getPanelsOfElement()
         {
-            return getPanels().Where(p => !p.IsUnionMember).Concat(getUnionPages()).ToList();
+            return getPanels().Where(p => !p.IsUnionMember && (p.OwnerTabs == null || !p.OwnerTabs.IsSeparate))
+                .Concat(getUnionPages()).ToList();
         }
 
         /// <summary>A page of the form (not of a page set).</summary>

@@ -19,6 +19,9 @@ namespace WpfFormsLib.classes
         public bool Required { get; set; }
         public string RefText { get; set; }
         public string restr { get; set; }
+        public string CondiReq { get; set; }
+        public bool CanAC { get; set; }
+        public bool AC { get; set; }
         public string RefErrDescr { get; set; }
         /// <summary>What an empty field is written as; nothing by default.</summary>
         public string ValueInsteadEmpty { get; set; }

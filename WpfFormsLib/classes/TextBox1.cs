@@ -21,6 +21,7 @@ namespace WpfFormsLib.classes
         public bool Required { get; set; }
         public string RefText { get; set; }
         public string restr { get; set; }
+        public string CondiReq { get; set; }
         /// <summary>The field's name in error messages: the label beside it in the layout.</summary>
         public string RefErrDescr { get; set; }
         /// <summary>The form the field belongs to (its reference lists).</summary>
@@ -151,7 +152,27 @@ namespace WpfFormsLib.classes
                 /// <summary>The message of the first rule the text breaks, or null.</summary>
         public string check()
         {
-            return AttribFakeGeneric.checkValue(restr, Required, Text.Trim());
+            return AttribFakeGeneric.checkValue(restr, Required || IsCondiReq, Text.Trim());
+        }
+
+        /// <summary>CondiReq gives "1": the field is required now.</summary>
+        public bool IsCondiReq
+        {
+            get
+            {
+                return !string.IsNullOrEmpty(CondiReq) && proc != null
+                    && new CalcedItemGeneric(this, proc.getMainElementOfTabItemFromElement(this), proc).calcExpr(CondiReq) == "1";
+            }
+        }
+
+        /// <summary>The field's menu: whether the program calculates it (AC) or the user types it.</summary>
+        public void createContextMenu()
+        {
+            MenuItem auto = new MenuItem { Header = "Рассчитывать автоматически", IsCheckable = true };
+            auto.Click += (s, e) => AC = auto.IsChecked;
+            ContextMenu = new ContextMenu();
+            ContextMenu.Items.Add(auto);
+            ContextMenuOpening += (s, e) => auto.IsChecked = AC;
         }
     }
 }

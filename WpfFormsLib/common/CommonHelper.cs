@@ -19,6 +19,12 @@ namespace CommonWpfLib.utils
             return null;
         }
 
+        /// <summary>Makes the window of the element the owner of win.</summary>
+        public static void setOwnerWin(Window win, DependencyObject d)
+        {
+            win.Owner = Window.GetWindow(d);
+        }
+
         static DependencyObject getParent(DependencyObject d)
         {
             DependencyObject p = LogicalTreeHelper.GetParent(d);

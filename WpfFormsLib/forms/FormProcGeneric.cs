@@ -143,6 +143,7 @@ namespace WpfFormsLib.forms
             loadReferencesPure();
             loadReferences();
             setAbonentInfo();
+            afterThruPanels();
         }
 
         /// <summary>Sets up the controls under uiTarget: the form's pages, and each panel added later.</summary>
@@ -150,12 +151,18 @@ namespace WpfFormsLib.forms
         {
         }
 
-        /// <summary>Makes the control for a layout element.</summary>
-        public FrameworkElement getElementFromIFake(IFake fake)
+        /// <summary>Makes the control for a layout element; a form's null means the engine's own (makeElement).</summary>
+        public virtual FrameworkElement getElementFromIFake(IFake fake)
+        {
+            return makeElement(fake);
+        }
+
+        /// <summary>The engine's control for a layout element: a panel of the class the layout names, a page set or a field.</summary>
+        internal FrameworkElement makeElement(IFake fake)
         {
             if (fake is GridSplittered2 g)
             {
-                PanelMul p = new PanelMul();
+                PanelMul p = createPanelMul(g.PanelClass);
                 p.initFromFake(g, this);
                 return p;
             }
@@ -207,6 +214,7 @@ namespace WpfFormsLib.forms
         /// </summary>
         public FrameworkElement wrapCell(FrameworkElement e, IFake fake)
         {
+            if (e is TabControl1 tc) return tc.Holder;
             AttribFakeGeneric a = fake as AttribFakeGeneric;
             if (a == null) return e;
             FrameworkElement content = e;
@@ -244,7 +252,9 @@ namespace WpfFormsLib.forms
         public static FrameworkElement getMainElementOfTabItem(TabItem ti)
         {
             ScrollViewer sv = ti.Content as ScrollViewer;
-            return (sv != null ? sv.Content : ti.Content) as FrameworkElement;
+            object content = sv != null ? sv.Content : ti.Content;
+            if (content is TabControl1.PageGrid g) return g.Page;
+            return content as FrameworkElement;
         }
 
         /// <summary>The page panels of the form, in page order.</summary>
@@ -474,6 +484,7 @@ namespace WpfFormsLib.forms
         /// <summary>Checks every field and panel of every page that is not passed.</summary>
         public virtual List<ErrorItem> check()
         {
+            manualCondiReq();
             List<ErrorItem> res = new List<ErrorItem>();
             foreach (PanelMul p in getPages()) checkPanel(p, res);
             return res;
@@ -664,6 +675,7 @@ namespace WpfFormsLib.forms
             for (int i = 0; i < pages.Count; i++)
                 if (pages[i].Excluded) w.WriteElementString("page", i.ToString());
             end(w);
+            writeExcludedSets(w);
         }
 
         /// <summary>
@@ -799,6 +811,7 @@ namespace WpfFormsLib.forms
             List<PanelMul> pages = getPages();
             for (int i = 0; i < pages.Count; i++)
                 pages[i].Excluded = excluded.Contains(i.ToString());
+            loadExcludedSets(doc);
         }
 
         /// <summary>Runs after a saved filing has been loaded back from the database.</summary>
@@ -809,7 +822,8 @@ namespace WpfFormsLib.forms
         /// <summary>
         /// Sets the fields of the panel's element (PanelMul.getElementAtribs) from the node's
         /// attributes by TagName and, from a database save, the calculated state of each text field
-        /// and whether the panel is switched off (from a file's own element it is on). A missing
+        /// and whether the panel is switched off (from a file's own element it is on; not for a panel
+        /// that is not AutoActive). A missing
         /// attribute clears the field when the node is the panel's own element; a node of another
         /// name sets only what it has. A missing node changes nothing.
         /// </summary>
@@ -817,8 +831,8 @@ namespace WpfFormsLib.forms
         {
             if (p == null || node == null) return;
             bool own = p.IsInline || node.Name == p.TagName;
-            if (p.IsExcludable && !p.IsInline && own)
-                p.Excluded = IsDatabaseSaveLoad && node.Attributes[PanelMul.ATTR_EXCL] != null;
+            if (p.IsExcludable && !p.IsInline && own && p.AutoActive)
+                p.Excluded = node.Attributes[PanelMul.ATTR_EXCL] != null;
             foreach (IEditableAtrib a in p.getElementAtribs())
             {
                 if (string.IsNullOrEmpty(a.TagName)) continue;
@@ -835,7 +849,7 @@ namespace WpfFormsLib.forms
         {
             if (p == null || node == null) return;
             setValuesToPanelWithStates(p, node);
-            loadPanels(p.getPanelsOfElement(), node);
+            loadInner(p, node);
         }
 
         public void setValuesToPanelWithStatesByTag(FrameworkElement root, string tag, XmlNode node)
@@ -860,7 +874,7 @@ namespace WpfFormsLib.forms
         /// Loads each panel from the next child element of its tag (an inline panel from parent
         /// itself); a panel the file lacks is cleared.
         /// </summary>
-        protected void loadPanels(List<PanelMul> panels, XmlNode parent)
+        protected internal void loadPanels(List<PanelMul> panels, XmlNode parent)
         {
             Dictionary<string, int> used = new Dictionary<string, int>();
             foreach (PanelMul p in panels)
@@ -879,7 +893,7 @@ namespace WpfFormsLib.forms
                     foreach (IEditableAtrib a in p.getOwnAtribs()) a.setText("");
                 else
                     setValuesToPanelWithStates(p, node);
-                loadPanels(p.getPanelsOfElement(), node);
+                loadInner(p, node);
             }
         }
 

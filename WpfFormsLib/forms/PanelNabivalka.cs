@@ -36,7 +36,7 @@ namespace WpfFormsLib.forms
             ToolBar bar = new ToolBar();
             addButton(bar, "Рассчитать", () => proc.calc(true));
             addButton(bar, "Проверить", () => check());
-            addButton(bar, "Сохранить", save);
+            btnSave = addButton(bar, "Сохранить", save);
             addButton(bar, "Выгрузить XML", upload);
             addButton(bar, "Загрузить XML", import);
             addButton(bar, "Печать", print);
@@ -62,7 +62,7 @@ namespace WpfFormsLib.forms
             Children.Add(proc.getElementToPutInNabivalka());
         }
 
-        static void addButton(ToolBar bar, string text, Action action)
+        static Button addButton(ToolBar bar, string text, Action action)
         {
             Button b = new Button { Content = text, Margin = new Thickness(2) };
             b.Click += (s, e) =>
@@ -77,6 +77,30 @@ namespace WpfFormsLib.forms
                 }
             };
             bar.Items.Add(b);
+            return b;
+        }
+
+        Button btnSave;
+
+        /// <summary>The form has changes not yet saved (Сохранить is shown bold).</summary>
+        public void setMody(bool modified)
+        {
+            btnSave.FontWeight = modified ? FontWeights.Bold : FontWeights.Normal;
+        }
+
+        /// <summary>The host that shows the element; null when it is not in one.</summary>
+        public static PanelNabivalka getPanelAsParent(DependencyObject d)
+        {
+            return CommonWpfLib.utils.CommonHelper.getFirstParentByType(d, typeof(PanelNabivalka)) as PanelNabivalka;
+        }
+
+        /// <summary>The picture img\&lt;name&gt;.png beside the program; without a picture when the file is missing.</summary>
+        public static Image getImagePng(string name)
+        {
+            Image img = new Image();
+            string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "img", name + ".png");
+            if (File.Exists(path)) img.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(path));
+            return img;
         }
 
         public FormProcGeneric getProc()
@@ -94,6 +118,7 @@ namespace WpfFormsLib.forms
             if (d == null) return;
             clearPanelList();
             AddPanelMulToSelectedList((PanelMul)d);
+            ((PanelMul)d).ToolTip = ((PanelMul)d).getCustomInfo();
             proc.panelClick((PanelMul)d, this);
         }
 
@@ -135,12 +160,7 @@ namespace WpfFormsLib.forms
                     continue;
                 }
                 PanelMul clone = proc.clonePanelPure(p);
-                if (copy && proc.isRazdelCanBeCopyWhileAdded(p))
-                {
-                    List<IEditableAtrib> from = p.getAllAtribs1();
-                    List<IEditableAtrib> to = clone.getAllAtribs1();
-                    for (int i = 0; i < from.Count; i++) to[i].setText(from[i].getText());
-                }
+                if (copy && proc.isRazdelCanBeCopyWhileAdded(p)) proc.copyPanelValues(p, clone);
                 proc.afterPanelClone(p, clone);
             }
         }
@@ -210,6 +230,7 @@ namespace WpfFormsLib.forms
                 proc.IsDatabaseSaveLoad = false;
             }
             proc.FormInfo.save(ms.ToArray());
+            setMody(false);
             engineLib.tell("Форма сохранена");
         }
 
@@ -228,6 +249,7 @@ namespace WpfFormsLib.forms
             {
                 proc.xmlLoadFromDoc(doc);
                 proc.loadExcludedPagesInfo(doc);
+                proc.afterThruPanels();
                 proc.afterRestore();
             }
             finally
@@ -324,6 +346,7 @@ namespace WpfFormsLib.forms
                 return;
             proc.importedFromWay = dlg.FileName;
             proc.xmlLoadFromDoc(doc);
+            proc.afterThruPanels();
             check();
         }
     }

@@ -75,12 +75,22 @@ namespace WpfFormsLib.forms
             return abn.Taxcode2Anyway;
         }
 
+        public string getVersForm1()
+        {
+            return getVersForm();
+        }
+
+        public string getVersProg()
+        {
+            return engineLib.getProgName();
+        }
+
         public static string getDateTimeSimple()
         {
             return DateTime.Now.ToString("yyyyMMdd");
         }
 
-        public string getIdFile()
+        protected virtual string getIdFile()
         {
             return getFilePrefix() + "_" + getTaxCode1() + "_" + getTaxCode2() + "_" + getInn() + getKpp()
                 + "_" + getDateTimeSimple() + "_" + guid;
@@ -225,7 +235,7 @@ namespace WpfFormsLib.forms
         public override void writeRootAttribs(XmlTextWriter w)
         {
             attr(w, "ИдФайл", getIdFile());
-            attr(w, "ВерсПрог", engineLib.getProgName());
+            attr(w, "ВерсПрог", getVersProg());
             attr(w, "ВерсФорм", getVersForm());
         }
 

@@ -279,20 +279,6 @@ namespace WpfFormsLib.forms
             setValuesToPanelWithStatesFull(p, n);
         }
 
-        /// <summary>The pages with the TagName under tc, as many as the nodes (one stays, off when there are none), each from its node.</summary>
-        public void xmlLoadRazdel(TabControl tc, XmlNodeList nodes, string tag)
-        {
-            PanelMul template = getPanelsUnder(tc).Find(x => x.TagName == tag);
-            if (template == null) throw new InvalidOperationException("В макете формы нет раздела " + tag);
-            List<PanelMul> pages = xmlClonePanelsFromNodesList(template, nodes);
-            for (int i = 0; i < pages.Count; i++)
-            {
-                XmlNode n = i < nodes.Count ? nodes[i] : null;
-                pages[i].restoreExcl(n);
-                setValuesToPanelWithStatesFull(pages[i], n);
-            }
-        }
-
         /// <summary>Switches each panel of the list off (excl) or on.</summary>
         public void setExcludingToList(bool excl, List<PanelMul> lst)
         {
@@ -332,7 +318,32 @@ namespace WpfFormsLib.forms
             if (tbPoMestu != null) checkPoMestu(res);
             if (panSvReorg != null && !panSvReorg.Pass) checkFormReorg(res);
             checkPeriod(res);
+            checkRazdelsRequired(res);
             return res;
+        }
+
+        /// <summary>
+        /// Keys: the TagName of the first page of a page set; values: formulas (CalcedItemGeneric,
+        /// paths from the whole form) of which one giving "1" makes the set required. A comment
+        /// /*==…==*/ of a formula names its rule in the error.
+        /// </summary>
+        protected virtual Dictionary<string, List<string>> getMapRazdelsCheck()
+        {
+            return new Dictionary<string, List<string>>();
+        }
+
+        /// <summary>A page set the user has switched off (not one given another way) while a rule of getMapRazdelsCheck makes it required.</summary>
+        void checkRazdelsRequired(List<ErrorItem> res)
+        {
+            foreach (KeyValuePair<string, List<string>> kvp in getMapRazdelsCheck())
+                foreach (TabControl1 t in getInnerTabControls(kvp.Key))
+                {
+                    if (!t.Excluded || !t.cbExclude.IsEnabled) continue;
+                    string rule = kvp.Value.FirstOrDefault(f => new CalcedItemGeneric(null, tab1, this).calcExpr(f) == "1");
+                    if (rule == null) continue;
+                    System.Text.RegularExpressions.Match m = System.Text.RegularExpressions.Regex.Match(rule, @"/\*==(.*?)==\*/");
+                    addError(res, t.PanelFirst, "Раздел", t.PanelFirst.Descr ?? kvp.Key, "должен быть включен:", m.Success ? m.Groups[1].Value : rule);
+                }
         }
 
         /// <summary>ПоМесту is a code of its list; a successor's code needs the reorganised company.</summary>

@@ -31,9 +31,7 @@ namespace WpfFormsLib.classes.refplugins
         {
             if (refText == null || !refText.StartsWith(PREFIX)) return null;
             string name = refText.Substring(PREFIX.Length).Trim();
-            Type t = new[] { typeof(RefPluginGeneric).Assembly, proc.GetType().Assembly }.Distinct()
-                .SelectMany(a => a.GetTypes())
-                .FirstOrDefault(x => x.Name == name && typeof(RefPluginGeneric).IsAssignableFrom(x) && !x.IsAbstract);
+            Type t = proc.findClass(name, typeof(RefPluginGeneric));
             if (t == null) throw new InvalidOperationException("Не найден справочник " + name);
             return (RefPluginGeneric)Activator.CreateInstance(t);
         }

@@ -42,6 +42,8 @@ namespace WpfFormsLib.classes.fake
         public bool Pass { get; set; }
         /// <summary>Layout Barcode: the code of the page's barcode (FormProcGeneric.createBarcodes).</summary>
         public string Barcode { get; set; }
+        /// <summary>Layout Class: the short name of the PanelMul class the panel is made as (forms or engine assembly).</summary>
+        public string PanelClass { get; set; }
         /// <summary>The layout node the panel was read from.</summary>
         public XmlNode Node { get; private set; }
         /// <summary>
@@ -71,6 +73,7 @@ namespace WpfFormsLib.classes.fake
             PassHalf = readFlag(node, "PassHalf");
             Pass = readFlag(node, "Pass");
             Barcode = AttribFakeGeneric.readAttr(node, "Barcode");
+            PanelClass = AttribFakeGeneric.readAttr(node, "Class");
             Node = node;
             Atribs.Clear();
             string atribs = AttribFakeGeneric.readAttr(node, "Atribs");

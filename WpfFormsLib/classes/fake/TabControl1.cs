@@ -16,13 +16,16 @@ namespace WpfFormsLib.classes.fake
         {
             this.proc = proc;
             IsHasUnion = fake.Union;
+            Union = fake.UnionTag;
             for (int i = 0; i < fake.Pages.Count; i++)
             {
                 FrameworkElement page = fake.Pages[i].getElement(proc);
                 if (page is PanelMul p) p.OwnerTabs = this;
-                Items.Add(proc.addTabPure(fake.Titles[i], page));
+                Items.Add(addPage(fake.Titles[i], page));
             }
-            if (IsHasUnion && PanelFirst != null && PanelFirst.Excluded) PanelFirst.Excluded = true;
+            if (IsUnionInFirst && PanelFirst != null && PanelFirst.Excluded) PanelFirst.Excluded = true;
+            setOwnExcluded(getPanels().TrueForAll(p => p.Excluded));
+            afterTabsLoad(proc);
         }
 
         public List<PanelMul> getPanels()

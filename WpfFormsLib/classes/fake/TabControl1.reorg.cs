@@ -15,10 +15,14 @@ namespace WpfFormsLib.classes.fake
             get { return getPanels().FirstOrDefault(); }
         }
 
-        /// <summary>The set is switched off: its first page with Union, else all its pages.</summary>
+        /// <summary>
+        /// The set is switched off: its first page with Union="1", the set's own switch for a set
+        /// written apart (IsSeparate), else all its pages.
+        /// </summary>
         public bool Excluded
         {
-            get { return IsHasUnion ? PanelFirst.Excluded : getPanels().All(p => p.Excluded); }
+            get { return IsUnionInFirst ? PanelFirst.Excluded : IsSeparate ? excludedOwn : getPanels().All(p => p.Excluded); }
+            set { setExcluded(value); }
         }
 
         TabItem getTabItem(PanelMul page)
@@ -30,7 +34,7 @@ namespace WpfFormsLib.classes.fake
         public void insertPageAfter(PanelMul after, PanelMul page)
         {
             TabItem ti = getTabItem(after);
-            Items.Insert(Items.IndexOf(ti) + 1, proc.addTabPure((string)ti.Header, page));
+            Items.Insert(Items.IndexOf(ti) + 1, addPage((string)ti.Header, page));
             page.OwnerTabs = this;
         }
 

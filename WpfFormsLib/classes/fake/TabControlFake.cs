@@ -16,6 +16,8 @@ namespace WpfFormsLib.classes.fake
         public List<GridSplittered2> Pages { get; private set; }
         /// <summary>Layout Union="1": the pages after the first are the first's content (TabControl1.IsHasUnion).</summary>
         public bool Union { get; private set; }
+        /// <summary>Layout Union="name" (not "1"): the pages are written inside an element of that name (TabControl1.Union).</summary>
+        public string UnionTag { get; private set; }
 
         public TabControlFake()
         {
@@ -25,7 +27,9 @@ namespace WpfFormsLib.classes.fake
 
         public void initFromXml(XmlNode node)
         {
-            Union = AttribFakeGeneric.readAttr(node, "Union") == "1";
+            string u = AttribFakeGeneric.readAttr(node, "Union");
+            UnionTag = string.IsNullOrEmpty(u) || u == "1" || u == "0" ? null : u;
+            Union = u == "1" || UnionTag != null;
             foreach (XmlNode tab in node.SelectNodes("tab"))
             {
                 XmlNode gridNode = tab.SelectSingleNode("GridSplittered2");

@@ -31,7 +31,13 @@ namespace WpfFormsLib.classes.nabivalka
         /// <summary>The formula's value as the field's text; a comparison gives "1" or "0".</summary>
         public string calc()
         {
-            string expr = Regex.Replace(((TextBox1)target).Formula, @"sum\(([^)]*)\)",
+            return calcExpr(((TextBox1)target).Formula);
+        }
+
+        /// <summary>The value of a formula of this kind; comments /*…*/ are left out.</summary>
+        public string calcExpr(string formula)
+        {
+            string expr = Regex.Replace(Regex.Replace(formula, @"/\*.*?\*/", ""), @"sum\(([^)]*)\)",
                 m => "(" + sum(m.Groups[1].Value.Trim()).ToString(CultureInfo.InvariantCulture) + ")");
             object v = new DataTable().Compute(expr.Replace("==", "=").Replace("!=", "<>"), "");
             if (v is bool b) return b ? "1" : "0";

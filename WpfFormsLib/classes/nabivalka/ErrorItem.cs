@@ -23,6 +23,12 @@ namespace WpfFormsLib.classes.nabivalka
             return new ErrorItem { Level = LVL_ERROR, Target = target, Text = join(parts) };
         }
 
+        /// <summary>Adds an error leading to target to the list.</summary>
+        public static void addError(System.Collections.Generic.List<ErrorItem> res, object target, params object[] parts)
+        {
+            res.Add(create(target, parts));
+        }
+
         static string join(object[] parts)
         {
             StringBuilder sb = new StringBuilder();

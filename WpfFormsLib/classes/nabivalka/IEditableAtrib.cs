@@ -22,6 +22,8 @@ namespace WpfFormsLib.classes.nabivalka
     {
         string RefText { get; set; }
         string restr { get; set; }
+        /// <summary>A formula (CalcedItemGeneric); the field is required while it gives "1".</summary>
+        string CondiReq { get; set; }
     }
 
     /// <summary>A field the user fills in.</summary>
@@ -29,6 +31,10 @@ namespace WpfFormsLib.classes.nabivalka
     {
         bool Required { get; set; }
         bool IsEmpty { get; }
+        /// <summary>The field may be calculated or filled by the program.</summary>
+        bool CanAC { get; set; }
+        /// <summary>The field is calculated or filled by the program.</summary>
+        bool AC { get; set; }
         void setText(string s);
     }
 }

@@ -7,7 +7,6 @@ using WpfFormsLib;
 using WpfFormsLib.forms;
 using WpfFormsLib.classes.nabivalka;
 using WpfFormsLib.classes.fake;
-using WpfFormsLib.forms.templates;
 using WpfFormsLib.classes;
 using WpfFormsRes.forms.fns.nds.nds505;
 using System;

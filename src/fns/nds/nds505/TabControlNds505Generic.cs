@@ -6,7 +6,6 @@ using System.Xml;
 using System.Linq;
 using WpfFormsLib.classes;
 using WpfFormsLib.classes.fake;
-using WpfFormsLib.classes.nabivalka.panelext;
 using Microsoft.Win32;
 using System.Collections.Generic;
 using System.Windows;
@@ -115,13 +114,12 @@ namespace WpfFormsRes.forms.fns.nds.nds505 {
 			// attributes is bypassed for the printout.
 			proc.IsPrint = true;
 			string filename = writeAsFile(dir, proc);
-			// Null here means only that the import path points to a missing file. IsPrint then
-			// stays true.
+			proc.IsPrint = false;
+			// Null here means only that the import path points to a missing file.
 			if (filename == null) {
 				engineLib.tell("Файл не найден");
 				return;
 			}
-			proc.IsPrint = false;
 			string fullXsl = getXslNameAny();
 			if (!File.Exists(fullXsl)) {
 				engineLib.tell("Не найден шаблон " + fullXsl);

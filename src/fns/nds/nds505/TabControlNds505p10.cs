@@ -1,4 +1,3 @@
-using CommonLib.utils;
 using System;
 using WpfFormsLib;
 using WpfFormsLib.forms;

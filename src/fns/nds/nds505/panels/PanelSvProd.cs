@@ -9,19 +9,7 @@ using CommonLib;
 using WpfFormsLib;
 using WpfFormsLib.classes;
 using WpfFormsLib.classes.nabivalka;
-using WpfFormsLib.classes.ListClasses;
 using WpfFormsLib.forms;
-using CommonWpfLib.restore;
-using RennefenLib;
-using WpfFormsLib.classes.panels.goptions;
-using WpfFormsLib.forms.tabs.TabControl2;
-using CommonWpfLib.mdi;
-using WpfFormsLib.classes.panels.goptions.columns;
-using WpfFormsLib.forms.tabs.DataGrid3;
-using CommonLib.forms.func;
-using WpfFormsLib.classes.tooltip;
-using RennefenLib.classes.xml;
-using XmlLib;
 using System.Xml.Serialization;
 
 namespace WpfFormsRes.forms.fns.nds.nds505.panels
@@ -98,7 +86,7 @@ namespace WpfFormsRes.forms.fns.nds.nds505.panels
 		{
 			string res = "инн: ";
 			string inn = "NULL";
-			if (tbInn != null) inn = tbInn.ToString();
+			if (tbInn != null) inn = tbInn.Text;
 			res = res + inn;
 			return res;
 		}
