@@ -181,6 +181,10 @@ namespace WpfFormsLib.forms
                     return new DatePicker1 { Id = a.Id, TagName = a.TagName, Descr = a.Descr, Required = a.Required };
                 case AttribFakeGeneric.KIND_BARCODE:
                     return new Barcode1 { Id = a.Id, TagName = a.TagName };
+                case AttribFakeGeneric.KIND_BUTTON:
+                    classes.fake.boxes.RefButton rb = new classes.fake.boxes.RefButton { Id = a.Id, RefText = a.RefText, Content = a.Text };
+                    rb.Click += (s, ev) => selectFromPlugin(rb);
+                    return rb;
             }
             FrameworkElement e = getTextBox(a);
             if (e is TextBox1 tb)

@@ -103,6 +103,28 @@ namespace WpfFormsLib.forms
             afterRefPressed(tb, b, row[0], old, row);
         }
 
+        /// <summary>A RefButton: the plugin its RefText names shows its rows; the chosen row goes to afterRefSelected.</summary>
+        void selectFromPlugin(classes.fake.boxes.RefButton b)
+        {
+            try
+            {
+                RefPluginGeneric plugin = RefPluginGeneric.create(b.RefText, this);
+                if (plugin == null) throw new InvalidOperationException("Не задан справочник кнопки " + b.Id);
+                WinRefSelectExt win = new WinRefSelectExt(plugin, this) { Owner = Window.GetWindow(b) };
+                string[] row = win.ShowDialog() == true ? win.getCurRow() : null;
+                if (row != null) afterRefSelected(row, b);
+            }
+            catch (Exception ex)
+            {
+                engineLib.runEx(ex);
+            }
+        }
+
+        /// <summary>Runs after the user has chosen a row of a RefButton's plugin.</summary>
+        public virtual void afterRefSelected(string[] sarr, Button btn)
+        {
+        }
+
         /// <summary>Runs after the user has chosen a value of the field's reference list (the row: code, text).</summary>
         protected virtual void afterRefPressed(TextBox1 tb, Button btn, string valNew, string valOld, string[] sarr)
         {

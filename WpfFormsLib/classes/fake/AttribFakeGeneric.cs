@@ -16,6 +16,8 @@ namespace WpfFormsLib.classes.fake
         public const string KIND_DATE = "DatePicker1";
         /// <summary>A page's barcode: its code is the TagName.</summary>
         public const string KIND_BARCODE = "Barcode1";
+        /// <summary>A button that shows a reference plugin's rows (RefButton): its caption is the text.</summary>
+        public const string KIND_BUTTON = "RefButton";
 
         /// <summary>The layout element name: one of the KIND_ constants.</summary>
         public string Kind { get; private set; }

@@ -123,6 +123,7 @@ namespace WpfFormsLib.classes.fake
                 case "TextBox1":
                 case "DatePicker1":
                 case AttribFakeGeneric.KIND_BARCODE:
+                case AttribFakeGeneric.KIND_BUTTON:
                     return new AttribFakeGeneric(node);
                 default:
                     throw new XmlException("Неизвестный элемент макета: " + node.Name);
