@@ -102,8 +102,7 @@ namespace WpfFormsLib
                 for (int c = 0; c < row.Count; c++)
                 {
                     IFake f = row[c];
-                    FrameworkElement e = proc.getElementFromIFake(f) ?? proc.makeElement(f);
-                    if (e is TabControl1 tc && tc.proc == null) tc.initFromFake((TabControlFake)f, proc);
+                    FrameworkElement e = proc.createElement(f);
                     AttribFakeGeneric a = f as AttribFakeGeneric;
                     if (a != null && a.Kind == AttribFakeGeneric.KIND_LABEL)
                     {
@@ -263,6 +262,7 @@ namespace WpfFormsLib
         /// </summary>
         public void procContent(XmlTextWriter w, FormProcGeneric proc, StringBuilder sb, string ofs)
         {
+            if (proc.MarkedPanel == this) proc.attr(w, classes.nabivalka.shematron.Tester.ATTR_CONTEXT, "1");
             procAttribs(w, proc);
             procElements(w, proc, sb, ofs);
         }

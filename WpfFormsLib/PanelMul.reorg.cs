@@ -77,6 +77,35 @@ namespace WpfFormsLib
             else ParentPanel.removePanel(this);
         }
 
+        /// <summary>The panel that holds the element; null when there is none.</summary>
+        public static PanelMul getFirstParentPanelMul(System.Windows.FrameworkElement e)
+        {
+            return CommonWpfLib.utils.CommonHelper.getFirstParentByType(e, typeof(PanelMul)) as PanelMul;
+        }
+
+        /// <summary>Puts the value into the text field with the TagName while it is calculated (TextBox1.setTextIfAC).</summary>
+        public void setValueToTextBoxByTagNameIfAC(string tag, string val)
+        {
+            TextBox1 tb = findTextBoxByTagName(tag);
+            if (tb != null) tb.setTextIfAC(val);
+        }
+
+        /// <summary>Puts the value into the field of any kind with the TagName.</summary>
+        public void setValueToAnyAtribByTagName(string tag, string val)
+        {
+            IEditableAtrib a = getAllAtribs1().Find(x => x.TagName == tag);
+            if (a != null) a.setText(val);
+        }
+
+        /// <summary>The field with the TagName in the panel, or in the panels written inside it (NameRef); null when there is none.</summary>
+        public IEditableAtrib findAtribByTagNameWithRefs(string tag)
+        {
+            IEditableAtrib a = findAtribByTagName(tag);
+            if (a != null || string.IsNullOrEmpty(NameRef)) return a;
+            return proc.getPanelsUnder(proc.tab1).Where(p => p.Ref == NameRef)
+                .Select(p => p.findAtribByTagName(tag)).FirstOrDefault(x => x != null);
+        }
+
         public List<PanelMul> findPanelsByTagName(string tag)
         {
             return getAllPanels().Where(p => p.TagName == tag).ToList();

@@ -30,7 +30,7 @@ namespace WpfForms.Tests
         {
             TabControlFake tabs = new TabControlFake();
             tabs.initFromXml(FormStart.loadLayout(open(name), AppDomain.CurrentDomain.BaseDirectory).DocumentElement.SelectSingleNode("tabs"));
-            return tabs.Pages;
+            return tabs.Pages.Cast<GridSplittered2>().ToList();
         }
 
         static IEnumerable<GridSplittered2> panels(GridSplittered2 g)

@@ -77,7 +77,7 @@ namespace WpfForms.Tests
                 List<AttribFakeGeneric> titleFields = title.Rows.SelectMany(r => r).OfType<AttribFakeGeneric>().ToList();
                 Assert.True(titleFields.Single(a => a.TagName == "okpo").Required, t.Name);
                 Assert.Contains(titleFields, a => a.Kind == AttribFakeGeneric.KIND_DATE);
-                GridSplittered2 section = (GridSplittered2)tabs.Pages[1].Rows[0][0];
+                GridSplittered2 section = (GridSplittered2)((GridSplittered2)tabs.Pages[1]).Rows[0][0];
                 Assert.Equal("section", section.TagName);
                 Assert.Equal("1", section.Atribs["code"]);
                 List<GridSplittered2> lines = section.Rows.SelectMany(r => r).OfType<GridSplittered2>().ToList();

@@ -45,6 +45,7 @@ namespace WpfForms.Tests
             Assert.Equal(new[] { "31", "14", "50" }, open("NoPrib507", "kvartal_2-2025").getPeriodCodesOfForm());
             Assert.Equal(new[] { "37", "59", "50" }, open("NoPrib507", "month_3-2025").getPeriodCodesOfForm());
             Assert.Equal(new[] { "34", "90" }, open("NoRaschsv501", "kvartal_4-2025").getPeriodCodesOfForm());
+            Assert.Equal(new[] { "31", "52", "84" }, open("NoRaschsv501n", "kvartal_2-2025").getPeriodCodesOfForm());
         }
 
         [Fact]

@@ -25,6 +25,11 @@ namespace WpfFormsLib.classes
         public string RefErrDescr { get; set; }
         /// <summary>What an empty field is written as; nothing by default.</summary>
         public string ValueInsteadEmpty { get; set; }
+        /// <summary>
+        /// The date field this one may not be earlier than: "[..\Id]", the field's Id or TagName in
+        /// the panel of this one, each further ".." a panel out.
+        /// </summary>
+        public string RestrictorMin { get; set; }
 
         public bool IsEmpty
         {
@@ -39,7 +44,8 @@ namespace WpfFormsLib.classes
         public void setText(string s)
         {
             DateTime d;
-            if (DateTime.TryParseExact(s, FORMAT, CultureInfo.InvariantCulture, DateTimeStyles.None, out d))
+            if (DateTime.TryParseExact(s, FORMAT, CultureInfo.InvariantCulture, DateTimeStyles.None, out d)
+                || DateTime.TryParse(s, CultureInfo.CurrentCulture, DateTimeStyles.None, out d))
                 SelectedDate = d;
             else
                 SelectedDate = null;

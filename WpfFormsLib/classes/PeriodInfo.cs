@@ -61,6 +61,18 @@ namespace WpfFormsLib.classes
             return new PeriodItem { Cat = cat, Num = num };
         }
 
+        /// <summary>
+        /// The place of the period among those from the year's start: first quarter 0, half year 1,
+        /// nine months 2, year 3 (a month by its quarter).
+        /// </summary>
+        public static int getIndexOfPeriod(PeriodItem p)
+        {
+            if (p.Cat == PerCat.Month) return (p.Num - 1) / 3;
+            if (p.Cat == PerCat.YearHalf) return p.Num * 2 - 1;
+            if (p.Cat == PerCat.Kvart) return p.Num - 1;
+            return 3;
+        }
+
         public override string ToString()
         {
             if (Cat == PerCat.Month)

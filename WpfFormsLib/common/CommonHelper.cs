@@ -19,6 +19,14 @@ namespace CommonWpfLib.utils
             return null;
         }
 
+        /// <summary>The ancestors of d, the nearest first.</summary>
+        public static List<DependencyObject> getAncestors(DependencyObject d)
+        {
+            List<DependencyObject> res = new List<DependencyObject>();
+            for (d = getParent(d); d != null; d = getParent(d)) res.Add(d);
+            return res;
+        }
+
         /// <summary>Makes the window of the element the owner of win.</summary>
         public static void setOwnerWin(Window win, DependencyObject d)
         {

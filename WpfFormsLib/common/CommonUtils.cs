@@ -13,5 +13,13 @@ namespace CommonLib.util
                 return d;
             return zeroIfNot ? 0 : double.NaN;
         }
+
+        /// <summary>The number written with a point or a comma; a text that is no number is an error.</summary>
+        public static double getDoubleFromAnyCulture(string s)
+        {
+            double d = getDouble(s, false);
+            if (double.IsNaN(d)) throw new System.FormatException("Не число: \"" + s + "\"");
+            return d;
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using System.Text;
 using System.Windows;
@@ -136,7 +137,11 @@ namespace WpfFormsLib.forms
             tabs.initFromXml(tabsNode);
             tab1 = new TabControl();
             for (int i = 0; i < tabs.Pages.Count; i++)
-                tab1.Items.Add(addTabPure(tabs.Titles[i], tabs.Pages[i].getElement(this)));
+            {
+                FrameworkElement e = createElement(tabs.Pages[i]);
+                if (e is TabControl1 set) set.setRazdel();
+                tab1.Items.Add(addTabPure(tabs.Titles[i], e));
+            }
             pageFirst = tab1.Items.Count > 0 ? getMainElementOfTabItem((TabItem)tab1.Items[0]) : null;
             getPages().ForEach(createBarcodes);
             setHandlers(tab1);
@@ -146,8 +151,14 @@ namespace WpfFormsLib.forms
             afterThruPanels();
         }
 
-        /// <summary>Sets up the controls under uiTarget: the form's pages, and each panel added later.</summary>
+        /// <summary>Sets up the controls under uiTarget: the form's pages, and each panel added later (each date field through setHandlerDatePicker).</summary>
         public virtual void setHandlers(UIElement uiTarget)
+        {
+            processElements(uiTarget, ui => { if (ui is DatePicker1 dp) setHandlerDatePicker(dp); });
+        }
+
+        /// <summary>Sets up a date field of the form (DatePicker1.RestrictorMin and the like).</summary>
+        protected virtual void setHandlerDatePicker(DatePicker1 dt)
         {
         }
 
@@ -155,6 +166,14 @@ namespace WpfFormsLib.forms
         public virtual FrameworkElement getElementFromIFake(IFake fake)
         {
             return makeElement(fake);
+        }
+
+        /// <summary>The control for a layout element: the form's (getElementFromIFake), else the engine's; a page set gets its pages.</summary>
+        internal FrameworkElement createElement(IFake f)
+        {
+            FrameworkElement e = getElementFromIFake(f) ?? makeElement(f);
+            if (e is TabControl1 tc && tc.proc == null) tc.initFromFake((TabControlFake)f, this);
+            return e;
         }
 
         /// <summary>The engine's control for a layout element: a panel of the class the layout names, a page set or a field.</summary>
@@ -242,22 +261,23 @@ namespace WpfFormsLib.forms
             return cell;
         }
 
-        /// <summary>A page holding the element, scrolled.</summary>
+        /// <summary>A page holding the element (a page set with its toolbar), scrolled.</summary>
         public TabItem addTabPure(string title, FrameworkElement e)
         {
             return new TabItem
             {
                 Header = title,
-                Content = new ScrollViewer { Content = e, HorizontalScrollBarVisibility = ScrollBarVisibility.Auto }
+                Content = new ScrollViewer { Content = e is TabControl1 tc ? tc.Holder : e, HorizontalScrollBarVisibility = ScrollBarVisibility.Auto }
             };
         }
 
-        /// <summary>The panel shown by a page made with addTabPure.</summary>
+        /// <summary>The panel (or page set) shown by a page made with addTabPure.</summary>
         public static FrameworkElement getMainElementOfTabItem(TabItem ti)
         {
             ScrollViewer sv = ti.Content as ScrollViewer;
             object content = sv != null ? sv.Content : ti.Content;
             if (content is TabControl1.PageGrid g) return g.Page;
+            if (content is TabControl1.HolderGrid h) return h.Tabs;
             return content as FrameworkElement;
         }
 
@@ -478,7 +498,7 @@ namespace WpfFormsLib.forms
         public virtual void calc(bool isManual)
         {
             calc1();
-            calcFormulas();
+            calcAuto();
         }
 
         protected virtual void calc1()
@@ -491,6 +511,8 @@ namespace WpfFormsLib.forms
             manualCondiReq();
             List<ErrorItem> res = new List<ErrorItem>();
             foreach (PanelMul p in getPages()) checkPanel(p, res);
+            foreach (TabControl1 t in getRazdelsAll(tab1).OfType<TabControl1>())
+                foreach (PanelMul p in t.getPanels()) checkPanel(p, res);
             return res;
         }
 
@@ -519,6 +541,12 @@ namespace WpfFormsLib.forms
             {
                 if (dp.Required && dp.IsEmpty) msg = "Не заполнено обязательное поле";
                 name = dp.RefErrDescr;
+                DatePicker1 min = getRestrictorMin(dp);
+                if (msg == null && min != null && !dp.IsEmpty && !min.IsEmpty && dp.SelectedDate < min.SelectedDate)
+                {
+                    addError(res, ui, "Дата", dp, "не может быть раньше даты", min);
+                    return;
+                }
             }
             if (msg != null)
                 addError(res, ui, string.IsNullOrEmpty(name) ? msg : msg + ": " + name);

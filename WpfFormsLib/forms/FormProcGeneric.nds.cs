@@ -193,7 +193,7 @@ namespace WpfFormsLib.forms
         }
 
         /// <summary>The pages with the TagName under tc, as many as the nodes (one stays, off when there are none), each from its node.</summary>
-        public void xmlLoadRazdel(TabControl tc, XmlNodeList nodes, string tag)
+        public List<PanelMul> xmlLoadRazdel(TabControl tc, XmlNodeList nodes, string tag)
         {
             PanelMul template = getPanelsUnder(tc).Find(x => x.TagName == tag);
             if (template == null) throw new InvalidOperationException("В макете формы нет раздела " + tag);
@@ -204,6 +204,7 @@ namespace WpfFormsLib.forms
                 pages[i].restoreExcl(n);
                 setValuesToPanelWithStatesFull(pages[i], n);
             }
+            return pages;
         }
 
         /// <summary>The page sets written apart, in form order.</summary>

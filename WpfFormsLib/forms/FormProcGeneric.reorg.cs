@@ -76,7 +76,7 @@ namespace WpfFormsLib.forms
         }
 
         /// <summary>Each calculated field with a formula, in page order, gets the formula's value.</summary>
-        void calcFormulas()
+        protected void calcAuto()
         {
             foreach (IEditableAtrib a in getAtribsUnder(tab1))
                 if (a is TextBox1 tb && tb.IsHasFormula)

@@ -44,6 +44,18 @@ namespace WpfFormsLib.forms
             return "ИННФЛ";
         }
 
+        /// <summary>The panel of the individual taxpayer's name in the TAG_NPFL panel; ФИО by default.</summary>
+        protected virtual string getFioTag()
+        {
+            return "ФИО";
+        }
+
+        /// <summary>The element of the individual taxpayer's name in the file's TAG_NPFL element; ФИО by default.</summary>
+        protected virtual string getFioTagName_In_INNFL_TAG()
+        {
+            return "ФИО";
+        }
+
         /// <summary>The element the pages after the first are written into; none by default.</summary>
         protected virtual string getMainNodeName()
         {
@@ -178,9 +190,10 @@ namespace WpfFormsLib.forms
                 else
                 {
                     np.setValueToTextBoxByTagName(getInnFlAtribName(), abn.Inn);
-                    np.setValueToTextBoxByTagName("Фамилия", abn.Fam);
-                    np.setValueToTextBoxByTagName("Имя", abn.Ima);
-                    np.setValueToTextBoxByTagName("Отчество", abn.Otch);
+                    PanelMul fio = np.findPanelByTagName(getFioTag()) ?? np;
+                    fio.setValueToTextBoxByTagName("Фамилия", abn.Fam);
+                    fio.setValueToTextBoxByTagName("Имя", abn.Ima);
+                    fio.setValueToTextBoxByTagName("Отчество", abn.Otch);
                 }
             }
             setCustomValueFree(pageFirst, "КодНО", abn.Taxcode2Anyway);
@@ -342,7 +355,17 @@ namespace WpfFormsLib.forms
                 a.NaimOrg = ul.GetAttribute("НаимОрг");
             }
             else if (fl != null)
+            {
                 a.Inn = fl.GetAttribute(getInnFlAtribName());
+                XmlElement fio = fl.SelectSingleNode(getFioTagName_In_INNFL_TAG()) as XmlElement;
+                if (fio != null)
+                {
+                    a.Fam = fio.GetAttribute("Фамилия");
+                    a.Ima = fio.GetAttribute("Имя");
+                    a.Otch = fio.GetAttribute("Отчество");
+                    a.NaimOrg = (a.Fam + " " + a.Ima + " " + a.Otch).Trim();
+                }
+            }
             return a;
         }
 

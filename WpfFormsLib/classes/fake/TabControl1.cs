@@ -11,15 +11,18 @@ namespace WpfFormsLib.classes.fake
     public partial class TabControl1 : TabControl
     {
         public FormProcGeneric proc;
+        /// <summary>The layout part the set was made from; a copy of a form's set is made from it.</summary>
+        public TabControlFake Fake { get; private set; }
 
         public void initFromFake(TabControlFake fake, FormProcGeneric proc)
         {
             this.proc = proc;
+            Fake = fake;
             IsHasUnion = fake.Union;
             Union = fake.UnionTag;
             for (int i = 0; i < fake.Pages.Count; i++)
             {
-                FrameworkElement page = fake.Pages[i].getElement(proc);
+                FrameworkElement page = proc.createElement(fake.Pages[i]);
                 if (page is PanelMul p) p.OwnerTabs = this;
                 Items.Add(addPage(fake.Titles[i], page));
             }

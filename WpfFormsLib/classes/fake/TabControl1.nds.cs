@@ -25,7 +25,7 @@ namespace WpfFormsLib.classes.fake
         /// <summary>Checked while the set is switched off.</summary>
         public CheckBox cbExclude;
         /// <summary>What the page holding the set shows: the toolbar, the pages and the area below.</summary>
-        public DockPanel Holder { get; private set; }
+        public HolderGrid Holder { get; private set; }
         /// <summary>Layout Union="tag": the element the pages are written in; null when there is none.</summary>
         public string Union { get; set; }
 
@@ -58,13 +58,25 @@ namespace WpfFormsLib.classes.fake
             DockPanel.SetDock(stackRight, Dock.Right);
             top.Children.Add(stackRight);
             top.Children.Add(toolBar1);
-            Holder = new DockPanel();
-            DockPanel.SetDock(top, Dock.Top);
-            DockPanel.SetDock(gridBottom, Dock.Bottom);
+            Holder = new HolderGrid();
+            Holder.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            Holder.RowDefinitions.Add(new RowDefinition());
+            Holder.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            Grid.SetRow(this, 1);
+            Grid.SetRow(gridBottom, 2);
             Holder.Children.Add(top);
-            Holder.Children.Add(gridBottom);
             Holder.Children.Add(this);
+            Holder.Children.Add(gridBottom);
             Holder.Loaded += (s, e) => toolBar1.Visibility = toolBar1.Items.Count > 0 ? Visibility.Visible : Visibility.Collapsed;
+        }
+
+        /// <summary>What the page holding a set shows: the toolbar in the top row, the pages, the area below.</summary>
+        public class HolderGrid : Grid
+        {
+            public TabControl1 Tabs
+            {
+                get { return Children.OfType<TabControl1>().FirstOrDefault(); }
+            }
         }
 
         /// <summary>A page's grid: a heading row, then the page's panel.</summary>
@@ -89,6 +101,7 @@ namespace WpfFormsLib.classes.fake
             return new TabItem
             {
                 Header = title,
+                Template = TabControlFake.getTemplateForTabItem(),
                 Content = new ScrollViewer { Content = g, HorizontalScrollBarVisibility = ScrollBarVisibility.Auto }
             };
         }

@@ -42,5 +42,24 @@ namespace WpfFormsLib.classes.fake
         {
             Items.Remove(getTabItem(page));
         }
+
+        /// <summary>The set is a tab of the form (a section), not a part of a page.</summary>
+        public bool IsRazdel { get; private set; }
+
+        /// <summary>Makes the set a tab of the form; a repeatable one (layout IsClonable) gets the commands of the whole set.</summary>
+        internal void setRazdel()
+        {
+            IsRazdel = true;
+            if (!Fake.IsClonable) return;
+            addToolButton("Добавить раздел", () => SelectedItem = proc.cloneRazdel(this, false).Items[0]);
+            addToolButton("Копировать раздел", () => proc.cloneRazdel(this, true));
+            addToolButton("Удалить раздел", () => proc.deleteRazdelByUser(this));
+        }
+
+        /// <summary>The page of the set with the TagName, or a panel of its pages with it; null when there is none.</summary>
+        public PanelMul getPanelByTagName(string tag)
+        {
+            return getPanelsByTagName(tag).FirstOrDefault();
+        }
     }
 }

@@ -44,6 +44,12 @@ namespace WpfFormsLib.classes.nabivalka
             return sb.ToString();
         }
 
+        /// <summary>Makes the error lead to the element.</summary>
+        public void setFirstElement(object element)
+        {
+            Target = element;
+        }
+
         public override string ToString()
         {
             return (Level == LVL_WARN ? "Предупреждение: " : "Ошибка: ") + Text;

@@ -9,14 +9,10 @@ using System.Xml;
 using System.Collections.Generic;
 using WpfFormsLib;
 using WpfFormsLib.classes;
-using WpfFormsLib.classes.export;
 using WpfFormsLib.classes.fake.boxes;
 using WpfFormsLib.classes.fake;
 using WpfFormsLib.classes.nabivalka;
 using WpfFormsLib.classes.nabivalka.shematron;
-using WpfFormsLib.bu.udost.nastroiki;
-using WpfFormsLib.bu.udost.modifcontrs;
-using WpfFormsLib.classes.nabivalka.refbuttuemplo;
 using WpfFormsLib.forms;
 
 namespace WpfFormsRes.forms.fns.rsv
