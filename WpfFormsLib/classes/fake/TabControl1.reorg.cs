@@ -51,7 +51,7 @@ namespace WpfFormsLib.classes.fake
         {
             IsRazdel = true;
             if (!Fake.IsClonable) return;
-            addToolButton("Добавить раздел", () => SelectedItem = proc.cloneRazdel(this, false).Items[0]);
+            addToolButton("Добавить раздел", () => proc.cloneRazdel(this, false));
             addToolButton("Копировать раздел", () => proc.cloneRazdel(this, true));
             addToolButton("Удалить раздел", () => proc.deleteRazdelByUser(this));
         }
