@@ -413,6 +413,12 @@ namespace WpfFormsLib.forms
         /// <summary>Shows the field's reference list (or plugin) and puts the chosen code into the field.</summary>
         void selectFromReference(TextBox1 tb, Button b)
         {
+            if (tb.RefText == proc2018_generic.REF_FILE)
+            {
+                Microsoft.Win32.OpenFileDialog dlg = new Microsoft.Win32.OpenFileDialog();
+                if (dlg.ShowDialog() == true) tb.setText(dlg.FileName);
+                return;
+            }
             RefPluginGeneric plugin = RefPluginGeneric.create(tb.RefText, this);
             if (plugin != null)
             {
@@ -480,7 +486,7 @@ namespace WpfFormsLib.forms
         }
 
         /// <summary>What the host panel shows.</summary>
-        public UIElement getElementToPutInNabivalka()
+        public virtual UIElement getElementToPutInNabivalka()
         {
             return tab1;
         }

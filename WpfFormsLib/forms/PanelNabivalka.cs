@@ -58,6 +58,20 @@ namespace WpfFormsLib.forms
             listErrors.MouseDoubleClick += (s, e) => navigateToError(listErrors.SelectedItem as ErrorItem);
             SetDock(listErrors, Dock.Bottom);
             Children.Add(listErrors);
+            if (proc is IProc2018 p2018)
+            {
+                ToolBar left = new ToolBar();
+                addButton(left, "Добавить раздел", p2018.razdelAdd);
+                addButton(left, "Копировать раздел", p2018.razdelCopy);
+                addButton(left, "Удалить раздел", p2018.razdelDelete);
+                addButton(left, "Отключить раздел", () => p2018.razdelExclude(true));
+                addButton(left, "Включить раздел", () => p2018.razdelExclude(false));
+                SetDock(left, Dock.Left);
+                ToolBarTray tray = new ToolBarTray { Orientation = Orientation.Vertical };
+                tray.ToolBars.Add(left);
+                SetDock(tray, Dock.Left);
+                Children.Add(tray);
+            }
             proc.setNabivalka(this);
             Children.Add(proc.getElementToPutInNabivalka());
         }
@@ -196,6 +210,11 @@ namespace WpfFormsLib.forms
         /// <summary>Opens the page that holds the error's field and puts the cursor into it.</summary>
         void navigateToError(ErrorItem e)
         {
+            if (e != null && e.Target is classes.nabivalka.panelext.PanelError pe && proc is IProc2018 p2018)
+            {
+                p2018.navigateToError(pe, null, 0);
+                return;
+            }
             FrameworkElement target = e == null ? null : e.Target as FrameworkElement;
             if (target == null) return;
             foreach (TabItem ti in proc.tab1.Items)

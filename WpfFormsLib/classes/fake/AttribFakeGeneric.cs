@@ -33,6 +33,10 @@ namespace WpfFormsLib.classes.fake
         public string restr { get; private set; }
         /// <summary>The formula that calculates the field (CalcedItemGeneric).</summary>
         public string Formula { get; private set; }
+        /// <summary>The check of a 2018 form's value (layout check=): an expression, or the name or code of the form's check method.</summary>
+        public string Check { get; private set; }
+        /// <summary>The written format of a 2018 form's date (layout format=).</summary>
+        public string DateFormat { get; private set; }
         /// <summary>Width in pixels; 0 when the layout gives none.</summary>
         public double Width { get; private set; }
 
@@ -50,6 +54,8 @@ namespace WpfFormsLib.classes.fake
             RefText = readAttr(node, "RefText");
             restr = readAttr(node, "restr");
             Formula = readAttr(node, "formula");
+            Check = readAttr(node, "check");
+            DateFormat = readAttr(node, "format");
             double w;
             if (double.TryParse(readAttr(node, "width"), NumberStyles.Float, CultureInfo.InvariantCulture, out w))
                 Width = w;
