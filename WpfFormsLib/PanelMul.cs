@@ -130,12 +130,16 @@ namespace WpfFormsLib
             afterSetChild();
         }
 
+        /// <summary>The nested panels and the pages of the page sets; a panel the form's code has taken out of the grid is none.</summary>
         public List<PanelMul> getPanels()
         {
             List<PanelMul> res = new List<PanelMul>();
             foreach (FrameworkElement e in items)
             {
-                if (e is PanelMul p) res.Add(p);
+                if (e is PanelMul p)
+                {
+                    if (p.Parent == child) res.Add(p);
+                }
                 else if (e is TabControl1 t) res.AddRange(t.getPanels());
             }
             return res;

@@ -194,6 +194,7 @@ namespace WpfFormsLib.forms
                 tb.Descr = a.Descr;
                 tb.Required = a.Required;
                 tb.RefText = a.RefText;
+                tb.Pass = a.Pass;
                 tb.restr = a.restr ?? tb.restr;
                 tb.Formula = a.Formula;
                 tb.CanAC = a.AC;
@@ -213,7 +214,7 @@ namespace WpfFormsLib.forms
 
         /// <summary>
         /// A cell of a panel's grid for a layout cell: a border of the layout's width around a
-        /// panel that holds the control; a text field sits in a grid with the button that opens
+        /// grid whose first child is the control; a text field has beside it the button that opens
         /// its reference list, shown while the field has one. A nested panel is its own cell.
         /// </summary>
         public FrameworkElement wrapCell(FrameworkElement e, IFake fake)
@@ -221,22 +222,18 @@ namespace WpfFormsLib.forms
             if (e is TabControl1 tc) return tc.Holder;
             AttribFakeGeneric a = fake as AttribFakeGeneric;
             if (a == null) return e;
-            FrameworkElement content = e;
+            Grid holder = new Grid();
+            holder.ColumnDefinitions.Add(new ColumnDefinition());
+            holder.Children.Add(e);
             if (e is TextBox1 tb)
             {
-                Grid g = new Grid();
-                g.ColumnDefinitions.Add(new ColumnDefinition());
-                g.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+                holder.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
                 Button b = new Button { Content = "...", Width = 24 };
                 b.Click += (s, ev) => selectFromReference(tb, b);
                 tb.Loaded += (s, ev) => b.Visibility = string.IsNullOrEmpty(tb.RefText) ? Visibility.Collapsed : Visibility.Visible;
                 Grid.SetColumn(b, 1);
-                g.Children.Add(tb);
-                g.Children.Add(b);
-                content = g;
+                holder.Children.Add(b);
             }
-            StackPanel holder = new StackPanel();
-            holder.Children.Add(content);
             Border cell = new Border { Child = holder, Padding = new Thickness(2) };
             if (a.Width > 0) cell.Width = a.Width;
             return cell;
@@ -359,12 +356,13 @@ namespace WpfFormsLib.forms
                 mapRefsLocal[AttribFakeGeneric.readAttr(n, "name")] = n.InnerText;
         }
 
-        /// <summary>The non-empty lines of a reference list, trimmed.</summary>
+        /// <summary>The non-empty lines of a reference list, trimmed: the form's, the engine's, else the global one (PanelReference).</summary>
         public string[] getReferenceLines(string refName)
         {
             string content;
-            if (refName == null || !mapRefsLocal.TryGetValue(refName, out content)
-                && !engineLib.mapRefsLocal.TryGetValue(refName, out content)) return new string[0];
+            if (refName == null) return new string[0];
+            if (!mapRefsLocal.TryGetValue(refName, out content)
+                && !engineLib.mapRefsLocal.TryGetValue(refName, out content)) return uc.PanelReference.getLinesByRefName(refName);
             return getRefStringFromFreeStrings(content).Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
         }
 
@@ -390,9 +388,18 @@ namespace WpfFormsLib.forms
             return lines;
         }
 
-        /// <summary>Shows the field's reference list (or plugin) and puts the chosen code into the field.</summary>
+        /// <summary>
+        /// Shows the field's reference list (or plugin), unless beforeRefPressed stops it, and puts
+        /// the chosen code (processValueAfterRef) into the field.
+        /// </summary>
         void selectFromReference(TextBox1 tb, Button b)
         {
+            string stop = beforeRefPressed(tb);
+            if (stop != null)
+            {
+                engineLib.tell(stop);
+                return;
+            }
             RefPluginGeneric plugin = RefPluginGeneric.create(tb.RefText, this);
             if (plugin != null)
             {
@@ -424,9 +431,9 @@ namespace WpfFormsLib.forms
                 if (item == null) return;
                 string[] row = (string[])item.Tag;
                 string old = tb.getText();
-                tb.setText(row[0]);
+                tb.setText(processValueAfterRef(tb, row[0]));
                 win.DialogResult = true;
-                afterRefPressed(tb, b, row[0], old, row);
+                afterRefPressed(tb, b, tb.getText(), old, row);
             };
             win.ShowDialog();
         }
@@ -474,9 +481,13 @@ namespace WpfFormsLib.forms
 
         #region calc and check
 
-        /// <summary>Recalculates the calculated fields: calc1 (the form's own code), then the layout's formulas.</summary>
+        /// <summary>
+        /// Recalculates the calculated fields, when checkCustomForCalc finds nothing: calc1 (the
+        /// form's own code), then the layout's formulas.
+        /// </summary>
         public virtual void calc(bool isManual)
         {
+            if (!isGoodForCalc(isManual)) return;
             calc1();
             calcFormulas();
         }
@@ -741,7 +752,7 @@ namespace WpfFormsLib.forms
             TextBox1 tb = a as TextBox1;
             string text = tb != null ? processAtrValue(tb) : a.getText().Trim();
             bool ac = IsDatabaseSaveLoad && tb != null && tb.CanAC;
-            if (a.TagName == TAG_TEXT)
+            if (isElementText(a))
             {
                 if (ac) attr(w, TAG_AC, tb.AC ? "1" : "0");
                 w.WriteString(text);
@@ -828,21 +839,24 @@ namespace WpfFormsLib.forms
         /// attributes by TagName and, from a database save, the calculated state of each text field
         /// and whether the panel is switched off (from a file's own element it is on; not for a panel
         /// that is not AutoActive). A missing
-        /// attribute clears the field when the node is the panel's own element; a node of another
-        /// name sets only what it has. A missing node changes nothing.
+        /// attribute clears the field when the node is the element the panel's fields are written
+        /// into (PanelMul.ElementTagName; any node for an inline panel of none); a node of another
+        /// name sets only what it has. The values pass processAtrValueBeforeSet. A missing node
+        /// changes nothing.
         /// </summary>
         public void setValuesToPanelWithStates(PanelMul p, XmlNode node)
         {
             if (p == null || node == null) return;
-            bool own = p.IsInline || node.Name == p.TagName;
+            bool own = node.Name == p.ElementTagName || p.IsInline && p.ElementTagName == null;
             if (p.IsExcludable && !p.IsInline && own && p.AutoActive)
                 p.Excluded = node.Attributes[PanelMul.ATTR_EXCL] != null;
             foreach (IEditableAtrib a in p.getElementAtribs())
             {
                 if (string.IsNullOrEmpty(a.TagName)) continue;
                 XmlAttribute at = node.Attributes[a.TagName];
-                if (at == null && !own && a.TagName != TAG_TEXT) continue;
-                a.setText(a.TagName == TAG_TEXT ? node.InnerText : at == null ? "" : at.Value);
+                bool isText = isElementText(a);
+                if (at == null && !own && !isText) continue;
+                a.setText(processAtrValueBeforeSet(a, isText ? node.InnerText : at == null ? "" : at.Value, node));
                 XmlAttribute ac = node.Attributes[a.TagName + TAG_AC];
                 if (ac != null && a is TextBox1 tb) tb.AC = ac.Value == "1";
             }

@@ -147,18 +147,18 @@ namespace WpfFormsLib.forms
                 loadPanels(p.getPanelsOfElement(), null);
                 return;
             }
-            p.restoreInnerNodes(node, clonePanelPure, setAtribFromNode, this);
+            p.restoreInnerNodes(node, clonePanelPure, setValueAndStateToAtrib, this);
             foreach (TabControl1 t in p.getInnerTabs())
                 if (t.IsSeparate && !t.IsPassAutoXmlLoad && !IsInnerTabMustBePassed(t)) xmlLoadInnerTab(t, node);
         }
 
         /// <summary>A field from the node's attribute of its TagName (with its calculated state).</summary>
-        void setAtribFromNode(ITagableAttrib a, XmlNode node)
+        protected void setValueAndStateToAtrib(ITagableAttrib a, XmlNode node)
         {
             XmlAttribute at = node.Attributes[a.TagName];
             IEditableAtrib e = a as IEditableAtrib;
             if (e == null) return;
-            e.setText(at == null ? "" : at.Value);
+            e.setText(processAtrValueBeforeSet(a, at == null ? "" : at.Value, node));
             if (e is TextBox1 tb) setAcIfNeeded(tb, node);
         }
 

@@ -97,7 +97,7 @@ namespace WpfFormsLib.forms
             string[] row = win.ShowDialog() == true ? win.getCurRow() : null;
             if (row == null) return;
             string old = tb.getText();
-            tb.setText(row[0]);
+            tb.setText(processValueAfterRef(tb, row[0]));
             plugin.sarrProcessed = row.Skip(1).ToArray();
             plugin.afterAll(tb);
             afterRefPressed(tb, b, row[0], old, row);
@@ -184,20 +184,24 @@ namespace WpfFormsLib.forms
         {
         }
 
-        /// <summary>Deletes the panel or page the user picked when the form lets it go and the user agrees; true when deleted.</summary>
+        /// <summary>
+        /// Deletes the panel or page the user picked when the form lets it go (an empty reason: the
+        /// form has dealt with it) and the user agrees; a page through deleteRazdel. True when deleted.
+        /// </summary>
         internal bool deletePanelByUser(PanelMul p)
         {
             string why = p.IsPage ? isRazdelCanBeDeleted(p, getPages().Where(x => x.Id == p.Id).ToArray()) : isPanelCanBeDeleted(p);
             if (why != null)
             {
-                engineLib.tell(why);
+                if (why.Length > 0) engineLib.tell(why);
                 return false;
             }
             string extra = getExtraStringToAskDeleteRazdel(p);
             if (extra != null && !engineLib.ask("Удалить \"" + (p.Descr ?? p.TagName) + "\"? " + extra)) return false;
-            TabItem ti = p.IsPage ? getTabItemByElement(p) : null;
+            if (p.IsPage) return deleteRazdel(p, getTabItemByElement(p));
+            Panel par = p.Parent as Panel;
             p.removeFromOwner();
-            if (ti != null) afterDeleteTab(ti);
+            afterDeletePanel(par, p);
             return true;
         }
 

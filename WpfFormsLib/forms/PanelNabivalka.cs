@@ -21,7 +21,7 @@ namespace WpfFormsLib.forms
     /// delete, switch off and on); and the list of errors of the last check, each leading to its
     /// field.
     /// </summary>
-    public class PanelNabivalka : DockPanel
+    public partial class PanelNabivalka : DockPanel
     {
         readonly FormProcGeneric proc;
         readonly Abonent abn;
@@ -41,10 +41,10 @@ namespace WpfFormsLib.forms
             addButton(bar, "Загрузить XML", import);
             addButton(bar, "Печать", print);
             bar.Items.Add(new Separator());
-            addButton(bar, "Добавить", () => addPanels(false));
-            addButton(bar, "Копировать", () => addPanels(true));
-            addButton(bar, "Удалить", deletePanels);
-            addButton(bar, "Вкл/Откл", excludePanels);
+            btnAdd = addButton(bar, "Добавить", () => addPanels(false));
+            btnCopy = addButton(bar, "Копировать", () => addPanels(true));
+            btnDelete = addButton(bar, "Удалить", deletePanels);
+            btnExclude = addButton(bar, engineLib.getVklOtklButtonName(), excludePanels);
             SetDock(bar, Dock.Top);
             Children.Add(bar);
             UIElement ask = proc.getElementToAsk();
@@ -59,6 +59,7 @@ namespace WpfFormsLib.forms
             SetDock(listErrors, Dock.Bottom);
             Children.Add(listErrors);
             proc.setNabivalka(this);
+            addHelp();
             Children.Add(proc.getElementToPutInNabivalka());
         }
 
@@ -119,6 +120,7 @@ namespace WpfFormsLib.forms
             clearPanelList();
             AddPanelMulToSelectedList((PanelMul)d);
             ((PanelMul)d).ToolTip = ((PanelMul)d).getCustomInfo();
+            setEnabToButtonsByPageProps((PanelMul)d);
             proc.panelClick((PanelMul)d, this);
         }
 
@@ -165,10 +167,10 @@ namespace WpfFormsLib.forms
             }
         }
 
-        /// <summary>Deletes each picked repeatable panel that the form lets go.</summary>
+        /// <summary>Deletes each picked repeatable panel (or page the form deletes itself) that the form lets go.</summary>
         void deletePanels()
         {
-            foreach (PanelMul p in getTargets(x => x.IsClonable))
+            foreach (PanelMul p in getTargets(x => x.IsClonable || x.IsPage && proc.isPageDeletable(x)))
                 if (proc.deletePanelByUser(p)) selected.Remove(p);
         }
 

@@ -30,6 +30,8 @@ namespace WpfFormsLib.classes.fake
         /// <summary>The field is calculated or filled by the program until the user types into it (layout AC="1").</summary>
         public bool AC { get; private set; }
         public string RefText { get; private set; }
+        /// <summary>Layout Pass="1": the field is not written where its panel writes its fields (the form's code writes it).</summary>
+        public bool Pass { get; private set; }
         public string restr { get; private set; }
         /// <summary>The formula that calculates the field (CalcedItemGeneric).</summary>
         public string Formula { get; private set; }
@@ -48,6 +50,8 @@ namespace WpfFormsLib.classes.fake
             string ac = readAttr(node, "AC");
             AC = ac == "1" || ac == "true";
             RefText = readAttr(node, "RefText");
+            string pass = readAttr(node, "Pass");
+            Pass = pass == "1" || pass == "true";
             restr = readAttr(node, "restr");
             Formula = readAttr(node, "formula");
             double w;

@@ -608,7 +608,7 @@ namespace WpfFormsRes.forms.fns.ndpi {
         }
 
         private string getStringFromDouble(double d) {
-            return d.ToString();
+            return d.ToString(System.Globalization.CultureInfo.InvariantCulture);
         }
         /// <summary>
         /// Sections 4 and 7 hold their OKTMO field on the section panel itself, so that panel is
