@@ -45,7 +45,7 @@ namespace WpfForms
                 if (info.Sql != null) nab.restore();
                 Window w = new Window
                 {
-                    Title = t.Name + " - " + abn.NaimOrg + ", " + info.PeriodOnForm,
+                    Title = proc.getAlias() + " - " + abn.NaimOrg + ", " + info.PeriodOnForm,
                     Content = nab,
                     Width = 1100,
                     Height = 800

@@ -40,7 +40,10 @@ namespace WpfFormsLib
             return (!Pass || IsWrittenByForm && proc.IsDatabaseSaveLoad) && (!Excluded || proc.IsDatabaseSaveLoad);
         }
 
-        /// <summary>The fields of the panel's element, its own and those of its inline panels, as attributes.</summary>
+        /// <summary>
+        /// The fields of the panel's element, its own and those of its inline panels and of the inline
+        /// panels NameRef brings in, as attributes.
+        /// </summary>
         void procAttribs(XmlTextWriter w, FormProcGeneric proc)
         {
             foreach (IEditableAtrib a in getOwnAtribs())
@@ -49,11 +52,20 @@ namespace WpfFormsLib
             foreach (PanelMul p in getPanels())
                 if (p.IsInline && string.IsNullOrEmpty(p.Ref) && p.isWritten(proc))
                     p.procAttribs(w, proc);
+            foreach (PanelMul r in getRefPanels(proc))
+                if (r.IsInline) r.procAttribs(w, proc);
+        }
+
+        /// <summary>The panels NameRef brings in: those with the Ref, written, holding a value the user gave.</summary>
+        List<PanelMul> getRefPanels(FormProcGeneric proc)
+        {
+            if (string.IsNullOrEmpty(NameRef)) return new List<PanelMul>();
+            return proc.getPanelsUnder(proc.tab1).Where(r => r.Ref == NameRef && !r.IsEmptyText && r.isWritten(proc)).ToList();
         }
 
         /// <summary>
-        /// The nested panels' elements (those of an inline panel in its place), then the panels
-        /// that NameRef brings in: those holding a value the user gave.
+        /// The nested panels' elements (those of an inline panel in its place), then those of the
+        /// panels that NameRef brings in.
         /// </summary>
         void procElements(XmlTextWriter w, FormProcGeneric proc, StringBuilder sb, string ofs)
         {
@@ -70,10 +82,16 @@ namespace WpfFormsLib
             }
             foreach (classes.fake.TabControl1 t in items.OfType<classes.fake.TabControl1>())
                 if (t.IsSeparate) proc.writeInnerTab(t, w, sb);
-            if (string.IsNullOrEmpty(NameRef)) return;
-            foreach (PanelMul r in proc.getPanelsUnder(proc.tab1))
-                if (r.Ref == NameRef && !r.IsEmptyText)
+            foreach (PanelMul r in getRefPanels(proc))
+            {
+                if (!r.IsInline)
                     r.procTags(w, proc, sb, ofs + "  ");
+                else
+                {
+                    r.procElements(w, proc, sb, ofs);
+                    proc.afterPanelWriting(w, r);
+                }
+            }
         }
 
         /// <summary>Fields, barcodes included, of this panel only.</summary>

@@ -12,7 +12,7 @@ namespace WpfFormsLib.classes
     /// <summary>
     /// A text field of a form, made from a TextBox1 cell of the layout.
     /// </summary>
-    public class TextBox1 : TextBox, IEditableAtrib
+    public partial class TextBox1 : TextBox, IEditableAtrib
     {
         public string Id { get; set; }
         public string TagName { get; set; }

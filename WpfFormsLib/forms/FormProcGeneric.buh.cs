@@ -80,12 +80,12 @@ namespace WpfFormsLib.forms
         }
 
         /// <summary>
-        /// Puts the sum of the fields whose Ids are given split by spaces into each calculated field
-        /// with the target Id, under root; nothing when none holds a number.
+        /// Puts the sum of the fields whose Ids are given split by spaces or commas into each calculated
+        /// field with the target Id, under root; nothing when none holds a number.
         /// </summary>
         public void sumElemsAndAddToIdOneString(FrameworkElement root, string target, string ids)
         {
-            string[] arr = ids.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] arr = ids.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
             List<IEditableAtrib> all = getAtribsUnder(root);
             double sum = double.NaN;
             foreach (TextBox1 tb in all.OfType<TextBox1>())

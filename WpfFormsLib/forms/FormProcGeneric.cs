@@ -136,7 +136,11 @@ namespace WpfFormsLib.forms
             tabs.initFromXml(tabsNode);
             tab1 = new TabControl();
             for (int i = 0; i < tabs.Pages.Count; i++)
-                tab1.Items.Add(addTabPure(tabs.Titles[i], tabs.Pages[i].getElement(this)));
+            {
+                FrameworkElement page = tabs.Pages[i].getElement(this);
+                page.Width = getPageWidth(tabs.Pages[i].Node.ParentNode);
+                tab1.Items.Add(addTabPure(tabs.Titles[i], page));
+            }
             pageFirst = tab1.Items.Count > 0 ? getMainElementOfTabItem((TabItem)tab1.Items[0]) : null;
             getPages().ForEach(createBarcodes);
             setHandlers(tab1);
@@ -239,6 +243,7 @@ namespace WpfFormsLib.forms
             holder.Children.Add(content);
             Border cell = new Border { Child = holder, Padding = new Thickness(2) };
             if (a.Width > 0) cell.Width = a.Width;
+            if (a.Border != null) setBorderSpecialProps(cell, a.Border);
             return cell;
         }
 
@@ -500,13 +505,13 @@ namespace WpfFormsLib.forms
             if (p.Required && p.getAllAtribs1().TrueForAll(a => a.Pass || a.IsEmpty))
                 addError(res, p, "Не заполнен обязательный блок", p.Descr ?? p.TagName);
             foreach (IEditableAtrib a in p.getOwnAtribs())
-                if (!a.Pass) checkOneElem((UIElement)a, res);
+                if (!a.Pass) checkOneElem((UIElement)a, res, p);
             p.check(res, this);
             foreach (PanelMul inner in p.getPanels()) checkPanel(inner, res);
         }
 
-        /// <summary>Required and restriction of one field.</summary>
-        void checkOneElem(UIElement ui, List<ErrorItem> res)
+        /// <summary>Required and restriction of one field of the panel p.</summary>
+        protected virtual void checkOneElem(UIElement ui, List<ErrorItem> res, PanelMul p)
         {
             string msg = null;
             string name = null;
@@ -651,6 +656,7 @@ namespace WpfFormsLib.forms
             w.Formatting = Formatting.Indented;
             beforeUploadActions();
             w.WriteStartDocument();
+            writeProcInstru(w);
             start(w, getRootTagName());
             writeRootAttribs(w);
             beginInfo(w);
@@ -748,7 +754,7 @@ namespace WpfFormsLib.forms
                 return;
             }
             string name = processTagName(a);
-            if (text.Length > 0) attr(w, name, text);
+            if (text.Length > 0) writeTagableAttribImmediate(w, name, text);
             if (ac) attr(w, name + TAG_AC, tb.AC ? "1" : "0");
         }
 
@@ -863,7 +869,8 @@ namespace WpfFormsLib.forms
 
         /// <summary>
         /// Sets the field with the Id under root from the node's attribute; with userValue the
-        /// loaded value is the user's own and is no longer calculated.
+        /// loaded value is the user's own and is no longer calculated, but for a database save that
+        /// keeps the field's calculated state (attribute name_AC_).
         /// </summary>
         public void xmlSetVal(FrameworkElement root, XmlNode node, string attrName, string id, bool userValue)
         {
@@ -871,7 +878,10 @@ namespace WpfFormsLib.forms
             if (a == null || node == null) return;
             XmlAttribute at = node.Attributes[attrName];
             a.setText(at == null ? "" : at.Value);
-            if (userValue && a is TextBox1 tb) tb.AC = false;
+            XmlAttribute ac = node.Attributes[attrName + TAG_AC];
+            if (!(a is TextBox1 tb)) return;
+            if (IsDatabaseSaveLoad && ac != null) tb.AC = ac.Value == "1";
+            else if (userValue) tb.AC = false;
         }
 
         /// <summary>

@@ -195,8 +195,14 @@ namespace WpfFormsLib.forms
         /// </summary>
         public void xmlCreateMulty(XmlDocument doc, string xpath, string id, bool full = true)
         {
+            xmlCreateMulty(doc.SelectNodes(xpath), id, full);
+        }
+
+        /// <summary>As many panels with the Id as the nodes, each filled from its node (see the other overload).</summary>
+        public void xmlCreateMulty(XmlNodeList nodes, string id, bool full)
+        {
             PanelMul template = findFirstPanelMulById(id);
-            XmlNodeList nodes = doc.SelectNodes(xpath);
+            if (template == null) throw new InvalidOperationException("В макете формы нет панели " + id);
             List<PanelMul> panels = xmlClonePanelsFromNodesList(template, nodes);
             for (int i = 0; i < nodes.Count; i++)
             {

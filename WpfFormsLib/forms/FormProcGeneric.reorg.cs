@@ -76,11 +76,13 @@ namespace WpfFormsLib.forms
         }
 
         /// <summary>Each calculated field with a formula, in page order, gets the formula's value.</summary>
-        void calcFormulas()
+        protected void calcFormulas()
         {
+            List<CalcedItemGeneric> items = new List<CalcedItemGeneric>();
             foreach (IEditableAtrib a in getAtribsUnder(tab1))
                 if (a is TextBox1 tb && tb.IsHasFormula)
-                    tb.setTextIfAC(getCalcItem(tb, getMainElementOfTabItemFromElement(tb), this).calc());
+                    items.Add(getCalcItem(tb, getMainElementOfTabItemFromElement(tb), this));
+            getCalcResult(items, CalcType.Value);
         }
 
         /// <summary>The page (the main element of the nearest page around it) that holds the element.</summary>
@@ -103,11 +105,16 @@ namespace WpfFormsLib.forms
             afterRefPressed(tb, b, row[0], old, row);
         }
 
-        /// <summary>A RefButton: the plugin its RefText names shows its rows; the chosen row goes to afterRefSelected.</summary>
+        /// <summary>A RefButton: the plugin its RefText names shows its rows, the chosen row goes to afterRefSelected; or the address (REF_ADDRESS).</summary>
         void selectFromPlugin(classes.fake.boxes.RefButton b)
         {
             try
             {
+                if (b.RefText == REF_ADDRESS)
+                {
+                    selectAddress(b);
+                    return;
+                }
                 RefPluginGeneric plugin = RefPluginGeneric.create(b.RefText, this);
                 if (plugin == null) throw new InvalidOperationException("Не задан справочник кнопки " + b.Id);
                 WinRefSelectExt win = new WinRefSelectExt(plugin, this) { Owner = Window.GetWindow(b) };

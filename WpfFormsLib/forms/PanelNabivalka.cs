@@ -270,7 +270,7 @@ namespace WpfFormsLib.forms
                 && !engineLib.ask("Форма содержит ошибки. Все равно выгрузить файл?"))
                 return;
             SaveFileDialog dlg = new SaveFileDialog { FileName = proc.getFilename(), Filter = "Файлы XML|*.xml" };
-            if (dlg.ShowDialog() != true) return;
+            if (!pickInDirection(dlg)) return;
             using (FileStream fs = File.Create(dlg.FileName))
                 proc.createRes1(fs, false);
             proc.afterUpload(dlg.FileName);
@@ -319,6 +319,16 @@ namespace WpfFormsLib.forms
             return html;
         }
 
+        /// <summary>Shows the file dialog in the folder of the form's direction and keeps the folder of the file picked.</summary>
+        bool pickInDirection(FileDialog dlg)
+        {
+            classes.nabivalka.dirs.DirGeneric dir = proc.getDirection();
+            dlg.InitialDirectory = dir.getPathToSave() ?? "";
+            if (dlg.ShowDialog() != true) return false;
+            dir.setPathToSave(Path.GetDirectoryName(dlg.FileName));
+            return true;
+        }
+
         /// <summary>
         /// Reads a file, refuses one that does not fit the form or the abonent's type, asks before
         /// loading one of another abonent, then loads it.
@@ -326,7 +336,7 @@ namespace WpfFormsLib.forms
         void import()
         {
             OpenFileDialog dlg = new OpenFileDialog { Filter = proc.getFilterForImportFile(abn) };
-            if (dlg.ShowDialog() != true) return;
+            if (!pickInDirection(dlg)) return;
             XmlDocument doc = new XmlDocument();
             doc.Load(dlg.FileName);
             List<ImportCheckItem> bad = proc.checkImportingFormat(doc);

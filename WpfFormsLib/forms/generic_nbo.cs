@@ -204,7 +204,7 @@ namespace WpfFormsLib.forms
         }
 
         /// <summary>Fills the panel Подписант: ПрПодп, ФИО and СвПред, which is written only for a representative.</summary>
-        protected virtual void setFioPodpisanta()
+        protected override void setFioPodpisanta()
         {
             PanelMul p = findFirstPanelMulById(pageFirst, ID_PODPISANT);
             if (p == null) return;

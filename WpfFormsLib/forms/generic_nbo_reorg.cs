@@ -429,17 +429,6 @@ namespace WpfFormsLib.forms
             return res;
         }
 
-        /// <summary>The panels with the TagName under tc (the form's pages or a page set's).</summary>
-        public PanelMul[] getRazdelsByTagName(TabControl tc, string tag)
-        {
-            return getPanelsUnder(tc).Where(p => p.TagName == tag).ToArray();
-        }
-
-        public PanelMul getRazdelByTagName(TabControl tc, string tag)
-        {
-            return getRazdelsByTagName(tc, tag).FirstOrDefault();
-        }
-
         /// <summary>The panels with the TagName under tc whose field with the Id holds val.</summary>
         public PanelMul[] getRazdelsByTagNameFilteredId(TabControl tc, string tag, string id, string val)
         {

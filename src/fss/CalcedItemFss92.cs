@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using WpfFormsLib.forms;
 using WpfFormsLib.classes.nabivalka;
 using WpfFormsRes;
-using RennefenUchetLib.classes.util;
 using CommonLib.util;
 
 namespace WpfFormsRes.forms.fss

@@ -8,7 +8,6 @@ using System.Windows;
 using WpfFormsLib;
 using WpfFormsLib.classes.nabivalka;
 using System.Windows.Controls;
-using WpfFormsLib.classes.spravochniki;
 using WpfFormsLib.classes.nabivalka.dirs;
 using WpfFormsLib.classes;
 using CommonLib;

@@ -7,7 +7,6 @@ using WpfFormsLib.classes;
 using WpfFormsLib.classes.nabivalka;
 using WpfFormsLib.classes.nabivalka.abn;
 using WpfFormsLib.forms;
-using WpfFormsLib.forms.nabivalkasvc;
 
 namespace WpfFormsRes.forms.fss
 {

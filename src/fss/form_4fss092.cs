@@ -90,7 +90,7 @@ namespace WpfFormsRes.forms.fss {
                 readNonFirstPrevPeriod(numPer, out s1, out s2);
             }
             else {
-                if (FormInfo.PeriodOnForm.Year == 2017) {
+                if (FormInfo.PeriodOnForm.Year == 2017 && FormInfo.Sql != null) {
                     var li = FormInfo.Sql.ExecuteQuery("select form_id from form where form_name='form_4fss09'  ");
                     if (li.Count>0) {
                         var fid = (int)li[0]["form_id".ToUpper()];

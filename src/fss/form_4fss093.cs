@@ -38,7 +38,7 @@ namespace WpfFormsRes.forms.fss {
             streamCur = null;
             var s1 = FormInfo.PeriodOnForm.Period.Cat.ToString() + "_" + (numPer - 1).ToString() + "-" +
                      FormInfo.PeriodOnForm.Year.ToString();
-            if (s1 == "kvartal_2-2017") {
+            if (s1 == "kvartal_2-2017" && FormInfo.Sql != null) {
                 var lr = FormInfo.Sql.ExecuteQuery(
                     "select * from history left outer join form on fh_form_id=form_id where form_name='form_4fss092' and fh_date_delete is null and fh_period = 'kvartal_2-2017'");
                 if (lr == null || lr.Count==0)

@@ -35,6 +35,8 @@ namespace WpfFormsLib.classes.fake
         public string Formula { get; private set; }
         /// <summary>Width in pixels; 0 when the layout gives none.</summary>
         public double Width { get; private set; }
+        /// <summary>The tag of the cell's look (FormProcGeneric.setBorderSpecialProps); null when the layout gives none.</summary>
+        public string Border { get; private set; }
 
         public AttribFakeGeneric(XmlNode node)
         {
@@ -50,6 +52,7 @@ namespace WpfFormsLib.classes.fake
             RefText = readAttr(node, "RefText");
             restr = readAttr(node, "restr");
             Formula = readAttr(node, "formula");
+            Border = readAttr(node, "Border");
             double w;
             if (double.TryParse(readAttr(node, "width"), NumberStyles.Float, CultureInfo.InvariantCulture, out w))
                 Width = w;

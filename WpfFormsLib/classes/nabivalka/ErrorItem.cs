@@ -5,7 +5,7 @@ namespace WpfFormsLib.classes.nabivalka
     /// <summary>
     /// One finding of a check: its level, its text and the field it leads to (a control of the form).
     /// </summary>
-    public class ErrorItem
+    public partial class ErrorItem
     {
         public const int LVL_ERROR = 0;
         public const int LVL_WARN = 1;
