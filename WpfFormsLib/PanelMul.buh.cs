@@ -56,11 +56,15 @@ namespace WpfFormsLib
                 if (r.IsInline) r.procAttribs(w, proc);
         }
 
-        /// <summary>The panels NameRef brings in: those with the Ref, written, holding a value the user gave.</summary>
+        /// <summary>
+        /// The panels NameRef brings in: those with the Ref that are written and hold a value the user
+        /// gave; an inline one, part of this panel's element, any value (a calculated one too).
+        /// </summary>
         List<PanelMul> getRefPanels(FormProcGeneric proc)
         {
             if (string.IsNullOrEmpty(NameRef)) return new List<PanelMul>();
-            return proc.getPanelsUnder(proc.tab1).Where(r => r.Ref == NameRef && !r.IsEmptyText && r.isWritten(proc)).ToList();
+            return proc.getPanelsUnder(proc.tab1).Where(r => r.Ref == NameRef && r.isWritten(proc)
+                && (r.IsInline ? r.getAllAtribs1().Any(a => !string.IsNullOrWhiteSpace(a.getText())) : !r.IsEmptyText)).ToList();
         }
 
         /// <summary>

@@ -49,9 +49,10 @@ namespace WpfFormsLib.forms
             return double.NaN;
         }
 
-        /// <summary>Sets the look of a cell the layout tags (its Border attribute); none by default.</summary>
+        /// <summary>Sets the look of a cell the layout tags (its Border attribute): a gray line, whose sides the form sets.</summary>
         protected virtual void setBorderSpecialProps(Border b, string tag)
         {
+            b.BorderBrush = System.Windows.Media.Brushes.Gray;
         }
 
         /// <summary>The format of the dates the form puts into fields (getValToSetCustom).</summary>
@@ -74,10 +75,13 @@ namespace WpfFormsLib.forms
             attr(w, tagName, txt);
         }
 
-        /// <summary>Whether the panel is left out of the file now (runThruPanels); its Pass as it is by default.</summary>
+        /// <summary>
+        /// Whether the panel is left out of the file now (runThruPanels): by default its Pass as it is,
+        /// but in a database save, which keeps every panel, only the layout's Pass="1".
+        /// </summary>
         protected virtual bool isPassPanelByConditions(PanelMul p)
         {
-            return p.Pass;
+            return p.IsWrittenByForm || p.Pass && !IsDatabaseSaveLoad;
         }
 
         /// <summary>Sets each panel's Pass by isPassPanelByConditions.</summary>
