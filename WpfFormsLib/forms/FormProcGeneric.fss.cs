@@ -32,7 +32,7 @@ namespace WpfFormsLib.forms
             return GetType().Name;
         }
 
-        /// <summary>The folder of the form's reporting direction; the tax forms' by default.</summary>
+        /// <summary>The folder of the form's reporting direction (file dialogs start there); one for all the forms that name none.</summary>
         public virtual DirGeneric getDirection()
         {
             return new DirGeneric();
