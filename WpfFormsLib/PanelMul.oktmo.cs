@@ -41,12 +41,6 @@ namespace WpfFormsLib
             return getAllPanels().Where(p => p.Id == id).ToList();
         }
 
-        /// <summary>The trimmed text of the text field with the Id; null when there is none.</summary>
-        public string findTextBoxValueByIdTrimmed(string id)
-        {
-            return findTextBoxValueTrimmed(id);
-        }
-
         /// <summary>Empties every field of the panel and of the nested ones.</summary>
         public virtual void clearTextBoxes()
         {

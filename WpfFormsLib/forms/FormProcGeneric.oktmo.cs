@@ -100,22 +100,11 @@ namespace WpfFormsLib.forms
             return getMainElementOfTabItem((TabItem)ti);
         }
 
-        /// <summary>The pages of the form with the Id.</summary>
-        public PanelMul[] getRazdelsById(string id)
-        {
-            return getPages().Where(p => p.Id == id).ToArray();
-        }
-
         /// <summary>The trimmed text of the first field with the Id under root; null when there is none.</summary>
         public string findAtribValueById(FrameworkElement root, string id)
         {
             ITagableAttrib a = findAtribById(root, id);
             return a == null ? null : a.getText().Trim();
-        }
-
-        public string findAtribValueById(string id)
-        {
-            return findAtribValueById(tab1, id);
         }
 
         /// <summary>The first field or panel of the form with the Id that is a T; null when there is none.</summary>

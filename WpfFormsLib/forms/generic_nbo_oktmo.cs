@@ -323,11 +323,6 @@ namespace WpfFormsLib.forms
             return getDoubleOrZero(findAtribValueById(p, id));
         }
 
-        public void log(string s)
-        {
-            engineLib.log(s);
-        }
-
         #endregion
 
         #region signer

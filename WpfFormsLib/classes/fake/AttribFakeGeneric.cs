@@ -41,6 +41,8 @@ namespace WpfFormsLib.classes.fake
         public string DateFormat { get; private set; }
         /// <summary>Width in pixels; 0 when the layout gives none.</summary>
         public double Width { get; private set; }
+        /// <summary>The tag of the cell's look (FormProcGeneric.setBorderSpecialProps); null when the layout gives none.</summary>
+        public string Border { get; private set; }
 
         public AttribFakeGeneric(XmlNode node)
         {
@@ -60,6 +62,7 @@ namespace WpfFormsLib.classes.fake
             Formula = readAttr(node, "formula");
             Check = readAttr(node, "check");
             DateFormat = readAttr(node, "format");
+            Border = readAttr(node, "Border");
             double w;
             if (double.TryParse(readAttr(node, "width"), NumberStyles.Float, CultureInfo.InvariantCulture, out w))
                 Width = w;
