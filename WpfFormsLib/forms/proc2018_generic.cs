@@ -50,6 +50,15 @@ namespace WpfFormsLib.forms
 
         #region template
 
+        /// <summary>The form's data from the template: the razdels (initLegacy), the references, the abonent's values.</summary>
+        public void initModel(XmlDocument doc)
+        {
+            initLegacy(doc);
+            loadReferencesPure();
+            loadReferences();
+            setAbonentInfo();
+        }
+
         /// <summary>Builds the razdels from the template's root elem node, then afterCreateHierar.</summary>
         public virtual void initLegacy(XmlDocument doc)
         {

@@ -57,7 +57,7 @@ namespace WpfFormsLib.forms
         /// <summary>Builds the razdels and the screen, then the references and the abonent's values; shows the first razdel.</summary>
         public override void init(XmlDocument doc)
         {
-            initLegacy(doc);
+            initModel(doc);
             tab1 = new TabControl();
             tree1 = new TreeView { MinWidth = 220 };
             tree1.SelectedItemChanged += (s, e) =>
@@ -81,9 +81,6 @@ namespace WpfFormsLib.forms
             addToCenterDock(dockCenter);
             root.Children.Add(dockCenter);
             rootObj = root;
-            loadReferencesPure();
-            loadReferences();
-            setAbonentInfo();
             refreshTree(null);
         }
 
@@ -103,6 +100,7 @@ namespace WpfFormsLib.forms
         void refreshTree(PanelHierar select)
         {
             curLight = null;
+            if (tree1 == null) return;
             tree1.Items.Clear();
             foreach (PanelHierar h in hierarMain.listChildHierarhs) tree1.Items.Add(getTreeViewItemFromHierar(h));
             PanelHierar h1 = select ?? (hierarMain.listChildHierarhs.Count > 0 ? hierarMain.listChildHierarhs[0] : null);

@@ -1,11 +1,8 @@
 using System;
 using System.Windows.Controls;
-using CommonLib.extensions;
 using CommonLib.files;
 using WpfFormsLib.classes;
 using WpfFormsLib.classes.nabivalka.panelext;
-using WpfFormsLib.classes.nabivalka.validatesWork;
-using WpfFormsLib.classes.nabivalka.xsdloadable;
 using WpfFormsLib.forms;
 
 namespace WpfFormsRes.forms.fns

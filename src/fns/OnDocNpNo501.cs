@@ -6,13 +6,10 @@ using WpfFormsLib.forms;
 using WpfFormsLib.classes;
 using WpfFormsLib.classes.nabivalka;
 using WpfFormsLib.classes.nabivalka.panelext;
-using WpfControlsLibrary;
 using WpfFormsLib.classes.fake.boxes;
-using WpfFormsLib.forms.content;
 using Microsoft.Win32;
 using WpfFormsLib.classes.refplugins;
 using WpfFormsLib.classes.nabivalka.abn;
-using WpfFormsLib.classes.abn.claims;
 
 namespace WpfFormsRes.forms.fns
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using CommonLib.utils;
 using WpfFormsLib.classes.nabivalka.panelext;
 using WpfFormsLib.forms;
 using System.Windows;

@@ -5,8 +5,6 @@ using WpfFormsLib;
 using WpfFormsLib.classes.nabivalka.panelext;
 using CommonWpfLib.utils;
 using WpfFormsLib.forms;
-using CommonLib.utils;
-using CommonLib.GUI;
 
 namespace WpfFormsRes.forms.fns.nds {
     public class OnOttrNds502 : proc2018_hierar {
