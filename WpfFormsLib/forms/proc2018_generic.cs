@@ -20,7 +20,7 @@ namespace WpfFormsLib.forms
     /// razdels, check expressions and the form's check methods), writes and reads the document
     /// (files, database saves) and names the file.
     /// </summary>
-    public abstract class proc2018_generic : FormProcGeneric
+    public abstract partial class proc2018_generic : FormProcGeneric
     {
         /// <summary>The prefix the template's target namespace is bound to in getNsm.</summary>
         public const string MADPREFIX = "MADPREFIX";

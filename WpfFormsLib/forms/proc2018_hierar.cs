@@ -30,7 +30,7 @@ namespace WpfFormsLib.forms
     /// afterVisualize), and leaving it writes the panel back into the element. The host's razdel
     /// commands add, copy, delete and switch off the chosen razdel.
     /// </summary>
-    public class proc2018_hierar : proc2018_generic, IProc2018
+    public partial class proc2018_hierar : proc2018_generic, IProc2018
     {
         object tree1Obj, curItemObj, centerObj, rootObj, curPanelObj;
         PanelLight curLight;

@@ -18,7 +18,7 @@ namespace WpfFormsLib.classes.nabivalka.panelext
     /// (empty: 0), any other a string. The expressions of one pass are compiled together with the
     /// framework's C# compiler; comments /*…*/ are left out.
     /// </summary>
-    public class CalcedUni2
+    public partial class CalcedUni2
     {
         readonly proc2018_generic proc;
         static readonly Dictionary<string, MethodInfo[]> compiled = new Dictionary<string, MethodInfo[]>();

@@ -9,7 +9,7 @@ namespace WpfFormsLib.classes.nabivalka.panelext
     /// One value of a 2018 form's element: an attribute (or, named attr1, the element's text),
     /// made from a TextBox1 cell of the razdel's layout.
     /// </summary>
-    public class PanelAtrib
+    public partial class PanelAtrib
     {
         protected readonly FormProcGeneric proc;
 

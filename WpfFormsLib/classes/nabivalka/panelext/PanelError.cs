@@ -16,7 +16,7 @@ namespace WpfFormsLib.classes.nabivalka.panelext
     /// <summary>
     /// One finding of a 2018 form's check: its text, level and the razdel (and value) it leads to.
     /// </summary>
-    public class PanelError
+    public partial class PanelError
     {
         public PanelError()
         {

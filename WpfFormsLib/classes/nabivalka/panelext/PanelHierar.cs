@@ -10,7 +10,7 @@ namespace WpfFormsLib.classes.nabivalka.panelext
     /// A razdel of a 2018 form: a node of the form's tree with its own element (Light), made from
     /// an "elem" node of the template, and the razdels below it.
     /// </summary>
-    public class PanelHierar
+    public partial class PanelHierar
     {
         object treeItemObj;
 

@@ -14,7 +14,7 @@ namespace WpfFormsLib.classes.nabivalka.panelext
     /// nested elements (listPanels) and, for a razdel's own element, the razdels below it
     /// (ParentHierar). Made from a GridSplittered2 of the template; read from and written to XML.
     /// </summary>
-    public class PanelLight
+    public partial class PanelLight
     {
         /// <summary>Marks, in a database save, an element that is switched off.</summary>
         public const string ATTR_EXCL = "__EXCL__";
