@@ -37,7 +37,8 @@ namespace WpfFormsLib
 
         bool isWritten(FormProcGeneric proc)
         {
-            return (!Pass || IsWrittenByForm && proc.IsDatabaseSaveLoad) && (!Excluded || proc.IsDatabaseSaveLoad);
+            return (!Pass || IsWrittenByForm && proc.IsDatabaseSaveLoad) && (!Excluded || proc.IsDatabaseSaveLoad)
+                && (proc.IsDatabaseSaveLoad || !proc.isPassEmptyPanel(this));
         }
 
         /// <summary>The fields of the panel's element, its own and those of its inline panels, as attributes.</summary>

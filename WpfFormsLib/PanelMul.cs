@@ -263,6 +263,11 @@ namespace WpfFormsLib
         public void procContent(XmlTextWriter w, FormProcGeneric proc, StringBuilder sb, string ofs)
         {
             if (proc.MarkedPanel == this) proc.attr(w, classes.nabivalka.shematron.Tester.ATTR_CONTEXT, "1");
+            if (proc.IsFieldsElements)
+            {
+                procInOrder(w, proc, sb, ofs);
+                return;
+            }
             procAttribs(w, proc);
             procElements(w, proc, sb, ofs);
         }

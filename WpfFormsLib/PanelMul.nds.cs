@@ -19,13 +19,13 @@ namespace WpfFormsLib
     /// </summary>
     public partial class PanelMul
     {
-        /// <summary>The panels made by getInitialPanel, by their inner grid, so that another panel can take the grid over.</summary>
-        static readonly ConditionalWeakTable<Grid, PanelMul> initialByGrid = new ConditionalWeakTable<Grid, PanelMul>();
+        /// <summary>The panels made by getInitialPanel, by what they show (their inner grid, or what afterSetChild made of it), so that another panel can take it over.</summary>
+        static readonly ConditionalWeakTable<UIElement, PanelMul> initialByGrid = new ConditionalWeakTable<UIElement, PanelMul>();
         /// <summary>The TagNames of the fields that a file leaves out of this panel's element (setAtribsToPass).</summary>
         readonly HashSet<string> passedTags = new HashSet<string>();
 
         /// <summary>Loading the panel's element sets whether it is switched off (restoreExcl, setValuesToPanelWithStates); off: the panel keeps its state.</summary>
-        public bool AutoActive { get; set; } = true;
+        public virtual bool AutoActive { get; set; } = true;
 
         /// <summary>Runs once the panel's fields and nested panels are made, or taken over (takeChild).</summary>
         public virtual void afterSetChild()
@@ -53,21 +53,21 @@ namespace WpfFormsLib
             PanelMul p = (PanelMul)proc.getElementFromIFake(Fake);
             p.OwnerTabs = OwnerTabs;
             p.ParentPanel = ParentPanel;
-            initialByGrid.Add(p.child, p);
+            initialByGrid.Add((UIElement)p.Child, p);
             return p;
         }
 
         /// <summary>
-        /// The panel shows the inner grid of a panel made by getInitialPanel, with its fields and
-        /// nested panels, instead of its own.
+        /// The panel shows what a panel made by getInitialPanel showed (its inner grid, with its
+        /// fields and nested panels), instead of its own.
         /// </summary>
         public void takeChild(UIElement grid)
         {
             PanelMul from;
-            if (!(grid is Grid g) || !initialByGrid.TryGetValue(g, out from))
+            if (grid == null || !initialByGrid.TryGetValue(grid, out from))
                 throw new InvalidOperationException("Панель может взять только содержимое панели, созданной по макету");
-            child = g;
-            Child = g;
+            child = from.child;
+            Child = grid;
             items.Clear();
             items.AddRange(from.items);
             foreach (PanelMul p in items.OfType<PanelMul>()) p.ParentPanel = this;
@@ -81,14 +81,17 @@ namespace WpfFormsLib
             return items.OfType<TabControl1>().ToList();
         }
 
-        /// <summary>The panel's element as text, written as proc is set to write.</summary>
-        public string serializeToXml(FormProcGeneric proc)
+        /// <summary>
+        /// The panel's element as text, written as proc is set to write, in the form's encoding (a
+        /// UTF-8 form's text starts with the byte-order mark).
+        /// </summary>
+        public virtual string serializeToXml(FormProcGeneric proc)
         {
-            StringWriter sw = new StringWriter();
-            XmlTextWriter w = new XmlTextWriter(sw);
+            MemoryStream ms = new MemoryStream();
+            XmlTextWriter w = new XmlTextWriter(ms, proc.getEncoding());
             procTags(w, proc, new StringBuilder(), "");
             w.Flush();
-            return sw.ToString();
+            return proc.getEncoding().GetString(ms.ToArray());
         }
 
         /// <summary>The panel's element as text with all a database save keeps (switched-off parts, calculated states).</summary>

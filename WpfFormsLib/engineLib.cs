@@ -9,7 +9,7 @@ namespace WpfFormsLib
     /// <summary>
     /// What the engine offers every form: messages to the user, questions and the log.
     /// </summary>
-    public static class engineLib
+    public static partial class engineLib
     {
         /// <summary>The developer's mode: dialogs skip the user's checks.</summary>
         public static bool IsDevMode;

@@ -3,7 +3,7 @@ namespace WpfFormsLib.classes
     /// <summary>
     /// The reporting organisation or person: tax and statistics requisites, and who signs for it.
     /// </summary>
-    public class Abonent
+    public partial class Abonent
     {
         public int Id { get; set; }
         public string Inn { get; set; }

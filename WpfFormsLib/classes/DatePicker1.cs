@@ -30,6 +30,8 @@ namespace WpfFormsLib.classes
         /// the panel of this one, each further ".." a panel out.
         /// </summary>
         public string RestrictorMin { get; set; }
+        /// <summary>The format the date is written in; null: the form's (FormProcGeneric.getDateFormat).</summary>
+        public string WriteFormat { get; set; }
 
         public bool IsEmpty
         {
@@ -44,7 +46,7 @@ namespace WpfFormsLib.classes
         public void setText(string s)
         {
             DateTime d;
-            if (DateTime.TryParseExact(s, FORMAT, CultureInfo.InvariantCulture, DateTimeStyles.None, out d)
+            if (DateTime.TryParseExact(s, new[] { FORMAT, "yyyy-MM-dd" }, CultureInfo.InvariantCulture, DateTimeStyles.None, out d)
                 || DateTime.TryParse(s, CultureInfo.CurrentCulture, DateTimeStyles.None, out d))
                 SelectedDate = d;
             else

@@ -9,7 +9,18 @@ using WpfFormsLib.forms;
 namespace WpfFormsLib.classes
 {
     /// <summary>
-    /// What a form is opened for: the reporting period and the correction number; and where its
+    /// The catalogue entry a form is opened as: its parameters (a form class may serve several
+    /// entries) and the format version it writes.
+    /// </summary>
+    public class ProcInfo
+    {
+        public string Params { get; set; }
+        public string Version { get; set; }
+    }
+
+    /// <summary>
+    /// What a form is opened for: the reporting period, the correction number and the catalogue
+    /// entry; and where its
     /// filings are kept: the database (tables form and history) and the file store, a folder of
     /// files &lt;FH_FORM_CODE&gt;.xml.
     /// </summary>
@@ -21,6 +32,8 @@ namespace WpfFormsLib.classes
         /// <summary>The folder of the file store.</summary>
         public string FilePath { get; set; }
         public SqlProvider Sql { get; private set; }
+        /// <summary>The catalogue entry the form is opened as; null for a form opened by code (a sub-form).</summary>
+        public ProcInfo ProcInfo { get; set; }
         /// <summary>The form this context was given to (FormProcGeneric.setFormInfo).</summary>
         public FormProcGeneric Proc { get; internal set; }
 
@@ -29,9 +42,11 @@ namespace WpfFormsLib.classes
             Sql = sql;
         }
 
+        /// <summary>The form's name in the database: its class name, with the entry's Params after a colon.</summary>
         string getFormName()
         {
-            return Proc.GetType().Name;
+            string p = ProcInfo == null ? null : ProcInfo.Params;
+            return Proc.GetType().Name + (string.IsNullOrEmpty(p) ? "" : ":" + p);
         }
 
         /// <summary>

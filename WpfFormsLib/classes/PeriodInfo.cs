@@ -110,6 +110,12 @@ namespace WpfFormsLib.classes
             return Period.Cat + "_" + Period.Num + "-" + Year;
         }
 
+        /// <summary>The period's number inside its category: the month of a monthly period, the quarter of a quarter.</summary>
+        public string getSubPeriodNumber()
+        {
+            return Period.Num.ToString();
+        }
+
         public override string ToString()
         {
             return Period + " " + Year + " г.";

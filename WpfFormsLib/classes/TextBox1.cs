@@ -12,7 +12,7 @@ namespace WpfFormsLib.classes
     /// <summary>
     /// A text field of a form, made from a TextBox1 cell of the layout.
     /// </summary>
-    public class TextBox1 : TextBox, IEditableAtrib
+    public partial class TextBox1 : TextBox, IEditableAtrib
     {
         public string Id { get; set; }
         public string TagName { get; set; }
@@ -146,7 +146,7 @@ namespace WpfFormsLib.classes
         protected override void OnTextChanged(TextChangedEventArgs e)
         {
             base.OnTextChanged(e);
-            if (CanAC && IsKeyboardFocusWithin) AC = false;
+            if (CanAC && IsKeyboardFocusWithin && (proc == null || proc.isUsualAcBehavior(this))) AC = false;
         }
 
                 /// <summary>The message of the first rule the text breaks, or null.</summary>

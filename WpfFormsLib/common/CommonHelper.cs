@@ -9,7 +9,7 @@ using System.Windows.Media;
 namespace CommonWpfLib.utils
 {
     /// <summary>Walking the controls of a window.</summary>
-    public static class CommonHelper
+    public static partial class CommonHelper
     {
         /// <summary>The nearest ancestor of the type; null when there is none.</summary>
         public static object getFirstParentByType(DependencyObject d, Type t)

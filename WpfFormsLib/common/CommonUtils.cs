@@ -3,7 +3,7 @@ using System.Globalization;
 namespace CommonLib.util
 {
     /// <summary>Numbers in text.</summary>
-    public static class CommonUtils
+    public static partial class CommonUtils
     {
         /// <summary>The number, a comma taken for the point; NaN (or 0 with zeroIfNot) when the text is none.</summary>
         public static double getDouble(string s, bool zeroIfNot)

@@ -3,7 +3,7 @@ using System.Xml;
 namespace CommonLib
 {
     /// <summary>Reading XML nodes.</summary>
-    public static class XmlUtils
+    public static partial class XmlUtils
     {
         /// <summary>The attribute's value; null when the node or the attribute is missing.</summary>
         public static string ReadAttr(XmlNode node, string name)

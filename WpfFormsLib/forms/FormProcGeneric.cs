@@ -140,6 +140,11 @@ namespace WpfFormsLib.forms
             {
                 FrameworkElement e = createElement(tabs.Pages[i]);
                 if (e is TabControl1 set) set.setRazdel();
+                if (tabs.Pages[i] is GridSplittered2 g)
+                {
+                    double w = getPageWidthFromTab(g.Node, g.Width);
+                    if (!double.IsNaN(w)) e.Width = w;
+                }
                 tab1.Items.Add(addTabPure(tabs.Titles[i], e));
             }
             pageFirst = tab1.Items.Count > 0 ? getMainElementOfTabItem((TabItem)tab1.Items[0]) : null;
@@ -217,6 +222,7 @@ namespace WpfFormsLib.forms
                 tb.Formula = a.Formula;
                 tb.CanAC = a.AC;
                 tb.AC = a.AC;
+                tb.Text = a.Text ?? "";
             }
             return e;
         }
@@ -248,10 +254,24 @@ namespace WpfFormsLib.forms
                 g.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
                 Button b = new Button { Content = "...", Width = 24 };
                 b.Click += (s, ev) => selectFromReference(tb, b);
-                tb.Loaded += (s, ev) => b.Visibility = string.IsNullOrEmpty(tb.RefText) ? Visibility.Collapsed : Visibility.Visible;
+                Button clear = addClearButton(g, b, tb);
+                tb.Loaded += (s, ev) =>
+                {
+                    b.Visibility = string.IsNullOrEmpty(tb.RefText) ? Visibility.Collapsed : Visibility.Visible;
+                    clear.Visibility = RefPluginGeneric.isPlugin(tb.RefText) ? Visibility.Visible : Visibility.Collapsed;
+                };
+                tb.RefButt = b;
                 Grid.SetColumn(b, 1);
                 g.Children.Add(tb);
                 g.Children.Add(b);
+                content = g;
+            }
+            else if (e is classes.fake.boxes.RefButton rb)
+            {
+                Grid g = new Grid();
+                g.ColumnDefinitions.Add(new ColumnDefinition());
+                g.Children.Add(rb);
+                addClearButton(g, rb, null);
                 content = g;
             }
             StackPanel holder = new StackPanel();
@@ -416,39 +436,16 @@ namespace WpfFormsLib.forms
             RefPluginGeneric plugin = RefPluginGeneric.create(tb.RefText, this);
             if (plugin != null)
             {
-                selectFromPlugin(tb, b, plugin);
+                selectFromPlugin(tb, b, plugin, true);
                 return;
             }
-            List<string[]> rows = new List<string[]>();
-            foreach (string line in filterRef(getReferenceLines(tb.RefText), tb)) rows.Add(splitReferenceLine(line));
-            if (rows.Count == 0)
+            string[] lines = filterRef(getReferenceLines(tb.RefText), tb);
+            if (lines.Length == 0)
             {
-                engineLib.tell("Справочник \"" + tb.RefText + "\" пуст или не найден");
+                engineLib.tell(getStringNeZadanSpravochnik(tb));
                 return;
             }
-            ListBox list = new ListBox();
-            foreach (string[] r in rows)
-                list.Items.Add(new ListBoxItem { Content = r[0] + " - " + r[1], Tag = r });
-            Window win = new Window
-            {
-                Title = "Выбор значения: " + tb.RefErrDescr,
-                Content = list,
-                Width = 500,
-                Height = 400,
-                WindowStartupLocation = WindowStartupLocation.CenterOwner,
-                Owner = Window.GetWindow(tb)
-            };
-            list.MouseDoubleClick += (s, e) =>
-            {
-                ListBoxItem item = list.SelectedItem as ListBoxItem;
-                if (item == null) return;
-                string[] row = (string[])item.Tag;
-                string old = tb.getText();
-                tb.setText(row[0]);
-                win.DialogResult = true;
-                afterRefPressed(tb, b, row[0], old, row);
-            };
-            win.ShowDialog();
+            selectFromPlugin(tb, b, getStandardPlugin(lines, tb), false);
         }
 
         /// <summary>Sets up the form's own fields and references once the pages are built.</summary>
@@ -522,7 +519,7 @@ namespace WpfFormsLib.forms
             if (p.Required && p.getAllAtribs1().TrueForAll(a => a.Pass || a.IsEmpty))
                 addError(res, p, "Не заполнен обязательный блок", p.Descr ?? p.TagName);
             foreach (IEditableAtrib a in p.getOwnAtribs())
-                if (!a.Pass) checkOneElem((UIElement)a, res);
+                if (!getIsPassAtrib(a)) checkOneElem((UIElement)a, res);
             p.check(res, this);
             foreach (PanelMul inner in p.getPanels()) checkPanel(inner, res);
         }
@@ -767,12 +764,17 @@ namespace WpfFormsLib.forms
         public virtual void writeTagableAttrib(XmlTextWriter w, ITagableAttrib a)
         {
             TextBox1 tb = a as TextBox1;
-            string text = tb != null ? processAtrValue(tb) : a.getText().Trim();
+            string text = getTextToWrite(a);
             bool ac = IsDatabaseSaveLoad && tb != null && tb.CanAC;
-            if (a.TagName == TAG_TEXT)
+            if (isTextTag(a.TagName))
             {
                 if (ac) attr(w, TAG_AC, tb.AC ? "1" : "0");
                 w.WriteString(text);
+                return;
+            }
+            if (IsFieldsElements)
+            {
+                writeFieldElement(w, a, text, ac);
                 return;
             }
             string name = processTagName(a);
@@ -824,6 +826,11 @@ namespace WpfFormsLib.forms
         /// </summary>
         public virtual void xmlLoadFromDoc(XmlDocument doc)
         {
+            if (IsFieldsElements)
+            {
+                loadPfrPages(doc);
+                return;
+            }
             loadPanels(getPages(), doc.DocumentElement);
         }
 

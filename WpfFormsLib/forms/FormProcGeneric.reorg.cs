@@ -90,8 +90,11 @@ namespace WpfFormsLib.forms
             return ti == null ? null : getMainElementOfTabItem(ti);
         }
 
-        /// <summary>Shows the plugin's rows; the chosen row's first column goes into the field, the rest to the plugin's afterAll.</summary>
-        void selectFromPlugin(TextBox1 tb, Button b, RefPluginGeneric plugin)
+        /// <summary>
+        /// Shows the plugin's rows; the chosen row's first column goes into the field, the rest to
+        /// the plugin's afterAll; the form's afterRefPressed, and for a custom plugin afterRefSelected, follow.
+        /// </summary>
+        void selectFromPlugin(TextBox1 tb, Button b, RefPluginGeneric plugin, bool custom)
         {
             WinRefSelectExt win = new WinRefSelectExt(plugin, this) { Owner = Window.GetWindow(tb) };
             string[] row = win.ShowDialog() == true ? win.getCurRow() : null;
@@ -101,9 +104,13 @@ namespace WpfFormsLib.forms
             plugin.sarrProcessed = row.Skip(1).ToArray();
             plugin.afterAll(tb);
             afterRefPressed(tb, b, row[0], old, row);
+            if (custom) afterRefSelected(row, b);
         }
 
-        /// <summary>A RefButton: the plugin its RefText names shows its rows; the chosen row goes to afterRefSelected.</summary>
+        /// <summary>
+        /// A RefButton: the plugin its RefText names shows its rows; the chosen row goes to the
+        /// plugin's afterAllExt, its object to afterAllExt2, then to the form's afterRefSelected.
+        /// </summary>
         void selectFromPlugin(classes.fake.boxes.RefButton b)
         {
             try
@@ -112,7 +119,11 @@ namespace WpfFormsLib.forms
                 if (plugin == null) throw new InvalidOperationException("Не задан справочник кнопки " + b.Id);
                 WinRefSelectExt win = new WinRefSelectExt(plugin, this) { Owner = Window.GetWindow(b) };
                 string[] row = win.ShowDialog() == true ? win.getCurRow() : null;
-                if (row != null) afterRefSelected(row, b);
+                if (row == null) return;
+                plugin.afterAllExt(b, this, row);
+                object o = win.getCurObject();
+                if (o != null) plugin.afterAllExt2(b, this, o);
+                afterRefSelected(row, b);
             }
             catch (Exception ex)
             {
@@ -196,8 +207,11 @@ namespace WpfFormsLib.forms
             string extra = getExtraStringToAskDeleteRazdel(p);
             if (extra != null && !engineLib.ask("Удалить \"" + (p.Descr ?? p.TagName) + "\"? " + extra)) return false;
             TabItem ti = p.IsPage ? getTabItemByElement(p) : null;
+            Panel par = p.Parent as Panel;
             p.removeFromOwner();
             if (ti != null) afterDeleteTab(ti);
+            afterDeletePanel(par, p);
+            redrawNumbers(par);
             return true;
         }
 

@@ -21,7 +21,7 @@ namespace WpfFormsLib.forms
     /// delete, switch off and on); and the list of errors of the last check, each leading to its
     /// field.
     /// </summary>
-    public class PanelNabivalka : DockPanel
+    public partial class PanelNabivalka : DockPanel
     {
         readonly FormProcGeneric proc;
         readonly Abonent abn;
@@ -37,9 +37,10 @@ namespace WpfFormsLib.forms
             addButton(bar, "Рассчитать", () => proc.calc(true));
             addButton(bar, "Проверить", () => check());
             btnSave = addButton(bar, "Сохранить", save);
-            addButton(bar, "Выгрузить XML", upload);
-            addButton(bar, "Загрузить XML", import);
-            addButton(bar, "Печать", print);
+            fileButtons.Add(btnSave);
+            fileButtons.Add(addButton(bar, "Выгрузить XML", upload));
+            fileButtons.Add(addButton(bar, "Загрузить XML", import));
+            fileButtons.Add(addButton(bar, "Печать", print));
             bar.Items.Add(new Separator());
             addButton(bar, "Добавить", () => addPanels(false));
             addButton(bar, "Копировать", () => addPanels(true));
@@ -113,7 +114,7 @@ namespace WpfFormsLib.forms
         /// <summary>Picks the nearest panel that can be copied or switched off, and lets the form add to the pick.</summary>
         void pickPanel(DependencyObject d)
         {
-            while (d != null && !(d is PanelMul p && (p.IsClonable || p.IsExcludable)))
+            while (d != null && !(d is PanelMul p && p.IsSelectable && (p.IsClonable || p.IsExcludable)))
                 d = d is Visual ? VisualTreeHelper.GetParent(d) : LogicalTreeHelper.GetParent(d);
             if (d == null) return;
             clearPanelList();
@@ -124,7 +125,7 @@ namespace WpfFormsLib.forms
 
         public void clearPanelList()
         {
-            foreach (PanelMul p in selected) p.BorderBrush = Brushes.LightGray;
+            foreach (PanelMul p in selected) p.highlight(false);
             selected.Clear();
         }
 
@@ -132,7 +133,7 @@ namespace WpfFormsLib.forms
         {
             if (selected.Contains(p)) return;
             selected.Add(p);
-            p.BorderBrush = Brushes.RoyalBlue;
+            p.highlight(true);
         }
 
         /// <summary>For each picked panel, itself or the nearest panel around it that can do it.</summary>
@@ -160,7 +161,9 @@ namespace WpfFormsLib.forms
                     continue;
                 }
                 PanelMul clone = proc.clonePanelPure(p);
-                if (copy && proc.isRazdelCanBeCopyWhileAdded(p)) proc.copyPanelValues(p, clone);
+                bool full = copy && proc.isRazdelCanBeCopyWhileAdded(p);
+                if (full) proc.copyPanelValues(p, clone);
+                clone.afterAddOrClone(p, full);
                 proc.afterPanelClone(p, clone);
             }
         }
@@ -269,8 +272,10 @@ namespace WpfFormsLib.forms
             if (errs.Any(e => e.Level == ErrorItem.LVL_ERROR)
                 && !engineLib.ask("Форма содержит ошибки. Все равно выгрузить файл?"))
                 return;
-            SaveFileDialog dlg = new SaveFileDialog { FileName = proc.getFilename(), Filter = "Файлы XML|*.xml" };
+            classes.nabivalka.dirs.DirGeneric dir = proc.getDirection();
+            SaveFileDialog dlg = new SaveFileDialog { FileName = proc.getFilename(), Filter = "Файлы XML|*.xml", InitialDirectory = dir.getPathToSave() };
             if (dlg.ShowDialog() != true) return;
+            dir.setPathToSave(dlg.FileName);
             using (FileStream fs = File.Create(dlg.FileName))
                 proc.createRes1(fs, false);
             proc.afterUpload(dlg.FileName);
@@ -325,8 +330,10 @@ namespace WpfFormsLib.forms
         /// </summary>
         void import()
         {
-            OpenFileDialog dlg = new OpenFileDialog { Filter = proc.getFilterForImportFile(abn) };
+            classes.nabivalka.dirs.DirGeneric dir = proc.getDirection();
+            OpenFileDialog dlg = new OpenFileDialog { Filter = proc.getFilterForImportFile(abn), InitialDirectory = dir.getInitialDirToLoad() };
             if (dlg.ShowDialog() != true) return;
+            dir.setPathForImport(dlg.FileName);
             XmlDocument doc = new XmlDocument();
             doc.Load(dlg.FileName);
             List<ImportCheckItem> bad = proc.checkImportingFormat(doc);

@@ -10,7 +10,7 @@ namespace WpfFormsLib.classes.refplugins
     /// shows its rows (WinRefSelectExt); the chosen row's first column goes into the field, the
     /// others into sarrProcessed, then afterAll runs.
     /// </summary>
-    public abstract class RefPluginGeneric
+    public abstract partial class RefPluginGeneric
     {
         public const string PREFIX = "custom:";
 
@@ -24,6 +24,12 @@ namespace WpfFormsLib.classes.refplugins
         /// <summary>Runs after the chosen row's first column has been put into the field.</summary>
         public virtual void afterAll(TextBox1 tbTarget)
         {
+        }
+
+        /// <summary>The RefText names a plugin ("custom:&lt;class name&gt;").</summary>
+        public static bool isPlugin(string refText)
+        {
+            return refText != null && refText.StartsWith(PREFIX);
         }
 
         /// <summary>The plugin a RefText names, by its short class name in the engine's or the form's assembly; null for another RefText.</summary>

@@ -9,17 +9,22 @@ namespace WpfFormsLib.classes.refplugins
     public class WinRefSelectExt : Window
     {
         readonly List<string[]> rows;
+        /// <summary>The objects of the rows (RefPluginGeneric.getListExt); null when the plugin has none.</summary>
+        readonly List<object> objects;
         readonly ListView list = new ListView();
 
         public WinRefSelectExt(RefPluginGeneric plugin, FormProcGeneric proc)
         {
             rows = plugin.getList(proc);
+            objects = plugin.getListExt(proc);
             GridView view = new GridView();
             string[] headers = plugin.getHeaders();
+            int[] wides = plugin.getWides();
             for (int i = 0; i < headers.Length; i++)
                 view.Columns.Add(new GridViewColumn
                 {
                     Header = headers[i],
+                    Width = wides != null && i < wides.Length ? wides[i] : double.NaN,
                     DisplayMemberBinding = new System.Windows.Data.Binding("[" + i + "]")
                 });
             list.View = view;
@@ -39,6 +44,13 @@ namespace WpfFormsLib.classes.refplugins
         public string[] getCurRow()
         {
             return list.SelectedItem as string[];
+        }
+
+        /// <summary>The chosen row's object; null when none is chosen or the plugin gives no objects.</summary>
+        public object getCurObject()
+        {
+            int i = list.SelectedIndex;
+            return objects == null || i < 0 || i >= objects.Count ? null : objects[i];
         }
     }
 }

@@ -66,7 +66,8 @@ namespace WpfFormsLib.classes.fake
         /// Checks a field's text against Required and its packed restriction: pairs split by ☺,
         /// code and value split by ☻. Codes: -1 base type (string, normalizedString, decimal,
         /// integer, date), 0 length, 1 minLength, 3 maxLength, 4 pattern (whole value),
-        /// 5 enumeration (one pair per allowed value), 6 totalDigits, 7 fractionDigits.
+        /// 5 enumeration (one pair per allowed value), 6 totalDigits, 7 fractionDigits, 8 the SNILS
+        /// check sum (XmlSchemaFacetSnils, value 1).
         /// Returns the message, or null when the text is good. An empty optional field is good.
         /// </summary>
         public static string checkValue(string restr, bool required, string text)
@@ -109,6 +110,10 @@ namespace WpfFormsLib.classes.fake
                         break;
                     case "7":
                         if (countDigits(text, true) > n) return "Дробная часть должна содержать не более " + n + " цифр";
+                        break;
+                    case CommonLib.XSD.XmlSchemaFacetSnils.CODE:
+                        string snils = val == "1" ? CommonLib.XSD.XmlSchemaFacetSnils.check(text) : null;
+                        if (snils != null) return snils;
                         break;
                 }
             }

@@ -44,6 +44,8 @@ namespace WpfFormsLib.classes.fake
         public string Barcode { get; set; }
         /// <summary>Layout Class: the short name of the PanelMul class the panel is made as (forms or engine assembly).</summary>
         public string PanelClass { get; set; }
+        /// <summary>Layout width: the width of a page made from it in pixels; NaN when the layout gives none.</summary>
+        public double Width { get; set; }
         /// <summary>The layout node the panel was read from.</summary>
         public XmlNode Node { get; private set; }
         /// <summary>
@@ -74,6 +76,9 @@ namespace WpfFormsLib.classes.fake
             Pass = readFlag(node, "Pass");
             Barcode = AttribFakeGeneric.readAttr(node, "Barcode");
             PanelClass = AttribFakeGeneric.readAttr(node, "Class");
+            double w;
+            Width = double.TryParse(AttribFakeGeneric.readAttr(node, "width"), System.Globalization.NumberStyles.Float,
+                System.Globalization.CultureInfo.InvariantCulture, out w) ? w : double.NaN;
             Node = node;
             Atribs.Clear();
             string atribs = AttribFakeGeneric.readAttr(node, "Atribs");

@@ -1,5 +1,3 @@
-using WpfFormsLib.forms.otmetki;
-using WpfFormsLib.classes.nabivalka.panelext;
 using System.Windows.Controls;
 using WpfFormsLib.forms;
 using WpfFormsLib.classes;

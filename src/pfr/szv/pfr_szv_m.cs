@@ -9,7 +9,6 @@ using WpfFormsLib;
 using WpfFormsLib.classes;
 using WpfFormsLib.forms;
 using WpfFormsLib.classes.nabivalka;
-using RennefenLib.XSD;
 using CommonLib;
 using CommonLib.XSD;
 using CommonWpfLib.XSD;
