@@ -27,25 +27,25 @@ namespace WpfForms
                 Abonent abn;
                 FormInfo info;
                 FormStart.readSettings(settings, out abn, out info);
-                List<Type> types = FormStart.getFormTypes(typeof(WpfFormsRes.forms.rs.un_p2_1).Assembly, abn);
-                Type t;
+                List<FormEntry> forms = FormStart.getCatalogue(typeof(WpfFormsRes.forms.rs.un_p2_1).Assembly, abn,
+                    Path.Combine(FormStart.getBaseDir(), FormStart.CATALOGUE_FILE));
+                FormEntry e;
                 if (args.Length > 0)
                 {
-                    t = types.FirstOrDefault(x => x.Name == args[0]);
-                    if (t == null) throw new ArgumentException("Нет доступной формы " + args[0]);
+                    e = forms.FirstOrDefault(x => x.Name == args[0]);
+                    if (e == null) throw new ArgumentException("Нет доступной формы " + args[0]);
                 }
                 else
                 {
-                    t = pickForm(types);
-                    if (t == null) return 0;
+                    e = pickForm(forms);
+                    if (e == null) return 0;
                 }
-                FormProcGeneric proc = FormStart.createForm(t, abn, info);
-                proc.init(FormStart.loadLayout(proc, FormStart.getBaseDir()));
+                FormProcGeneric proc = FormStart.openForm(e, abn, info);
                 PanelNabivalka nab = new PanelNabivalka(proc, proc.getAbn());
-                if (info.Sql != null) nab.restore();
+                if (info.Sql == null || !nab.restore()) proc.afterRestore();
                 Window w = new Window
                 {
-                    Title = t.Name + " - " + abn.NaimOrg + ", " + info.PeriodOnForm,
+                    Title = proc.getAlias() + (e.Info.Params == null ? "" : " (" + e.Info.Params + ")") + " - " + abn.NaimOrg + ", " + info.PeriodOnForm,
                     Content = nab,
                     Width = 1100,
                     Height = 800
@@ -62,9 +62,9 @@ namespace WpfForms
         }
 
         /// <summary>A list of the forms; a double click or OK takes one.</summary>
-        static Type pickForm(List<Type> types)
+        static FormEntry pickForm(List<FormEntry> forms)
         {
-            ListBox list = new ListBox { ItemsSource = types, DisplayMemberPath = "Name" };
+            ListBox list = new ListBox { ItemsSource = forms, DisplayMemberPath = "Name" };
             Button ok = new Button { Content = "Открыть", Margin = new Thickness(4), IsDefault = true };
             DockPanel dock = new DockPanel();
             DockPanel.SetDock(ok, Dock.Bottom);
@@ -73,7 +73,7 @@ namespace WpfForms
             Window win = new Window { Title = "Выбор формы", Content = dock, Width = 400, Height = 500 };
             ok.Click += (s, e) => { if (list.SelectedItem != null) win.DialogResult = true; };
             list.MouseDoubleClick += (s, e) => { if (list.SelectedItem != null) win.DialogResult = true; };
-            return win.ShowDialog() == true ? (Type)list.SelectedItem : null;
+            return win.ShowDialog() == true ? (FormEntry)list.SelectedItem : null;
         }
     }
 }

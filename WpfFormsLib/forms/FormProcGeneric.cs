@@ -853,7 +853,7 @@ namespace WpfFormsLib.forms
             loadExcludedSets(doc);
         }
 
-        /// <summary>Runs after a saved filing has been loaded back from the database.</summary>
+        /// <summary>Runs once the form is opened, after its last saved filing has been loaded back when there is one.</summary>
         public virtual void afterRestore()
         {
         }
