@@ -123,6 +123,19 @@ namespace WpfFormsLib
             }
         }
 
+        /// <summary>The panels of one kind made (clonePanel, after the last) or taken away to count (one stays).</summary>
+        public static List<PanelMul> fitToCount(List<PanelMul> group, int count, Func<PanelMul, PanelMul> clonePanel)
+        {
+            List<PanelMul> res = new List<PanelMul>(group);
+            while (res.Count < count) res.Add(clonePanel(res[res.Count - 1]));
+            while (res.Count > Math.Max(count, 1))
+            {
+                res[res.Count - 1].removeFromOwner();
+                res.RemoveAt(res.Count - 1);
+            }
+            return res;
+        }
+
         /// <summary>
         /// Loads the panel from its element n of an ЭДПФР document (nsm: its prefixes, "a" the
         /// document's own namespace): a panel the user may switch off is on; each field from the
@@ -149,15 +162,7 @@ namespace WpfFormsLib
                 done.Add(p.TagName);
                 List<XmlNode> nodes = FormProcGeneric.getChildElements(n, p.TagName, nsm);
                 List<PanelMul> group = getPanelsOfElement().Where(x => x.TagName == p.TagName && string.IsNullOrEmpty(x.Ref)).ToList();
-                if (p.IsClonable)
-                {
-                    while (group.Count < nodes.Count) group.Add(clonePanel(group[group.Count - 1]));
-                    while (group.Count > Math.Max(nodes.Count, 1))
-                    {
-                        group[group.Count - 1].removeFromOwner();
-                        group.RemoveAt(group.Count - 1);
-                    }
-                }
+                if (p.IsClonable) group = fitToCount(group, nodes.Count, clonePanel);
                 for (int i = 0; i < group.Count; i++)
                 {
                     if (i < nodes.Count) group[i].loadPfr(nodes[i], proc, nsm, clonePanel);

@@ -451,15 +451,28 @@ namespace WpfFormsLib.forms
         }
 
         /// <summary>
-        /// Makes as many panels with the Id as node has elements at xpath (nsm), empty, and returns
-        /// those elements; clear: the panels there already are emptied too.
+        /// Makes as many panels with the Id as node has elements at xpath (nsm), without values, and
+        /// returns those elements; full: in each panel also the repeatable nested panels, as many as
+        /// its element has of their tags.
         /// </summary>
-        public XmlNodeList xmlCreateMultyOnlyCopy(XmlNode node, string xpath, string id, bool clear, XmlNamespaceManager nsm)
+        public XmlNodeList xmlCreateMultyOnlyCopy(XmlNode node, string xpath, string id, bool full, XmlNamespaceManager nsm)
         {
             XmlNodeList nodes = node.SelectNodes(xpath, nsm);
             List<PanelMul> panels = xmlClonePanelsFromNodesList(findFirstPanelMulById(id), nodes);
-            if (clear) panels.ForEach(p => p.clearTextBoxes());
+            if (full)
+                for (int i = 0; i < nodes.Count; i++) makeNestedCopies(panels[i], nodes[i], nsm);
             return nodes;
+        }
+
+        /// <summary>The repeatable panels nested in p, as many of each tag as its element n has.</summary>
+        void makeNestedCopies(PanelMul p, XmlNode n, XmlNamespaceManager nsm)
+        {
+            foreach (string tag in p.getPanels().Where(x => x.IsClonable).Select(x => x.TagName).Distinct().ToList())
+            {
+                List<XmlNode> elems = getChildElements(n, tag, nsm);
+                List<PanelMul> made = PanelMul.fitToCount(p.getPanels().Where(x => x.TagName == tag).ToList(), elems.Count, clonePanelPure);
+                for (int i = 0; i < elems.Count; i++) makeNestedCopies(made[i], elems[i], nsm);
+            }
         }
 
         /// <summary>The field's calculated state from the node's attribute suffix in a database save; a file's value is the user's.</summary>
