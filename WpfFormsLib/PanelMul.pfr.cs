@@ -142,11 +142,16 @@ namespace WpfFormsLib
         /// child element of its TagName (a text field from the element's text), a missing one
         /// emptied; the nested panels each from the next child element of its tag, a repeatable one
         /// made (clonePanel) or taken away to as many as the elements; a panel without its element
-        /// is emptied. The form's afterLoadPfrNode runs last.
+        /// is emptied (so is the panel itself for no n). The form's afterLoadPfrNode runs last.
         /// </summary>
         public virtual void loadPfr(XmlNode n, FormProcGeneric proc, XmlNamespaceManager nsm, Func<PanelMul, PanelMul> clonePanel)
         {
             restoreExcl(n);
+            if (n == null)
+            {
+                clearTextBoxes();
+                return;
+            }
             foreach (IEditableAtrib a in getOwnAtribs())
                 if (!string.IsNullOrEmpty(a.TagName)) proc.loadPfrField(a, n, nsm);
             List<string> done = new List<string>();

@@ -239,7 +239,8 @@ namespace WpfFormsLib.forms
         /// <summary>
         /// A cell of a panel's grid for a layout cell: a border of the layout's width around a
         /// panel that holds the control; a text field sits in a grid with the button that opens
-        /// its reference list, shown while the field has one. A nested panel is its own cell.
+        /// its reference list, shown while the field has one, and for a plugin's list the button
+        /// that clears what it filled (as a RefButton has). A nested panel is its own cell.
         /// </summary>
         public FrameworkElement wrapCell(FrameworkElement e, IFake fake)
         {

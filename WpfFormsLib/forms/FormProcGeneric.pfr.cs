@@ -317,7 +317,7 @@ namespace WpfFormsLib.forms
         /// Goes through the panels once they have been filled: the form sets what its values make
         /// required (afterThruPanels); returns the errors of the fields (checkOnlyForCalc).
         /// </summary>
-        public List<ErrorItem> runThruPanels()
+        public virtual List<ErrorItem> runThruPanels()
         {
             afterThruPanels();
             return checkOnlyForCalc();
