@@ -146,7 +146,7 @@ namespace WpfFormsLib.classes
         protected override void OnTextChanged(TextChangedEventArgs e)
         {
             base.OnTextChanged(e);
-            if (CanAC && IsKeyboardFocusWithin) AC = false;
+            if (CanAC && IsKeyboardFocusWithin && (proc == null || proc.isUsualAcBehavior(this))) AC = false;
         }
 
                 /// <summary>The message of the first rule the text breaks, or null.</summary>

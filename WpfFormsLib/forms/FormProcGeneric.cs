@@ -140,7 +140,12 @@ namespace WpfFormsLib.forms
             {
                 FrameworkElement e = createElement(tabs.Pages[i]);
                 if (e is TabControl1 set) set.setRazdel();
-                if (tabs.Pages[i] is GridSplittered2 g) e.Width = getPageWidth(g.Node.ParentNode);
+                if (tabs.Pages[i] is GridSplittered2 g)
+                {
+                    double w = getPageWidthFromTab(g.Node, g.Width);
+                    if (double.IsNaN(w)) w = getPageWidth(g.Node.ParentNode);
+                    if (!double.IsNaN(w)) e.Width = w;
+                }
                 tab1.Items.Add(addTabPure(tabs.Titles[i], e));
             }
             pageFirst = tab1.Items.Count > 0 ? getMainElementOfTabItem((TabItem)tab1.Items[0]) : null;
@@ -219,6 +224,7 @@ namespace WpfFormsLib.forms
                 tb.Formula = a.Formula;
                 tb.CanAC = a.AC;
                 tb.AC = a.AC;
+                tb.Text = a.Text ?? "";
             }
             return e;
         }
@@ -235,7 +241,8 @@ namespace WpfFormsLib.forms
         /// <summary>
         /// A cell of a panel's grid for a layout cell: a border of the layout's width around a
         /// grid whose first child is the control; a text field has beside it the button that opens
-        /// its reference list, shown while the field has one. A nested panel is its own cell.
+        /// its reference list, shown while the field has one, and for a plugin's list the button
+        /// that clears what it filled (as a RefButton has). A nested panel is its own cell.
         /// </summary>
         public FrameworkElement wrapCell(FrameworkElement e, IFake fake)
         {
@@ -250,10 +257,18 @@ namespace WpfFormsLib.forms
                 holder.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
                 Button b = new Button { Content = "...", Width = 24 };
                 b.Click += (s, ev) => selectFromReference(tb, b);
-                tb.Loaded += (s, ev) => b.Visibility = string.IsNullOrEmpty(tb.RefText) ? Visibility.Collapsed : Visibility.Visible;
                 Grid.SetColumn(b, 1);
                 holder.Children.Add(b);
+                Button clear = addClearButton(holder, b, tb);
+                tb.Loaded += (s, ev) =>
+                {
+                    b.Visibility = string.IsNullOrEmpty(tb.RefText) ? Visibility.Collapsed : Visibility.Visible;
+                    clear.Visibility = RefPluginGeneric.isPlugin(tb.RefText) ? Visibility.Visible : Visibility.Collapsed;
+                };
+                tb.RefButt = b;
             }
+            else if (e is classes.fake.boxes.RefButton rb)
+                addClearButton(holder, rb, null);
             Border cell = new Border { Child = holder, Padding = new Thickness(2) };
             if (a.Width > 0) cell.Width = a.Width;
             if (a.Border != null) setBorderSpecialProps(cell, a.Border);
@@ -431,39 +446,16 @@ namespace WpfFormsLib.forms
             RefPluginGeneric plugin = RefPluginGeneric.create(tb.RefText, this);
             if (plugin != null)
             {
-                selectFromPlugin(tb, b, plugin);
+                selectFromPlugin(tb, b, plugin, true);
                 return;
             }
-            List<string[]> rows = new List<string[]>();
-            foreach (string line in filterRef(getReferenceLines(tb.RefText), tb)) rows.Add(splitReferenceLine(line));
-            if (rows.Count == 0)
+            string[] lines = filterRef(getReferenceLines(tb.RefText), tb);
+            if (lines.Length == 0)
             {
-                engineLib.tell("Справочник \"" + tb.RefText + "\" пуст или не найден");
+                engineLib.tell(getStringNeZadanSpravochnik(tb));
                 return;
             }
-            ListBox list = new ListBox();
-            foreach (string[] r in rows)
-                list.Items.Add(new ListBoxItem { Content = r[0] + " - " + r[1], Tag = r });
-            Window win = new Window
-            {
-                Title = "Выбор значения: " + tb.RefErrDescr,
-                Content = list,
-                Width = 500,
-                Height = 400,
-                WindowStartupLocation = WindowStartupLocation.CenterOwner,
-                Owner = Window.GetWindow(tb)
-            };
-            list.MouseDoubleClick += (s, e) =>
-            {
-                ListBoxItem item = list.SelectedItem as ListBoxItem;
-                if (item == null) return;
-                string[] row = (string[])item.Tag;
-                string old = tb.getText();
-                tb.setText(processValueAfterRef(tb, row[0]));
-                win.DialogResult = true;
-                afterRefPressed(tb, b, tb.getText(), old, row);
-            };
-            win.ShowDialog();
+            selectFromPlugin(tb, b, getStandardPlugin(lines, tb), false);
         }
 
         /// <summary>Sets up the form's own fields and references once the pages are built.</summary>
@@ -541,7 +533,7 @@ namespace WpfFormsLib.forms
             if (p.Required && p.getAllAtribs1().TrueForAll(a => a.Pass || a.IsEmpty))
                 addError(res, p, "Не заполнен обязательный блок", p.Descr ?? p.TagName);
             foreach (IEditableAtrib a in p.getOwnAtribs())
-                if (!a.Pass) checkOneElem((UIElement)a, res, p);
+                if (!getIsPassAtrib(a)) checkOneElem((UIElement)a, res, p);
             p.check(res, this);
             foreach (PanelMul inner in p.getPanels()) checkPanel(inner, res);
         }
@@ -787,12 +779,17 @@ namespace WpfFormsLib.forms
         public virtual void writeTagableAttrib(XmlTextWriter w, ITagableAttrib a)
         {
             TextBox1 tb = a as TextBox1;
-            string text = tb != null ? processAtrValue(tb) : a.getText().Trim();
+            string text = getTextToWrite(a);
             bool ac = IsDatabaseSaveLoad && tb != null && tb.CanAC;
             if (isElementText(a))
             {
                 if (ac) attr(w, TAG_AC, tb.AC ? "1" : "0");
                 w.WriteString(text);
+                return;
+            }
+            if (IsFieldsElements)
+            {
+                writeFieldElement(w, a, text, ac);
                 return;
             }
             string name = processTagName(a);
@@ -844,6 +841,11 @@ namespace WpfFormsLib.forms
         /// </summary>
         public virtual void xmlLoadFromDoc(XmlDocument doc)
         {
+            if (IsFieldsElements)
+            {
+                loadPfrPages(doc);
+                return;
+            }
             loadPanels(getPages(), doc.DocumentElement);
         }
 
@@ -866,7 +868,7 @@ namespace WpfFormsLib.forms
             loadExcludedSets(doc);
         }
 
-        /// <summary>Runs after a saved filing has been loaded back from the database.</summary>
+        /// <summary>Runs once the form is opened, after its last saved filing has been loaded back when there is one.</summary>
         public virtual void afterRestore()
         {
         }

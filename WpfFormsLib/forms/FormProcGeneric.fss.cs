@@ -84,12 +84,6 @@ namespace WpfFormsLib.forms
             return p.IsWrittenByForm || p.Pass && !IsDatabaseSaveLoad;
         }
 
-        /// <summary>Sets each panel's Pass by isPassPanelByConditions.</summary>
-        protected void runThruPanels()
-        {
-            foreach (PanelMul p in getPanelsUnder(tab1)) p.Pass = isPassPanelByConditions(p);
-        }
-
         /// <summary>Fills the signer's fields from getPodpisantData(); the kinds of forms know them.</summary>
         protected virtual void setFioPodpisanta()
         {
@@ -151,10 +145,12 @@ namespace WpfFormsLib.forms
             return getPages().Where(p => p.Id == id).ToArray();
         }
 
-        /// <summary>The panels with the TagName under tc (the form's pages or a page set's).</summary>
+        /// <summary>The pages (of the form and of its page sets) with the TagName under tc; without such a page, the panels with it at any depth.</summary>
         public PanelMul[] getRazdelsByTagName(TabControl tc, string tag)
         {
-            return getPanelsUnder(tc).Where(p => p.TagName == tag).ToArray();
+            PanelMul[] pages = getRazdelsAll(tc).SelectMany(e => e is classes.fake.TabControl1 t ? t.getPanels() : new List<PanelMul> { e as PanelMul })
+                .Where(p => p != null && p.TagName == tag).ToArray();
+            return pages.Length > 0 ? pages : getPanelsUnder(tc).Where(p => p.TagName == tag).ToArray();
         }
 
         public PanelMul getRazdelByTagName(TabControl tc, string tag)

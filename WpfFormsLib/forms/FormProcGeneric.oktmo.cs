@@ -39,7 +39,7 @@ namespace WpfFormsLib.forms
         }
 
         /// <summary>The value loaded into a field from a file (s; o the node it comes from); s by default.</summary>
-        protected virtual string processAtrValueBeforeSet(ITagableAttrib a, string s, object o)
+        protected internal virtual string processAtrValueBeforeSet(ITagableAttrib a, string s, object o)
         {
             return s;
         }
@@ -141,16 +141,6 @@ namespace WpfFormsLib.forms
         #region pages and values from a file
 
         /// <summary>
-        /// The calculated state of the field from the node's attribute named suffix, in a database
-        /// load (setACattrPureWithText without the text).
-        /// </summary>
-        public void setACattrPure(FrameworkElement e, XmlNode node, string suffix)
-        {
-            XmlAttribute ac = node.Attributes[suffix];
-            if (e is TextBox1 tb && IsDatabaseSaveLoad && ac != null) tb.AC = ac.Value == "1";
-        }
-
-        /// <summary>
         /// The page of the tab and the pages of its Id after it, made as many as the nodes (at least
         /// one stays): the i-th tab is for the i-th node.
         /// </summary>
@@ -184,7 +174,7 @@ namespace WpfFormsLib.forms
         /// <summary>The field is the text of its panel's element: tagged #text (TAG_TEXT) or with its panel's TagName.</summary>
         static bool isElementText(ITagableAttrib a)
         {
-            if (a.TagName == TAG_TEXT) return true;
+            if (isTextTag(a.TagName)) return true;
             PanelMul p = a is DependencyObject d ? CommonWpfLib.utils.CommonHelper.getFirstParentByType(d, typeof(PanelMul)) as PanelMul : null;
             return p != null && p.TagName == a.TagName;
         }

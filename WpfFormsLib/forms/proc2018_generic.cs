@@ -461,9 +461,10 @@ namespace WpfFormsLib.forms
                 && (m.Name == c || m.GetCustomAttributes(typeof(CodeInnerAttribute), true).Cast<CodeInnerAttribute>().Any(x => x.Code == c)));
         }
 
-        /// <summary>Runs before the check on the whole form.</summary>
-        protected virtual void runThruPanels()
+        /// <summary>Runs before the check on the whole form; a 2018 form has no pages of fields of its own to check here.</summary>
+        public override List<ErrorItem> runThruPanels()
         {
+            return new List<ErrorItem>();
         }
 
         /// <summary>Runs before a razdel is checked (index: its place in the form), to settle what is required.</summary>

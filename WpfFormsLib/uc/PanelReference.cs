@@ -19,7 +19,7 @@ namespace WpfFormsLib.uc
     {
         public const string REF_KBK = "kbkrefauto";
         public const string REF_OKTMO_ABN = "ОКТМОabn";
-        const string MINUS = "#MINUS#";
+        public const string MINUS = "#MINUS#";
 
         /// <summary>The folder of the reference files.</summary>
         public static string Dir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "refs");
