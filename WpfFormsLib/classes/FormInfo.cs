@@ -13,7 +13,7 @@ namespace WpfFormsLib.classes
     /// filings are kept: the database (tables form and history) and the file store, a folder of
     /// files &lt;FH_FORM_CODE&gt;.xml.
     /// </summary>
-    public class FormInfo
+    public partial class FormInfo
     {
         public PeriodInfo PeriodOnForm { get; set; }
         /// <summary>0 for the primary filing.</summary>

@@ -155,7 +155,11 @@ namespace WpfFormsLib.forms
         /// <summary>Sets up the controls under uiTarget: the form's pages, and each panel added later (each date field through setHandlerDatePicker).</summary>
         public virtual void setHandlers(UIElement uiTarget)
         {
-            processElements(uiTarget, ui => { if (ui is DatePicker1 dp) setHandlerDatePicker(dp); });
+            processElements(uiTarget, ui =>
+            {
+                if (ui is DatePicker1 dp) setHandlerDatePicker(dp);
+                else if (ui is TextBox1 tb) setKbkEditing(tb);
+            });
         }
 
         /// <summary>Sets up a date field of the form (DatePicker1.RestrictorMin and the like).</summary>
@@ -463,7 +467,7 @@ namespace WpfFormsLib.forms
                 win.DialogResult = true;
                 afterRefPressed(tb, b, tb.getText(), old, row);
             };
-            win.ShowDialog();
+            if (win.ShowDialog() != true) afterRefCancel(tb);
         }
 
         /// <summary>Sets up the form's own fields and references once the pages are built.</summary>
@@ -500,7 +504,7 @@ namespace WpfFormsLib.forms
             return tab1;
         }
 
-        public void setNabivalka(PanelNabivalka nab)
+        public virtual void setNabivalka(PanelNabivalka nab)
         {
             nabi = nab;
         }

@@ -97,7 +97,11 @@ namespace WpfFormsLib.forms
         {
             WinRefSelectExt win = new WinRefSelectExt(plugin, this) { Owner = Window.GetWindow(tb) };
             string[] row = win.ShowDialog() == true ? win.getCurRow() : null;
-            if (row == null) return;
+            if (row == null)
+            {
+                afterRefCancel(tb);
+                return;
+            }
             string old = tb.getText();
             tb.setText(processValueAfterRef(tb, row[0]));
             plugin.sarrProcessed = row.Skip(1).ToArray();

@@ -60,7 +60,7 @@ namespace WpfFormsLib.forms
             Children.Add(listErrors);
             if (proc is IProc2018 p2018)
             {
-                ToolBar left = new ToolBar();
+                ToolBar left = toolbarLeft = new ToolBar();
                 addButton(left, "Добавить раздел", p2018.razdelAdd);
                 addButton(left, "Копировать раздел", p2018.razdelCopy);
                 addButton(left, "Удалить раздел", p2018.razdelDelete);
@@ -181,10 +181,13 @@ namespace WpfFormsLib.forms
             }
         }
 
-        /// <summary>Deletes each picked repeatable panel (or page the form deletes itself) that the form lets go.</summary>
+        /// <summary>Deletes each picked repeatable panel (or page the form deletes itself) that the form lets go, after the form's question (askBeforeDelPanel).</summary>
         void deletePanels()
         {
-            foreach (PanelMul p in getTargets(x => x.IsClonable || x.IsPage && proc.isPageDeletable(x)))
+            List<PanelMul> targets = getTargets(x => x.IsClonable || x.IsPage && proc.isPageDeletable(x));
+            string ask = proc.askBeforeDelPanel(targets);
+            if (ask != null && !engineLib.ask(ask)) return;
+            foreach (PanelMul p in targets)
                 if (proc.deletePanelByUser(p)) selected.Remove(p);
         }
 
@@ -292,6 +295,7 @@ namespace WpfFormsLib.forms
                 return;
             SaveFileDialog dlg = new SaveFileDialog { FileName = proc.getFilename(), Filter = "Файлы XML|*.xml" };
             if (!pickInDirection(dlg)) return;
+            proc.beforeUpload();
             using (FileStream fs = File.Create(dlg.FileName))
                 proc.createRes1(fs, false);
             proc.afterUpload(dlg.FileName);
@@ -325,6 +329,7 @@ namespace WpfFormsLib.forms
                 proc.IsPrint = false;
             }
             string html = Visualize(file, fullXsl);
+            proc.afterVisualize(html);
             new BarcodeCreator(html).generate();
             FormShowHtml.showHtml(html, Path.GetFileName(file));
         }
@@ -347,6 +352,7 @@ namespace WpfFormsLib.forms
             dlg.InitialDirectory = dir.getPathToSave() ?? "";
             if (dlg.ShowDialog() != true) return false;
             dir.setPathToSave(Path.GetDirectoryName(dlg.FileName));
+            engineLib.settHelper.save();
             return true;
         }
 
@@ -366,6 +372,8 @@ namespace WpfFormsLib.forms
                 engineLib.tell("Файл не подходит для этой формы:\n" + string.Join("\n", bad));
                 return;
             }
+            string vers = proc.checkImportingVersFormat(doc);
+            if (vers != null && !engineLib.ask(vers)) return;
             Abonent fromFile = proc.readAbonentDataFromXml(doc);
             if (!proc.IsGoodAbonentType(fromFile))
             {

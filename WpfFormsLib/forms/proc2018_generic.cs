@@ -54,6 +54,7 @@ namespace WpfFormsLib.forms
         public void initModel(XmlDocument doc)
         {
             initLegacy(doc);
+            setVersion2018();
             loadReferencesPure();
             loadReferences();
             setAbonentInfo();
@@ -222,7 +223,7 @@ namespace WpfFormsLib.forms
         {
             PanelLight doc = getFirstPanel();
             doc.setAtrValueByTagIfAC("КодНО", abn.Taxcode2Anyway);
-            doc.setAtrValueByTagIfAC("НомКорр", FormInfo.Corr.ToString());
+            foreach (PanelLight d in getRazdelsByAbsoluteTag("Документ")) d.setAtrValueByTagIfAC("НомКорр", FormInfo.Corr.ToString());
             doc.setAtrValueByTagIfAC("ОтчетГод", FormInfo.PeriodOnForm.Year.ToString());
             doc.setAtrValueByTagIfAC("Период", getPeriodCode2018());
             doc.setAtrValueByTagIfAC("Тлф", abn.Phone);
@@ -387,10 +388,11 @@ namespace WpfFormsLib.forms
         #region check
 
         /// <summary>
-        /// Checks each razdel that is on: runThruPanels and runThruPanelsManual, then its values
-        /// (restrictions, required values and elements), that it is not empty (isPassRazdelCheckOfEmpty
-        /// excepts one), the values' check expressions and the form's check methods; last
-        /// controlManual.
+        /// Checks each razdel that is on: runThruPanels, the elements' activity (IsTotalEmptyMembers)
+        /// and runThruPanelsManual, then its values (restrictions, required values and elements),
+        /// that it is not empty when it has values the user fills (isPassRazdelCheckOfEmpty excepts
+        /// one), the values' check expressions (but the form's macros, IsCustomMacrosProcessing) and
+        /// the form's check methods; last controlManual.
         /// </summary>
         public virtual List<PanelError> control()
         {
@@ -399,13 +401,14 @@ namespace WpfFormsLib.forms
             List<PanelError> res = new List<PanelError>();
             List<KeyValuePair<PanelAtrib, CalcedUni2.Prepared>> checks = new List<KeyValuePair<PanelAtrib, CalcedUni2.Prepared>>();
             List<PanelHierar> all = getAllHierars();
+            if (IsTotalEmptyMembers) setActivityByContent(all);
             for (int i = 0; i < all.Count; i++)
             {
                 PanelHierar h = all[i];
                 if (!isIncluded(h)) continue;
                 runThruPanelsManual(h.Light, i);
                 checkLight(h.Light, res, checks);
-                if (h != hierarMain && !h.Light.hasContent() && h.Light.IsEmptyText && !isPassRazdelCheckOfEmpty(h.Light))
+                if (h != hierarMain && !h.Light.hasContent() && h.Light.IsEmptyText && hasUserValues(h.Light) && !isPassRazdelCheckOfEmpty(h.Light))
                     res.Add(new PanelError("Раздел включен, но не заполнен: заполните или отключите его", h.Light));
             }
             object[] vals = evaluator.evaluate(checks.Select(x => x.Value).ToList());
@@ -438,7 +441,7 @@ namespace WpfFormsLib.forms
                     string bad = getCheckFile(a.Value);
                     if (bad != null) res.Add(PanelError.createForTreeView(p, a, bad));
                 }
-                if (string.IsNullOrEmpty(a.Check)) continue;
+                if (string.IsNullOrEmpty(a.Check) || IsCustomMacrosProcessing && isMacro(a.Check)) continue;
                 MethodInfo m = getCheckMethod(a.Check);
                 if (m != null)
                     m.Invoke(this, new object[] { new CheckInfo { atrib = a, pl = p, formula = a.Check }, res });
@@ -560,11 +563,16 @@ namespace WpfFormsLib.forms
         /// <summary>ИдФайл: prefix, tax office codes, INN and KPP, date, GUID; without a prefix the form's name and the date.</summary>
         protected string getIdFile()
         {
-            string prefix = getFilePrefix();
+            return getIdFile(getFilePrefix(), getGuidForFilenameAtrib(guid));
+        }
+
+        /// <summary>ИдФайл of a file of the prefix with the GUID.</summary>
+        protected string getIdFile(string prefix, string guidFile)
+        {
             string date = DateTime.Now.ToString("yyyyMMdd");
             if (string.IsNullOrEmpty(prefix)) return getFormFilename() + "_" + date;
             return prefix + "_" + abn.Taxcode1 + "_" + getSecondTaxcodeForFilenameAtrib() + "_" + getInnKppForFilenameAtrib()
-                + "_" + date + "_" + getGuidForFilenameAtrib(guid);
+                + "_" + date + "_" + guidFile;
         }
 
         /// <summary>The file's name: ИдФайл (kept in mapCalced for the file written next) and ".xml".</summary>
@@ -585,13 +593,13 @@ namespace WpfFormsLib.forms
         }
 
         /// <summary>Whether a razdel is left out of the file.</summary>
-        public virtual bool isNeedPassRazdel(PanelLight light)
+        protected internal virtual bool isNeedPassRazdel(PanelLight light)
         {
             return false;
         }
 
         /// <summary>Whether an element is written even when it holds no value.</summary>
-        public virtual bool isUploadEmptyAlways(PanelLight light)
+        protected internal virtual bool isUploadEmptyAlways(PanelLight light)
         {
             return false;
         }
@@ -609,7 +617,8 @@ namespace WpfFormsLib.forms
 
         /// <summary>
         /// Writes the form: lightMain, the root's ИдФайл and ВерсПрог (when the template has them),
-        /// createResBefore0, createResBefore, then writeOneLight of the root.
+        /// in a file the names of the sections written apart (prepareSectionFiles), createResBefore0,
+        /// createResBefore, then writeOneLight of the root.
         /// </summary>
         public override void createRes1(Stream targetStream, bool isPreview)
         {
@@ -620,6 +629,7 @@ namespace WpfFormsLib.forms
             if (id != null) id.Value = mapCalced["ИдФайл"];
             PanelAtrib prog = hierarMain.Light.listAtribs.Find(a => a.TagName == "ВерсПрог");
             if (prog != null) prog.Value = engineLib.getProgName();
+            if (!IsDatabaseSaveLoad) prepareSectionFiles();
             createResBefore0();
             createResBefore();
             writeOneLight(hierarMain.Light, targetStream);
@@ -641,11 +651,12 @@ namespace WpfFormsLib.forms
             w.Flush();
         }
 
-        /// <summary>The attached files (values with RefText "file") go beside the written file.</summary>
+        /// <summary>The sections written as files of their own (writeSectionFiles) and the attached files (values with RefText "file") go beside the written file.</summary>
         public override void afterUpload(string full)
         {
             base.afterUpload(full);
             string dir = Path.GetDirectoryName(full);
+            writeSectionFiles(dir);
             foreach (PanelHierar h in getAllHierars())
                 foreach (PanelAtrib a in h.Light.getAllAtribsDeep())
                     if (a.RefText == REF_FILE && File.Exists(a.Value) && Path.GetDirectoryName(Path.GetFullPath(a.Value)) != dir)
@@ -655,21 +666,6 @@ namespace WpfFormsLib.forms
         #endregion
 
         #region read
-
-        /// <summary>Besides the root, the root's ВерсФорм must be the template's (checkImportingVersFormat).</summary>
-        public override List<ImportCheckItem> checkImportingFormat(XmlDocument doc)
-        {
-            List<ImportCheckItem> res = base.checkImportingFormat(doc);
-            if (res.Count == 0) checkImportingVersFormat(doc, res);
-            return res;
-        }
-
-        protected virtual void checkImportingVersFormat(XmlDocument doc, List<ImportCheckItem> res)
-        {
-            string vers;
-            if (hierarMain.Light.Atribs.TryGetValue("ВерсФорм", out vers) && doc.DocumentElement.GetAttribute("ВерсФорм") != vers)
-                res.Add(new ImportCheckItem("ВерсФорм", vers));
-        }
 
         public override Abonent readAbonentDataFromXml(XmlDocument doc)
         {
@@ -738,7 +734,7 @@ namespace WpfFormsLib.forms
         }
 
         /// <summary>Writes what the screen shows back into the data (proc2018_hierar).</summary>
-        protected virtual void saveCurrentPage1()
+        public virtual void saveCurrentPage1()
         {
         }
 

@@ -79,6 +79,7 @@ namespace WpfFormsLib.forms
             DockPanel.SetDock(left, Dock.Left);
             root.Children.Add(left);
             addToCenterDock(dockCenter);
+            dockCenter.putContentLast();
             root.Children.Add(dockCenter);
             rootObj = root;
             refreshTree(null);
@@ -133,7 +134,7 @@ namespace WpfFormsLib.forms
             return (PanelMul)curPanelObj;
         }
 
-        /// <summary>Shows the chosen razdel: beforeVisualize, visualize1, afterVisualize.</summary>
+        /// <summary>Shows the chosen razdel: beforeVisualize, visualize1, afterVisualize; the sort button when the form sorts it.</summary>
         public void visualizeViaTree()
         {
             PanelLight light = getCurPanelLight();
@@ -147,6 +148,7 @@ namespace WpfFormsLib.forms
             curLight = pm == null ? null : light;
             dockCenter.setPanelMul(pm, curHierar.DisplayName);
             afterVisualize(light);
+            showSortButton(light);
         }
 
         protected virtual void beforeVisualize(PanelLight light)
@@ -243,7 +245,7 @@ namespace WpfFormsLib.forms
         }
 
         /// <summary>Writes what the shown panel holds back into its element; marks the form changed when something did.</summary>
-        protected override void saveCurrentPage1()
+        public override void saveCurrentPage1()
         {
             PanelMul pm = getCurrentPanelMul();
             if (pm == null || curLight == null) return;
@@ -371,7 +373,7 @@ namespace WpfFormsLib.forms
         /// <summary>Shows the finding's razdel and puts the cursor into its value's field.</summary>
         public virtual void navigateToError(PanelError e, string pathExt, int i)
         {
-            PanelHierar h = e == null || e.Light == null ? null : e.Light.ParentHierar;
+            PanelHierar h = e == null ? null : e.Light != null ? e.Light.ParentHierar : e.TreeViewItem == null ? null : e.TreeViewItem.Tag as PanelHierar;
             if (h == null || h.ParentTreeViewItem == null) return;
             h.ParentTreeViewItem.IsSelected = true;
             IEditableAtrib f;

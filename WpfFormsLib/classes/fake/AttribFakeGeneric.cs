@@ -43,6 +43,8 @@ namespace WpfFormsLib.classes.fake
         public double Width { get; private set; }
         /// <summary>The tag of the cell's look (FormProcGeneric.setBorderSpecialProps); null when the layout gives none.</summary>
         public string Border { get; private set; }
+        /// <summary>A 2018 razdel's value written as an attribute of the element of the razdel above (layout ToParent="1").</summary>
+        public bool ToParent { get; private set; }
 
         public AttribFakeGeneric(XmlNode node)
         {
@@ -63,6 +65,7 @@ namespace WpfFormsLib.classes.fake
             Check = readAttr(node, "check");
             DateFormat = readAttr(node, "format");
             Border = readAttr(node, "Border");
+            ToParent = readAttr(node, "ToParent") == "1";
             double w;
             if (double.TryParse(readAttr(node, "width"), NumberStyles.Float, CultureInfo.InvariantCulture, out w))
                 Width = w;

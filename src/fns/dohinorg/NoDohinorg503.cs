@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using WpfFormsLib.classes;
 using WpfFormsLib.forms;
-using CommonWpfLib.panelext;
 
 namespace WpfFormsRes.forms.fns.dohinorg
 {

@@ -9,12 +9,8 @@ using Microsoft.Win32;
 using RennefenLib.GUI;
 using CommonLib.forms;
 using WpfFormsLib.classes;
-using Rennefen.Wpf.Editor;
-using CommonLib.utils;
 using CommonWpfLib.forms;
-using CommonWpfLib.controls;
 using CommonWpfLib.utils;
-using CommonLib.exceptions;
 using CommonLib;
 
 namespace WpfFormsRes.forms.fns.nds {

@@ -1,13 +1,7 @@
 using System.Windows.Controls;
-using WpfFormsLib.classes.nabivalka.validatesWork;
-using WpfFormsLib.classes.nabivalka.xsdloadable;
-using CommonLib.extensions;
 using WpfFormsLib.classes;
-using WpfFormsLib.forms.docview;
 using WpfFormsRes.forms.fns.nds;
 using WpfFormsLib.classes.nabivalka.panelext;
-using CommonLib.delegates;
-using WpfFormsLib.classes.nabivalka.panelext.xsdloadable;
 
 namespace WpfFormsRes.forms.fns.nds
 {

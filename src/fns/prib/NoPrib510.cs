@@ -4,9 +4,6 @@ using System.Linq;
 using WpfFormsLib.classes.nabivalka.panelext;
 using System.Windows;
 using System.Windows.Controls;
-using WpfFormsLib.manual;
-using RennefenUchet;
-using WpfFormsLib.forms.proc2018_hierar;
 
 namespace WpfFormsRes.forms.fns.prib
 {

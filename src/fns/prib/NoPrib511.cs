@@ -1,9 +1,6 @@
 using WpfFormsLib.classes.nabivalka.panelext;
 using System.Windows;
 using System.Windows.Controls;
-using WpfFormsLib.manual;
-using RennefenUchet;
-using WpfFormsLib.forms.proc2018_hierar;
 
 namespace WpfFormsRes.forms.fns.prib
 {

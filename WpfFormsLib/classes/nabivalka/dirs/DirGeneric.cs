@@ -5,11 +5,14 @@ namespace WpfFormsLib.classes.nabivalka.dirs
     /// <summary>
     /// The folder of a reporting direction (tax, social insurance): where its forms' files were last
     /// exported or imported from, so that the next dialog of a form of the direction starts there.
-    /// Kept while the program runs.
+    /// Kept in the program's settings beside it (engineLib.settHelper).
     /// </summary>
-    public class DirGeneric
+    public partial class DirGeneric
     {
-        static readonly Dictionary<string, string> paths = new Dictionary<string, string>();
+        static Dictionary<string, string> paths
+        {
+            get { return engineLib.settHelper.Dirs; }
+        }
 
         /// <summary>The direction's folder; null before a file of it has been exported or imported.</summary>
         public string getPathToSave()

@@ -140,6 +140,7 @@ namespace WpfFormsLib.classes.nabivalka.panelext
                 at.Required = a.Required;
                 at.CanAC = a.AC;
                 at.AC = a.AC;
+                at.ToParent = a.ToParent;
                 at.Fake = a;
                 addAtrib(at);
             }
@@ -371,7 +372,7 @@ namespace WpfFormsLib.classes.nabivalka.panelext
                     a.Value = node == null ? "" : string.Concat(node.ChildNodes.OfType<XmlText>().Select(t => t.Value));
                 else
                 {
-                    XmlAttribute at = node == null ? null : node.Attributes[a.TagName];
+                    XmlAttribute at = node == null ? null : node.Attributes[a.TagName] ?? (a.ToParent ? node.ParentNode.Attributes[a.TagName] : null);
                     a.Value = at == null ? "" : at.Value;
                 }
                 XmlAttribute ac = node == null || !db ? null : node.Attributes[a.TagName + TAG_AC];
@@ -416,9 +417,10 @@ namespace WpfFormsLib.classes.nabivalka.panelext
         }
 
         /// <summary>
-        /// Writes the element: fixed attributes, values (attr1 as its text), in a database save the
-        /// switch and the calculated states; then the nested elements, what extra writes and the
-        /// razdels below that are written.
+        /// Writes the element: fixed attributes, values (attr1 as its text; those of the razdels below
+        /// marked ToParent too), in a database save the switch and the calculated states; then the
+        /// nested elements, what extra writes and the razdels below that are written (in a file not
+        /// those the form passes, isNeedPassRazdel, nor those written as files of their own, ExtraPrefix).
         /// </summary>
         public void writeToStream(XmlTextWriter w, Action<XmlTextWriter> extra, bool db)
         {
@@ -435,17 +437,19 @@ namespace WpfFormsLib.classes.nabivalka.panelext
                     text = a;
                     continue;
                 }
-                if (string.IsNullOrEmpty(a.TagName) || a.Pass && !db) continue;
-                if (a.IsNotEmpty) writeAttr(w, a.TagName, a.RefText == proc2018_generic.REF_FILE && !db ? Path.GetFileName(a.Value.Trim()) : a.Value.Trim());
-                if (db && a.CanAC) w.WriteAttributeString(a.TagName + TAG_AC, a.AC ? "1" : "0");
+                if (string.IsNullOrEmpty(a.TagName) || a.Pass && !db || a.ToParent) continue;
+                writeAtrib(w, a, db);
             }
+            foreach (PanelLight r in getChildRazdelLights())
+                if (r.isWritten(db))
+                    foreach (PanelAtrib a in r.listAtribs.Where(x => x.ToParent)) writeAtrib(w, a, db);
             if (text != null && (db || !text.Pass)) w.WriteString(text.Value.Trim());
             if (p2018 != null) p2018.beforeLightSubPanelsWrite(this, w, db);
             foreach (PanelLight p in listPanels)
                 if (p.isWritten(db)) p.writeToStream(w, db);
             if (extra != null) extra(w);
             foreach (PanelLight r in getChildRazdelLights())
-                if (r.isWritten(db) && (p2018 == null || !p2018.isNeedPassRazdel(r))) r.writeToStream(w, db);
+                if (r.isWritten(db) && (db || p2018 == null || !p2018.isNeedPassRazdel(r) && r.ParentHierar.ExtraPrefix == null)) r.writeToStream(w, db);
             w.WriteEndElement();
         }
 

@@ -42,7 +42,7 @@ namespace WpfFormsLib.classes.nabivalka.panelext
     }
 
     /// <summary>The area of a 2018 form that shows the chosen razdel's panel under its name.</summary>
-    public class DockPanel2018 : DockPanel
+    public partial class DockPanel2018 : DockPanel
     {
         readonly TextBlock head = new TextBlock { FontWeight = FontWeights.Bold, Margin = new Thickness(4) };
         readonly ScrollViewer content = new ScrollViewer { HorizontalScrollBarVisibility = ScrollBarVisibility.Auto };

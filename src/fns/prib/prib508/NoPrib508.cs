@@ -215,7 +215,7 @@ namespace WpfFormsRes.forms.fns.prib.prib508
         /// exactly 9 characters long. For example, a code with "50" at index 4 gives "50". Callers
         /// skip the code-based rules when this returns null.
         /// </summary>
-        string getKpp566()
+        protected string getKpp566()
         {
             PanelLight pl = getRazdelByAbsoluteTag("Документ");
             PanelAtrib atrKpp = pl.getAtribByTagname("КПП");
@@ -277,7 +277,7 @@ namespace WpfFormsRes.forms.fns.prib.prib508
         /// Splits the panels with a given tag into those whose full text is empty and those that
         /// hold any text.
         /// </summary>
-        class PanelsHolder
+        protected class PanelsHolder
         {
             List<PanelLight> empty;
             List<PanelLight> full;
@@ -319,19 +319,25 @@ namespace WpfFormsRes.forms.fns.prib.prib508
                 if (holderPodrazd11.CountEmpty > 0)
                     addErrorHierar(res, "подраздел 1.1 обязателен к заполнению при текущем значении поля По месту", pr);
             }
-            PanelsHolder holderPodrazd12 = new PanelsHolder(pr, "НалПУМес");
+            checkNalPu_1_2(res, unipm, unnper, new PanelsHolder(pr, "НалПУМес"), pr);
+            checkNalPu_1_3(res, unipm, new PanelsHolder(pr, "НалПУПроц"), pr);
+        }
+        protected virtual void checkNalPu_1_2(List<PanelError> res, string pomestu, string period, PanelsHolder holderMes, PanelLight pNalPu)
+        {
             // Subsection 1.2 is only forbidden here, never required.
-            if (unipm == "231" || periods1.Contains(unnper))
+            if (pomestu == "231" || periods1.Contains(period))
             {
-                if (holderPodrazd12.CountFull > 0)
-                    addErrorHierar(res, "подраздел 1.2 должен отсутствовать, если значение поля По месту равно 231 или значение поля Период содержит одно из значений: " + string.Join(" | ", periods1), pr);
+                if (holderMes.CountFull > 0)
+                    addErrorHierar(res, "подраздел 1.2 должен отсутствовать, если значение поля По месту равно 231 или значение поля Период содержит одно из значений: " + string.Join(" | ", periods1), pNalPu);
             }
-            PanelsHolder holderPodrazd13 = new PanelsHolder(pr, "НалПУПроц");
-            if (unipm == "231")
+        }
+        protected virtual void checkNalPu_1_3(List<PanelError> res, string pomestu, PanelsHolder holderProc, PanelLight pNalPu)
+        {
+            if (pomestu == "231")
             {
-                if (holderPodrazd13.CountEmpty > 0)
+                if (holderProc.CountEmpty > 0)
                 {
-                    addErrorHierar(res, "подраздел 1.3 обязателен к заполнению, если значение поля По месту равно 231", pr);
+                    addErrorHierar(res, "подраздел 1.3 обязателен к заполнению, если значение поля По месту равно 231", pNalPu);
                 }
             }
         }
@@ -429,7 +435,7 @@ namespace WpfFormsRes.forms.fns.prib.prib508
         /// Applies only when location code 218 is filled in. Included РасчНал sections are checked,
         /// and each child group is examined separately.
         /// </summary>
-        private void check3_6(List<PanelError> res)
+        protected virtual void check3_6(List<PanelError> res)
         {
             PanelAtrib atPoMestu = getPoMestu();
             if (!atPoMestu.IsEmpty)
@@ -541,7 +547,7 @@ namespace WpfFormsRes.forms.fns.prib.prib508
         /// The registration code rules apply only to legal entities and only when the code has 9
         /// characters. Codes 229 and 234 are tied to periods 34 or 50 for every filer.
         /// </summary>
-        private void poMestu2(List<PanelError> res, PanelAtrib tbPoMestu, PanelLight doc, PanelAtrib tbPerr)
+        protected virtual void poMestu2(List<PanelError> res, PanelAtrib tbPoMestu, PanelLight doc, PanelAtrib tbPerr)
         {
             if (abn.isUl())
             {
