@@ -83,7 +83,8 @@ namespace WpfFormsLib.forms
 
         /// <summary>
         /// A razdel (and the razdels below it) from an elem node: TagName, text (its name in the
-        /// tree), IsClonable, IsExcludable, Excluded, ExtraPrefix, and the GridSplittered2 of its
+        /// tree), IsClonable, IsExcludable, Excluded, Visible ("0": not in the tree), ExtraPrefix,
+        /// and the GridSplittered2 of its
         /// element. With a parent it goes after "after" (else after the last razdel of its tag).
         /// </summary>
         public PanelHierar createHierarhFromElemNode(XmlNode elem, PanelHierar parent, PanelHierar after)
@@ -101,6 +102,7 @@ namespace WpfFormsLib.forms
                 light.TagName = tag;
             if (AttribFakeGeneric.readAttr(elem, "IsExcludable") == "1") light.IsExcludable = true;
             if (AttribFakeGeneric.readAttr(elem, "Excluded") == "1") light.Excluded = true;
+            if (AttribFakeGeneric.readAttr(elem, "Visible") == "0") light.Visible = false;
             PanelHierar h = new PanelHierar(light, elem)
             {
                 DisplayName = AttribFakeGeneric.readAttr(elem, "text") ?? tag,
@@ -266,12 +268,18 @@ namespace WpfFormsLib.forms
             }
         }
 
-        /// <summary>The FNS code of the form's period: a quarter's or half year's from the year's start (21, 31, 33, 34), a month's number, the year's 34.</summary>
+        /// <summary>
+        /// The FNS code of the form's period: a month's number; else the code of the quarter (the
+        /// year's: the fourth) in the template's list "periods" when it begins with the four
+        /// quarters' codes, else from the year's start (21, 31, 33, 34).
+        /// </summary>
         public string getPeriodCode2018()
         {
             PeriodItem p = FormInfo.PeriodOnForm.Period;
             if (p.Cat == PerCat.Month) return p.Num.ToString("00");
-            return new[] { "21", "31", "33", "34" }[PeriodItem.getIndexOfPeriod(p)];
+            string[] lines = getReferenceLines("periods");
+            int i = PeriodItem.getIndexOfPeriod(p);
+            return lines.Length >= 4 ? splitReferenceLine(lines[i])[0] : new[] { "21", "31", "33", "34" }[i];
         }
 
         #endregion

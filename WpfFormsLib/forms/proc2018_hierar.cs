@@ -103,17 +103,19 @@ namespace WpfFormsLib.forms
             curLight = null;
             if (tree1 == null) return;
             tree1.Items.Clear();
-            foreach (PanelHierar h in hierarMain.listChildHierarhs) tree1.Items.Add(getTreeViewItemFromHierar(h));
+            foreach (PanelHierar h in hierarMain.listChildHierarhs)
+                if (h.Light.Visible) tree1.Items.Add(getTreeViewItemFromHierar(h));
             PanelHierar h1 = select ?? (hierarMain.listChildHierarhs.Count > 0 ? hierarMain.listChildHierarhs[0] : null);
             if (h1 != null && h1.ParentTreeViewItem != null) h1.ParentTreeViewItem.IsSelected = true;
         }
 
-        /// <summary>The tree item of the razdel and of those below it.</summary>
+        /// <summary>The tree item of the razdel and of those below it that are shown (Visible).</summary>
         public TreeViewItem getTreeViewItemFromHierar(PanelHierar h)
         {
             TreeViewItem ti = new TreeViewItem { Header = new PanelTreeViewItem(h, this), IsExpanded = true, Tag = h };
             h.ParentTreeViewItem = ti;
-            foreach (PanelHierar c in h.listChildHierarhs) ti.Items.Add(getTreeViewItemFromHierar(c));
+            foreach (PanelHierar c in h.listChildHierarhs)
+                if (c.Light.Visible) ti.Items.Add(getTreeViewItemFromHierar(c));
             return ti;
         }
 

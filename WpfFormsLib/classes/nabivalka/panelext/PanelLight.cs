@@ -363,11 +363,12 @@ namespace WpfFormsLib.classes.nabivalka.panelext
 
         #region read and write
 
-        /// <summary>The element's values, nested elements and switch from node (a file's element, or a database save's); a missing node clears them.</summary>
+        /// <summary>The element's values, nested elements and switch from node (a file's element, or a database save's); a missing node clears them (but the values the program fills keep theirs).</summary>
         public void loadFromNode(XmlNode node, bool db)
         {
             foreach (PanelAtrib a in listAtribs)
             {
+                if (node == null && a.AC) continue;
                 if (a.TagName == ATTR_TEXT)
                     a.Value = node == null ? "" : string.Concat(node.ChildNodes.OfType<XmlText>().Select(t => t.Value));
                 else
