@@ -136,9 +136,13 @@ namespace WpfFormsLib.forms
             return (PanelMul)curPanelObj;
         }
 
-        /// <summary>Shows the chosen razdel: beforeVisualize, visualize1, afterVisualize; the sort button when the form sorts it.</summary>
+        /// <summary>
+        /// Shows the chosen razdel: beforeVisualize, visualize1, afterVisualize; the sort button when
+        /// the form sorts it. The switch of the panel shown till now stays with its element.
+        /// </summary>
         public void visualizeViaTree()
         {
+            if (curLight != null && getCurrentPanelMul() != null) curLight.Excluded = getCurrentPanelMul().Excluded;
             PanelLight light = getCurPanelLight();
             shownFields.Clear();
             curPanelObj = null;
