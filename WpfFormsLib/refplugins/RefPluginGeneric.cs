@@ -37,9 +37,11 @@ namespace WpfFormsLib.classes.refplugins
         }
     }
 
-    /// <summary>The abonent's separate subdivisions (Abonent.ObosobList): KPP, then name.</summary>
+    /// <summary>The abonent's separate subdivisions (Abonent.ObosobList): KPP, then name, which goes into the field НаимОП of the field's panel.</summary>
     public class RefPluginObosobSimple : RefPluginGeneric
     {
+        public const string TAG_NAME = "НаимОП";
+
         /// <summary>The tax form the list is shown for; null for another form.</summary>
         protected generic_nbo procNbo;
 
@@ -54,6 +56,12 @@ namespace WpfFormsLib.classes.refplugins
             string list = proc.getAbn().ObosobList ?? "";
             return list.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries)
                 .Select(s => FormProcGeneric.splitReferenceLine(s.Trim())).ToList();
+        }
+
+        public override void afterAll(TextBox1 tbTarget)
+        {
+            PanelMul p = CommonWpfLib.utils.CommonHelper.getFirstParentByType(tbTarget, typeof(PanelMul)) as PanelMul;
+            if (p != null && sarrProcessed.Length > 0) p.setValueToTextBoxByTagName(TAG_NAME, sarrProcessed[0]);
         }
     }
 }

@@ -373,7 +373,7 @@ namespace WpfFormsLib.classes.nabivalka.panelext
                     a.Value = node == null ? "" : string.Concat(node.ChildNodes.OfType<XmlText>().Select(t => t.Value));
                 else
                 {
-                    XmlAttribute at = node == null ? null : node.Attributes[a.TagName] ?? (a.ToParent ? node.ParentNode.Attributes[a.TagName] : null);
+                    XmlAttribute at = node == null ? null : node.Attributes[a.TagName] ?? (a.ToParent && node.ParentNode is XmlElement up ? up.Attributes[a.TagName] : null);
                     a.Value = at == null ? "" : at.Value;
                 }
                 XmlAttribute ac = node == null || !db ? null : node.Attributes[a.TagName + TAG_AC];
