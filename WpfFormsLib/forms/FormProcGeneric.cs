@@ -160,7 +160,11 @@ namespace WpfFormsLib.forms
         /// <summary>Sets up the controls under uiTarget: the form's pages, and each panel added later (each date field through setHandlerDatePicker).</summary>
         public virtual void setHandlers(UIElement uiTarget)
         {
-            processElements(uiTarget, ui => { if (ui is DatePicker1 dp) setHandlerDatePicker(dp); });
+            processElements(uiTarget, ui =>
+            {
+                if (ui is DatePicker1 dp) setHandlerDatePicker(dp);
+                else if (ui is TextBox1 tb) setKbkEditing(tb);
+            });
         }
 
         /// <summary>Sets up a date field of the form (DatePicker1.RestrictorMin and the like).</summary>
@@ -492,7 +496,7 @@ namespace WpfFormsLib.forms
             return tab1;
         }
 
-        public void setNabivalka(PanelNabivalka nab)
+        public virtual void setNabivalka(PanelNabivalka nab)
         {
             nabi = nab;
         }

@@ -54,6 +54,7 @@ namespace WpfFormsLib.forms
         public void initModel(XmlDocument doc)
         {
             initLegacy(doc);
+            setVersion2018();
             loadReferencesPure();
             loadReferences();
             setAbonentInfo();
@@ -82,7 +83,8 @@ namespace WpfFormsLib.forms
 
         /// <summary>
         /// A razdel (and the razdels below it) from an elem node: TagName, text (its name in the
-        /// tree), IsClonable, IsExcludable, Excluded, ExtraPrefix, and the GridSplittered2 of its
+        /// tree), IsClonable, IsExcludable, Excluded, Visible ("0": not in the tree), ExtraPrefix,
+        /// and the GridSplittered2 of its
         /// element. With a parent it goes after "after" (else after the last razdel of its tag).
         /// </summary>
         public PanelHierar createHierarhFromElemNode(XmlNode elem, PanelHierar parent, PanelHierar after)
@@ -100,6 +102,7 @@ namespace WpfFormsLib.forms
                 light.TagName = tag;
             if (AttribFakeGeneric.readAttr(elem, "IsExcludable") == "1") light.IsExcludable = true;
             if (AttribFakeGeneric.readAttr(elem, "Excluded") == "1") light.Excluded = true;
+            if (AttribFakeGeneric.readAttr(elem, "Visible") == "0") light.Visible = false;
             PanelHierar h = new PanelHierar(light, elem)
             {
                 DisplayName = AttribFakeGeneric.readAttr(elem, "text") ?? tag,
@@ -222,7 +225,7 @@ namespace WpfFormsLib.forms
         {
             PanelLight doc = getFirstPanel();
             doc.setAtrValueByTagIfAC("КодНО", abn.Taxcode2Anyway);
-            doc.setAtrValueByTagIfAC("НомКорр", FormInfo.Corr.ToString());
+            foreach (PanelLight d in getRazdelsByAbsoluteTag("Документ")) d.setAtrValueByTagIfAC("НомКорр", FormInfo.Corr.ToString());
             doc.setAtrValueByTagIfAC("ОтчетГод", FormInfo.PeriodOnForm.Year.ToString());
             doc.setAtrValueByTagIfAC("Период", getPeriodCode2018());
             doc.setAtrValueByTagIfAC("Тлф", abn.Phone);
@@ -265,12 +268,18 @@ namespace WpfFormsLib.forms
             }
         }
 
-        /// <summary>The FNS code of the form's period: a quarter's or half year's from the year's start (21, 31, 33, 34), a month's number, the year's 34.</summary>
+        /// <summary>
+        /// The FNS code of the form's period: a month's number; else the code of the quarter (the
+        /// year's: the fourth) in the template's list "periods" when it begins with the four
+        /// quarters' codes, else from the year's start (21, 31, 33, 34).
+        /// </summary>
         public string getPeriodCode2018()
         {
             PeriodItem p = FormInfo.PeriodOnForm.Period;
             if (p.Cat == PerCat.Month) return p.Num.ToString("00");
-            return new[] { "21", "31", "33", "34" }[PeriodItem.getIndexOfPeriod(p)];
+            string[] lines = getReferenceLines("periods");
+            int i = PeriodItem.getIndexOfPeriod(p);
+            return lines.Length >= 4 ? splitReferenceLine(lines[i])[0] : new[] { "21", "31", "33", "34" }[i];
         }
 
         #endregion
@@ -387,10 +396,11 @@ namespace WpfFormsLib.forms
         #region check
 
         /// <summary>
-        /// Checks each razdel that is on: runThruPanels and runThruPanelsManual, then its values
-        /// (restrictions, required values and elements), that it is not empty (isPassRazdelCheckOfEmpty
-        /// excepts one), the values' check expressions and the form's check methods; last
-        /// controlManual.
+        /// Checks each razdel that is on: runThruPanels, the elements' activity (IsTotalEmptyMembers)
+        /// and runThruPanelsManual, then its values (restrictions, required values and elements),
+        /// that it is not empty when it has values the user fills (isPassRazdelCheckOfEmpty excepts
+        /// one), the values' check expressions (but the form's macros, IsCustomMacrosProcessing) and
+        /// the form's check methods; last controlManual.
         /// </summary>
         public virtual List<PanelError> control()
         {
@@ -399,13 +409,14 @@ namespace WpfFormsLib.forms
             List<PanelError> res = new List<PanelError>();
             List<KeyValuePair<PanelAtrib, CalcedUni2.Prepared>> checks = new List<KeyValuePair<PanelAtrib, CalcedUni2.Prepared>>();
             List<PanelHierar> all = getAllHierars();
+            if (IsTotalEmptyMembers) setActivityByContent(all);
             for (int i = 0; i < all.Count; i++)
             {
                 PanelHierar h = all[i];
                 if (!isIncluded(h)) continue;
                 runThruPanelsManual(h.Light, i);
                 checkLight(h.Light, res, checks);
-                if (h != hierarMain && !h.Light.hasContent() && h.Light.IsEmptyText && !isPassRazdelCheckOfEmpty(h.Light))
+                if (h != hierarMain && !h.Light.hasContent() && h.Light.IsEmptyText && hasUserValues(h.Light) && !isPassRazdelCheckOfEmpty(h.Light))
                     res.Add(new PanelError("Раздел включен, но не заполнен: заполните или отключите его", h.Light));
             }
             object[] vals = evaluator.evaluate(checks.Select(x => x.Value).ToList());
@@ -438,7 +449,7 @@ namespace WpfFormsLib.forms
                     string bad = getCheckFile(a.Value);
                     if (bad != null) res.Add(PanelError.createForTreeView(p, a, bad));
                 }
-                if (string.IsNullOrEmpty(a.Check)) continue;
+                if (string.IsNullOrEmpty(a.Check) || IsCustomMacrosProcessing && isMacro(a.Check)) continue;
                 MethodInfo m = getCheckMethod(a.Check);
                 if (m != null)
                     m.Invoke(this, new object[] { new CheckInfo { atrib = a, pl = p, formula = a.Check }, res });
@@ -561,11 +572,16 @@ namespace WpfFormsLib.forms
         /// <summary>ИдФайл: prefix, tax office codes, INN and KPP, date, GUID; without a prefix the form's name and the date.</summary>
         protected string getIdFile()
         {
-            string prefix = getFilePrefix();
+            return getIdFile(getFilePrefix(), getGuidForFilenameAtrib(guid));
+        }
+
+        /// <summary>ИдФайл of a file of the prefix with the GUID.</summary>
+        protected string getIdFile(string prefix, string guidFile)
+        {
             string date = DateTime.Now.ToString("yyyyMMdd");
             if (string.IsNullOrEmpty(prefix)) return getFormFilename() + "_" + date;
             return prefix + "_" + abn.Taxcode1 + "_" + getSecondTaxcodeForFilenameAtrib() + "_" + getInnKppForFilenameAtrib()
-                + "_" + date + "_" + getGuidForFilenameAtrib(guid);
+                + "_" + date + "_" + guidFile;
         }
 
         /// <summary>The file's name: ИдФайл (kept in mapCalced for the file written next) and ".xml".</summary>
@@ -586,13 +602,13 @@ namespace WpfFormsLib.forms
         }
 
         /// <summary>Whether a razdel is left out of the file.</summary>
-        public virtual bool isNeedPassRazdel(PanelLight light)
+        protected internal virtual bool isNeedPassRazdel(PanelLight light)
         {
             return false;
         }
 
         /// <summary>Whether an element is written even when it holds no value.</summary>
-        public virtual bool isUploadEmptyAlways(PanelLight light)
+        protected internal virtual bool isUploadEmptyAlways(PanelLight light)
         {
             return false;
         }
@@ -610,7 +626,8 @@ namespace WpfFormsLib.forms
 
         /// <summary>
         /// Writes the form: lightMain, the root's ИдФайл and ВерсПрог (when the template has them),
-        /// createResBefore0, createResBefore, then writeOneLight of the root.
+        /// in a file the names of the sections written apart (prepareSectionFiles), createResBefore0,
+        /// createResBefore, then writeOneLight of the root.
         /// </summary>
         public override void createRes1(Stream targetStream, bool isPreview)
         {
@@ -621,6 +638,7 @@ namespace WpfFormsLib.forms
             if (id != null) id.Value = mapCalced["ИдФайл"];
             PanelAtrib prog = hierarMain.Light.listAtribs.Find(a => a.TagName == "ВерсПрог");
             if (prog != null) prog.Value = engineLib.getProgName();
+            if (!IsDatabaseSaveLoad) prepareSectionFiles();
             createResBefore0();
             createResBefore();
             writeOneLight(hierarMain.Light, targetStream);
@@ -642,11 +660,12 @@ namespace WpfFormsLib.forms
             w.Flush();
         }
 
-        /// <summary>The attached files (values with RefText "file") go beside the written file.</summary>
+        /// <summary>The sections written as files of their own (writeSectionFiles) and the attached files (values with RefText "file") go beside the written file.</summary>
         public override void afterUpload(string full)
         {
             base.afterUpload(full);
             string dir = Path.GetDirectoryName(full);
+            writeSectionFiles(dir);
             foreach (PanelHierar h in getAllHierars())
                 foreach (PanelAtrib a in h.Light.getAllAtribsDeep())
                     if (a.RefText == REF_FILE && File.Exists(a.Value) && Path.GetDirectoryName(Path.GetFullPath(a.Value)) != dir)
@@ -656,21 +675,6 @@ namespace WpfFormsLib.forms
         #endregion
 
         #region read
-
-        /// <summary>Besides the root, the root's ВерсФорм must be the template's (checkImportingVersFormat).</summary>
-        public override List<ImportCheckItem> checkImportingFormat(XmlDocument doc)
-        {
-            List<ImportCheckItem> res = base.checkImportingFormat(doc);
-            if (res.Count == 0) checkImportingVersFormat(doc, res);
-            return res;
-        }
-
-        protected virtual void checkImportingVersFormat(XmlDocument doc, List<ImportCheckItem> res)
-        {
-            string vers;
-            if (hierarMain.Light.Atribs.TryGetValue("ВерсФорм", out vers) && doc.DocumentElement.GetAttribute("ВерсФорм") != vers)
-                res.Add(new ImportCheckItem("ВерсФорм", vers));
-        }
 
         public override Abonent readAbonentDataFromXml(XmlDocument doc)
         {
@@ -739,7 +743,7 @@ namespace WpfFormsLib.forms
         }
 
         /// <summary>Writes what the screen shows back into the data (proc2018_hierar).</summary>
-        protected virtual void saveCurrentPage1()
+        public virtual void saveCurrentPage1()
         {
         }
 

@@ -79,6 +79,7 @@ namespace WpfFormsLib.forms
             DockPanel.SetDock(left, Dock.Left);
             root.Children.Add(left);
             addToCenterDock(dockCenter);
+            dockCenter.putContentLast();
             root.Children.Add(dockCenter);
             rootObj = root;
             refreshTree(null);
@@ -102,17 +103,19 @@ namespace WpfFormsLib.forms
             curLight = null;
             if (tree1 == null) return;
             tree1.Items.Clear();
-            foreach (PanelHierar h in hierarMain.listChildHierarhs) tree1.Items.Add(getTreeViewItemFromHierar(h));
+            foreach (PanelHierar h in hierarMain.listChildHierarhs)
+                if (h.Light.Visible) tree1.Items.Add(getTreeViewItemFromHierar(h));
             PanelHierar h1 = select ?? (hierarMain.listChildHierarhs.Count > 0 ? hierarMain.listChildHierarhs[0] : null);
             if (h1 != null && h1.ParentTreeViewItem != null) h1.ParentTreeViewItem.IsSelected = true;
         }
 
-        /// <summary>The tree item of the razdel and of those below it.</summary>
+        /// <summary>The tree item of the razdel and of those below it that are shown (Visible).</summary>
         public TreeViewItem getTreeViewItemFromHierar(PanelHierar h)
         {
             TreeViewItem ti = new TreeViewItem { Header = new PanelTreeViewItem(h, this), IsExpanded = true, Tag = h };
             h.ParentTreeViewItem = ti;
-            foreach (PanelHierar c in h.listChildHierarhs) ti.Items.Add(getTreeViewItemFromHierar(c));
+            foreach (PanelHierar c in h.listChildHierarhs)
+                if (c.Light.Visible) ti.Items.Add(getTreeViewItemFromHierar(c));
             return ti;
         }
 
@@ -133,9 +136,13 @@ namespace WpfFormsLib.forms
             return (PanelMul)curPanelObj;
         }
 
-        /// <summary>Shows the chosen razdel: beforeVisualize, visualize1, afterVisualize.</summary>
+        /// <summary>
+        /// Shows the chosen razdel: beforeVisualize, visualize1, afterVisualize; the sort button when
+        /// the form sorts it. The switch of the panel shown till now stays with its element.
+        /// </summary>
         public void visualizeViaTree()
         {
+            if (curLight != null && getCurrentPanelMul() != null) curLight.Excluded = getCurrentPanelMul().Excluded;
             PanelLight light = getCurPanelLight();
             shownFields.Clear();
             curPanelObj = null;
@@ -147,6 +154,7 @@ namespace WpfFormsLib.forms
             curLight = pm == null ? null : light;
             dockCenter.setPanelMul(pm, curHierar.DisplayName);
             afterVisualize(light);
+            showSortButton(light);
         }
 
         protected virtual void beforeVisualize(PanelLight light)
@@ -243,7 +251,7 @@ namespace WpfFormsLib.forms
         }
 
         /// <summary>Writes what the shown panel holds back into its element; marks the form changed when something did.</summary>
-        protected override void saveCurrentPage1()
+        public override void saveCurrentPage1()
         {
             PanelMul pm = getCurrentPanelMul();
             if (pm == null || curLight == null) return;
@@ -371,7 +379,7 @@ namespace WpfFormsLib.forms
         /// <summary>Shows the finding's razdel and puts the cursor into its value's field.</summary>
         public virtual void navigateToError(PanelError e, string pathExt, int i)
         {
-            PanelHierar h = e == null || e.Light == null ? null : e.Light.ParentHierar;
+            PanelHierar h = e == null ? null : e.Light != null ? e.Light.ParentHierar : e.TreeViewItem == null ? null : e.TreeViewItem.Tag as PanelHierar;
             if (h == null || h.ParentTreeViewItem == null) return;
             h.ParentTreeViewItem.IsSelected = true;
             IEditableAtrib f;

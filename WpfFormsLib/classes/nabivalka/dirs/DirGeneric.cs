@@ -4,13 +4,16 @@ using System.IO;
 namespace WpfFormsLib.classes.nabivalka.dirs
 {
     /// <summary>
-    /// The folders of one reporting direction (tax, pension fund): the one files were last exported
-    /// to and the one they were last imported from, kept while the program runs; the export dialog
-    /// and the import dialog start there.
+    /// The folders of one reporting direction (tax, pension fund, social insurance): the one files
+    /// were last exported to and the one they were last imported from, kept in the program's settings
+    /// beside it (engineLib.settHelper); the export dialog and the import dialog start there.
     /// </summary>
-    public class DirGeneric
+    public partial class DirGeneric
     {
-        static readonly Dictionary<string, string> folders = new Dictionary<string, string>();
+        static Dictionary<string, string> folders
+        {
+            get { return engineLib.settHelper.Dirs; }
+        }
 
         /// <summary>The direction's name; the tax service's by default.</summary>
         protected virtual string getName()
@@ -24,6 +27,13 @@ namespace WpfFormsLib.classes.nabivalka.dirs
             return folders.TryGetValue(getName() + kind, out s) ? s : "";
         }
 
+        /// <summary>Keeps the folder (or the folder of the file) under the kind and saves the settings.</summary>
+        void set(string kind, string path)
+        {
+            folders[getName() + kind] = Directory.Exists(path) ? path : Path.GetDirectoryName(path);
+            engineLib.settHelper.save();
+        }
+
         public string getPathToSave()
         {
             return get(".save");
@@ -32,7 +42,7 @@ namespace WpfFormsLib.classes.nabivalka.dirs
         /// <summary>Keeps the folder of the file just exported.</summary>
         public void setPathToSave(string file)
         {
-            folders[getName() + ".save"] = Path.GetDirectoryName(file);
+            set(".save", file);
         }
 
         public string getInitialDirToLoad()
@@ -40,10 +50,10 @@ namespace WpfFormsLib.classes.nabivalka.dirs
             return get(".load");
         }
 
-        /// <summary>Keeps the folder of the file just imported.</summary>
+        /// <summary>Keeps the folder of the file just imported (or the folder itself).</summary>
         public void setPathForImport(string file)
         {
-            folders[getName() + ".load"] = Path.GetDirectoryName(file);
+            set(".load", file);
         }
     }
 
