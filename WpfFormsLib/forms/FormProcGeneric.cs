@@ -262,6 +262,7 @@ namespace WpfFormsLib.forms
                 Button clear = addClearButton(holder, b, tb);
                 tb.Loaded += (s, ev) =>
                 {
+                    setRefButtEnability(tb, b);
                     b.Visibility = string.IsNullOrEmpty(tb.RefText) ? Visibility.Collapsed : Visibility.Visible;
                     clear.Visibility = RefPluginGeneric.isPlugin(tb.RefText) ? Visibility.Visible : Visibility.Collapsed;
                 };
@@ -471,7 +472,13 @@ namespace WpfFormsLib.forms
         /// <summary>The signer: the abonent's representative when it signs through one, else the abonent (its head).</summary>
         public PODPISANT getPodpisantData()
         {
-            if (abn.isUP)
+            return getPodpisantInfo(abn.isUP ? "2" : "1");
+        }
+
+        /// <summary>The signer of the sign ПрПодп: "2" the abonent's representative, else the abonent (its head).</summary>
+        public PODPISANT getPodpisantInfo(string prPodp)
+        {
+            if (prPodp == "2")
                 return new PODPISANT { f = abn.PredstFam, i = abn.PredstIma, o = abn.PredstOtch, doc = abn.PredstDoc, org = abn.PredstNaimOrg };
             return new PODPISANT { f = abn.Fam, i = abn.Ima, o = abn.Otch, dolgnost = abn.Dolgnost };
         }

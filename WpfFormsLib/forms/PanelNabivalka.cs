@@ -78,13 +78,15 @@ namespace WpfFormsLib.forms
             Children.Add(proc.getElementToPutInNabivalka());
         }
 
-        static Button addButton(ToolBar bar, string text, Action action)
+        /// <summary>A command: the form's beforeAllInNabivalka, then the action.</summary>
+        Button addButton(ToolBar bar, string text, Action action)
         {
             Button b = new Button { Content = text, Margin = new Thickness(2) };
             b.Click += (s, e) =>
             {
                 try
                 {
+                    proc.beforeAllInNabivalka();
                     action();
                 }
                 catch (Exception ex)

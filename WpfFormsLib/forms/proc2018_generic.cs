@@ -60,7 +60,7 @@ namespace WpfFormsLib.forms
         }
 
         /// <summary>Builds the razdels from the template's root elem node, then afterCreateHierar.</summary>
-        public virtual void initLegacy(XmlDocument doc)
+        protected virtual void initLegacy(XmlDocument doc)
         {
             doc1 = doc;
             XmlNode root = doc.DocumentElement.SelectSingleNode("elem");
@@ -125,12 +125,6 @@ namespace WpfFormsLib.forms
         #endregion
 
         #region lookup
-
-        /// <summary>The element of the first razdel below the root (the title razdel, usually Документ).</summary>
-        public virtual PanelLight getFirstPanel()
-        {
-            return hierarMain.listChildHierarhs.Count > 0 ? hierarMain.listChildHierarhs[0].Light : hierarMain.Light;
-        }
 
         /// <summary>The razdels of the whole form, depth first.</summary>
         public List<PanelHierar> getAllHierars()
@@ -364,11 +358,6 @@ namespace WpfFormsLib.forms
         {
         }
 
-        /// <summary>Shows the calculated values (on the screen of proc2018_hierar).</summary>
-        protected virtual void afterCalc2018()
-        {
-        }
-
         /// <summary>C# source of functions the formulas may call (methods of the class the formulas are compiled in).</summary>
         public virtual string getExtraFunctionsForEvaluator2018()
         {
@@ -461,12 +450,6 @@ namespace WpfFormsLib.forms
                 && (m.Name == c || m.GetCustomAttributes(typeof(CodeInnerAttribute), true).Cast<CodeInnerAttribute>().Any(x => x.Code == c)));
         }
 
-        /// <summary>Runs before the check on the whole form; a 2018 form has no pages of fields of its own to check here.</summary>
-        public override List<ErrorItem> runThruPanels()
-        {
-            return new List<ErrorItem>();
-        }
-
         /// <summary>Runs before a razdel is checked (index: its place in the form), to settle what is required.</summary>
         protected virtual void runThruPanelsManual(PanelLight light, int index)
         {
@@ -499,7 +482,7 @@ namespace WpfFormsLib.forms
             {
                 Level = e.IsError ? ErrorItem.LVL_ERROR : ErrorItem.LVL_WARN,
                 Text = (e.RazdelName == null ? "" : "[" + e.RazdelName + "] ") + e.Text,
-                Target = e
+                Target = getErrorTarget(e)
             }).ToList();
         }
 
@@ -580,11 +563,6 @@ namespace WpfFormsLib.forms
         {
         }
 
-        /// <summary>Runs when the form is written, after createResBefore0.</summary>
-        protected virtual void createResBefore()
-        {
-        }
-
         /// <summary>Whether a razdel is left out of the file.</summary>
         public virtual bool isNeedPassRazdel(PanelLight light)
         {
@@ -595,11 +573,6 @@ namespace WpfFormsLib.forms
         public virtual bool isUploadEmptyAlways(PanelLight light)
         {
             return false;
-        }
-
-        /// <summary>Runs before an element's nested elements are written.</summary>
-        public virtual void beforeLightSubPanelsWrite(PanelLight light, XmlTextWriter w, bool isdb)
-        {
         }
 
         /// <summary>What a database save writes at the end of the root element; nothing by default.</summary>
@@ -700,13 +673,13 @@ namespace WpfFormsLib.forms
             afterLoad2018();
         }
 
-        /// <summary>The razdel and those below it from the node (null: cleared).</summary>
+        /// <summary>The razdel and those below it from the node (null: cleared); a razdel without a TagName from the node itself.</summary>
         public void loadHierar(PanelHierar h, XmlNode node)
         {
             h.Light.loadFromNode(node, IsDatabaseSaveLoad);
             foreach (string tag in h.listChildHierarhs.Select(x => x.TagName).Distinct().ToList())
             {
-                List<XmlNode> nodes = node == null ? new List<XmlNode>() : PanelLight.childElements(node, tag);
+                List<XmlNode> nodes = node == null ? new List<XmlNode>() : string.IsNullOrEmpty(tag) ? new List<XmlNode> { node } : PanelLight.childElements(node, tag);
                 List<PanelHierar> own = h.getChildsByTagName(tag);
                 if (own[0].IsClonable)
                 {
@@ -721,11 +694,6 @@ namespace WpfFormsLib.forms
             }
         }
 
-        /// <summary>Runs after a document has been loaded (proc2018_hierar shows the razdels again).</summary>
-        protected virtual void afterLoad2018()
-        {
-        }
-
         /// <summary>A database save keeps the switches in its elements (__EXCL__): nothing more to load.</summary>
         public override void loadExcludedPagesInfo(XmlDocument doc)
         {
@@ -736,11 +704,6 @@ namespace WpfFormsLib.forms
         {
             DocPrev = FormInfo.getPreviosDocHard();
             return DocPrev;
-        }
-
-        /// <summary>Writes what the screen shows back into the data (proc2018_hierar).</summary>
-        protected virtual void saveCurrentPage1()
-        {
         }
 
         #endregion

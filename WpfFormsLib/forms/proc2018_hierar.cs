@@ -34,8 +34,6 @@ namespace WpfFormsLib.forms
     {
         object tree1Obj, curItemObj, centerObj, rootObj, curPanelObj;
         PanelLight curLight;
-        /// <summary>The field that shows each value of the shown razdel.</summary>
-        readonly Dictionary<PanelAtrib, IEditableAtrib> shownFields = new Dictionary<PanelAtrib, IEditableAtrib>();
 
         public TreeView tree1
         {
@@ -167,81 +165,6 @@ namespace WpfFormsLib.forms
         {
         }
 
-        /// <summary>The fields of the panel in the order of its element's values, and its panels with a TagName in the order of the nested elements.</summary>
-        static void walk(PanelMul pm, List<IEditableAtrib> fields, List<PanelMul> panels)
-        {
-            fields.AddRange(pm.getOwnAtribs());
-            panels.AddRange(pm.getPanels().Where(p => !p.IsInline));
-            foreach (PanelMul p in pm.getPanels().Where(p => p.IsInline)) walk(p, fields, panels);
-        }
-
-        /// <summary>The panel shows the element: its values, the copies of its repeated nested elements, the switches.</summary>
-        void fillPanelMul(PanelMul pm, PanelLight light)
-        {
-            List<IEditableAtrib> fields = new List<IEditableAtrib>();
-            List<PanelMul> panels = new List<PanelMul>();
-            walk(pm, fields, panels);
-            for (int i = 0; i < fields.Count && i < light.listAtribs.Count; i++)
-            {
-                PanelAtrib a = light.listAtribs[i];
-                shownFields[a] = fields[i];
-                if (fields[i] is DatePicker1 dp)
-                {
-                    DateTime? d = a is PanelAtribDate ad ? ad.getDateTime() : null;
-                    dp.SelectedDate = d;
-                }
-                else fields[i].setText(a.Value);
-                if (fields[i] is TextBox1 tb) tb.AC = a.AC;
-            }
-            pm.Excluded = light.Excluded;
-            foreach (string tag in light.listPanels.Select(p => p.TagName).Distinct())
-            {
-                List<PanelLight> subs = light.getPanelsOwnByTagName(tag);
-                List<PanelMul> shown = panels.Where(p => p.TagName == tag).ToList();
-                while (shown.Count < subs.Count)
-                {
-                    PanelMul last = shown[shown.Count - 1];
-                    PanelMul c = (PanelMul)createElement(last.Fake);
-                    last.ParentPanel.insertPanelAfter(last, c);
-                    shown.Add(c);
-                }
-                for (int i = 0; i < shown.Count; i++)
-                {
-                    if (i < subs.Count) fillPanelMul(shown[i], subs[i]);
-                    else shown[i].ParentPanel.removePanel(shown[i]);
-                }
-            }
-        }
-
-        /// <summary>The element takes what the panel shows: values, calculated states, switches and the copies of nested elements.</summary>
-        void readPanelMul(PanelMul pm, PanelLight light)
-        {
-            List<IEditableAtrib> fields = new List<IEditableAtrib>();
-            List<PanelMul> panels = new List<PanelMul>();
-            walk(pm, fields, panels);
-            for (int i = 0; i < fields.Count && i < light.listAtribs.Count; i++)
-            {
-                PanelAtrib a = light.listAtribs[i];
-                if (fields[i] is DatePicker1 dp)
-                    a.Value = dp.SelectedDate.HasValue && a is PanelAtribDate ad ? dp.SelectedDate.Value.ToString(ad.DateFormat, System.Globalization.CultureInfo.InvariantCulture) : "";
-                else a.Value = fields[i].getText();
-                if (fields[i] is TextBox1 tb) a.AC = tb.AC;
-            }
-            light.Excluded = pm.Excluded;
-            foreach (string tag in light.listPanels.Select(p => p.TagName).Distinct().ToList())
-            {
-                List<PanelLight> subs = light.getPanelsOwnByTagName(tag);
-                List<PanelMul> shown = panels.Where(p => p.TagName == tag).ToList();
-                while (subs.Count < shown.Count) subs.Add(light.addPanelLike(subs[subs.Count - 1]));
-                while (subs.Count > shown.Count && subs.Count > 1)
-                {
-                    light.removePanel(subs[subs.Count - 1]);
-                    subs.RemoveAt(subs.Count - 1);
-                }
-                for (int i = 0; i < shown.Count; i++) readPanelMul(shown[i], subs[i]);
-            }
-        }
-
         /// <summary>Writes what the shown panel holds back into its element; marks the form changed when something did.</summary>
         protected override void saveCurrentPage1()
         {
@@ -349,11 +272,6 @@ namespace WpfFormsLib.forms
             if (pm != null) pm.Excluded = excluded;
             razdelExcludeChange(h.Light, pm);
             ((PanelTreeViewItem)h.ParentTreeViewItem.Header).setDisplay();
-        }
-
-        /// <summary>Runs after a razdel has been added or copied.</summary>
-        protected virtual void razdelAddAfter(PanelLight light)
-        {
         }
 
         /// <summary>Runs on the copied razdel's saved element before the copy is loaded from it.</summary>

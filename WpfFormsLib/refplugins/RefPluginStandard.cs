@@ -96,7 +96,7 @@ namespace WpfFormsLib.classes.refplugins
     /// The abonent's employees (Abonent.getEmploFullCollection): surname, name, patronymic, birth
     /// date, INN, SNILS; each row's object is its EmploItem.
     /// </summary>
-    public class RefPluginEmplo : RefPluginGeneric
+    public partial class RefPluginEmplo : RefPluginGeneric
     {
         public override string[] getHeaders()
         {

@@ -43,6 +43,8 @@ namespace WpfFormsLib.classes.fake
         public double Width { get; private set; }
         /// <summary>The tag of the cell's look (FormProcGeneric.setBorderSpecialProps); null when the layout gives none.</summary>
         public string Border { get; private set; }
+        /// <summary>Layout IsText="1": a 2018 form's value that is its element's text, found under its own TagName.</summary>
+        public bool IsText { get; private set; }
 
         public AttribFakeGeneric(XmlNode node)
         {
@@ -63,6 +65,7 @@ namespace WpfFormsLib.classes.fake
             Check = readAttr(node, "check");
             DateFormat = readAttr(node, "format");
             Border = readAttr(node, "Border");
+            IsText = readAttr(node, "IsText") == "1";
             double w;
             if (double.TryParse(readAttr(node, "width"), NumberStyles.Float, CultureInfo.InvariantCulture, out w))
                 Width = w;

@@ -1,7 +1,6 @@
 using WpfFormsLib.classes.fake.boxes;
 using WpfFormsLib.classes.nabivalka;
 using WpfFormsLib.classes.nabivalka.abn;
-using WpfFormsLib.classes.nabivalka.card;
 using WpfFormsLib.classes.nabivalka.panelext;
 using WpfFormsLib.classes.refplugins;
 using WpfFormsLib.forms;

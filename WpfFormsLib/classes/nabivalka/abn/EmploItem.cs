@@ -12,6 +12,8 @@ namespace WpfFormsLib.classes.nabivalka.abn
         public string Snils { get; set; }
         /// <summary>Series and number of the identity document.</summary>
         public string SerNom { get; set; }
+        /// <summary>The code of the kind of the identity document.</summary>
+        public string KodUdLich { get; set; }
         /// <summary>The code of the country of citizenship.</summary>
         public string Grazhd { get; set; }
         /// <summary>The birth date; null when it is not known.</summary>

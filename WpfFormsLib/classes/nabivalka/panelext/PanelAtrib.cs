@@ -43,7 +43,7 @@ namespace WpfFormsLib.classes.nabivalka.panelext
         /// <summary>The element the value belongs to.</summary>
         public PanelLight Parent { get; internal set; }
         /// <summary>The place of the value among its element's, to find its field on the screen.</summary>
-        public int IndexToNavigate { get; internal set; }
+        public int IndexToNavigate { get; set; }
         /// <summary>The layout cell the value was made from.</summary>
         public AttribFakeGeneric Fake { get; internal set; }
 

@@ -313,10 +313,10 @@ namespace WpfFormsLib.classes.nabivalka.panelext
             get { return getAllAtribsDeep().All(a => a.AC || a.IsEmpty); }
         }
 
-        /// <summary>All the values of the element and its nested elements, one after another.</summary>
+        /// <summary>All the values of the element and its nested elements, one after another (not those the form added, PanelAtribText).</summary>
         public string getFullText()
         {
-            return string.Join("", getAllAtribsDeep().Select(a => a.Value));
+            return string.Join("", getAllAtribsDeep().Where(a => !(a is PanelAtribText)).Select(a => a.Value));
         }
 
         /// <summary>Some value is given here, in the nested elements or in the razdels below that are on.</summary>
@@ -367,7 +367,7 @@ namespace WpfFormsLib.classes.nabivalka.panelext
         {
             foreach (PanelAtrib a in listAtribs)
             {
-                if (a.TagName == ATTR_TEXT)
+                if (a.IsText)
                     a.Value = node == null ? "" : string.Concat(node.ChildNodes.OfType<XmlText>().Select(t => t.Value));
                 else
                 {
@@ -416,21 +416,34 @@ namespace WpfFormsLib.classes.nabivalka.panelext
         }
 
         /// <summary>
-        /// Writes the element: fixed attributes, values (attr1 as its text), in a database save the
-        /// switch and the calculated states; then the nested elements, what extra writes and the
-        /// razdels below that are written.
+        /// Writes the element: fixed attributes, values (the text value as its text), in a database
+        /// save the switch and the calculated states, and the values of the razdels below without a
+        /// TagName (whose content is this element's); then the nested elements, those razdels'
+        /// content, what extra writes and the razdels below that are written.
         /// </summary>
         public void writeToStream(XmlTextWriter w, Action<XmlTextWriter> extra, bool db)
         {
             proc2018_generic p2018 = proc as proc2018_generic;
             writeStart(w, TagName);
+            if (db && Excluded) w.WriteAttributeString(ATTR_EXCL, "True");
+            PanelAtrib text = writeAtribs(w, db);
+            foreach (PanelLight r in getChildRazdelLights())
+                if (string.IsNullOrEmpty(r.TagName)) text = r.writeAtribs(w, db) ?? text;
+            if (text != null && (db || !text.Pass)) w.WriteString(text.Value.Trim());
+            if (p2018 != null) p2018.beforeLightSubPanelsWrite(this, w, db);
+            writeInner(w, extra, db);
+            w.WriteEndElement();
+        }
+
+        /// <summary>The fixed attributes and the values as attributes; the text value, written by the caller.</summary>
+        PanelAtrib writeAtribs(XmlTextWriter w, bool db)
+        {
             foreach (KeyValuePair<string, string> kv in Atribs)
                 if (!kv.Key.StartsWith("xmlns")) writeAttr(w, kv.Key, kv.Value);
-            if (db && Excluded) w.WriteAttributeString(ATTR_EXCL, "True");
             PanelAtrib text = null;
             foreach (PanelAtrib a in listAtribs)
             {
-                if (a.TagName == ATTR_TEXT)
+                if (a.IsText)
                 {
                     text = a;
                     continue;
@@ -439,14 +452,19 @@ namespace WpfFormsLib.classes.nabivalka.panelext
                 if (a.IsNotEmpty) writeAttr(w, a.TagName, a.RefText == proc2018_generic.REF_FILE && !db ? Path.GetFileName(a.Value.Trim()) : a.Value.Trim());
                 if (db && a.CanAC) w.WriteAttributeString(a.TagName + TAG_AC, a.AC ? "1" : "0");
             }
-            if (text != null && (db || !text.Pass)) w.WriteString(text.Value.Trim());
-            if (p2018 != null) p2018.beforeLightSubPanelsWrite(this, w, db);
+            return text;
+        }
+
+        /// <summary>The nested elements, what extra writes, and the razdels below (one without a TagName as its content only).</summary>
+        void writeInner(XmlTextWriter w, Action<XmlTextWriter> extra, bool db)
+        {
+            proc2018_generic p2018 = proc as proc2018_generic;
             foreach (PanelLight p in listPanels)
                 if (p.isWritten(db)) p.writeToStream(w, db);
             if (extra != null) extra(w);
             foreach (PanelLight r in getChildRazdelLights())
-                if (r.isWritten(db) && (p2018 == null || !p2018.isNeedPassRazdel(r))) r.writeToStream(w, db);
-            w.WriteEndElement();
+                if (string.IsNullOrEmpty(r.TagName)) r.writeInner(w, r.WriteExtraData, db);
+                else if (r.isWritten(db) && (p2018 == null || !p2018.isNeedPassRazdel(r))) r.writeToStream(w, db);
         }
 
         void writeStart(XmlTextWriter w, string tag)

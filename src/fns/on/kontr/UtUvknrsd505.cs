@@ -2,12 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Controls;
-using WpfFormsLib.classes.nabivalka.validatesWork;
-using WpfFormsLib.classes.nabivalka.xsdloadable;
-using CommonLib.extensions;
 using WpfFormsLib.classes;
 using WpfFormsLib.classes.nabivalka.panelext;
-using WpfFormsLib.forms.docview;
 using System.Dynamic;
 
 namespace WpfFormsRes.forms.fns.on.kontr

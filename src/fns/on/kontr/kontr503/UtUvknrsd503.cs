@@ -277,7 +277,7 @@ namespace WpfFormsRes.forms.fns.on.kontr.kontr503
         /// СвОргУчаст or СвФЛУчаст. Excluded participants and blank numbers are left out of the
         /// known set, and blank references are never checked.
         /// </summary>
-        private void checkНомерДругогоУчастникаСделки(PanelLight light, List<PanelError> res)
+        protected virtual void checkНомерДругогоУчастникаСделки(PanelLight light, List<PanelError> res)
         {
             List<string> nums = new List<string>();
             foreach (PanelHierar hchild in light.ParentHierar.listChildHierarhs)

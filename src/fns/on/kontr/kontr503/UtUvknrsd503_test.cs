@@ -4,7 +4,6 @@ using System.Linq;
 using WpfFormsLib;
 using System.Windows.Controls;
 using WpfFormsLib.forms;
-using WpfFormsLib.forms.FormProcGeneric;
 using System.Xml;
 using CommonLib;
 using WpfFormsLib.classes.nabivalka;

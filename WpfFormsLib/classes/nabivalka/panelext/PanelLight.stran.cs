@@ -1,0 +1,22 @@
+using System.Xml;
+
+namespace WpfFormsLib.classes.nabivalka.panelext
+{
+    public partial class PanelLight
+    {
+        /// <summary>The element's values and nested elements from a file's node (loadFromNode without a database save).</summary>
+        public void loadFromNode(XmlNode node)
+        {
+            loadFromNode(node, false);
+        }
+    }
+
+    public partial class PanelAtrib
+    {
+        /// <summary>The value is its element's text: TagName attr1, or layout IsText="1".</summary>
+        public bool IsText
+        {
+            get { return TagName == PanelLight.ATTR_TEXT || Fake != null && Fake.IsText; }
+        }
+    }
+}

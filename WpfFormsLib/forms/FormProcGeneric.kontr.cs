@@ -1,0 +1,31 @@
+using System.Windows.Controls;
+using WpfFormsLib.classes;
+
+namespace WpfFormsLib.forms
+{
+    public abstract partial class FormProcGeneric
+    {
+        /// <summary>Runs before each command of the host (calculate, check, save, export, import, print and the others).</summary>
+        public virtual void beforeAllInNabivalka()
+        {
+        }
+
+        /// <summary>Sets whether the reference button b of the field tb may be pressed (it may by default); runs when the field is shown.</summary>
+        protected virtual void setRefButtEnability(TextBox1 tb, Button b)
+        {
+        }
+    }
+
+    /// <summary>A form whose signer's name may be set from outside (another form's scripts).</summary>
+    public interface IPodpisantFio
+    {
+        void setPodpFio(string f, string i, string o, bool resetAC = false);
+    }
+
+    /// <summary>A tax form: the taxpayer's INN and KPP its file is named with.</summary>
+    public interface I_Nbo
+    {
+        string getInn();
+        string getKpp();
+    }
+}

@@ -1,0 +1,29 @@
+using System.Collections.Generic;
+using System.Linq;
+using WpfFormsLib.classes.nabivalka.panelext;
+
+namespace WpfFormsLib.forms
+{
+    public abstract partial class proc2018_generic
+    {
+        /// <summary>The head organisation files in place of a separate subdivision: the form's KPP (getKppFromForm) is one of the abonent's subdivisions'.</summary>
+        public bool isHeadInsteadObosobka
+        {
+            get
+            {
+                string kpp = getKppFromForm();
+                return !string.IsNullOrEmpty(kpp) && kpp != abn.Kpp && abn.getObosobKpps().Contains(kpp);
+            }
+        }
+
+        /// <summary>Adds the finding of a check method: its value (or element) and the check's description (/*==…==*/, else the check itself); the finding.</summary>
+        public PanelError addErrorHierarObjectsWithInnerDescr(List<PanelError> res, CheckInfo ci)
+        {
+            bool warn;
+            string descr = CalcedUni2.getCheckDescr(ci.formula, out warn) ?? ci.formula;
+            PanelError e = addErrorHierarObjects(res, ci.pl, ci.atrib, descr);
+            e.setErrorTypeAsError(!warn);
+            return e;
+        }
+    }
+}
