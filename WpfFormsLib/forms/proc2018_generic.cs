@@ -208,9 +208,9 @@ namespace WpfFormsLib.forms
 
         /// <summary>
         /// The values the program fills (AC) from the abonent and the form's period: of Документ
-        /// КодНО, НомКорр, ОтчетГод, Период; of НПЮЛ НаимОрг, ИННЮЛ, КПП; of НПФЛ ИННФЛ and the
-        /// name; Тлф; the signer (Подписант: ПрПодп, ФИО, СвПред). The taxpayer's element of the
-        /// other kind (НПЮЛ or НПФЛ) is not written.
+        /// КодНО, НомКорр, ОтчетГод, Период; of НПЮЛ (in СвНП or Лицо) НаимОрг, ИННЮЛ, КПП; of
+        /// НПФЛ (or НПИП) ИННФЛ and the name; Тлф; the signer (Подписант: ПрПодп, ФИО, СвПред).
+        /// The taxpayer's element of the other kind (НПЮЛ or НПФЛ) is not written.
         /// </summary>
         protected override void setAbonentInfo()
         {
@@ -220,8 +220,9 @@ namespace WpfFormsLib.forms
             doc.setAtrValueByTagIfAC("ОтчетГод", FormInfo.PeriodOnForm.Year.ToString());
             doc.setAtrValueByTagIfAC("Период", getPeriodCode2018());
             doc.setAtrValueByTagIfAC("Тлф", abn.Phone);
-            PanelLight ul = doc.getPanelByXpath("СвНП/НПЮЛ");
-            PanelLight fl = doc.getPanelByXpath("СвНП/НПФЛ");
+            PanelLight np = doc.getPanelOwnByTagName("СвНП") ?? doc.getPanelOwnByTagName("Лицо");
+            PanelLight ul = np == null ? null : np.getPanelOwnByTagName("НПЮЛ");
+            PanelLight fl = np == null ? null : np.getPanelOwnByTagName("НПФЛ") ?? np.getPanelOwnByTagName("НПИП");
             if (ul != null)
             {
                 ul.Pass = !abn.isUl();

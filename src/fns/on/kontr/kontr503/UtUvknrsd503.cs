@@ -112,7 +112,7 @@ namespace WpfFormsRes.forms.fns.on.kontr.kontr503
                 if (lNPFL != null)
                 {
                     var lf = getFirstPanel();
-                    var lInnFl = lf.getPanelOwnByTagName("ИННФЛ");
+                    var lInnFl = lf.getPanelByXpath("СвНП/НПФЛ/ИННФЛ");
                     if (lInnFl != null)
                     {
                         lInnFl.setAtrValueByTagIfAC("ИНН", abn.Inn);
@@ -317,7 +317,7 @@ namespace WpfFormsRes.forms.fns.on.kontr.kontr503
                 var lf = getFirstPanel();
                 var lNPFL = lf.getPanelByXpath("СвНП/НПФЛ/СвФЛ");
                 string fioposh = lNPFL.getFullText();
-                var innFl = lf.getPanelOwnByTagName("ИННФЛ");
+                var innFl = lf.getPanelByXpath("СвНП/НПФЛ/ИННФЛ");
                 var innAtr = innFl.getAtribByTagname("ИНН");
                 string inn = innFl.getFullText();
 
@@ -357,7 +357,7 @@ namespace WpfFormsRes.forms.fns.on.kontr.kontr503
             else
             {
                 var lFLtit = getFirstPanel();
-                var l = lFLtit.getPanelOwnByTagName("ИННФЛ");
+                var l = lFLtit.getPanelByXpath("СвНП/НПФЛ/ИННФЛ");
                 var innFLtit = l.getAtribValueByTagname("ИНН");
                 return innFLtit;
             }
