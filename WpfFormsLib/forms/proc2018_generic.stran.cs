@@ -24,12 +24,18 @@ namespace WpfFormsLib.forms
         /// <summary>The razdel of each page panel (PanelMul) of the screen with pages.</summary>
         readonly Dictionary<object, PanelHierar> pageRazdels = new Dictionary<object, PanelHierar>();
 
-        /// <summary>Builds the razdels, the references and the abonent's values, then a page for each razdel of getVkladkas.</summary>
+        /// <summary>Builds the razdels, the references and the abonent's values; the pages are made when the host takes them.</summary>
         public override void init(XmlDocument doc)
         {
             initModel(doc);
             tab1 = new TabControl();
+        }
+
+        /// <summary>The pages, made from the razdels as the form's init has left them.</summary>
+        public override UIElement getElementToPutInNabivalka()
+        {
             showPages();
+            return tab1;
         }
 
         /// <summary>Whether the main razdel (Документ) is itself the first page; false: its content is a page without a TagName.</summary>

@@ -87,8 +87,11 @@ namespace WpfFormsLib.forms
         {
         }
 
+        /// <summary>The screen, its shown razdel again from the data (with what the form's init set after the tree was made).</summary>
         public override UIElement getElementToPutInNabivalka()
         {
+            curLight = null;
+            visualizeViaTree();
             return (UIElement)rootObj;
         }
 
