@@ -45,6 +45,8 @@ namespace WpfFormsLib.classes.fake
         public string Border { get; private set; }
         /// <summary>A 2018 razdel's value written as an attribute of the element of the razdel above (layout ToParent="1").</summary>
         public bool ToParent { get; private set; }
+        /// <summary>Layout IsText="1": a 2018 form's value that is its element's text, found under its own TagName.</summary>
+        public bool IsText { get; private set; }
 
         public AttribFakeGeneric(XmlNode node)
         {
@@ -66,6 +68,7 @@ namespace WpfFormsLib.classes.fake
             DateFormat = readAttr(node, "format");
             Border = readAttr(node, "Border");
             ToParent = readAttr(node, "ToParent") == "1";
+            IsText = readAttr(node, "IsText") == "1";
             double w;
             if (double.TryParse(readAttr(node, "width"), NumberStyles.Float, CultureInfo.InvariantCulture, out w))
                 Width = w;

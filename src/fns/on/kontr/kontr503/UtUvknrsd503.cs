@@ -112,7 +112,7 @@ namespace WpfFormsRes.forms.fns.on.kontr.kontr503
                 if (lNPFL != null)
                 {
                     var lf = getFirstPanel();
-                    var lInnFl = lf.getPanelOwnByTagName("ИННФЛ");
+                    var lInnFl = lf.getPanelByXpath("СвНП/НПФЛ/ИННФЛ");
                     if (lInnFl != null)
                     {
                         lInnFl.setAtrValueByTagIfAC("ИНН", abn.Inn);
@@ -277,7 +277,7 @@ namespace WpfFormsRes.forms.fns.on.kontr.kontr503
         /// СвОргУчаст or СвФЛУчаст. Excluded participants and blank numbers are left out of the
         /// known set, and blank references are never checked.
         /// </summary>
-        private void checkНомерДругогоУчастникаСделки(PanelLight light, List<PanelError> res)
+        protected virtual void checkНомерДругогоУчастникаСделки(PanelLight light, List<PanelError> res)
         {
             List<string> nums = new List<string>();
             foreach (PanelHierar hchild in light.ParentHierar.listChildHierarhs)
@@ -317,7 +317,7 @@ namespace WpfFormsRes.forms.fns.on.kontr.kontr503
                 var lf = getFirstPanel();
                 var lNPFL = lf.getPanelByXpath("СвНП/НПФЛ/СвФЛ");
                 string fioposh = lNPFL.getFullText();
-                var innFl = lf.getPanelOwnByTagName("ИННФЛ");
+                var innFl = lf.getPanelByXpath("СвНП/НПФЛ/ИННФЛ");
                 var innAtr = innFl.getAtribByTagname("ИНН");
                 string inn = innFl.getFullText();
 
@@ -357,7 +357,7 @@ namespace WpfFormsRes.forms.fns.on.kontr.kontr503
             else
             {
                 var lFLtit = getFirstPanel();
-                var l = lFLtit.getPanelOwnByTagName("ИННФЛ");
+                var l = lFLtit.getPanelByXpath("СвНП/НПФЛ/ИННФЛ");
                 var innFLtit = l.getAtribValueByTagname("ИНН");
                 return innFLtit;
             }
