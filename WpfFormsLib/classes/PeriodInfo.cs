@@ -41,7 +41,7 @@ namespace WpfFormsLib.classes
     /// <summary>
     /// A period inside a year: category and number, written "kvartal_2", "yearHalf_1", "year_1".
     /// </summary>
-    public class PeriodItem
+    public partial class PeriodItem
     {
         public PerCat Cat { get; set; }
         public int Num { get; set; }
@@ -86,7 +86,7 @@ namespace WpfFormsLib.classes
     /// <summary>
     /// The reporting period: a period item and a year, with the key form "kvartal_3-2020".
     /// </summary>
-    public class PeriodInfo
+    public partial class PeriodInfo
     {
         public int Year { get; set; }
         public PeriodItem Period { get; set; }

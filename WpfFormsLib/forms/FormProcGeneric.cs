@@ -438,7 +438,7 @@ namespace WpfFormsLib.forms
             foreach (string line in filterRef(getReferenceLines(tb.RefText), tb)) rows.Add(splitReferenceLine(line));
             if (rows.Count == 0)
             {
-                engineLib.tell("Справочник \"" + tb.RefText + "\" пуст или не найден");
+                engineLib.tell(getStringNeZadanSpravochnik(tb));
                 return;
             }
             ListBox list = new ListBox();
@@ -447,7 +447,6 @@ namespace WpfFormsLib.forms
             Window win = new Window
             {
                 Title = "Выбор значения: " + tb.RefErrDescr,
-                Content = list,
                 Width = 500,
                 Height = 400,
                 WindowStartupLocation = WindowStartupLocation.CenterOwner,
@@ -463,6 +462,7 @@ namespace WpfFormsLib.forms
                 win.DialogResult = true;
                 afterRefPressed(tb, b, tb.getText(), old, row);
             };
+            win.Content = addClearButton(list, win, tb, b);
             win.ShowDialog();
         }
 

@@ -105,7 +105,7 @@ namespace WpfFormsLib.forms
             afterRefPressed(tb, b, row[0], old, row);
         }
 
-        /// <summary>A RefButton: the plugin its RefText names shows its rows, the chosen row goes to afterRefSelected; or the address (REF_ADDRESS).</summary>
+        /// <summary>A RefButton: the plugin its RefText names shows its rows, the chosen row's object (getListExt) goes to the plugin's afterAllExt2 and the row to afterRefSelected; or the address (REF_ADDRESS).</summary>
         void selectFromPlugin(classes.fake.boxes.RefButton b)
         {
             try
@@ -119,7 +119,10 @@ namespace WpfFormsLib.forms
                 if (plugin == null) throw new InvalidOperationException("Не задан справочник кнопки " + b.Id);
                 WinRefSelectExt win = new WinRefSelectExt(plugin, this) { Owner = Window.GetWindow(b) };
                 string[] row = win.ShowDialog() == true ? win.getCurRow() : null;
-                if (row != null) afterRefSelected(row, b);
+                if (row == null) return;
+                List<object> ext = plugin.getListExt(this);
+                if (ext != null && win.getCurIndex() < ext.Count) plugin.afterAllExt2(b, this, ext[win.getCurIndex()]);
+                afterRefSelected(row, b);
             }
             catch (Exception ex)
             {

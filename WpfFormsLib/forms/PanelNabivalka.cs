@@ -55,6 +55,7 @@ namespace WpfFormsLib.forms
             }
             PreviewMouseLeftButtonDown += (s, e) => pickPanel(e.OriginalSource as DependencyObject);
             listErrors.Visibility = Visibility.Collapsed;
+            listErrors.ItemContainerStyle = getErrorItemStyle();
             listErrors.MouseDoubleClick += (s, e) => navigateToError(listErrors.SelectedItem as ErrorItem);
             SetDock(listErrors, Dock.Bottom);
             Children.Add(listErrors);

@@ -60,7 +60,7 @@ namespace WpfFormsLib.forms
         }
 
         /// <summary>Builds the razdels from the template's root elem node, then afterCreateHierar.</summary>
-        public virtual void initLegacy(XmlDocument doc)
+        protected virtual void initLegacy(XmlDocument doc)
         {
             doc1 = doc;
             XmlNode root = doc.DocumentElement.SelectSingleNode("elem");
@@ -198,13 +198,17 @@ namespace WpfFormsLib.forms
             return a.TryGetValue("xmlns:" + prefix, out uri) ? uri : "";
         }
 
-        /// <summary>The prefixes the root element declares, the target namespace as MADPREFIX.</summary>
+        /// <summary>The prefixes the root element declares (also as written, getWrittenPrefix), the target namespace as MADPREFIX.</summary>
         public XmlNamespaceManager getNsm()
         {
             XmlNamespaceManager m = new XmlNamespaceManager(new NameTable());
             foreach (KeyValuePair<string, string> kv in hierarMain.Light.Atribs)
                 if (kv.Key == "xmlns") m.AddNamespace(MADPREFIX, kv.Value);
-                else if (kv.Key.StartsWith("xmlns:")) m.AddNamespace(kv.Key.Substring(6), kv.Value);
+                else if (kv.Key.StartsWith("xmlns:"))
+                {
+                    m.AddNamespace(kv.Key.Substring(6), kv.Value);
+                    m.AddNamespace(getWrittenPrefix(kv.Key.Substring(6)), kv.Value);
+                }
             return m;
         }
 
@@ -263,6 +267,7 @@ namespace WpfFormsLib.forms
                     pred.setAtrValueByTagIfAC("НаимОрг", s.org);
                 }
             }
+            setAbonentInfoPfr();
         }
 
         /// <summary>The FNS code of the form's period: a quarter's or half year's from the year's start (21, 31, 33, 34), a month's number, the year's 34.</summary>
@@ -426,6 +431,7 @@ namespace WpfFormsLib.forms
         void checkLight(PanelLight p, List<PanelError> res, List<KeyValuePair<PanelAtrib, CalcedUni2.Prepared>> checks)
         {
             if (p.Excluded || p.Pass) return;
+            if (!string.IsNullOrEmpty(p.Check)) checkLightByMethod(p, res);
             if (p.Required && p.AutoActive && p.getAllAtribsDeep().All(a => a.IsEmpty))
                 res.Add(PanelError.createForTreeView(p, "Не заполнен обязательный блок", p));
             foreach (PanelAtrib a in p.listAtribs)
@@ -441,7 +447,7 @@ namespace WpfFormsLib.forms
                 if (string.IsNullOrEmpty(a.Check)) continue;
                 MethodInfo m = getCheckMethod(a.Check);
                 if (m != null)
-                    m.Invoke(this, new object[] { new CheckInfo { atrib = a, pl = p, formula = a.Check }, res });
+                    m.Invoke(this, new object[] { new CheckInfo { atrib = a, pl = getRazdelLight(p), formula = a.Check }, res });
                 else
                 {
                     CalcedUni2.Prepared pr = evaluator.prepare(a.Check, a);
@@ -455,7 +461,7 @@ namespace WpfFormsLib.forms
         /// <summary>The form's public check method (CheckInfo, List&lt;PanelError&gt;) of the name or with the [CodeInner] code; null when it has none.</summary>
         MethodInfo getCheckMethod(string check)
         {
-            string c = check.Trim();
+            string c = getCheckName(check);
             return GetType().GetMethods().FirstOrDefault(m => m.ReturnType == typeof(void) && m.GetParameters().Length == 2
                 && m.GetParameters()[0].ParameterType == typeof(CheckInfo) && m.GetParameters()[1].ParameterType == typeof(List<PanelError>)
                 && (m.Name == c || m.GetCustomAttributes(typeof(CodeInnerAttribute), true).Cast<CodeInnerAttribute>().Any(x => x.Code == c)));
@@ -676,12 +682,23 @@ namespace WpfFormsLib.forms
             return readAbonentDataFromXml2018(doc, doc1);
         }
 
-        /// <summary>The taxpayer of the file: the first ИННЮЛ (with КПП and НаимОрг of its element) or ИННФЛ.</summary>
+        /// <summary>
+        /// The taxpayer of the file: the first ИННЮЛ (with КПП and НаимОрг of its element) or ИННФЛ;
+        /// in a file of values written as elements, the first element ИНН (with its sibling КПП).
+        /// </summary>
         public virtual Abonent readAbonentDataFromXml2018(XmlDocument doc, XmlDocument docTempl)
         {
             Abonent a = new Abonent();
             XmlAttribute inn = doc.SelectSingleNode("//@ИННЮЛ") as XmlAttribute ?? doc.SelectSingleNode("//@ИННФЛ") as XmlAttribute;
-            if (inn == null) return a;
+            if (inn == null)
+            {
+                XmlNode e = IsValuesAsElements ? doc.SelectSingleNode("//*[local-name()='ИНН']") : null;
+                if (e == null) return a;
+                a.Inn = e.InnerText.Trim();
+                XmlNode kpp = e.ParentNode.SelectSingleNode("*[local-name()='КПП']");
+                a.Kpp = kpp == null ? null : kpp.InnerText.Trim();
+                return a;
+            }
             a.Inn = inn.Value;
             a.Kpp = inn.OwnerElement.GetAttribute("КПП");
             a.NaimOrg = inn.OwnerElement.GetAttribute("НаимОрг");
@@ -705,7 +722,7 @@ namespace WpfFormsLib.forms
             h.Light.loadFromNode(node, IsDatabaseSaveLoad);
             foreach (string tag in h.listChildHierarhs.Select(x => x.TagName).Distinct().ToList())
             {
-                List<XmlNode> nodes = node == null ? new List<XmlNode>() : PanelLight.childElements(node, tag);
+                List<XmlNode> nodes = node == null ? new List<XmlNode>() : PanelLight.childElements(node, getWrittenName(tag));
                 List<PanelHierar> own = h.getChildsByTagName(tag);
                 if (own[0].IsClonable)
                 {
@@ -746,11 +763,11 @@ namespace WpfFormsLib.forms
     }
 
     /// <summary>What a form's check method (a template's check naming it) gets: the value or element and its formula.</summary>
-    public class CheckInfo
+    public partial class CheckInfo
     {
         /// <summary>The value (PanelAtrib) or element (PanelLight) checked.</summary>
         public object atrib;
-        /// <summary>The element the check belongs to.</summary>
+        /// <summary>The element of the razdel the checked value or element belongs to.</summary>
         public PanelLight pl;
         public string formula;
 

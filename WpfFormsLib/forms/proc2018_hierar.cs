@@ -102,7 +102,7 @@ namespace WpfFormsLib.forms
             curLight = null;
             if (tree1 == null) return;
             tree1.Items.Clear();
-            foreach (PanelHierar h in hierarMain.listChildHierarhs) tree1.Items.Add(getTreeViewItemFromHierar(h));
+            foreach (PanelHierar h in hierarMain.listChildHierarhs) addTreeItems(tree1.Items, h);
             PanelHierar h1 = select ?? (hierarMain.listChildHierarhs.Count > 0 ? hierarMain.listChildHierarhs[0] : null);
             if (h1 != null && h1.ParentTreeViewItem != null) h1.ParentTreeViewItem.IsSelected = true;
         }
@@ -112,13 +112,14 @@ namespace WpfFormsLib.forms
         {
             TreeViewItem ti = new TreeViewItem { Header = new PanelTreeViewItem(h, this), IsExpanded = true, Tag = h };
             h.ParentTreeViewItem = ti;
-            foreach (PanelHierar c in h.listChildHierarhs) ti.Items.Add(getTreeViewItemFromHierar(c));
+            if (!h.IsFlat)
+                foreach (PanelHierar c in h.listChildHierarhs) addTreeItems(ti.Items, c);
             return ti;
         }
 
         PanelHierar curHierar
         {
-            get { return curTreeViewItem == null ? null : curTreeViewItem.Tag as PanelHierar; }
+            get { return curTreeViewItem == null ? curHierarNoScreen : curTreeViewItem.Tag as PanelHierar; }
         }
 
         /// <summary>The element of the chosen razdel; null when none is chosen.</summary>

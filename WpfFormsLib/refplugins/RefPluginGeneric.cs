@@ -10,7 +10,7 @@ namespace WpfFormsLib.classes.refplugins
     /// shows its rows (WinRefSelectExt); the chosen row's first column goes into the field, the
     /// others into sarrProcessed, then afterAll runs.
     /// </summary>
-    public abstract class RefPluginGeneric
+    public abstract partial class RefPluginGeneric
     {
         public const string PREFIX = "custom:";
 

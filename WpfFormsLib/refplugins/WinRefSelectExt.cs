@@ -5,7 +5,7 @@ using WpfFormsLib.forms;
 
 namespace WpfFormsLib.classes.refplugins
 {
-    /// <summary>The rows of a reference plugin under its headers; a double-click chooses a row.</summary>
+    /// <summary>The rows of a reference plugin under its headers, in the plugin's window width and title; a double-click chooses a row.</summary>
     public class WinRefSelectExt : Window
     {
         readonly List<string[]> rows;
@@ -29,8 +29,8 @@ namespace WpfFormsLib.classes.refplugins
                 if (list.SelectedItem != null) DialogResult = true;
             };
             Content = list;
-            Title = "Выбор значения";
-            Width = 600;
+            Title = plugin.getTitleForWindow();
+            Width = plugin.getWidthForRefWindow();
             Height = 400;
             WindowStartupLocation = WindowStartupLocation.CenterOwner;
         }
@@ -39,6 +39,12 @@ namespace WpfFormsLib.classes.refplugins
         public string[] getCurRow()
         {
             return list.SelectedItem as string[];
+        }
+
+        /// <summary>The place of the chosen row among the plugin's rows; -1 when none is chosen.</summary>
+        public int getCurIndex()
+        {
+            return list.SelectedIndex;
         }
     }
 }

@@ -1,9 +1,11 @@
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using WpfFormsLib.forms;
+using WpfFormsLib.classes;
+using WpfFormsLib.classes.nabivalka;
+using WpfFormsLib.classes.nabivalka.panelext;
 
-namespace WpfFormsLib.classes.nabivalka
+namespace WpfFormsLib.forms
 {
     /// <summary>
     /// A formula or check of the social insurance forms: a path the field's page does not hold is
@@ -41,6 +43,12 @@ namespace WpfFormsLib.classes.nabivalka
             double res = base.sum(path);
             if (res != 0) isNotEmpty = true;
             return res;
+        }
+
+        /// <summary>A check's message, its comment /*==…==*/ (CalcedUni2.getCheckDescr); isWarn: it starts with !WARN!.</summary>
+        public static string getCheckDescr1(string formula, out bool isWarn)
+        {
+            return CalcedUni2.getCheckDescr(formula, out isWarn);
         }
 
         protected override string textOfPath(string path)

@@ -2,7 +2,6 @@ using CommonLib.files;
 using System.IO.Compression;
 using System.Windows.Controls;
 using WpfFormsLib.classes.nabivalka.panelext;
-using WpfFormsLib.classes.nabivalka.validatesWork;
 
 namespace WpfFormsRes.forms.pfr.efs1 {
     /// <summary>

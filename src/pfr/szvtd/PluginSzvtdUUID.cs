@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Xml;
-using WpfCastLib;
 using WpfFormsLib.forms;
-using WpfFormsLib.engine;
 using WpfFormsLib.classes.refplugins;
 using WpfFormsLib.classes;
 

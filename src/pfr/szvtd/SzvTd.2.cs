@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Xml;
-using WpfFormsLib.forms.otmetki;
 using WpfFormsLib.classes.nabivalka.panelext;
 using System.Windows.Controls;
 using WpfFormsLib.forms;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
-using WpfFormsLib.forms.otmetki;
 using WpfFormsLib.classes.nabivalka.panelext;
 using System.Windows.Controls;
 using WpfFormsLib.forms;

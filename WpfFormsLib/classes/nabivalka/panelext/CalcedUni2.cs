@@ -110,7 +110,7 @@ namespace WpfFormsLib.classes.nabivalka.panelext
                 if (res[i] != null) continue;
                 try
                 {
-                    res[i] = methods[i].Invoke(null, new object[] { list[i].D.ToArray(), list[i].S.ToArray() });
+                    res[i] = methods[i].Invoke(Activator.CreateInstance(methods[i].DeclaringType), new object[] { list[i].D.ToArray(), list[i].S.ToArray() });
                 }
                 catch (TargetInvocationException ex)
                 {
@@ -120,16 +120,20 @@ namespace WpfFormsLib.classes.nabivalka.panelext
             return res;
         }
 
-        /// <summary>A method for each expression; one that does not compile gets its FormulaError in errors instead.</summary>
+        /// <summary>
+        /// A method for each expression, compiled in a class that also holds the form's functions
+        /// (getExtraFunctionsForEvaluator2018, instance or static methods); one that does not
+        /// compile gets its FormulaError in errors instead.
+        /// </summary>
         MethodInfo[] compile(List<string> exprs, object[] errors)
         {
             string extra = proc.getExtraFunctionsForEvaluator2018() ?? "";
             StringBuilder src = new StringBuilder();
-            src.Append("using System;\nusing System.Linq;\npublic static class Formulas2018 {\n").Append(extra.Replace("\n", " ")).Append('\n');
+            src.Append("using System;\nusing System.Linq;\npublic class Formulas2018 {\n").Append(extra.Replace("\r", " ").Replace("\n", " ")).Append('\n');
             const int header = 5;
             for (int i = 0; i < exprs.Count; i++)
-                src.Append("public static object E").Append(i).Append("(double[] d, string[] s) { return (object)(")
-                    .Append(errors[i] == null ? exprs[i].Replace("\n", " ") : "null").Append("); }\n");
+                src.Append("public object E").Append(i).Append("(double[] d, string[] s) { return (object)(")
+                    .Append(errors[i] == null ? exprs[i].Replace("\r", " ").Replace("\n", " ") : "null").Append("); }\n");
             src.Append("}\n");
             string key = src.ToString();
             MethodInfo[] res;

@@ -83,10 +83,11 @@ namespace WpfFormsLib.classes.nabivalka.panelext
             return p;
         }
 
-        /// <summary>The name of the value in errors: its label, else its TagName.</summary>
+        /// <summary>The name of the value in errors: its label, else its TagName (for the element's text attr1, the element's).</summary>
         public string getName()
         {
-            return string.IsNullOrEmpty(Descr) || Descr == "0" ? TagName : Descr;
+            if (!string.IsNullOrEmpty(Descr) && Descr != "0") return Descr;
+            return TagName == PanelLight.ATTR_TEXT && Parent != null ? Parent.TagName : TagName;
         }
 
         /// <summary>An empty value like this one, for a copy of its element.</summary>

@@ -35,6 +35,8 @@ namespace WpfFormsLib.classes.nabivalka.panelext
         public PanelLight Light { get; set; }
         /// <summary>The value the finding leads to; null for a whole element.</summary>
         public PanelAtrib Atrib { get; set; }
+        /// <summary>The font size the finding is shown in; null: the list's own.</summary>
+        public double? FontSizeCustom { get; set; }
 
         /// <summary>The name of the razdel the finding leads to.</summary>
         public string RazdelName

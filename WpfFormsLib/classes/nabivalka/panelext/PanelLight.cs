@@ -365,13 +365,14 @@ namespace WpfFormsLib.classes.nabivalka.panelext
         /// <summary>The element's values, nested elements and switch from node (a file's element, or a database save's); a missing node clears them.</summary>
         public void loadFromNode(XmlNode node, bool db)
         {
-            foreach (PanelAtrib a in listAtribs)
+            if (IsValuesAsElements) loadValuesFromElements(node, db);
+            else foreach (PanelAtrib a in listAtribs)
             {
                 if (a.TagName == ATTR_TEXT)
                     a.Value = node == null ? "" : string.Concat(node.ChildNodes.OfType<XmlText>().Select(t => t.Value));
                 else
                 {
-                    XmlAttribute at = node == null ? null : node.Attributes[a.TagName];
+                    XmlAttribute at = node == null ? null : node.Attributes[getWrittenName(a.TagName)];
                     a.Value = at == null ? "" : at.Value;
                 }
                 XmlAttribute ac = node == null || !db ? null : node.Attributes[a.TagName + TAG_AC];
@@ -381,7 +382,7 @@ namespace WpfFormsLib.classes.nabivalka.panelext
                 Excluded = node == null || db && node.Attributes[ATTR_EXCL] != null && node.Attributes[ATTR_EXCL].Value == "True";
             foreach (string tag in listPanels.Select(p => p.TagName).Distinct().ToList())
             {
-                List<XmlNode> nodes = node == null ? new List<XmlNode>() : childElements(node, tag);
+                List<XmlNode> nodes = node == null ? new List<XmlNode>() : childElements(node, getWrittenName(tag));
                 List<PanelLight> own = getPanelsOwnByTagName(tag);
                 if (own[0].IsClonable)
                 {
@@ -427,6 +428,12 @@ namespace WpfFormsLib.classes.nabivalka.panelext
             foreach (KeyValuePair<string, string> kv in Atribs)
                 if (!kv.Key.StartsWith("xmlns")) writeAttr(w, kv.Key, kv.Value);
             if (db && Excluded) w.WriteAttributeString(ATTR_EXCL, "True");
+            if (IsValuesAsElements)
+            {
+                writeContentAsElements(w, extra, db);
+                w.WriteEndElement();
+                return;
+            }
             PanelAtrib text = null;
             foreach (PanelAtrib a in listAtribs)
             {
@@ -453,19 +460,19 @@ namespace WpfFormsLib.classes.nabivalka.panelext
         {
             proc2018_generic p = proc as proc2018_generic;
             int c = tag.IndexOf(':');
-            if (c > 0 && p != null) w.WriteStartElement(tag.Substring(0, c), tag.Substring(c + 1), p.getNsUri(tag.Substring(0, c)));
+            if (c > 0 && p != null) w.WriteStartElement(p.getWrittenPrefix(tag.Substring(0, c)), tag.Substring(c + 1), p.getNsUri(tag.Substring(0, c)));
             else if (Parent == null && getParentLight() == null && Atribs.ContainsKey("xmlns")) w.WriteStartElement(tag, Atribs["xmlns"]);
             else w.WriteStartElement(tag);
             if (Parent != null || getParentLight() != null) return;
             foreach (KeyValuePair<string, string> kv in Atribs)
-                if (kv.Key.StartsWith("xmlns:")) w.WriteAttributeString("xmlns", kv.Key.Substring(6), null, kv.Value);
+                if (kv.Key.StartsWith("xmlns:")) w.WriteAttributeString("xmlns", getWrittenPrefix(kv.Key.Substring(6)), null, kv.Value);
         }
 
         void writeAttr(XmlTextWriter w, string name, string val)
         {
             proc2018_generic p = proc as proc2018_generic;
             int c = name.IndexOf(':');
-            if (c > 0 && p != null) w.WriteAttributeString(name.Substring(0, c), name.Substring(c + 1), p.getNsUri(name.Substring(0, c)), val);
+            if (c > 0 && p != null) w.WriteAttributeString(p.getWrittenPrefix(name.Substring(0, c)), name.Substring(c + 1), p.getNsUri(name.Substring(0, c)), val);
             else w.WriteAttributeString(name, val);
         }
 

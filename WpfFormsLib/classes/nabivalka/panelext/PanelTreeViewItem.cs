@@ -33,6 +33,13 @@ namespace WpfFormsLib.classes.nabivalka.panelext
             turn(!Hierar.Light.Excluded);
         }
 
+        /// <summary>Shows the razdel under another name (the form's, e.g. the person's), kept as its DisplayName.</summary>
+        public void setDisplay(string name)
+        {
+            Hierar.DisplayName = name;
+            setDisplay();
+        }
+
         /// <summary>Shows the razdel on or off.</summary>
         public void turn(bool on)
         {
