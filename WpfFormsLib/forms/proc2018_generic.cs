@@ -445,9 +445,9 @@ namespace WpfFormsLib.forms
                     if (bad != null) res.Add(PanelError.createForTreeView(p, a, bad));
                 }
                 if (string.IsNullOrEmpty(a.Check)) continue;
-                MethodInfo m = getCheckMethod(a.Check);
-                if (m != null)
-                    m.Invoke(this, new object[] { new CheckInfo { atrib = a, pl = getRazdelLight(p), formula = a.Check }, res });
+                List<KeyValuePair<MethodInfo, string>> ms = getCheckMethods(a.Check);
+                if (ms != null)
+                    runCheckMethods(ms, a, p, res);
                 else
                 {
                     CalcedUni2.Prepared pr = evaluator.prepare(a.Check, a);

@@ -136,12 +136,37 @@ namespace WpfFormsLib.forms
             return e;
         }
 
-        /// <summary>The element's check (template check= on a GridSplittered2): the form's check method of that name or [CodeInner] code.</summary>
+        /// <summary>The element's check (template check= on a GridSplittered2): the form's check methods it names (getCheckMethods).</summary>
         void checkLightByMethod(PanelLight p, List<PanelError> res)
         {
-            MethodInfo m = getCheckMethod(p.Check);
-            if (m == null) res.Add(PanelError.createForTreeView(p, p, "нет метода проверки", p.Check));
-            else m.Invoke(this, new object[] { new CheckInfo { atrib = p, pl = getRazdelLight(p), formula = p.Check }, res });
+            List<KeyValuePair<MethodInfo, string>> ms = getCheckMethods(p.Check);
+            if (ms == null) res.Add(PanelError.createForTreeView(p, p, "нет метода проверки", p.Check));
+            else runCheckMethods(ms, p, p, res);
+        }
+
+        /// <summary>
+        /// The form's check methods a check names by name or [CodeInner] code, several split by ";",
+        /// each with its own part (and comment) as its formula; null when a part names no method
+        /// (the check is an expression).
+        /// </summary>
+        List<KeyValuePair<MethodInfo, string>> getCheckMethods(string check)
+        {
+            List<KeyValuePair<MethodInfo, string>> res = new List<KeyValuePair<MethodInfo, string>>();
+            foreach (Match part in Regex.Matches(check, @"(?:/\*.*?\*/|[^;])+", RegexOptions.Singleline))
+            {
+                if (part.Value.Trim() == "") continue;
+                MethodInfo m = getCheckMethod(part.Value);
+                if (m == null) return null;
+                res.Add(new KeyValuePair<MethodInfo, string>(m, part.Value.Trim()));
+            }
+            return res.Count == 0 ? null : res;
+        }
+
+        /// <summary>Runs the check methods on the value or element (checked) of the element p.</summary>
+        void runCheckMethods(List<KeyValuePair<MethodInfo, string>> ms, object checkedObj, PanelLight p, List<PanelError> res)
+        {
+            foreach (KeyValuePair<MethodInfo, string> m in ms)
+                m.Key.Invoke(this, new object[] { new CheckInfo { atrib = checkedObj, pl = getRazdelLight(p), formula = m.Value }, res });
         }
 
         /// <summary>The element of the razdel the element belongs to.</summary>
