@@ -662,7 +662,7 @@ namespace WpfFormsLib.forms
 
         #region read
 
-        /// <summary>Besides the root, the root's ВерсФорм must be the template's (checkImportingVersFormat).</summary>
+        /// <summary>Besides the root, the root's ВерсФорм and namespace must be the template's (checkImportingVersFormat).</summary>
         public override List<ImportCheckItem> checkImportingFormat(XmlDocument doc)
         {
             List<ImportCheckItem> res = base.checkImportingFormat(doc);
@@ -675,6 +675,8 @@ namespace WpfFormsLib.forms
             string vers;
             if (hierarMain.Light.Atribs.TryGetValue("ВерсФорм", out vers) && doc.DocumentElement.GetAttribute("ВерсФорм") != vers)
                 res.Add(new ImportCheckItem("ВерсФорм", vers));
+            if (hierarMain.Light.Atribs.TryGetValue("xmlns", out vers) && doc.DocumentElement.NamespaceURI != vers)
+                res.Add(new ImportCheckItem("пространство имен", vers));
         }
 
         public override Abonent readAbonentDataFromXml(XmlDocument doc)

@@ -134,14 +134,14 @@ namespace WpfFormsLib.forms
             return (PanelMul)curPanelObj;
         }
 
-        /// <summary>Shows the chosen razdel: beforeVisualize, visualize1, afterVisualize.</summary>
+        /// <summary>Shows the chosen razdel (when the form has its screen): beforeVisualize, visualize1, afterVisualize.</summary>
         public void visualizeViaTree()
         {
             PanelLight light = getCurPanelLight();
             shownFields.Clear();
             curPanelObj = null;
             curLight = null;
-            if (light == null) return;
+            if (light == null || centerObj == null) return;
             beforeVisualize(light);
             PanelMul pm = visualize1(light);
             curPanelObj = pm;

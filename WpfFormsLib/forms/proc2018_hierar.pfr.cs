@@ -41,7 +41,6 @@ namespace WpfFormsLib.forms
                 PanelAtrib a = light.getAtribByIdFromDeep(pi.Name);
                 if (a != null) a.Value = Convert.ToString(pi.GetValue(o, null)) ?? "";
             }
-            if (tree1 == null) return;
             visualizeViaTree();
             if (nabi != null) nabi.setMody(true);
         }
