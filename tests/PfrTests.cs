@@ -206,6 +206,23 @@ namespace WpfForms.Tests
             Assert.Equal(rows[1][8], otm.Light.getAtribValueByTagname("UUID"));
             Assert.Equal("2020-03-01", otm.Light.findAtribValueByXpath("Дата/@#date"));
             Assert.Equal(new[] { "1", "1", "" }, new[] { "Вид", "ЯвляетсяСовместителем", "РаботаКС" }.Select(otm.Light.getAtribValueByTagname));
+
+            // The unified form's plugin: events under ЕФС-1/СЗВ/ЗЛ/СЗВ-ТД/ТД with the ЕФС prefix, those switched off left out.
+            save("efs1_272_3d", 4, "year_1-2021", f =>
+            {
+                f.getRazdelByAbsoluteTag("ЗЛ").setAtrValueByTag("УТ2:СНИЛС", "112-233-445 95");
+                PanelHierar m = f.getAllHierars().First(h => h.TagName == "Мероприятие");
+                m.Light.setAtrValueByTag("ЕФС:UUID", "u-on");
+                m.Light.setAtrValueByTag("ЕФС:Вид", "9");
+                PanelHierar off = f.createHierarhFromElemNode(m.getNodeElem(), m.Parent, null);
+                off.Light.setAtrValueByTag("ЕФС:UUID", "u-off");
+                off.Light.Excluded = true;
+            });
+            proc2018_hierar e = open("efs1_272_3d", "year_1-2022", info);
+            e.getRazdelByAbsoluteTag("ЗЛ").setAtrValueByTag("УТ2:СНИЛС", "112-233-445 95");
+            e.selectRazdel(e.getAllHierars().First(h => h.TagName == "МероприятиеОтменяемое"));
+            string[] row = Assert.Single(new PluginSzvtdUUID_2723d().getList(e));
+            Assert.Equal(new[] { "Начало договора ГПХ", "u-on" }, new[] { row[5], row[8] });
         }
 
         [Fact]
