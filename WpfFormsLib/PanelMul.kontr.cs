@@ -7,12 +7,21 @@ namespace WpfFormsLib
 {
     public partial class PanelMul
     {
-        /// <summary>The panels a path of TagNames ("Подписант/ФИО") leads to from this panel, each step through the panels without a TagName; the form's scripts set their fields.</summary>
-        public List<PanelMul> getElementByXpath(string path, FormProcGeneric proc)
+        /// <summary>
+        /// What a path of TagNames leads to from this panel: the panels ("Подписант/ФИО", each step
+        /// through the panels without a TagName; ".." a panel out), or, for a path ending in "@name",
+        /// the first field of that TagName in them; the form's scripts set their fields.
+        /// </summary>
+        public object getElementByXpath(string path, FormProcGeneric proc)
         {
             List<PanelMul> cur = new List<PanelMul> { this };
             foreach (string s in path.Split(new[] { '/', '\\' }, StringSplitOptions.RemoveEmptyEntries))
-                cur = cur.SelectMany(p => p.getTaggedPanels()).Where(p => p.TagName == s).ToList();
+            {
+                if (s.StartsWith("@"))
+                    return cur.SelectMany(p => p.getAllAtribs1()).FirstOrDefault(a => a.TagName == s.Substring(1));
+                cur = s == ".." ? cur.Select(p => p.ParentPanel).Where(p => p != null).ToList()
+                    : cur.SelectMany(p => p.getTaggedPanels()).Where(p => p.TagName == s).ToList();
+            }
             return cur;
         }
 

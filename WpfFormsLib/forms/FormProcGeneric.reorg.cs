@@ -100,6 +100,12 @@ namespace WpfFormsLib.forms
         {
             WinRefSelectExt win = new WinRefSelectExt(plugin, this) { Owner = Window.GetWindow(tb) };
             string[] row = win.ShowDialog() == true ? win.getCurRow() : null;
+            if (win.Cleared)
+            {
+                tb.setText("");
+                afterClearRef(tb, b);
+                return;
+            }
             if (row == null)
             {
                 afterRefCancel(tb);
@@ -115,8 +121,8 @@ namespace WpfFormsLib.forms
 
         /// <summary>
         /// A RefButton: the plugin its RefText names shows its rows; the chosen row goes to the
-        /// plugin's afterAllExt, its object to afterAllExt2, then to the form's afterRefSelected;
-        /// or the address (REF_ADDRESS).
+        /// plugin's afterAllExt, its object (getListExt) to afterAllExt2, then to the form's
+        /// afterRefSelected; or the address (REF_ADDRESS).
         /// </summary>
         void selectFromPlugin(classes.fake.boxes.RefButton b)
         {

@@ -195,13 +195,17 @@ namespace WpfFormsLib.forms
             return a.TryGetValue("xmlns:" + prefix, out uri) ? uri : "";
         }
 
-        /// <summary>The prefixes the root element declares, the target namespace as MADPREFIX.</summary>
+        /// <summary>The prefixes the root element declares (also as written, getWrittenPrefix), the target namespace as MADPREFIX.</summary>
         public XmlNamespaceManager getNsm()
         {
             XmlNamespaceManager m = new XmlNamespaceManager(new NameTable());
             foreach (KeyValuePair<string, string> kv in hierarMain.Light.Atribs)
                 if (kv.Key == "xmlns") m.AddNamespace(MADPREFIX, kv.Value);
-                else if (kv.Key.StartsWith("xmlns:")) m.AddNamespace(kv.Key.Substring(6), kv.Value);
+                else if (kv.Key.StartsWith("xmlns:"))
+                {
+                    m.AddNamespace(kv.Key.Substring(6), kv.Value);
+                    m.AddNamespace(getWrittenPrefix(kv.Key.Substring(6)), kv.Value);
+                }
             return m;
         }
 
@@ -261,6 +265,7 @@ namespace WpfFormsLib.forms
                     pred.setAtrValueByTagIfAC("НаимОрг", s.org);
                 }
             }
+            setAbonentInfoPfr();
         }
 
         /// <summary>
@@ -427,6 +432,7 @@ namespace WpfFormsLib.forms
         void checkLight(PanelLight p, List<PanelError> res, List<KeyValuePair<PanelAtrib, CalcedUni2.Prepared>> checks)
         {
             if (p.Excluded || p.Pass) return;
+            if (!string.IsNullOrEmpty(p.Check)) checkLightByMethod(p, res);
             if (p.Required && p.AutoActive && p.getAllAtribsDeep().All(a => a.IsEmpty))
                 res.Add(PanelError.createForTreeView(p, "Не заполнен обязательный блок", p));
             foreach (PanelAtrib a in p.listAtribs)
@@ -440,9 +446,9 @@ namespace WpfFormsLib.forms
                     if (bad != null) res.Add(PanelError.createForTreeView(p, a, bad));
                 }
                 if (string.IsNullOrEmpty(a.Check) || IsCustomMacrosProcessing && isMacro(a.Check)) continue;
-                MethodInfo m = getCheckMethod(a.Check);
-                if (m != null)
-                    m.Invoke(this, new object[] { new CheckInfo { atrib = a, pl = p, formula = a.Check }, res });
+                List<KeyValuePair<MethodInfo, string>> ms = getCheckMethods(a.Check);
+                if (ms != null)
+                    runCheckMethods(ms, a, p, res);
                 else
                 {
                     CalcedUni2.Prepared pr = evaluator.prepare(a.Check, a);
@@ -456,7 +462,7 @@ namespace WpfFormsLib.forms
         /// <summary>The form's public check method (CheckInfo, List&lt;PanelError&gt;) of the name or with the [CodeInner] code; null when it has none.</summary>
         MethodInfo getCheckMethod(string check)
         {
-            string c = check.Trim();
+            string c = getCheckName(check);
             return GetType().GetMethods().FirstOrDefault(m => m.ReturnType == typeof(void) && m.GetParameters().Length == 2
                 && m.GetParameters()[0].ParameterType == typeof(CheckInfo) && m.GetParameters()[1].ParameterType == typeof(List<PanelError>)
                 && (m.Name == c || m.GetCustomAttributes(typeof(CodeInnerAttribute), true).Cast<CodeInnerAttribute>().Any(x => x.Code == c)));
@@ -650,17 +656,38 @@ namespace WpfFormsLib.forms
 
         #region read
 
+        /// <summary>Besides the root, the root's namespace must be the template's.</summary>
+        public override List<ImportCheckItem> checkImportingFormat(XmlDocument doc)
+        {
+            List<ImportCheckItem> res = base.checkImportingFormat(doc);
+            string ns;
+            if (res.Count == 0 && hierarMain.Light.Atribs.TryGetValue("xmlns", out ns) && doc.DocumentElement.NamespaceURI != ns)
+                res.Add(new ImportCheckItem("пространство имен", ns));
+            return res;
+        }
+
         public override Abonent readAbonentDataFromXml(XmlDocument doc)
         {
             return readAbonentDataFromXml2018(doc, doc1);
         }
 
-        /// <summary>The taxpayer of the file: the first ИННЮЛ (with КПП and НаимОрг of its element) or ИННФЛ.</summary>
+        /// <summary>
+        /// The taxpayer of the file: the first ИННЮЛ (with КПП and НаимОрг of its element) or ИННФЛ;
+        /// in a file of values written as elements, the first element ИНН (with its sibling КПП).
+        /// </summary>
         public virtual Abonent readAbonentDataFromXml2018(XmlDocument doc, XmlDocument docTempl)
         {
             Abonent a = new Abonent();
             XmlAttribute inn = doc.SelectSingleNode("//@ИННЮЛ") as XmlAttribute ?? doc.SelectSingleNode("//@ИННФЛ") as XmlAttribute;
-            if (inn == null) return a;
+            if (inn == null)
+            {
+                XmlNode e = IsValuesAsElements ? doc.SelectSingleNode("//*[local-name()='ИНН']") : null;
+                if (e == null) return a;
+                a.Inn = e.InnerText.Trim();
+                XmlNode kpp = e.ParentNode.SelectSingleNode("*[local-name()='КПП']");
+                a.Kpp = kpp == null ? null : kpp.InnerText.Trim();
+                return a;
+            }
             a.Inn = inn.Value;
             a.Kpp = inn.OwnerElement.GetAttribute("КПП");
             a.NaimOrg = inn.OwnerElement.GetAttribute("НаимОрг");
@@ -684,7 +711,7 @@ namespace WpfFormsLib.forms
             h.Light.loadFromNode(node, IsDatabaseSaveLoad);
             foreach (string tag in h.listChildHierarhs.Select(x => x.TagName).Distinct().ToList())
             {
-                List<XmlNode> nodes = node == null ? new List<XmlNode>() : string.IsNullOrEmpty(tag) ? new List<XmlNode> { node } : PanelLight.childElements(node, tag);
+                List<XmlNode> nodes = node == null ? new List<XmlNode>() : string.IsNullOrEmpty(tag) ? new List<XmlNode> { node } : PanelLight.childElements(node, getWrittenName(tag));
                 List<PanelHierar> own = h.getChildsByTagName(tag);
                 if (own[0].IsClonable)
                 {
@@ -715,11 +742,11 @@ namespace WpfFormsLib.forms
     }
 
     /// <summary>What a form's check method (a template's check naming it) gets: the value or element and its formula.</summary>
-    public class CheckInfo
+    public partial class CheckInfo
     {
         /// <summary>The value (PanelAtrib) or element (PanelLight) checked.</summary>
         public object atrib;
-        /// <summary>The element the check belongs to.</summary>
+        /// <summary>The element of the razdel the checked value or element belongs to.</summary>
         public PanelLight pl;
         public string formula;
 

@@ -16,14 +16,5 @@ namespace WpfFormsLib.forms
             }
         }
 
-        /// <summary>Adds the finding of a check method: its value (or element) and the check's description (/*==…==*/, else the check itself); the finding.</summary>
-        public PanelError addErrorHierarObjectsWithInnerDescr(List<PanelError> res, CheckInfo ci)
-        {
-            bool warn;
-            string descr = CalcedUni2.getCheckDescr(ci.formula, out warn) ?? ci.formula;
-            PanelError e = addErrorHierarObjects(res, ci.pl, ci.atrib, descr);
-            e.setErrorTypeAsError(!warn);
-            return e;
-        }
     }
 }

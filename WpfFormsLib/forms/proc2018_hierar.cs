@@ -105,7 +105,7 @@ namespace WpfFormsLib.forms
             if (tree1 == null) return;
             tree1.Items.Clear();
             foreach (PanelHierar h in hierarMain.listChildHierarhs)
-                if (h.Light.Visible) tree1.Items.Add(getTreeViewItemFromHierar(h));
+                if (h.Light.Visible) addTreeItems(tree1.Items, h);
             PanelHierar h1 = select ?? (hierarMain.listChildHierarhs.Count > 0 ? hierarMain.listChildHierarhs[0] : null);
             if (h1 != null && h1.ParentTreeViewItem != null) h1.ParentTreeViewItem.IsSelected = true;
         }
@@ -115,14 +115,15 @@ namespace WpfFormsLib.forms
         {
             TreeViewItem ti = new TreeViewItem { Header = new PanelTreeViewItem(h, this), IsExpanded = true, Tag = h };
             h.ParentTreeViewItem = ti;
-            foreach (PanelHierar c in h.listChildHierarhs)
-                if (c.Light.Visible) ti.Items.Add(getTreeViewItemFromHierar(c));
+            if (!h.IsFlat)
+                foreach (PanelHierar c in h.listChildHierarhs)
+                    if (c.Light.Visible) addTreeItems(ti.Items, c);
             return ti;
         }
 
         PanelHierar curHierar
         {
-            get { return curTreeViewItem == null ? null : curTreeViewItem.Tag as PanelHierar; }
+            get { return curTreeViewItem == null ? curHierarNoScreen : curTreeViewItem.Tag as PanelHierar; }
         }
 
         /// <summary>The element of the chosen razdel; null when none is chosen.</summary>
@@ -138,8 +139,9 @@ namespace WpfFormsLib.forms
         }
 
         /// <summary>
-        /// Shows the chosen razdel: beforeVisualize, visualize1, afterVisualize; the sort button when
-        /// the form sorts it. The switch of the panel shown till now stays with its element.
+        /// Shows the chosen razdel (when the form has its screen): beforeVisualize, visualize1,
+        /// afterVisualize; the sort button when the form sorts it. The switch of the panel shown
+        /// till now stays with its element.
         /// </summary>
         public void visualizeViaTree()
         {
@@ -148,7 +150,7 @@ namespace WpfFormsLib.forms
             shownFields.Clear();
             curPanelObj = null;
             curLight = null;
-            if (light == null) return;
+            if (light == null || centerObj == null) return;
             beforeVisualize(light);
             PanelMul pm = visualize1(light);
             curPanelObj = pm;

@@ -29,10 +29,17 @@ namespace WpfFormsLib.classes.refplugins
 
         /// <summary>
         /// Runs after afterAllExt with the chosen row's object (getListExt): each of its public
-        /// properties goes (processObjectValue) into the fields of that Id in the panel of the button.
+        /// properties goes (processObjectValue) into the fields of that Id in the panel of the
+        /// button; on a 2018 form into the values of its chosen razdel, at any depth, with that Id
+        /// (proc2018_hierar.setValuesFromObject).
         /// </summary>
         public virtual void afterAllExt2(RefButton b, FormProcGeneric proc, object selected)
         {
+            if (proc is proc2018_hierar h)
+            {
+                h.setValuesFromObject(selected);
+                return;
+            }
             PanelMul p = PanelMul.getFirstParentPanelMul(b);
             if (p == null || selected == null) return;
             foreach (PropertyInfo pi in selected.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))

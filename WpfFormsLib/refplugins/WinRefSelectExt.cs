@@ -5,7 +5,7 @@ using WpfFormsLib.forms;
 
 namespace WpfFormsLib.classes.refplugins
 {
-    /// <summary>The rows of a reference plugin under its headers; a double-click chooses a row.</summary>
+    /// <summary>The rows of a reference plugin under its headers, in the plugin's window width and title; a double-click chooses a row.</summary>
     public class WinRefSelectExt : Window
     {
         readonly List<string[]> rows;
@@ -33,12 +33,25 @@ namespace WpfFormsLib.classes.refplugins
             {
                 if (list.SelectedItem != null) DialogResult = true;
             };
-            Content = list;
-            Title = "Выбор значения";
-            Width = 600;
+            Button clear = new Button { Content = "Очистить", Margin = new Thickness(4), HorizontalAlignment = HorizontalAlignment.Right };
+            clear.Click += (s, e) =>
+            {
+                Cleared = true;
+                DialogResult = false;
+            };
+            DockPanel dp = new DockPanel();
+            DockPanel.SetDock(clear, Dock.Bottom);
+            dp.Children.Add(clear);
+            dp.Children.Add(list);
+            Content = dp;
+            Title = plugin.getTitleForWindow();
+            Width = plugin.getWidthForRefWindow();
             Height = 400;
             WindowStartupLocation = WindowStartupLocation.CenterOwner;
         }
+
+        /// <summary>The user asked to clear the field (Очистить) instead of choosing a row.</summary>
+        public bool Cleared { get; private set; }
 
         /// <summary>The chosen row; null when none is chosen.</summary>
         public string[] getCurRow()
