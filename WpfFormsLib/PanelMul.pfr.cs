@@ -67,11 +67,13 @@ namespace WpfFormsLib
         /// <summary>
         /// What a link "[tag/tag/…]" names under the panel: the panels of the last tag found
         /// through panels of the tags before it (at any depth), else the fields of that TagName in
-        /// them; null when there is nothing.
+        /// them; null when there is nothing. A link ending in "@name" names one field, of that
+        /// TagName in the element of the first panel found (findFieldByLink).
         /// </summary>
         public object findElementByLink(string link, FormProcGeneric proc)
         {
             string[] segs = link.Trim('[', ']').Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
+            if (segs.Length > 0 && segs[segs.Length - 1].StartsWith("@")) return findFieldByLink(segs);
             List<PanelMul> panels = new List<PanelMul> { this };
             for (int i = 0; i < segs.Length - 1; i++)
                 panels = panels.SelectMany(p => p.findPanelsByTagName(segs[i])).ToList();

@@ -136,6 +136,7 @@ namespace WpfFormsLib.forms
             TabControlFake tabs = new TabControlFake();
             tabs.initFromXml(tabsNode);
             tab1 = new TabControl();
+            readStyles(doc);
             for (int i = 0; i < tabs.Pages.Count; i++)
             {
                 FrameworkElement e = createElement(tabs.Pages[i]);
@@ -388,9 +389,7 @@ namespace WpfFormsLib.forms
             mapRefsLocal = new Dictionary<string, string>();
             if (abn != null && !string.IsNullOrEmpty(abn.Oktmo))
                 mapRefsLocal["ОКТМОabn"] = abn.Oktmo.Replace(";", "\r\n");
-            if (doc1 == null) return;
-            foreach (XmlNode n in doc1.DocumentElement.SelectNodes("lists/list"))
-                mapRefsLocal[AttribFakeGeneric.readAttr(n, "name")] = n.InnerText;
+            loadListNameLocal();
         }
 
         /// <summary>The non-empty lines of a reference list, trimmed: the form's, the engine's, else the global one (PanelReference).</summary>
@@ -487,12 +486,12 @@ namespace WpfFormsLib.forms
         }
 
         /// <summary>What the host panel shows.</summary>
-        public virtual UIElement getElementToPutInNabivalka()
+        public virtual FrameworkElement getElementToPutInNabivalka()
         {
             return tab1;
         }
 
-        public void setNabivalka(PanelNabivalka nab)
+        public virtual void setNabivalka(PanelNabivalka nab)
         {
             nabi = nab;
         }

@@ -230,7 +230,7 @@ namespace WpfFormsLib.forms
         /// </summary>
         public virtual List<ErrorItem> runThruPanels()
         {
-            foreach (PanelMul p in getPanelsUnder(tab1)) p.Pass = isPassPanelByConditions(p);
+            runThruPanelsLocal(tab1);
             afterThruPanels();
             return checkOnlyForCalc();
         }
@@ -238,8 +238,14 @@ namespace WpfFormsLib.forms
         /// <summary>The errors of the fields alone (required, restriction, dates), without the form's own checks.</summary>
         public List<ErrorItem> checkOnlyForCalc()
         {
+            return getRazdelsAll(tab1).SelectMany(checkOnlyForCalc).ToList();
+        }
+
+        /// <summary>The errors of the fields alone under root (a page, a set or a panel).</summary>
+        public List<ErrorItem> checkOnlyForCalc(FrameworkElement root)
+        {
             List<ErrorItem> res = new List<ErrorItem>();
-            foreach (PanelMul page in getRazdelsAll(tab1).SelectMany(e => getPanelsUnder(e)))
+            foreach (PanelMul page in getPanelsUnder(root))
                 if (!isOff(page))
                     foreach (IEditableAtrib a in page.getOwnAtribs())
                         if (!getIsPassAtrib(a)) checkOneElem((UIElement)a, res, page);

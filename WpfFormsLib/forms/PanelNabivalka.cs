@@ -34,7 +34,7 @@ namespace WpfFormsLib.forms
             this.proc = proc;
             this.abn = abn;
             ToolBar bar = new ToolBar();
-            addButton(bar, "Рассчитать", () => proc.calc(true));
+            addButton(bar, "Рассчитать", calcForm);
             addButton(bar, "Проверить", () => check());
             btnSave = addButton(bar, "Сохранить", save);
             fileButtons.Add(btnSave);
@@ -59,20 +59,7 @@ namespace WpfFormsLib.forms
             listErrors.MouseDoubleClick += (s, e) => navigateToError(listErrors.SelectedItem as ErrorItem);
             SetDock(listErrors, Dock.Bottom);
             Children.Add(listErrors);
-            if (proc is IProc2018 p2018)
-            {
-                ToolBar left = new ToolBar();
-                addButton(left, "Добавить раздел", p2018.razdelAdd);
-                addButton(left, "Копировать раздел", p2018.razdelCopy);
-                addButton(left, "Удалить раздел", p2018.razdelDelete);
-                addButton(left, "Отключить раздел", () => p2018.razdelExclude(true));
-                addButton(left, "Включить раздел", () => p2018.razdelExclude(false));
-                SetDock(left, Dock.Left);
-                ToolBarTray tray = new ToolBarTray { Orientation = Orientation.Vertical };
-                tray.ToolBars.Add(left);
-                SetDock(tray, Dock.Left);
-                Children.Add(tray);
-            }
+            if (proc is IProc2018 p2018) addToolbarLeft(p2018);
             proc.setNabivalka(this);
             addHelp();
             Children.Add(proc.getElementToPutInNabivalka());
@@ -101,6 +88,7 @@ namespace WpfFormsLib.forms
         /// <summary>The form has changes not yet saved (Сохранить is shown bold).</summary>
         public void setMody(bool modified)
         {
+            IsMody = modified;
             btnSave.FontWeight = modified ? FontWeights.Bold : FontWeights.Normal;
         }
 
@@ -206,9 +194,8 @@ namespace WpfFormsLib.forms
         /// <summary>Runs the form's check and shows its errors; an empty list is hidden.</summary>
         public List<ErrorItem> check()
         {
-            List<ErrorItem> res = proc.check();
-            listErrors.ItemsSource = res;
-            listErrors.Visibility = res.Count > 0 ? Visibility.Visible : Visibility.Collapsed;
+            List<ErrorItem> res = proc is IProc2018 p2018 ? classes.nabivalka.panelext.PanelError.toErrorItems(p2018.control()) : proc.check();
+            showErrors(res);
             return res;
         }
 
@@ -241,6 +228,11 @@ namespace WpfFormsLib.forms
             if (proc.FormInfo.Sql == null)
             {
                 engineLib.tell("В настройках не задана база данных (элемент db)");
+                return;
+            }
+            if (!proc.isHasDataToSave())
+            {
+                engineLib.tell("В форме нечего сохранять");
                 return;
             }
             MemoryStream ms = new MemoryStream();
@@ -295,8 +287,14 @@ namespace WpfFormsLib.forms
                 return;
             classes.nabivalka.dirs.DirGeneric dir = proc.getDirection();
             SaveFileDialog dlg = new SaveFileDialog { FileName = proc.getFilename(), Filter = "Файлы XML|*.xml", InitialDirectory = dir.getPathToSave() };
+            if (proc.isSeveralOutputFiles()) dlg.Title = "Папка для файлов формы";
             if (dlg.ShowDialog() != true) return;
             dir.setPathToSave(dlg.FileName);
+            if (proc.isSeveralOutputFiles())
+            {
+                uploadSeveral();
+                return;
+            }
             using (FileStream fs = File.Create(dlg.FileName))
                 proc.createRes1(fs, false);
             proc.afterUpload(dlg.FileName);
@@ -317,7 +315,8 @@ namespace WpfFormsLib.forms
                 engineLib.tell("Не найден шаблон " + fullXsl);
                 return;
             }
-            proc.calc(false);
+            if (proc is IProc2018 p2018) p2018.calc();
+            else proc.calc(false);
             string file = Path.Combine(engineLib.getTmpDir(), proc.getFilename());
             proc.IsPrint = true;
             try

@@ -92,11 +92,6 @@ namespace WpfFormsLib.forms
             return getVersForm();
         }
 
-        public string getVersProg()
-        {
-            return engineLib.getProgName();
-        }
-
         public static string getDateTimeSimple()
         {
             return DateTime.Now.ToString("yyyyMMdd");

@@ -495,12 +495,7 @@ namespace WpfFormsLib.forms
         /// <summary>The legacy host's check: the findings of control, each leading to its razdel and value.</summary>
         public override List<ErrorItem> check()
         {
-            return control().Select(e => new ErrorItem
-            {
-                Level = e.IsError ? ErrorItem.LVL_ERROR : ErrorItem.LVL_WARN,
-                Text = (e.RazdelName == null ? "" : "[" + e.RazdelName + "] ") + e.Text,
-                Target = e
-            }).ToList();
+            return PanelError.toErrorItems(control());
         }
 
         #endregion
@@ -602,7 +597,7 @@ namespace WpfFormsLib.forms
         {
         }
 
-        /// <summary>What a database save writes at the end of the root element; nothing by default.</summary>
+        /// <summary>What a database save adds to the root element, after its values; nothing by default.</summary>
         protected virtual Action<XmlTextWriter> getWriteExtraDataMethod()
         {
             return null;

@@ -89,30 +89,45 @@ namespace WpfFormsLib.forms
         {
         }
 
-        public override UIElement getElementToPutInNabivalka()
+        public override FrameworkElement getElementToPutInNabivalka()
         {
-            return (UIElement)rootObj;
+            return (FrameworkElement)rootObj;
         }
 
         #region tree
 
-        /// <summary>The tree again from the razdels below the root, the razdel of select (else the first) chosen.</summary>
+        /// <summary>
+        /// The tree again, the razdel of select (else the first) chosen: at the top the razdels below
+        /// the root (the first is the title) and, after them, each repeatable razdel that is not
+        /// inside another one (certificates, persons, rows), each with the razdels below it.
+        /// </summary>
         void refreshTree(PanelHierar select)
         {
             curLight = null;
             if (tree1 == null) return;
             tree1.Items.Clear();
-            foreach (PanelHierar h in hierarMain.listChildHierarhs) tree1.Items.Add(getTreeViewItemFromHierar(h));
+            foreach (PanelHierar h in hierarMain.listChildHierarhs.Where(x => !isTreeTop(x))) tree1.Items.Add(getTreeViewItemFromHierar(h));
+            foreach (PanelHierar h in getAllHierars().Where(isTreeTop)) tree1.Items.Add(getTreeViewItemFromHierar(h));
             PanelHierar h1 = select ?? (hierarMain.listChildHierarhs.Count > 0 ? hierarMain.listChildHierarhs[0] : null);
             if (h1 != null && h1.ParentTreeViewItem != null) h1.ParentTreeViewItem.IsSelected = true;
         }
 
-        /// <summary>The tree item of the razdel and of those below it.</summary>
+        /// <summary>A repeatable razdel with no repeatable one above it: an item at the top of the tree.</summary>
+        bool isTreeTop(PanelHierar h)
+        {
+            if (!h.IsClonable) return false;
+            for (PanelHierar p = h.Parent; p != null; p = p.Parent)
+                if (p.IsClonable) return false;
+            return true;
+        }
+
+        /// <summary>The tree item of the razdel and of those below it (but those at the top of the tree).</summary>
         public TreeViewItem getTreeViewItemFromHierar(PanelHierar h)
         {
             TreeViewItem ti = new TreeViewItem { Header = new PanelTreeViewItem(h, this), IsExpanded = true, Tag = h };
             h.ParentTreeViewItem = ti;
-            foreach (PanelHierar c in h.listChildHierarhs) ti.Items.Add(getTreeViewItemFromHierar(c));
+            foreach (PanelHierar c in h.listChildHierarhs)
+                if (!isTreeTop(c)) ti.Items.Add(getTreeViewItemFromHierar(c));
             return ti;
         }
 
@@ -158,7 +173,7 @@ namespace WpfFormsLib.forms
         {
             if (light.Fake == null) return null;
             PanelMul pm = (PanelMul)createElement(light.Fake);
-            fillPanelMul(pm, light);
+            fillPanelMul(this, pm, light, shownFields);
             setHandlers(pm);
             return pm;
         }
@@ -175,8 +190,8 @@ namespace WpfFormsLib.forms
             foreach (PanelMul p in pm.getPanels().Where(p => p.IsInline)) walk(p, fields, panels);
         }
 
-        /// <summary>The panel shows the element: its values, the copies of its repeated nested elements, the switches.</summary>
-        void fillPanelMul(PanelMul pm, PanelLight light)
+        /// <summary>The panel shows the element: its values, the copies of its repeated nested elements, the switches; shown (when given) takes the field of each value.</summary>
+        internal static void fillPanelMul(FormProcGeneric proc, PanelMul pm, PanelLight light, Dictionary<PanelAtrib, IEditableAtrib> shown)
         {
             List<IEditableAtrib> fields = new List<IEditableAtrib>();
             List<PanelMul> panels = new List<PanelMul>();
@@ -184,7 +199,7 @@ namespace WpfFormsLib.forms
             for (int i = 0; i < fields.Count && i < light.listAtribs.Count; i++)
             {
                 PanelAtrib a = light.listAtribs[i];
-                shownFields[a] = fields[i];
+                if (shown != null) shown[a] = fields[i];
                 if (fields[i] is DatePicker1 dp)
                 {
                     DateTime? d = a is PanelAtribDate ad ? ad.getDateTime() : null;
@@ -194,27 +209,28 @@ namespace WpfFormsLib.forms
                 if (fields[i] is TextBox1 tb) tb.AC = a.AC;
             }
             pm.Excluded = light.Excluded;
+            pm.Visibility = light.Visible ? Visibility.Visible : Visibility.Collapsed;
             foreach (string tag in light.listPanels.Select(p => p.TagName).Distinct())
             {
                 List<PanelLight> subs = light.getPanelsOwnByTagName(tag);
-                List<PanelMul> shown = panels.Where(p => p.TagName == tag).ToList();
-                while (shown.Count < subs.Count)
+                List<PanelMul> same = panels.Where(p => p.TagName == tag).ToList();
+                while (same.Count < subs.Count)
                 {
-                    PanelMul last = shown[shown.Count - 1];
-                    PanelMul c = (PanelMul)createElement(last.Fake);
+                    PanelMul last = same[same.Count - 1];
+                    PanelMul c = (PanelMul)proc.createElement(last.Fake);
                     last.ParentPanel.insertPanelAfter(last, c);
-                    shown.Add(c);
+                    same.Add(c);
                 }
-                for (int i = 0; i < shown.Count; i++)
+                for (int i = 0; i < same.Count; i++)
                 {
-                    if (i < subs.Count) fillPanelMul(shown[i], subs[i]);
-                    else shown[i].ParentPanel.removePanel(shown[i]);
+                    if (i < subs.Count) fillPanelMul(proc, same[i], subs[i], shown);
+                    else same[i].ParentPanel.removePanel(same[i]);
                 }
             }
         }
 
         /// <summary>The element takes what the panel shows: values, calculated states, switches and the copies of nested elements.</summary>
-        void readPanelMul(PanelMul pm, PanelLight light)
+        internal static void readPanelMul(PanelMul pm, PanelLight light)
         {
             List<IEditableAtrib> fields = new List<IEditableAtrib>();
             List<PanelMul> panels = new List<PanelMul>();
@@ -228,6 +244,7 @@ namespace WpfFormsLib.forms
                 if (fields[i] is TextBox1 tb) a.AC = tb.AC;
             }
             light.Excluded = pm.Excluded;
+            light.Visible = pm.Visibility != Visibility.Collapsed;
             foreach (string tag in light.listPanels.Select(p => p.TagName).Distinct().ToList())
             {
                 List<PanelLight> subs = light.getPanelsOwnByTagName(tag);

@@ -6,7 +6,7 @@ using WpfFormsLib.forms;
 namespace WpfFormsLib.classes.refplugins
 {
     /// <summary>The rows of a reference plugin under its headers; a double-click chooses a row.</summary>
-    public class WinRefSelectExt : Window
+    public partial class WinRefSelectExt : Window
     {
         readonly List<string[]> rows;
         /// <summary>The objects of the rows (RefPluginGeneric.getListExt); null when the plugin has none.</summary>

@@ -12,7 +12,6 @@ using WpfFormsLib.forms;
 using WpfFormsLib.classes.nabivalka;
 using WpfFormsLib.classes.nabivalka.panelext;
 using System.Xml.Schema;
-using WpfFormsLib.forRefParams;
 using WpfFormsLib.classes.refplugins;
 using CommonLib.forms;
 using WpfFormsLib.classes.nabivalka.abn;

@@ -3,7 +3,7 @@ using System;
 namespace WpfFormsLib.classes.nabivalka.abn
 {
     /// <summary>An employee of the abonent, as a reference plugin hands it to a form to fill a person's fields.</summary>
-    public class EmploItem
+    public partial class EmploItem
     {
         public string Fam { get; set; }
         public string Ima { get; set; }

@@ -23,6 +23,7 @@ namespace WpfFormsLib.classes.nabivalka.panelext
         readonly proc2018_generic proc;
         static readonly Dictionary<string, MethodInfo[]> compiled = new Dictionary<string, MethodInfo[]>();
 
+        /// <summary>The formulas of the form; with none (a form that is not a 2018 one), of its elements alone, "/" leading from an element's top element.</summary>
         public CalcedUni2(proc2018_generic proc)
         {
             this.proc = proc;
@@ -57,7 +58,8 @@ namespace WpfFormsLib.classes.nabivalka.panelext
             string p = path.Trim();
             if (p.StartsWith("/") || p.StartsWith("\\"))
             {
-                from = proc.hierarMain.Light;
+                if (proc != null) from = proc.hierarMain.Light;
+                else while (from.getParentLight() != null) from = from.getParentLight();
                 p = p.Substring(1);
                 int first = p.IndexOfAny(new[] { '/', '\\' });
                 string head = first < 0 ? p : p.Substring(0, first);
@@ -123,7 +125,7 @@ namespace WpfFormsLib.classes.nabivalka.panelext
         /// <summary>A method for each expression; one that does not compile gets its FormulaError in errors instead.</summary>
         MethodInfo[] compile(List<string> exprs, object[] errors)
         {
-            string extra = proc.getExtraFunctionsForEvaluator2018() ?? "";
+            string extra = proc == null ? "" : proc.getExtraFunctionsForEvaluator2018() ?? "";
             StringBuilder src = new StringBuilder();
             src.Append("using System;\nusing System.Linq;\npublic static class Formulas2018 {\n").Append(extra.Replace("\n", " ")).Append('\n');
             const int header = 5;

@@ -36,14 +36,17 @@ namespace WpfFormsLib.classes.nabivalka.panelext
         /// <summary>The value the finding leads to; null for a whole element.</summary>
         public PanelAtrib Atrib { get; set; }
 
-        /// <summary>The name of the razdel the finding leads to.</summary>
+        string razdelName;
+
+        /// <summary>The name of the razdel the finding leads to (unless the form names it).</summary>
         public string RazdelName
         {
             get
             {
                 PanelHierar h = Light == null ? null : Light.ParentHierar;
-                return h == null ? null : h.DisplayName ?? h.TagName;
+                return razdelName ?? (h == null ? null : h.DisplayName ?? h.TagName);
             }
+            set { razdelName = value; }
         }
 
         public bool IsError

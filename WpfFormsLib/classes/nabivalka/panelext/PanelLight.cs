@@ -55,7 +55,7 @@ namespace WpfFormsLib.classes.nabivalka.panelext
         public string RefErrDescr { get; set; }
         /// <summary>Fixed attributes of the element, from the layout's Atribs.</summary>
         public Dictionary<string, string> Atribs { get; private set; }
-        /// <summary>Writes what the form adds at the end of the element's content.</summary>
+        /// <summary>Writes what the form adds to the element, after its values (writeToStream).</summary>
         public Action<XmlTextWriter> WriteExtraData { get; set; }
         /// <summary>The element this one is nested in; null for a razdel's own element.</summary>
         public PanelLight Parent { get; internal set; }
@@ -401,11 +401,11 @@ namespace WpfFormsLib.classes.nabivalka.panelext
             return node.ChildNodes.OfType<XmlElement>().Where(e => e.Name == tag).Cast<XmlNode>().ToList();
         }
 
-        /// <summary>The element is written: not passed (a database save writes it anyway), on, and, in a file, holding some value unless required or the form wants it always.</summary>
+        /// <summary>The element is written: not passed (a database save writes it anyway), on, shown, and, in a file, holding some value unless required or the form wants it always.</summary>
         internal bool isWritten(bool db)
         {
             if (db) return true;
-            if (Pass || Excluded) return false;
+            if (Pass || Excluded || !Visible) return false;
             proc2018_generic p = proc as proc2018_generic;
             return hasContent() || Required && AutoActive || p != null && p.isUploadEmptyAlways(this);
         }
@@ -416,12 +416,13 @@ namespace WpfFormsLib.classes.nabivalka.panelext
         }
 
         /// <summary>
-        /// Writes the element: fixed attributes, values (attr1 as its text), in a database save the
-        /// switch and the calculated states; then the nested elements, what extra writes and the
-        /// razdels below that are written.
+        /// Writes the element, when it is written (isWritten): fixed attributes, values, in a database
+        /// save the switch and the calculated states, then what extra writes (attributes or
+        /// elements), the text (attr1), the nested elements and the razdels below that are written.
         /// </summary>
         public void writeToStream(XmlTextWriter w, Action<XmlTextWriter> extra, bool db)
         {
+            if (!isWritten(db)) return;
             proc2018_generic p2018 = proc as proc2018_generic;
             writeStart(w, TagName);
             foreach (KeyValuePair<string, string> kv in Atribs)
@@ -439,11 +440,11 @@ namespace WpfFormsLib.classes.nabivalka.panelext
                 if (a.IsNotEmpty) writeAttr(w, a.TagName, a.RefText == proc2018_generic.REF_FILE && !db ? Path.GetFileName(a.Value.Trim()) : a.Value.Trim());
                 if (db && a.CanAC) w.WriteAttributeString(a.TagName + TAG_AC, a.AC ? "1" : "0");
             }
+            if (extra != null) extra(w);
             if (text != null && (db || !text.Pass)) w.WriteString(text.Value.Trim());
             if (p2018 != null) p2018.beforeLightSubPanelsWrite(this, w, db);
             foreach (PanelLight p in listPanels)
                 if (p.isWritten(db)) p.writeToStream(w, db);
-            if (extra != null) extra(w);
             foreach (PanelLight r in getChildRazdelLights())
                 if (r.isWritten(db) && (p2018 == null || !p2018.isNeedPassRazdel(r))) r.writeToStream(w, db);
             w.WriteEndElement();

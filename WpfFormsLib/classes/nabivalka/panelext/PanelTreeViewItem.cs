@@ -5,7 +5,7 @@ using WpfFormsLib.forms;
 namespace WpfFormsLib.classes.nabivalka.panelext
 {
     /// <summary>The header of a razdel's tree item: its switch (for a razdel that may be switched off) and its name.</summary>
-    public class PanelTreeViewItem : StackPanel
+    public partial class PanelTreeViewItem : StackPanel
     {
         readonly CheckBox cb = new CheckBox { VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(0, 0, 4, 0) };
         readonly TextBlock text = new TextBlock();
@@ -41,21 +41,29 @@ namespace WpfFormsLib.classes.nabivalka.panelext
         }
     }
 
-    /// <summary>The area of a 2018 form that shows the chosen razdel's panel under its name.</summary>
+    /// <summary>
+    /// The area of a 2018 form that shows the chosen razdel's panel under its name, below what the
+    /// form adds to it; a form that lays the area out itself (NoNdfl2_505) places its panels in it.
+    /// </summary>
     public class DockPanel2018 : DockPanel
     {
         readonly TextBlock head = new TextBlock { FontWeight = FontWeights.Bold, Margin = new Thickness(4) };
         readonly ScrollViewer content = new ScrollViewer { HorizontalScrollBarVisibility = ScrollBarVisibility.Auto };
 
-        public DockPanel2018()
-        {
-            SetDock(head, Dock.Top);
-            Children.Add(head);
-            Children.Add(content);
-        }
-
+        /// <summary>Shows the panel (its name and scroller made the first time); a panel the form has placed itself is scrolled to its top.</summary>
         public void setPanelMul(PanelMul p)
         {
+            if (p != null && p.Parent != null && p.Parent != content)
+            {
+                p.BringIntoView();
+                return;
+            }
+            if (content.Parent == null)
+            {
+                SetDock(head, Dock.Top);
+                Children.Add(head);
+                Children.Add(content);
+            }
             content.Content = p;
         }
 

@@ -1130,7 +1130,7 @@ namespace WpfFormsRes.forms.fns.ndfl2.ver505
                         string ss = spravka.getFullText();
                         if (string.IsNullOrWhiteSpace(ss))
                         {
-                            res.Add(new PanelError() { Text = "пустая страница" });
+                            res.Add(new PanelError() { Text = "пустая страница", Index = persIndex, Tag1 = si, RazdelName = person.getFioForTitul() });
                         }
                     }
                 });

@@ -5,7 +5,6 @@ using WpfFormsLib;
 using System.Windows;
 using WpfFormsLib.classes.nabivalka.panelext;
 using System.Windows.Controls.Primitives;
-using WpfFormsLib.panels;
 
 namespace WpfFormsRes.forms.fns.ndfl2.ver505
 {

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Xml;
 using WpfFormsLib.classes.nabivalka.panelext;
 using System.Windows.Controls.Primitives;
-using WpfFormsLib.panels;
 
 namespace WpfFormsRes.forms.fns.ndfl2.ver505
 {
