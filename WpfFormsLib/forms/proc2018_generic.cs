@@ -59,13 +59,14 @@ namespace WpfFormsLib.forms
             setAbonentInfo();
         }
 
-        /// <summary>Builds the razdels from the template's root elem node, then afterCreateHierar.</summary>
+        /// <summary>Builds the razdels from the template's root elem node (the root's ВерсФорм that of the form's catalogue entry when it gives one), then afterCreateHierar.</summary>
         public virtual void initLegacy(XmlDocument doc)
         {
             doc1 = doc;
             XmlNode root = doc.DocumentElement.SelectSingleNode("elem");
             if (root == null) throw new XmlException("В шаблоне формы нет корневого раздела elem");
             hierarMain = createHierarhFromElemNode(root);
+            setVersFormOfEntry();
             lightMain = hierarMain.Light;
             afterCreateHierar();
         }
