@@ -190,8 +190,8 @@ namespace WpfFormsLib.forms
             foreach (PanelMul p in pm.getPanels().Where(p => p.IsInline)) walk(p, fields, panels);
         }
 
-        /// <summary>The panel shows the element: its values, the copies of its repeated nested elements, the switches; shown (when given) takes the field of each value.</summary>
-        internal static void fillPanelMul(FormProcGeneric proc, PanelMul pm, PanelLight light, Dictionary<PanelAtrib, IEditableAtrib> shown)
+        /// <summary>The panel shows the element: its values, the copies of its repeated nested elements, the switches; fieldMap (when given) takes the field of each value.</summary>
+        internal static void fillPanelMul(FormProcGeneric proc, PanelMul pm, PanelLight light, Dictionary<PanelAtrib, IEditableAtrib> fieldMap)
         {
             List<IEditableAtrib> fields = new List<IEditableAtrib>();
             List<PanelMul> panels = new List<PanelMul>();
@@ -199,7 +199,7 @@ namespace WpfFormsLib.forms
             for (int i = 0; i < fields.Count && i < light.listAtribs.Count; i++)
             {
                 PanelAtrib a = light.listAtribs[i];
-                if (shown != null) shown[a] = fields[i];
+                if (fieldMap != null) fieldMap[a] = fields[i];
                 if (fields[i] is DatePicker1 dp)
                 {
                     DateTime? d = a is PanelAtribDate ad ? ad.getDateTime() : null;
@@ -213,18 +213,18 @@ namespace WpfFormsLib.forms
             foreach (string tag in light.listPanels.Select(p => p.TagName).Distinct())
             {
                 List<PanelLight> subs = light.getPanelsOwnByTagName(tag);
-                List<PanelMul> same = panels.Where(p => p.TagName == tag).ToList();
-                while (same.Count < subs.Count)
+                List<PanelMul> shown = panels.Where(p => p.TagName == tag).ToList();
+                while (shown.Count < subs.Count)
                 {
-                    PanelMul last = same[same.Count - 1];
+                    PanelMul last = shown[shown.Count - 1];
                     PanelMul c = (PanelMul)proc.createElement(last.Fake);
                     last.ParentPanel.insertPanelAfter(last, c);
-                    same.Add(c);
+                    shown.Add(c);
                 }
-                for (int i = 0; i < same.Count; i++)
+                for (int i = 0; i < shown.Count; i++)
                 {
-                    if (i < subs.Count) fillPanelMul(proc, same[i], subs[i], shown);
-                    else same[i].ParentPanel.removePanel(same[i]);
+                    if (i < subs.Count) fillPanelMul(proc, shown[i], subs[i], fieldMap);
+                    else shown[i].ParentPanel.removePanel(shown[i]);
                 }
             }
         }
