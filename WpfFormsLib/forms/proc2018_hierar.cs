@@ -99,7 +99,8 @@ namespace WpfFormsLib.forms
         /// <summary>
         /// The tree again, the razdel of select (else the first) chosen: at the top the razdels below
         /// the root (the first is the title) and, after them, each repeatable razdel that is not
-        /// inside another one (certificates, persons, rows), each with the razdels below it.
+        /// inside another one or a file of its own (certificates, persons, rows), each with the
+        /// razdels below it.
         /// </summary>
         void refreshTree(PanelHierar select)
         {
@@ -112,12 +113,12 @@ namespace WpfFormsLib.forms
             if (h1 != null && h1.ParentTreeViewItem != null) h1.ParentTreeViewItem.IsSelected = true;
         }
 
-        /// <summary>A repeatable razdel with no repeatable one above it: an item at the top of the tree.</summary>
+        /// <summary>A repeatable razdel with no repeatable one above it, nor one written to a file of its own (ExtraPrefix): an item at the top of the tree.</summary>
         bool isTreeTop(PanelHierar h)
         {
             if (!h.IsClonable) return false;
             for (PanelHierar p = h.Parent; p != null; p = p.Parent)
-                if (p.IsClonable) return false;
+                if (p.IsClonable || !string.IsNullOrEmpty(p.ExtraPrefix)) return false;
             return true;
         }
 
