@@ -9,6 +9,9 @@ using WpfFormsLib.classes.fake;
 using WpfFormsLib.forms;
 using Xunit;
 
+// The forms share static state (the global references' context, the engine's lists): the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace WpfForms.Tests
 {
     /// <summary>The start: settings, the list of forms, the layout of each, the exported file's name.</summary>

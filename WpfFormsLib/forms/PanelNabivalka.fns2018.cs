@@ -5,17 +5,9 @@ using System.Windows.Controls;
 
 namespace WpfFormsLib.forms
 {
-    /// <summary>The razdel commands' toolbar of a 2018 form, to which the form adds its buttons, and a button's picture.</summary>
+    /// <summary>A button's picture.</summary>
     public partial class PanelNabivalka
     {
-        ToolBar toolbarLeft;
-
-        /// <summary>The toolbar of the razdel commands on the left (a 2018 form's); null for another form.</summary>
-        public ToolBar getToolbarLeft()
-        {
-            return toolbarLeft;
-        }
-
         /// <summary>
         /// Puts the picture img\&lt;name&gt; beside the program before the button's text (type names
         /// the part of the program whose picture it is; the pictures of all parts lie in img\).

@@ -60,13 +60,14 @@ namespace WpfFormsLib.forms
             setAbonentInfo();
         }
 
-        /// <summary>Builds the razdels from the template's root elem node, then afterCreateHierar.</summary>
+        /// <summary>Builds the razdels from the template's root elem node (the root's ВерсФорм that of the form's catalogue entry when it gives one), then afterCreateHierar.</summary>
         protected virtual void initLegacy(XmlDocument doc)
         {
             doc1 = doc;
             XmlNode root = doc.DocumentElement.SelectSingleNode("elem");
             if (root == null) throw new XmlException("В шаблоне формы нет корневого раздела elem");
             hierarMain = createHierarhFromElemNode(root);
+            setVersFormOfEntry();
             lightMain = hierarMain.Light;
             afterCreateHierar();
         }
@@ -102,12 +103,12 @@ namespace WpfFormsLib.forms
                 light.TagName = tag;
             if (AttribFakeGeneric.readAttr(elem, "IsExcludable") == "1") light.IsExcludable = true;
             if (AttribFakeGeneric.readAttr(elem, "Excluded") == "1") light.Excluded = true;
-            if (AttribFakeGeneric.readAttr(elem, "Visible") == "0") light.Visible = false;
             PanelHierar h = new PanelHierar(light, elem)
             {
                 DisplayName = AttribFakeGeneric.readAttr(elem, "text") ?? tag,
                 ExtraPrefix = AttribFakeGeneric.readAttr(elem, "ExtraPrefix"),
-                IsClonable = AttribFakeGeneric.readAttr(elem, "IsClonable") == "1"
+                IsClonable = AttribFakeGeneric.readAttr(elem, "IsClonable") == "1",
+                IsShownInTree = AttribFakeGeneric.readAttr(elem, "Visible") != "0"
             };
             foreach (XmlNode child in elem.SelectNodes("elem")) h.addChildHier(createHierarhFromElemNode(child, null, null));
             if (parent != null)
@@ -496,12 +497,7 @@ namespace WpfFormsLib.forms
         /// <summary>The legacy host's check: the findings of control, each leading to its razdel and value.</summary>
         public override List<ErrorItem> check()
         {
-            return control().Select(e => new ErrorItem
-            {
-                Level = e.IsError ? ErrorItem.LVL_ERROR : ErrorItem.LVL_WARN,
-                Text = (e.RazdelName == null ? "" : "[" + e.RazdelName + "] ") + e.Text,
-                Target = getErrorTarget(e)
-            }).ToList();
+            return PanelError.toErrorItems(control(), getErrorTarget);
         }
 
         #endregion
@@ -598,7 +594,8 @@ namespace WpfFormsLib.forms
             return false;
         }
 
-        /// <summary>What a database save writes at the end of the root element; nothing by default.</summary>
+
+        /// <summary>What a database save adds to the root element, after its values; nothing by default.</summary>
         protected virtual Action<XmlTextWriter> getWriteExtraDataMethod()
         {
             return null;

@@ -32,7 +32,7 @@ namespace WpfFormsLib.forms
         }
 
         /// <summary>The pages, made from the razdels as the form's init has left them.</summary>
-        public override UIElement getElementToPutInNabivalka()
+        public override FrameworkElement getElementToPutInNabivalka()
         {
             showPages();
             return tab1;
@@ -94,7 +94,7 @@ namespace WpfFormsLib.forms
                 PanelMul pm = (PanelMul)createElement(h.Light.Fake);
                 pm.IsClonable = h.IsClonable;
                 pm.IsExcludable = h.Light.IsExcludable;
-                fillPanelMul(pm, h.Light);
+                fillPanelMul(this, pm, h.Light, shownFields);
                 pageRazdels[pm] = h;
                 tab1.Items.Add(addTabPure(h.DisplayName, pm));
             }
@@ -137,7 +137,7 @@ namespace WpfFormsLib.forms
             pageRazdels[panelNew] = n;
             readPanelMul(panelNew, n.Light);
             razdelAddAfter(n.Light);
-            fillPanelMul(panelNew, n.Light);
+            fillPanelMul(this, panelNew, n.Light, shownFields);
         }
 
         /// <summary>Runs after a razdel has been added or copied.</summary>
@@ -154,7 +154,7 @@ namespace WpfFormsLib.forms
         /// <summary>The pages show the calculated values.</summary>
         protected virtual void afterCalc2018()
         {
-            foreach (KeyValuePair<object, PanelHierar> kv in pageRazdels) fillPanelMul((PanelMul)kv.Key, kv.Value.Light);
+            foreach (KeyValuePair<object, PanelHierar> kv in pageRazdels) fillPanelMul(this, (PanelMul)kv.Key, kv.Value.Light, shownFields);
         }
 
         /// <summary>What a finding leads to in the host: the field of its value, else the page of its razdel, else the finding.</summary>
@@ -175,8 +175,8 @@ namespace WpfFormsLib.forms
             foreach (PanelMul p in pm.getPanels().Where(p => p.IsInline)) walk(p, fields, panels);
         }
 
-        /// <summary>The panel shows the element: its values, the copies of its repeated nested elements, the switches.</summary>
-        protected void fillPanelMul(PanelMul pm, PanelLight light)
+        /// <summary>The panel shows the element: its values, the copies of its repeated nested elements, the switches; fieldMap (when given) takes the field of each value.</summary>
+        internal static void fillPanelMul(FormProcGeneric proc, PanelMul pm, PanelLight light, Dictionary<PanelAtrib, IEditableAtrib> fieldMap)
         {
             List<IEditableAtrib> fields = new List<IEditableAtrib>();
             List<PanelMul> panels = new List<PanelMul>();
@@ -184,7 +184,7 @@ namespace WpfFormsLib.forms
             for (int i = 0; i < fields.Count && i < light.listAtribs.Count; i++)
             {
                 PanelAtrib a = light.listAtribs[i];
-                shownFields[a] = fields[i];
+                if (fieldMap != null) fieldMap[a] = fields[i];
                 if (fields[i] is DatePicker1 dp)
                 {
                     DateTime? d = a is PanelAtribDate ad ? ad.getDateTime() : null;
@@ -194,6 +194,7 @@ namespace WpfFormsLib.forms
                 if (fields[i] is TextBox1 tb) tb.AC = a.AC;
             }
             pm.Excluded = light.Excluded;
+            pm.Visibility = light.Visible ? Visibility.Visible : Visibility.Collapsed;
             foreach (string tag in light.listPanels.Select(p => p.TagName).Distinct())
             {
                 List<PanelLight> subs = light.getPanelsOwnByTagName(tag);
@@ -201,20 +202,20 @@ namespace WpfFormsLib.forms
                 while (shown.Count < subs.Count)
                 {
                     PanelMul last = shown[shown.Count - 1];
-                    PanelMul c = (PanelMul)createElement(last.Fake);
+                    PanelMul c = (PanelMul)proc.createElement(last.Fake);
                     last.ParentPanel.insertPanelAfter(last, c);
                     shown.Add(c);
                 }
                 for (int i = 0; i < shown.Count; i++)
                 {
-                    if (i < subs.Count) fillPanelMul(shown[i], subs[i]);
+                    if (i < subs.Count) fillPanelMul(proc, shown[i], subs[i], fieldMap);
                     else shown[i].ParentPanel.removePanel(shown[i]);
                 }
             }
         }
 
         /// <summary>The element takes what the panel shows: values, calculated states, switches and the copies of nested elements.</summary>
-        protected void readPanelMul(PanelMul pm, PanelLight light)
+        internal static void readPanelMul(PanelMul pm, PanelLight light)
         {
             List<IEditableAtrib> fields = new List<IEditableAtrib>();
             List<PanelMul> panels = new List<PanelMul>();
@@ -228,6 +229,7 @@ namespace WpfFormsLib.forms
                 if (fields[i] is TextBox1 tb) a.AC = tb.AC;
             }
             light.Excluded = pm.Excluded;
+            light.Visible = pm.Visibility != Visibility.Collapsed;
             foreach (string tag in light.listPanels.Select(p => p.TagName).Distinct().ToList())
             {
                 List<PanelLight> subs = light.getPanelsOwnByTagName(tag);

@@ -89,35 +89,51 @@ namespace WpfFormsLib.forms
         }
 
         /// <summary>The screen, its shown razdel again from the data (with what the form's init set after the tree was made).</summary>
-        public override UIElement getElementToPutInNabivalka()
+        public override FrameworkElement getElementToPutInNabivalka()
         {
             curLight = null;
             visualizeViaTree();
-            return (UIElement)rootObj;
+            return (FrameworkElement)rootObj;
         }
 
         #region tree
 
-        /// <summary>The tree again from the razdels below the root, the razdel of select (else the first) chosen.</summary>
+        /// <summary>
+        /// The tree again, the razdel of select (else the first) chosen: at the top the razdels below
+        /// the root (the first is the title) and, after them, each repeatable razdel that is not
+        /// inside another one or a file of its own (certificates, persons, rows), each with the
+        /// razdels below it.
+        /// </summary>
         void refreshTree(PanelHierar select)
         {
             curLight = null;
             if (tree1 == null) return;
             tree1.Items.Clear();
-            foreach (PanelHierar h in hierarMain.listChildHierarhs)
-                if (h.Light.Visible) addTreeItems(tree1.Items, h);
+            foreach (PanelHierar h in hierarMain.listChildHierarhs.Where(x => !isTreeTop(x)))
+                if (h.IsShownInTree) addTreeItems(tree1.Items, h);
+            foreach (PanelHierar h in getAllHierars().Where(isTreeTop))
+                if (h.IsShownInTree) addTreeItems(tree1.Items, h);
             PanelHierar h1 = select ?? (hierarMain.listChildHierarhs.Count > 0 ? hierarMain.listChildHierarhs[0] : null);
             if (h1 != null && h1.ParentTreeViewItem != null) h1.ParentTreeViewItem.IsSelected = true;
         }
 
-        /// <summary>The tree item of the razdel and of those below it that are shown (Visible).</summary>
+        /// <summary>A repeatable razdel with no repeatable one above it, nor one written to a file of its own (ExtraPrefix): an item at the top of the tree.</summary>
+        bool isTreeTop(PanelHierar h)
+        {
+            if (!h.IsClonable) return false;
+            for (PanelHierar p = h.Parent; p != null; p = p.Parent)
+                if (p.IsClonable || !string.IsNullOrEmpty(p.ExtraPrefix)) return false;
+            return true;
+        }
+
+        /// <summary>The tree item of the razdel and of those below it that are shown (IsShownInTree), but those at the top of the tree.</summary>
         public TreeViewItem getTreeViewItemFromHierar(PanelHierar h)
         {
             TreeViewItem ti = new TreeViewItem { Header = new PanelTreeViewItem(h, this), IsExpanded = true, Tag = h };
             h.ParentTreeViewItem = ti;
             if (!h.IsFlat)
                 foreach (PanelHierar c in h.listChildHierarhs)
-                    if (c.Light.Visible) addTreeItems(ti.Items, c);
+                    if (c.IsShownInTree && !isTreeTop(c)) addTreeItems(ti.Items, c);
             return ti;
         }
 
@@ -169,7 +185,7 @@ namespace WpfFormsLib.forms
         {
             if (light.Fake == null) return null;
             PanelMul pm = (PanelMul)createElement(light.Fake);
-            fillPanelMul(pm, light);
+            fillPanelMul(this, pm, light, shownFields);
             setHandlers(pm);
             return pm;
         }

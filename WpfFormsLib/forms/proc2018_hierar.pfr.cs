@@ -17,7 +17,7 @@ namespace WpfFormsLib.forms
             items.Add(getTreeViewItemFromHierar(h));
             if (h.IsFlat)
                 foreach (PanelHierar c in h.listChildHierarhs)
-                    if (c.Light.Visible) addTreeItems(items, c);
+                    if (c.IsShownInTree && !isTreeTop(c)) addTreeItems(items, c);
         }
 
         /// <summary>Chooses the razdel: selects its tree item, or, without the screen, makes it the chosen one.</summary>

@@ -37,6 +37,8 @@ namespace WpfFormsLib.classes.nabivalka.panelext
         public string DisplayName { get; set; }
         /// <summary>The prefix of a razdel written to a file of its own.</summary>
         public string ExtraPrefix { get; set; }
+        /// <summary>The razdel has an item in the form's tree (template Visible not "0").</summary>
+        public bool IsShownInTree { get; set; } = true;
         /// <summary>The user may add, copy and delete razdels like this one (template IsClonable).</summary>
         public bool IsClonable { get; set; }
 

@@ -55,7 +55,7 @@ namespace WpfFormsLib.classes.nabivalka.panelext
         public string RefErrDescr { get; set; }
         /// <summary>Fixed attributes of the element, from the layout's Atribs.</summary>
         public Dictionary<string, string> Atribs { get; private set; }
-        /// <summary>Writes what the form adds at the end of the element's content.</summary>
+        /// <summary>Writes what the form adds to the element, after its values (writeToStream).</summary>
         public Action<XmlTextWriter> WriteExtraData { get; set; }
         /// <summary>The element this one is nested in; null for a razdel's own element.</summary>
         public PanelLight Parent { get; internal set; }
@@ -404,11 +404,11 @@ namespace WpfFormsLib.classes.nabivalka.panelext
             return node.ChildNodes.OfType<XmlElement>().Where(e => e.Name == tag).Cast<XmlNode>().ToList();
         }
 
-        /// <summary>The element is written: not passed (a database save writes it anyway), on, and, in a file, holding some value unless required or the form wants it always.</summary>
+        /// <summary>The element is written: not passed (a database save writes it anyway), on, shown, and, in a file, holding some value unless required or the form wants it always.</summary>
         internal bool isWritten(bool db)
         {
             if (db) return true;
-            if (Pass || Excluded) return false;
+            if (Pass || Excluded || !Visible) return false;
             proc2018_generic p = proc as proc2018_generic;
             return hasContent() || Required && AutoActive || p != null && p.isUploadEmptyAlways(this);
         }
@@ -419,15 +419,16 @@ namespace WpfFormsLib.classes.nabivalka.panelext
         }
 
         /// <summary>
-        /// Writes the element: fixed attributes, values (the text value as its text; those of the
-        /// razdels below marked ToParent too), in a database save the switch and the calculated
-        /// states, and the values of the razdels below without a TagName (whose content is this
-        /// element's); then the nested elements, those razdels' content, what extra writes and the
-        /// razdels below that are written (in a file not those the form passes, isNeedPassRazdel, nor
-        /// those written as files of their own, ExtraPrefix).
+        /// Writes the element, when it is written (isWritten): fixed attributes, values (those of the
+        /// razdels below marked ToParent too, and of those without a TagName, whose content is this
+        /// element's), in a database save the switch and the calculated states; then what extra
+        /// writes (attributes or elements), the text value, the nested elements, the content of the
+        /// razdels below without a TagName and the razdels below that are written (in a file not those
+        /// the form passes, isNeedPassRazdel, nor those written as files of their own, ExtraPrefix).
         /// </summary>
         public void writeToStream(XmlTextWriter w, Action<XmlTextWriter> extra, bool db)
         {
+            if (!isWritten(db)) return;
             proc2018_generic p2018 = proc as proc2018_generic;
             writeStart(w, TagName);
             if (db && Excluded) w.WriteAttributeString(ATTR_EXCL, "True");
@@ -444,9 +445,10 @@ namespace WpfFormsLib.classes.nabivalka.panelext
                 if (string.IsNullOrEmpty(r.TagName)) text = r.writeAtribs(w, db) ?? text;
                 else if (r.isWritten(db))
                     foreach (PanelAtrib a in r.listAtribs.Where(x => x.ToParent)) writeAtrib(w, a, db);
+            if (extra != null) extra(w);
             if (text != null && (db || !text.Pass)) w.WriteString(text.Value.Trim());
             if (p2018 != null) p2018.beforeLightSubPanelsWrite(this, w, db);
-            writeInner(w, extra, db);
+            writeInner(w, null, db);
             w.WriteEndElement();
         }
 
@@ -469,13 +471,13 @@ namespace WpfFormsLib.classes.nabivalka.panelext
             return text;
         }
 
-        /// <summary>The nested elements, what extra writes, and the razdels below (one without a TagName as its content only).</summary>
+        /// <summary>What extra writes, the nested elements, and the razdels below (one without a TagName as its content only).</summary>
         void writeInner(XmlTextWriter w, Action<XmlTextWriter> extra, bool db)
         {
             proc2018_generic p2018 = proc as proc2018_generic;
+            if (extra != null) extra(w);
             foreach (PanelLight p in listPanels)
                 if (p.isWritten(db)) p.writeToStream(w, db);
-            if (extra != null) extra(w);
             foreach (PanelLight r in getChildRazdelLights())
                 if (string.IsNullOrEmpty(r.TagName)) r.writeInner(w, r.WriteExtraData, db);
                 else if (r.isWritten(db) && (db || p2018 == null || !p2018.isNeedPassRazdel(r) && r.ParentHierar.ExtraPrefix == null)) r.writeToStream(w, db);

@@ -6,11 +6,6 @@ namespace WpfFormsLib.classes.nabivalka.panelext
 {
     public partial class PanelLight
     {
-        /// <summary>The element's values and nested elements from a file's node.</summary>
-        public void loadFromNode(XmlNode node)
-        {
-            loadFromNode(node, false);
-        }
 
         /// <summary>A value as its attribute (a file's name without its folder), in a database save with its calculated state.</summary>
         void writeAtrib(XmlTextWriter w, PanelAtrib a, bool db)
