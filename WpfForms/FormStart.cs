@@ -76,7 +76,8 @@ namespace WpfForms
         }
 
         /// <summary>
-        /// The form classes of the assembly, internal ones too, that are active and meant for the abonent.
+        /// The form classes of the assembly, internal ones too, that are active and meant for the abonent;
+        /// a form that cannot be created here (its constructor fails, logged) is not offered.
         /// </summary>
         public static List<Type> getFormTypes(Assembly asm, Abonent abn)
         {
@@ -85,7 +86,16 @@ namespace WpfForms
                     && t.GetConstructor(Type.EmptyTypes) != null)
                 .Where(t =>
                 {
-                    FormProcGeneric f = (FormProcGeneric)Activator.CreateInstance(t);
+                    FormProcGeneric f;
+                    try
+                    {
+                        f = (FormProcGeneric)Activator.CreateInstance(t);
+                    }
+                    catch (Exception ex)
+                    {
+                        WpfFormsLib.engineLib.log("Форма " + t.Name + " не создается: " + ex.Message);
+                        return false;
+                    }
                     return f.IsActive() && f.IsGoodAbonentType(abn);
                 })
                 .OrderBy(t => t.Name)

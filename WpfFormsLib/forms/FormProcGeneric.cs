@@ -840,7 +840,7 @@ namespace WpfFormsLib.forms
         /// <summary>False when the file's abonent is another one; a file that names none fits.</summary>
         public virtual bool compareAbonents(Abonent fromFile, Abonent current)
         {
-            if (string.IsNullOrEmpty(fromFile.Inn)) return true;
+            if (fromFile == null || string.IsNullOrEmpty(fromFile.Inn)) return true;
             return fromFile.Inn == current.Inn;
         }
 

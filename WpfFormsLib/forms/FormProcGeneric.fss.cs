@@ -189,9 +189,10 @@ namespace WpfFormsLib.forms
                 setCustomValueFree(panPar, pi.Name, (string)pi.GetValue(a));
         }
 
-        /// <summary>Clears what the reference of button b filled: the field t (when given) by default.</summary>
+        /// <summary>Clears what the reference of button b filled: the form's clear method of a method button (callButtonMethod), else the field t (when given).</summary>
         public virtual void clearMultyFields(Button b, PanelNabivalka nabi, TextBox1 t)
         {
+            if (callButtonMethod(b, true)) return;
             if (t != null) t.setText("");
         }
 

@@ -122,12 +122,13 @@ namespace WpfFormsLib.forms
         /// <summary>
         /// A RefButton: the plugin its RefText names shows its rows; the chosen row goes to the
         /// plugin's afterAllExt, its object (getListExt) to afterAllExt2, then to the form's
-        /// afterRefSelected; or the address (REF_ADDRESS).
+        /// afterRefSelected; or the address (REF_ADDRESS), or the form's method (REF_METHOD).
         /// </summary>
         void selectFromPlugin(classes.fake.boxes.RefButton b)
         {
             try
             {
+                if (callButtonMethod(b, false)) return;
                 if (b.RefText == REF_ADDRESS)
                 {
                     selectAddress(b);

@@ -373,7 +373,7 @@ namespace WpfFormsLib.forms
             string vers = proc.checkImportingVersFormat(doc);
             if (vers != null && !engineLib.ask(vers)) return;
             Abonent fromFile = proc.readAbonentDataFromXml(doc);
-            if (!proc.IsGoodAbonentType(fromFile))
+            if (fromFile != null && !proc.IsGoodAbonentType(fromFile))
             {
                 engineLib.tell("Файл составлен для абонента, которому эта форма не предназначена");
                 return;

@@ -180,9 +180,14 @@ namespace WpfFormsLib.forms
                 if (!onlyIncluded || isIncluded(h)) act(h.Light);
         }
 
-        /// <summary>The document as one tree (the root razdel's element); the elements of all razdels go into list.</summary>
+        /// <summary>
+        /// The document as one tree (the root razdel's element), each virtual razdel's element (Into)
+        /// joined to the element it belongs to, where lookups find its values and elements; the
+        /// elements of all razdels go into list.
+        /// </summary>
         public PanelLight updateLightMain(PanelHierar h, List<PanelLight> list)
         {
+            joinVirtualRazdels(h);
             if (list != null) list.AddRange(h.getAllHierars().Select(x => x.Light));
             return h.Light;
         }
@@ -267,6 +272,7 @@ namespace WpfFormsLib.forms
                 }
             }
             setAbonentInfoPfr();
+            setAbonentInfoFss();
         }
 
         /// <summary>
@@ -604,7 +610,8 @@ namespace WpfFormsLib.forms
         /// <summary>
         /// Writes the form: lightMain, the root's ИдФайл and ВерсПрог (when the template has them),
         /// in a file the names of the sections written apart (prepareSectionFiles), createResBefore0,
-        /// createResBefore, then writeOneLight of the root.
+        /// createResBefore, then writeOneLight of the root. The values the two hooks change are for
+        /// the file only: they are put back once it is written.
         /// </summary>
         public override void createRes1(Stream targetStream, bool isPreview)
         {
@@ -616,9 +623,17 @@ namespace WpfFormsLib.forms
             PanelAtrib prog = hierarMain.Light.listAtribs.Find(a => a.TagName == "ВерсПрог");
             if (prog != null) prog.Value = engineLib.getProgName();
             if (!IsDatabaseSaveLoad) prepareSectionFiles();
-            createResBefore0();
-            createResBefore();
-            writeOneLight(hierarMain.Light, targetStream);
+            Dictionary<PanelAtrib, string> values = saveValues();
+            try
+            {
+                createResBefore0();
+                createResBefore();
+                writeOneLight(hierarMain.Light, targetStream);
+            }
+            finally
+            {
+                foreach (KeyValuePair<PanelAtrib, string> kv in values) kv.Key.Value = kv.Value;
+            }
             mapCalced.Remove("ИдФайл");
         }
 

@@ -99,8 +99,8 @@ namespace WpfFormsLib.forms
         #region tree
 
         /// <summary>
-        /// The tree again, the razdel of select (else the first) chosen: at the top the razdels below
-        /// the root (the first is the title) and, after them, each repeatable razdel that is not
+        /// The tree again, the razdel of select (else the first) chosen: at the top the root when it is
+        /// shown (IsRootShown), else the razdels below it (the first is the title) and, after them, each repeatable razdel that is not
         /// inside another one or a file of its own (certificates, persons, rows), each with the
         /// razdels below it.
         /// </summary>
@@ -109,11 +109,12 @@ namespace WpfFormsLib.forms
             curLight = null;
             if (tree1 == null) return;
             tree1.Items.Clear();
-            foreach (PanelHierar h in hierarMain.listChildHierarhs.Where(x => !isTreeTop(x)))
+            if (IsRootShown) tree1.Items.Add(getTreeViewItemFromHierar(hierarMain));
+            else foreach (PanelHierar h in hierarMain.listChildHierarhs.Where(x => !isTreeTop(x)))
                 if (h.IsShownInTree) addTreeItems(tree1.Items, h);
             foreach (PanelHierar h in getAllHierars().Where(isTreeTop))
                 if (h.IsShownInTree) addTreeItems(tree1.Items, h);
-            PanelHierar h1 = select ?? (hierarMain.listChildHierarhs.Count > 0 ? hierarMain.listChildHierarhs[0] : null);
+            PanelHierar h1 = select ?? (IsRootShown ? hierarMain : hierarMain.listChildHierarhs.Count > 0 ? hierarMain.listChildHierarhs[0] : null);
             if (h1 != null && h1.ParentTreeViewItem != null) h1.ParentTreeViewItem.IsSelected = true;
         }
 

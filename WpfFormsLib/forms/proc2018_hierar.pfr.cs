@@ -30,9 +30,9 @@ namespace WpfFormsLib.forms
         /// <summary>
         /// Puts each property of the object (a plugin's row, RefPluginGeneric.afterAllExt2) into the
         /// value of the chosen razdel, at any depth, whose Id is the property's name; shows the
-        /// razdel again.
+        /// razdel again; process (the plugin's processObjectValue) may change each value first.
         /// </summary>
-        public void setValuesFromObject(object o)
+        public void setValuesFromObject(object o, Func<string, string, string> process = null)
         {
             PanelLight light = getCurPanelLight();
             if (light == null || o == null) return;
@@ -40,7 +40,8 @@ namespace WpfFormsLib.forms
             foreach (PropertyInfo pi in o.GetType().GetProperties())
             {
                 PanelAtrib a = light.getAtribByIdFromDeep(pi.Name);
-                if (a != null) a.Value = Convert.ToString(pi.GetValue(o, null)) ?? "";
+                string v = Convert.ToString(pi.GetValue(o, null)) ?? "";
+                if (a != null) a.Value = process == null ? v : process(pi.Name, v);
             }
             visualizeViaTree();
             if (nabi != null) nabi.setMody(true);

@@ -32,11 +32,15 @@ namespace WpfFormsLib.classes.refplugins
             return refText != null && refText.StartsWith(PREFIX);
         }
 
-        /// <summary>The plugin a RefText names, by its short class name in the engine's or the form's assembly; null for another RefText.</summary>
+        /// <summary>
+        /// The plugin a RefText names, by its short class name in the engine's or the form's assembly
+        /// (the RefText's first word; the words after it are what the plugin reads of its button,
+        /// e.g. "author"); null for another RefText.
+        /// </summary>
         public static RefPluginGeneric create(string refText, FormProcGeneric proc)
         {
             if (refText == null || !refText.StartsWith(PREFIX)) return null;
-            string name = refText.Substring(PREFIX.Length).Trim();
+            string name = refText.Substring(PREFIX.Length).Trim().Split(' ')[0];
             Type t = proc.findClass(name, typeof(RefPluginGeneric));
             if (t == null) throw new InvalidOperationException("Не найден справочник " + name);
             return (RefPluginGeneric)Activator.CreateInstance(t);

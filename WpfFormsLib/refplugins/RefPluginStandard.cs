@@ -31,13 +31,13 @@ namespace WpfFormsLib.classes.refplugins
         /// Runs after afterAllExt with the chosen row's object (getListExt): each of its public
         /// properties goes (processObjectValue) into the fields of that Id in the panel of the
         /// button; on a 2018 form into the values of its chosen razdel, at any depth, with that Id
-        /// (proc2018_hierar.setValuesFromObject).
+        /// (proc2018_hierar.setValuesFromObject); a single value (j) into the field with the Id Value.
         /// </summary>
         public virtual void afterAllExt2(RefButton b, FormProcGeneric proc, object selected)
         {
             if (proc is proc2018_hierar h)
             {
-                h.setValuesFromObject(selected);
+                h.setValuesFromObject(selected, processObjectValue);
                 return;
             }
             PanelMul p = PanelMul.getFirstParentPanelMul(b);

@@ -1,18 +1,13 @@
 using System.Collections.Generic;
 using WpfFormsLib.classes;
-using WpfFormsLib.designerForms;
 using WpfFormsLib.classes.nabivalka;
 using System.Windows.Controls;
 using Microsoft.Win32;
 using CommonLib.util;
-using RennefenUchetLib.classes.util;
 using System.Windows;
-using CommonWpfLib.util;
 using WpfFormsLib.forms;
-using WpfFormsLib.blocks;
 using System.Windows.Documents;
 using WpfFormsLib.classes.nabivalka.panelext;
-using WpfFormsLib.classes.util;
 
 namespace WpfFormsRes.forms.fss
 {

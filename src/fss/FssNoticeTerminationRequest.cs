@@ -5,9 +5,7 @@ using WpfFormsLib.classes.nabivalka;
 using System.Windows.Controls;
 using System.Xml;
 using CommonLib.util;
-using RennefenUchetLib.classes.util;
 using WpfFormsLib.classes;
-using CommonWpfLib.util;
 using WpfFormsLib.classes.nabivalka.panelext;
 
 namespace WpfFormsRes.forms.fss

@@ -1,13 +1,10 @@
 using System;
 using System.Linq;
 using WpfFormsLib.classes;
-using WpfFormsLib.classes.abn.claims;
 using WpfFormsLib.classes.fake.boxes;
 using WpfFormsLib.classes.nabivalka.abn;
-using WpfFormsLib.classes.nabivalka.nabivalkas;
 using WpfFormsLib.classes.nabivalka.panelext;
 using WpfFormsLib.classes.refplugins;
-using WpfFormsLib.engine;
 using WpfFormsLib.forms;
 using WpfFormsRes.forms.fns.ndfl2.ver505;
 

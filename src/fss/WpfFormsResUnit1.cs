@@ -10,7 +10,6 @@ using WpfFormsLib.classes;
 using WpfFormsLib.classes.fake.boxes;
 using WpfFormsLib.classes.nabivalka;
 using WpfFormsLib.classes.nabivalka.panelext;
-using WpfFormsLib.controls;
 using WpfFormsLib.forms;
 
 namespace WpfFormsRes.forms.fss

@@ -10,16 +10,13 @@ using WpfFormsLib.forms;
 using WpfFormsLib.classes;
 using WpfFormsLib.classes.nabivalka;
 using WpfFormsLib.classes.nabivalka.panelext;
-using WpfControlsLibrary;
 using WpfFormsLib.classes.fake.boxes;
-using WpfFormsLib.forms.content;
 using System.Windows.Media;
 using Microsoft.Win32;
 using WpfFormsLib.classes.refplugins;
 using WpfFormsLib.classes.nabivalka.abn;
 using System.Windows.Documents;
 using System.Windows.Shapes;
-using WpfFormsLib.classes.abn.claims;
 
 namespace WpfFormsRes.forms.fss
 {

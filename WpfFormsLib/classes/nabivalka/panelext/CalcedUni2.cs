@@ -14,7 +14,8 @@ namespace WpfFormsLib.classes.nabivalka.panelext
     /// The formulas and check expressions of a 2018 form: C# expressions in which "[path]" is a
     /// value of the form (a path of PanelLight.findAtribByXpath from the value's element, "\" or
     /// "/" separated, ".." a step out, "@name" or "@#id"; from the root element when it starts with
-    /// "/") and VALUE the value itself. A value whose restriction makes it a number is a double
+    /// "/"), PREV(path) a number of the previous period's document (proc2018_generic.getPrevValue)
+    /// and VALUE the value itself. A value whose restriction makes it a number is a double
     /// (empty: 0), any other a string. The expressions of one pass are compiled together with the
     /// framework's C# compiler; comments /*…*/ are left out.
     /// </summary>
@@ -73,6 +74,7 @@ namespace WpfFormsLib.classes.nabivalka.panelext
         {
             Prepared res = new Prepared();
             string expr = Regex.Replace(formula, @"/\*.*?\*/", "", RegexOptions.Singleline);
+            expr = replacePrev(expr, res);
             expr = Regex.Replace(expr, @"\[([^\[\]]+)\]", m =>
             {
                 PanelAtrib a = getAtrib(target.Parent, m.Groups[1].Value);

@@ -256,10 +256,10 @@ namespace WpfFormsLib.classes.nabivalka.panelext
             return listPanels.Where(p => p.TagName == tag).ToList();
         }
 
-        /// <summary>The nested elements and the elements of the razdels just below with the TagName.</summary>
+        /// <summary>The nested elements (also of the virtual razdels joined to it) and the elements of the razdels just below with the TagName.</summary>
         public List<PanelLight> getPanelsOwnByTagNameFull(string tag)
         {
-            return listPanels.Concat(getChildRazdelLights()).Where(p => p.TagName == tag).ToList();
+            return getPanelsWithJoined().Where(p => p.TagName == tag).ToList();
         }
 
         static string[] steps(string path)
@@ -285,7 +285,7 @@ namespace WpfFormsLib.classes.nabivalka.panelext
 
         /// <summary>
         /// The value a path leads to: elements as in getPanelsByXPathFull, then "@name" (the
-        /// element's value of that TagName, else a nested one's) or "@#id" (by Id, at any depth).
+        /// element's value of that TagName, else a nested one's or a joined one's) or "@#id" (by Id, at any depth).
         /// </summary>
         public PanelAtrib findAtribByXpath(string path)
         {
@@ -296,7 +296,7 @@ namespace WpfFormsLib.classes.nabivalka.panelext
             foreach (PanelLight p in panels)
             {
                 PanelAtrib a = name.StartsWith("#") ? p.getAtribByIdFromDeep(name.Substring(1))
-                    : p.listAtribs.Find(x => x.TagName == name) ?? p.getAtribByTagname(name);
+                    : p.listAtribs.Find(x => x.TagName == name) ?? p.getAtribByTagname(name) ?? p.getJoinedAtrib(name);
                 if (a != null) return a;
             }
             return null;
@@ -378,7 +378,7 @@ namespace WpfFormsLib.classes.nabivalka.panelext
                     a.Value = at == null ? "" : at.Value;
                 }
                 XmlAttribute ac = node == null || !db ? null : node.Attributes[a.TagName + TAG_AC];
-                if (ac != null) a.AC = ac.Value == "1";
+                if (ac != null) a.AC = isAcOn(ac.Value);
             }
             if (IsExcludable)
                 Excluded = node == null || db && node.Attributes[ATTR_EXCL] != null && node.Attributes[ATTR_EXCL].Value == "True";

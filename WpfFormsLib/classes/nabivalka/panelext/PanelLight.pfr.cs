@@ -91,7 +91,7 @@ namespace WpfFormsLib.classes.nabivalka.panelext
                 XmlElement e = node == null ? null
                     : a == text ? node as XmlElement : childElements(node, getWrittenName(a.TagName)).FirstOrDefault() as XmlElement;
                 a.Value = e == null ? "" : a == text ? string.Concat(e.ChildNodes.OfType<XmlText>().Select(t => t.Value)) : e.InnerText;
-                if (db && e != null && e.HasAttribute(TAG_AC)) a.AC = e.GetAttribute(TAG_AC) == "1";
+                if (db && e != null && e.HasAttribute(TAG_AC)) a.AC = isAcOn(e.GetAttribute(TAG_AC));
             }
         }
 
