@@ -45,7 +45,8 @@ namespace WpfFormsLib.forms
         /// <summary>
         /// The social insurance insurer's values the program fills (AC) in the first razdel's element,
         /// by TagName (its prefix aside): REG_NUM/regNum, KPS_NUM, INN/inn, KPP/kpp (an organisation's),
-        /// OGRN/ogrn, NAME (of the element itself), PHONE/phone, and of the period YEAR_NUM, QUART_NUM
+        /// OGRN/ogrn, NAME (of the element itself), PHONE/phone, the signer Upoln (2: a representative),
+        /// and of the period YEAR_NUM, QUART_NUM
         /// (the quarter's last month, "03"…"12"), NumCorr, CRE_DATE (today, yyyy-MM-dd).
         /// </summary>
         void setAbonentInfoFss()
@@ -70,6 +71,7 @@ namespace WpfFormsLib.forms
                 case "OGRN": case "ogrn": return abn.Ogrn;
                 case "NAME": return own ? abn.NaimOrgOrFio : null;
                 case "PHONE": case "phone": return abn.Phone;
+                case "Upoln": return abn.isUP ? "2" : "1";
                 case "YEAR_NUM": return FormInfo.PeriodOnForm.Year.ToString();
                 case "QUART_NUM": return (FormInfo.PeriodOnForm.Period.Num * 3).ToString("00");
                 case "NumCorr": return FormInfo.Corr.ToString();

@@ -54,12 +54,21 @@ namespace FiasService
                 }).ToList();
         }
 
-        /// <summary>The houses (at most max) whose address holds every word of the query, case aside; none for an empty query.</summary>
+        /// <summary>The houses (at most max) with a word of the address starting with each word of the query, case aside; none for an empty query.</summary>
         public List<FiasAddress> search(string query, int max)
         {
-            string[] words = (query ?? "").ToLowerInvariant().Split(new[] { ' ', ',', '.' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] words = split(query);
             if (words.Length == 0) return new List<FiasAddress>();
-            return all.Where(a => words.All(w => a.ToString().ToLowerInvariant().Contains(w))).Take(max).ToList();
+            return all.Where(a =>
+            {
+                string[] own = split(a.ToString());
+                return words.All(w => own.Any(o => o.StartsWith(w)));
+            }).Take(max).ToList();
+        }
+
+        static string[] split(string s)
+        {
+            return (s ?? "").ToLowerInvariant().Split(new[] { ' ', ',', '.' }, StringSplitOptions.RemoveEmptyEntries);
         }
     }
 }

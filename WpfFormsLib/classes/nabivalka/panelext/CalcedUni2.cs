@@ -74,7 +74,6 @@ namespace WpfFormsLib.classes.nabivalka.panelext
         {
             Prepared res = new Prepared();
             string expr = Regex.Replace(formula, @"/\*.*?\*/", "", RegexOptions.Singleline);
-            expr = replacePrev(expr, res);
             expr = Regex.Replace(expr, @"\[([^\[\]]+)\]", m =>
             {
                 PanelAtrib a = getAtrib(target.Parent, m.Groups[1].Value);
@@ -86,6 +85,7 @@ namespace WpfFormsLib.classes.nabivalka.panelext
                 if (!a.Calced && a != target) res.Waits.Add(a);
                 return put(res, a);
             });
+            expr = replacePrev(expr, res);
             expr = Regex.Replace(expr, @"\bVALUE\b", m => put(res, target));
             res.Expr = expr;
             return res;
