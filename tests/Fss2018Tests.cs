@@ -85,6 +85,7 @@ namespace WpfForms.Tests
             XmlDocument file = write(p, false);
             Assert.Equal(p.hierarMain.TagName, file.DocumentElement.LocalName);
             Assert.Equal(p.getNsUri(proc2018_generic.MADPREFIX), file.DocumentElement.NamespaceURI);
+            Assert.Equal(name.StartsWith("fss_31") ? null : "7701234567", p.readAbonentDataFromXml(file)?.Inn);
             proc2018_hierar q = open(name);
             Assert.Empty(q.checkImportingFormat(file));
             q.loadHierar(q.hierarMain, file.DocumentElement);
@@ -118,6 +119,7 @@ namespace WpfForms.Tests
             XmlDocument file = write(p, false);
             XmlNamespaceManager nsm = p.getNsm();
             Assert.Equal("version=\"0.94\"", file.SelectSingleNode("/processing-instruction('F4FORM')").Value);
+            Assert.Equal("7701234567", p.readAbonentDataFromXml(file).Inn);
             Assert.Equal(new[] { "TITLE", "F4INFO" }, file.DocumentElement.ChildNodes.OfType<XmlElement>().Select(e => e.Name));
             XmlElement info = (XmlElement)file.SelectSingleNode("MADPREFIX:F4REPORT/MADPREFIX:F4INFO", nsm);
             Assert.Equal("3", info.GetAttribute("M1"));

@@ -270,6 +270,7 @@ namespace WpfFormsLib.forms
             try
             {
                 proc.xmlLoadFromDoc(doc);
+                if (proc is proc2018_hierar h) h.showLoaded();
                 proc.loadExcludedPagesInfo(doc);
                 proc.afterThruPanels();
                 proc.afterRestore();
@@ -383,6 +384,7 @@ namespace WpfFormsLib.forms
                 return;
             proc.importedFromWay = dlg.FileName;
             proc.xmlLoadFromDoc(doc);
+            if (proc is proc2018_hierar h) h.showLoaded();
             proc.afterThruPanels();
             check();
         }

@@ -684,16 +684,18 @@ namespace WpfFormsLib.forms
         }
 
         /// <summary>
-        /// The taxpayer of the file: the first ИННЮЛ (with КПП and НаимОрг of its element) or ИННФЛ;
-        /// in a file of values written as elements, the first element ИНН (with its sibling КПП).
+        /// The taxpayer of the file: the first ИННЮЛ (with КПП and НаимОрг of its element) or ИННФЛ,
+        /// else INN (the social insurance forms'); in a file of values written as elements, the first
+        /// element ИНН or INN (with its sibling КПП).
         /// </summary>
         public virtual Abonent readAbonentDataFromXml2018(XmlDocument doc, XmlDocument docTempl)
         {
             Abonent a = new Abonent();
-            XmlAttribute inn = doc.SelectSingleNode("//@ИННЮЛ") as XmlAttribute ?? doc.SelectSingleNode("//@ИННФЛ") as XmlAttribute;
+            XmlAttribute inn = doc.SelectSingleNode("//@ИННЮЛ") as XmlAttribute ?? doc.SelectSingleNode("//@ИННФЛ") as XmlAttribute
+                ?? doc.SelectSingleNode("//@INN|//@inn") as XmlAttribute;
             if (inn == null)
             {
-                XmlNode e = IsValuesAsElements ? doc.SelectSingleNode("//*[local-name()='ИНН']") : null;
+                XmlNode e = IsValuesAsElements ? doc.SelectSingleNode("//*[local-name()='ИНН' or local-name()='INN' or local-name()='inn']") : null;
                 if (e == null) return a;
                 a.Inn = e.InnerText.Trim();
                 XmlNode kpp = e.ParentNode.SelectSingleNode("*[local-name()='КПП']");

@@ -18,6 +18,16 @@ namespace WpfFormsLib.forms
             return IsRootShown ? hierarMain.Light : base.getFirstPanel();
         }
 
+        /// <summary>
+        /// After a load (a file, the database) by the form's loader or its own (form_4fss094h): the
+        /// tree again as the razdels are, the chosen razdel shown from the loaded data (what the
+        /// screen showed before is not written back).
+        /// </summary>
+        public void showLoaded()
+        {
+            refreshTree(null);
+        }
+
         /// <summary>A button for the left toolbar of the host (getButton).</summary>
         public Button getButtonForNabivalka(string img, string text)
         {
