@@ -110,7 +110,7 @@ namespace WpfFormsLib.forms
         void joinVirtualRazdels(PanelHierar h)
         {
             List<PanelHierar> all = h.getAllHierars();
-            all.ForEach(x => x.Light.join(null));
+            all.ForEach(x => x.Light.clearJoined());
             foreach (PanelHierar x in all.Where(x => x.Into != null))
             {
                 PanelHierar to = x.getIntoRazdel();

@@ -19,17 +19,18 @@ namespace WpfFormsLib.classes.nabivalka.panelext
             return listJoined;
         }
 
-        /// <summary>Joins the element of a virtual razdel to this one (null: leaves the joins of this element, for them to be made again).</summary>
+        /// <summary>Joins the element of a virtual razdel to this one.</summary>
         public void join(PanelLight virt)
         {
-            if (virt == null)
-            {
-                listJoined.ForEach(j => j.JoinedTo = null);
-                listJoined.Clear();
-                return;
-            }
             virt.JoinedTo = this;
             listJoined.Add(virt);
+        }
+
+        /// <summary>Leaves the joins of this element, for them to be made again.</summary>
+        public void clearJoined()
+        {
+            listJoined.ForEach(j => j.JoinedTo = null);
+            listJoined.Clear();
         }
 
         /// <summary>The nested elements, those of the joined elements and the elements of the razdels just below that are not joined elsewhere.</summary>
