@@ -139,10 +139,18 @@ namespace WpfForms.Tests
             Assert.Equal(new[] { "TITLE", "F4INFO", "F4CALC", "F4DOGOV" }, file.DocumentElement.ChildNodes.OfType<XmlElement>().Select(e => e.Name));
             Assert.Equal("0", write(p, false, true).DocumentElement.FirstChild.Attributes["T1R1C2"].Value);
 
+            f4.getAtribByTagname("T7R1C1").Value = "5";
+            f4.getAtribByTagname("T7R1C1").AC = false;
             XmlDocument db = write(p, true);
             Assert.Equal("True", db.DocumentElement.GetAttribute("table3"));
             Assert.Equal("False", db.DocumentElement.GetAttribute("table11"));
             Assert.Equal("True", db.DocumentElement.FirstChild.Attributes["REG_NUM_AC_"].Value);
+            PanelLight q = open("form_4fss094h").getRazdelByAbsoluteTag("F4INFO");
+            q.loadFromNode(db.SelectSingleNode("//MADPREFIX:F4INFO", nsm), true, nsm, proc2018_generic.MADPREFIX);
+            Assert.Equal(new[] { false, true }, new[] { "T7R1C1", "T7R34C1" }.Select(t => q.getAtribByTagname(t).AC));
+            Assert.Equal("1000", q.getAtribValueByTagname("T1R3C2"));
+            q.loadFromNode(new XmlDocument { InnerXml = "<F4INFO T1R3C2=\"5\"/>" }.DocumentElement, true, nsm, proc2018_generic.MADPREFIX);
+            Assert.Equal("", q.getAtribValueByTagname("T1R3C2"));
         }
 
         static string newStore(params string[] f4infos)
