@@ -1,3 +1,5 @@
+// Stand-in for the online FIAS address service, which cannot be reached here: it searches the
+// sample houses of fias_addresses.txt beside the program instead of the real register.
 using System;
 using System.Collections.Generic;
 using System.IO;
