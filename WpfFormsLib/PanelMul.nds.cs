@@ -97,16 +97,9 @@ namespace WpfFormsLib
         /// <summary>The panel's element as text with all a database save keeps (switched-off parts, calculated states).</summary>
         public string serializeToXmlFull(FormProcGeneric proc)
         {
-            bool db = proc.IsDatabaseSaveLoad;
-            proc.IsDatabaseSaveLoad = true;
-            try
-            {
-                return serializeToXml(proc);
-            }
-            finally
-            {
-                proc.IsDatabaseSaveLoad = db;
-            }
+            string res = null;
+            proc.runAsDatabase(() => res = serializeToXml(proc));
+            return res;
         }
 
         /// <summary>A file writes the fields with these TagNames not in this panel's element (until clearExtraAtribs).</summary>

@@ -8,6 +8,7 @@ using WpfFormsLib.classes;
 using WpfFormsLib.classes.nabivalka.panelext;
 using WpfFormsLib.forms;
 using Xunit;
+using static WpfForms.Tests.Forms2018;
 
 namespace WpfForms.Tests
 {
@@ -27,17 +28,6 @@ namespace WpfForms.Tests
             proc2018_generic p = (proc2018_generic)FormStart.createForm(t, abn ?? ul, new FormInfo { PeriodOnForm = PeriodInfo.parse("year_1-2025") });
             p.initModel(FormStart.loadLayout(p, AppDomain.CurrentDomain.BaseDirectory));
             return p;
-        }
-
-        static XmlDocument write(proc2018_generic p, bool db)
-        {
-            MemoryStream ms = new MemoryStream();
-            p.IsDatabaseSaveLoad = db;
-            p.createRes1(ms, false);
-            p.IsDatabaseSaveLoad = false;
-            XmlDocument d = new XmlDocument();
-            d.Load(new MemoryStream(ms.ToArray()));
-            return d;
         }
 
         [Fact]

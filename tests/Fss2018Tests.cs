@@ -13,6 +13,7 @@ using WpfFormsLib.classes.nabivalka.abn;
 using WpfFormsLib.classes.nabivalka.panelext;
 using WpfFormsLib.forms;
 using Xunit;
+using static WpfForms.Tests.Forms2018;
 
 namespace WpfForms.Tests
 {
@@ -24,27 +25,6 @@ namespace WpfForms.Tests
             return new Abonent { Id = 7, Inn = "7701234567", Kpp = "770101001", NaimOrg = "Ромашка", FssRegNom = "7701000001", Ogrn = "1027700000001", Phone = "4951234567" };
         }
 
-        /// <summary>Gives the history rows for any statement and keeps the statements.</summary>
-        class Rows : SqlProvider
-        {
-            readonly DataTable table = new DataTable();
-            public List<string> Sqls = new List<string>();
-
-            public Rows(params object[][] rows) : base("")
-            {
-                table.Columns.Add("fh_form_code", typeof(int));
-                table.Columns.Add("fh_corr", typeof(int));
-                table.Columns.Add("fh_period", typeof(string));
-                foreach (object[] r in rows) table.Rows.Add(r);
-            }
-
-            public override List<Dictionary<string, object>> ExecuteQuery(string sql, params SqlParameter[] pars)
-            {
-                Sqls.Add(sql);
-                return readRows(table.CreateDataReader());
-            }
-        }
-
         static proc2018_hierar open(string name, string period = "kvartal_2-2022", Rows sql = null, string store = null)
         {
             Type t = typeof(WpfFormsRes.forms.rs.un_p2_1).Assembly.GetTypes().Single(x => x.Name == name);
@@ -53,19 +33,6 @@ namespace WpfForms.Tests
             proc2018_hierar p = (proc2018_hierar)FormStart.createForm(t, ul(), info);
             p.initModel(FormStart.loadLayout(p, AppDomain.CurrentDomain.BaseDirectory));
             return p;
-        }
-
-        static XmlDocument write(proc2018_generic p, bool db, bool print = false)
-        {
-            MemoryStream ms = new MemoryStream();
-            p.IsDatabaseSaveLoad = db;
-            p.IsPrint = print;
-            p.createRes1(ms, print);
-            p.IsDatabaseSaveLoad = false;
-            p.IsPrint = false;
-            XmlDocument d = new XmlDocument();
-            d.Load(new MemoryStream(ms.ToArray()));
-            return d;
         }
 
         static void fillAll(proc2018_generic p)

@@ -11,6 +11,7 @@ using WpfFormsLib.classes.nabivalka.panelext;
 using WpfFormsLib.classes.refplugins;
 using WpfFormsLib.forms;
 using Xunit;
+using static WpfForms.Tests.Forms2018;
 
 namespace WpfForms.Tests
 {
@@ -27,29 +28,6 @@ namespace WpfForms.Tests
 
         static readonly Abonent ip = new Abonent { Inn = "770123456789", Taxcode1 = "7701", Fam = "Петров", Ima = "Петр" };
 
-        /// <summary>Gives the history rows for any statement and counts the statements.</summary>
-        class Rows : SqlProvider
-        {
-            readonly DataTable table = new DataTable();
-            public string LastSql;
-            public int Calls;
-
-            public Rows(params object[][] rows) : base("")
-            {
-                table.Columns.Add("fh_form_code", typeof(int));
-                table.Columns.Add("fh_corr", typeof(int));
-                table.Columns.Add("fh_period", typeof(string));
-                foreach (object[] r in rows) table.Rows.Add(r);
-            }
-
-            public override List<Dictionary<string, object>> ExecuteQuery(string sql, params SqlParameter[] pars)
-            {
-                LastSql = sql;
-                Calls++;
-                return readRows(table.CreateDataReader());
-            }
-        }
-
         static proc2018_generic open(string name, Abonent abn, string period = "year_1-2024", int corr = 0, Rows sql = null, string store = null)
         {
             Type t = typeof(WpfFormsRes.forms.rs.un_p2_1).Assembly.GetTypes().Single(x => x.Name == name);
@@ -58,17 +36,6 @@ namespace WpfForms.Tests
             proc2018_generic p = (proc2018_generic)FormStart.createForm(t, abn, info);
             p.initModel(FormStart.loadLayout(p, AppDomain.CurrentDomain.BaseDirectory));
             return p;
-        }
-
-        static XmlDocument write(proc2018_generic p, bool db)
-        {
-            MemoryStream ms = new MemoryStream();
-            p.IsDatabaseSaveLoad = db;
-            p.createRes1(ms, false);
-            p.IsDatabaseSaveLoad = false;
-            XmlDocument d = new XmlDocument();
-            d.Load(new MemoryStream(ms.ToArray()));
-            return d;
         }
 
         static string newStore()

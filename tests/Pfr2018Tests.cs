@@ -12,6 +12,7 @@ using WpfFormsLib.classes.nabivalka.panelext;
 using WpfFormsLib.forms;
 using WpfFormsRes.forms.pfr.szvtd;
 using Xunit;
+using static WpfForms.Tests.Forms2018;
 
 namespace WpfForms.Tests
 {
@@ -30,17 +31,6 @@ namespace WpfForms.Tests
             proc2018_hierar p = (proc2018_hierar)FormStart.createForm(t, ul, info);
             p.initModel(FormStart.loadLayout(p, AppDomain.CurrentDomain.BaseDirectory));
             return p;
-        }
-
-        static XmlDocument write(proc2018_generic p, bool db)
-        {
-            MemoryStream ms = new MemoryStream();
-            p.IsDatabaseSaveLoad = db;
-            p.createRes1(ms, false);
-            p.IsDatabaseSaveLoad = false;
-            XmlDocument d = new XmlDocument();
-            d.Load(new MemoryStream(ms.ToArray()));
-            return d;
         }
 
         static string[] childNames(XmlNode n)

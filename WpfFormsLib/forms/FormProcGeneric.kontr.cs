@@ -16,16 +16,13 @@ namespace WpfFormsLib.forms
         }
     }
 
-    /// <summary>A form whose signer's name may be set from outside (another form's scripts).</summary>
+    /// <summary>A form whose signer's name may be set from outside (its setPodpFio); nothing in the program asks it through this type.</summary>
     public interface IPodpisantFio
     {
-        void setPodpFio(string f, string i, string o, bool resetAC = false);
     }
 
-    /// <summary>A tax form: the taxpayer's INN and KPP its file is named with.</summary>
+    /// <summary>A tax form named with the taxpayer's INN and KPP (its getInn, getKpp); nothing in the program asks it through this type.</summary>
     public interface I_Nbo
     {
-        string getInn();
-        string getKpp();
     }
 }

@@ -18,6 +18,21 @@ namespace WpfFormsLib.forms
     /// </summary>
     public abstract partial class FormProcGeneric
     {
+        /// <summary>Runs the action as a database save or load does (IsDatabaseSaveLoad), then sets the mode back.</summary>
+        internal void runAsDatabase(Action act)
+        {
+            bool db = IsDatabaseSaveLoad;
+            IsDatabaseSaveLoad = true;
+            try
+            {
+                act();
+            }
+            finally
+            {
+                IsDatabaseSaveLoad = db;
+            }
+        }
+
         /// <summary>The class of the short name in the engine's or the form's assembly that is a baseType; null when there is none.</summary>
         public Type findClass(string name, Type baseType)
         {
@@ -87,16 +102,7 @@ namespace WpfFormsLib.forms
             {
                 XmlDocument doc = new XmlDocument { XmlResolver = null };
                 doc.LoadXml(Encoding.UTF8.GetString(barr1));
-                bool db = IsDatabaseSaveLoad;
-                IsDatabaseSaveLoad = true;
-                try
-                {
-                    setValuesToPanelWithStatesFull(pm1, doc.DocumentElement);
-                }
-                finally
-                {
-                    IsDatabaseSaveLoad = db;
-                }
+                runAsDatabase(() => setValuesToPanelWithStatesFull(pm1, doc.DocumentElement));
             }
             UIElement res = pm1.Child;
             pm1.Child = null;

@@ -570,7 +570,7 @@ namespace WpfFormsLib.forms
         /// <summary>ИдФайл of a file of the prefix with the GUID.</summary>
         protected string getIdFile(string prefix, string guidFile)
         {
-            string date = DateTime.Now.ToString("yyyyMMdd");
+            string date = generic_nbo.getDateTimeSimple();
             if (string.IsNullOrEmpty(prefix)) return getFormFilename() + "_" + date;
             return prefix + "_" + abn.Taxcode1 + "_" + getSecondTaxcodeForFilenameAtrib() + "_" + getInnKppForFilenameAtrib()
                 + "_" + date + "_" + guidFile;

@@ -247,16 +247,7 @@ namespace WpfFormsLib.forms
             d.LoadXml(h.Light.serializeToString(new System.Text.UTF8Encoding(false), true));
             beforeLoadAtRazdelCoping(d.DocumentElement);
             PanelHierar n = createHierarhFromElemNode(h.getNodeElem(), h.Parent, null);
-            bool db = IsDatabaseSaveLoad;
-            IsDatabaseSaveLoad = true;
-            try
-            {
-                loadHierar(n, d.DocumentElement);
-            }
-            finally
-            {
-                IsDatabaseSaveLoad = db;
-            }
+            runAsDatabase(() => loadHierar(n, d.DocumentElement));
             razdelAddAfter(n.Light);
             refreshTree(n);
         }

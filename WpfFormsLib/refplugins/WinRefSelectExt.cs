@@ -12,6 +12,8 @@ namespace WpfFormsLib.classes.refplugins
         /// <summary>The objects of the rows (RefPluginGeneric.getListExt); null when the plugin has none.</summary>
         readonly List<object> objects;
         readonly ListView list = new ListView();
+        /// <summary>Clears the field the list is shown for instead of choosing a row.</summary>
+        readonly Button clear;
 
         public WinRefSelectExt(RefPluginGeneric plugin, FormProcGeneric proc)
         {
@@ -33,7 +35,7 @@ namespace WpfFormsLib.classes.refplugins
             {
                 if (list.SelectedItem != null) DialogResult = true;
             };
-            Button clear = new Button { Content = "Очистить", Margin = new Thickness(4), HorizontalAlignment = HorizontalAlignment.Right };
+            clear = new Button { Content = "Очистить", Margin = new Thickness(4), HorizontalAlignment = HorizontalAlignment.Right };
             clear.Click += (s, e) =>
             {
                 Cleared = true;
