@@ -89,17 +89,6 @@ namespace WpfFormsLib.classes.nabivalka.panelext
             if (!string.IsNullOrEmpty(Descr) && Descr != "0") return Descr;
             return TagName == PanelLight.ATTR_TEXT && Parent != null ? Parent.TagName : TagName;
         }
-
-        /// <summary>An empty value like this one, for a copy of its element.</summary>
-        internal virtual PanelAtrib cloneEmpty()
-        {
-            PanelAtrib a = (PanelAtrib)MemberwiseClone();
-            a.Value = "";
-            a.AC = CanAC;
-            a.Calced = false;
-            a.Parent = null;
-            return a;
-        }
     }
 
     /// <summary>A value a form adds to an element itself (PanelLight.addAtribExtra).</summary>
