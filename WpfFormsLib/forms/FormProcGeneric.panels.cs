@@ -135,11 +135,11 @@ namespace WpfFormsLib.forms
             return cantDeleteSinglePanel(pm.Id, pm);
         }
 
-        /// <summary>A refusal when pm has the Id and no sibling with it.</summary>
+        /// <summary>A refusal when pm has the Id and no sibling of its kind (Id and TagName) with it.</summary>
         public string cantDeleteSinglePanel(string id, PanelMul pm)
         {
             if (pm.Id != id) return null;
-            if (pm.getSiblings().Count(p => p.Id == id) <= 1)
+            if (pm.getSiblings().Count(p => p.Id == id && p.TagName == pm.TagName) <= 1)
                 return "Нельзя удалить единственный блок \"" + (pm.Descr ?? id) + "\"";
             return null;
         }

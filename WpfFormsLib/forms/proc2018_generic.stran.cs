@@ -135,6 +135,8 @@ namespace WpfFormsLib.forms
             if (!pageRazdels.TryGetValue(panelOld, out h) || h.Parent == null) return;
             PanelHierar n = createHierarhFromElemNode(h.getNodeElem(), h.Parent, null);
             pageRazdels[panelNew] = n;
+            panelNew.IsClonable = n.IsClonable;
+            panelNew.IsExcludable = n.Light.IsExcludable;
             readPanelMul(panelNew, n.Light);
             razdelAddAfter(n.Light);
             fillPanelMul(this, panelNew, n.Light, shownFields);
