@@ -215,6 +215,19 @@ namespace WpfForms.Tests
         }
 
         [Fact]
+        public void ProfitTaxAgreementSectionMayStayEmptyOnlyForSubject00()
+        {
+            proc2018_generic p = open("NoPrib510");
+            PanelLight sub = p.getRazdelByAbsoluteTag("РаспрНалСубРФ");
+            sub.Excluded = false;
+            PanelLight agreement = p.getRazdelByAbsoluteTag("ДохРасхСоглНалСуб");
+            sub.setAtrValueByTag("КодСуб", "00");
+            Assert.DoesNotContain(p.control(), e => e.Light == agreement && e.Text.Contains("не заполнен"));
+            sub.setAtrValueByTag("КодСуб", "77");
+            Assert.Contains(p.control(), e => e.Light == agreement && e.Text.Contains("не заполнен"));
+        }
+
+        [Fact]
         public void ProfitTaxInvestmentDeductionIsCalculatedFromAppendix5()
         {
             proc2018_generic p = open("NoPrib510");
@@ -251,7 +264,7 @@ namespace WpfForms.Tests
             Func<string, XmlDocument> file = v =>
             {
                 XmlDocument d = new XmlDocument();
-                d.LoadXml("<Файл ВерсФорм='" + v + "'><Документ/></Файл>");
+                d.LoadXml("<Файл ИдФайл='NO_NDPI_x' ВерсФорм='" + v + "'><Документ/></Файл>");
                 return d;
             };
             Assert.NotEmpty(p.checkImportingFormat(file("5.03")));

@@ -184,6 +184,9 @@ namespace WpfForms.Tests
             PanelHierar otm = zl.getChildRazdelByXpath("ТрудоваяДеятельность/МероприятиеОтменяемое");
             p.selectRazdel(otm);
             PluginSzvtdUUID_260 plugin = new PluginSzvtdUUID_260();
+            proc2018_hierar none = open("SzvTd260d", "year_1-2022");
+            none.selectRazdel(none.getAllHierars().First(h => h.TagName == "МероприятиеОтменяемое"));
+            Assert.Empty(plugin.getList(none));
             List<string[]> rows = plugin.getList(p);
             Assert.Equal(2, rows.Count);
             Assert.Equal(new[] { "Петров", "", "", "112-233-445 95", "2021-02-01", "Перевод", "да", "РКС" }, rows[0].Take(8));

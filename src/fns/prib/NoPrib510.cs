@@ -40,7 +40,7 @@ namespace WpfFormsRes.forms.fns.prib
                 // throws.
                 PanelLight obosobParent = p.ParentHierar.Parent.Light;
                 string s = obosobParent.getAtribValueByTagname("КодСуб");
-                return s != "00";
+                return s == "00";
             }
 
             return base.isPassRazdelCheckOfEmpty(p);

@@ -47,6 +47,7 @@ namespace WpfFormsRes.forms.pfr.szvtd
             List<FormHistoryInfo> listFull = proc.FormInfo.getListHistory();
             List<string[]> listValues = new List<string[]>();
             getList260(proc, listFull, listValues);
+            if (proc.FormInfo.Sql == null) return listValues;
 
             // The name is pasted into the SQL text unquoted-escaped, so an override must return a
             // plain name with no apostrophe.
