@@ -67,6 +67,7 @@ namespace WpfForms.Tests
 
             proc2018_generic q = open("OnOttreboed501");
             Assert.Empty(q.checkImportingFormat(file));
+            Assert.Contains(open("OnOttrebko501").checkImportingFormat(file), c => c.Name == "ИдФайл");
             q.xmlLoadFromDoc(file);
             List<PanelLight> tkss = q.getRazdelsByAbsoluteTag("ДокТКС");
             Assert.Equal(new[] { "02", "04" }, tkss.Select(l => l.getAtribValueByTagname("ВидДокТКС")));
@@ -142,6 +143,43 @@ namespace WpfForms.Tests
             Assert.Equal("6zzzz", tag0.getAtribValueByTagname("a2"));
             tag0.getAtribByTagname("a1").Formula = "[@нет]+1";
             Assert.Contains(p.calc(), e => e.Text.Contains("нет поля"));
+        }
+
+        [Fact]
+        public void AttachedPictureIsCopiedBesideTheFileAndLoadsBackFromThere()
+        {
+            string src = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")), dst = src + "_out";
+            Directory.CreateDirectory(src);
+            Directory.CreateDirectory(dst);
+            string pic = Path.Combine(src, "scan1.png");
+            File.WriteAllBytes(pic, new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A });
+            proc2018_generic p = open("NpGalb502_1110121");
+            p.getRazdelByAbsoluteTag("Прил").setAtrValueByTag("ИмяФайла", pic);
+            string fn = Path.Combine(dst, p.getFilename());
+            using (FileStream fs = File.Create(fn)) p.createRes1(fs, false);
+            p.afterUpload(fn);
+
+            proc2018_generic q = open("NpGalb502_1110121");
+            typeof(FormProcGeneric).GetField("importedFromWay", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(q, fn);
+            XmlDocument d = new XmlDocument();
+            d.Load(fn);
+            q.xmlLoadFromDoc(d);
+            Assert.Equal(Path.Combine(dst, "scan1.png"), q.getRazdelByAbsoluteTag("Прил").getAtribValueByTagname("ИмяФайла"));
+            Assert.DoesNotContain(q.control(), e => e.Text.Contains("Не найден файл"));
+        }
+
+        [Fact]
+        public void HeadOfOrganisationWrittenAsSvedRukOrgLoadsBack()
+        {
+            proc2018_generic p = open("NoEdupr402h");
+            PanelLight fio = p.lightMain.getPanelByXpath("Документ/СвПред/ФИОПред");
+            fio.setAtrValueByTag("Фамилия", "Сидоров");
+            fio.setAtrValueByTag("Имя", "Петр");
+            XmlDocument file = write(p, false);
+            Assert.Equal("Сидоров", file.SelectSingleNode("//НПЮЛ/СведРукОрг/@Фамилия").Value);
+            proc2018_generic q = open("NoEdupr402h");
+            q.xmlLoadFromDoc(file);
+            Assert.Equal("Петр", write(q, false).SelectSingleNode("//НПЮЛ/СведРукОрг/@Имя").Value);
         }
     }
 }

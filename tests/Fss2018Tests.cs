@@ -118,6 +118,10 @@ namespace WpfForms.Tests
             Assert.Equal("1000", q.getAtribValueByTagname("T1R3C2"));
             q.loadFromNode(new XmlDocument { InnerXml = "<F4INFO T1R3C2=\"5\"/>" }.DocumentElement, true, nsm, proc2018_generic.MADPREFIX);
             Assert.Equal("", q.getAtribValueByTagname("T1R3C2"));
+
+            // The calculated rate (Pass="1", no TagName) is not written: the file stays XML.
+            p.calc();
+            write(p, false);
         }
 
         static string newStore(params string[] f4infos)
@@ -178,6 +182,8 @@ namespace WpfForms.Tests
             proc2018_hierar p = open("fss_313");
             PanelLight docs = p.hierarMain.Light.getPanelOwnByTagName("v011:provideDocs");
             docs.findAtribByXpath("v011:attachment/@v011:name").Value = "A.pdf";
+            docs.findAtribByXpath("v011:attachment/@v011:nameFull").Value = "c:\\in\\A.pdf";
+            Assert.DoesNotContain("nameFull", write(p, false).OuterXml);
             p.hierarMain.Light.addPanelLike(docs).findAtribByXpath("v011:attachment/@v011:name").Value = "a.PDF";
             Assert.Single(p.control(), e => e.Text.Contains("повторяющееся имя вложения: [a.PDF]"));
 

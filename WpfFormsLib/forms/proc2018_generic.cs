@@ -668,13 +668,15 @@ namespace WpfFormsLib.forms
 
         #region read
 
-        /// <summary>Besides the root, the root's namespace must be the template's.</summary>
+        /// <summary>Besides the root, the root's namespace must be the template's, and ИдФайл must start with the form's file prefix.</summary>
         public override List<ImportCheckItem> checkImportingFormat(XmlDocument doc)
         {
             List<ImportCheckItem> res = base.checkImportingFormat(doc);
-            string ns;
+            string ns, prefix = getFilePrefix();
             if (res.Count == 0 && hierarMain.Light.Atribs.TryGetValue("xmlns", out ns) && doc.DocumentElement.NamespaceURI != ns)
                 res.Add(new ImportCheckItem("пространство имен", ns));
+            if (res.Count == 0 && !string.IsNullOrEmpty(prefix) && !doc.DocumentElement.GetAttribute("ИдФайл").StartsWith(prefix + "_"))
+                res.Add(new ImportCheckItem("ИдФайл", prefix + "_..."));
             return res;
         }
 

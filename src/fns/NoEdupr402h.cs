@@ -51,5 +51,12 @@ namespace WpfFormsRes.forms.fns
             }
         }
 
+        /// <summary>The head of the organisation, written as НПЮЛ/СведРукОрг, goes back into СвПред/ФИОПред.</summary>
+        public override void xmlLoadFromDoc(XmlDocument doc)
+        {
+            base.xmlLoadFromDoc(doc);
+            XmlNode ruk = doc.DocumentElement.SelectSingleNode("Документ/СвНП/НПЮЛ/СведРукОрг");
+            if (ruk != null) lightMain.getPanelByXpath("Документ/СвПред/ФИОПред").loadFromNode(ruk, false);
+        }
     }
 }

@@ -141,6 +141,7 @@ namespace WpfFormsLib.classes.nabivalka.panelext
                 at.CanAC = a.AC;
                 at.AC = a.AC;
                 at.ToParent = a.ToParent;
+                at.Pass = a.Pass;
                 at.Fake = a;
                 addAtrib(at);
             }
@@ -377,6 +378,9 @@ namespace WpfFormsLib.classes.nabivalka.panelext
                     XmlAttribute at = node == null ? null : node.Attributes[getWrittenName(a.TagName)] ?? (a.ToParent && node.ParentNode is XmlElement up ? up.Attributes[getWrittenName(a.TagName)] : null);
                     a.Value = at == null ? "" : at.Value;
                 }
+                // An attached file was written by its name and copied beside the file imported.
+                if (!db && a.RefText == proc2018_generic.REF_FILE && a.Value != "" && proc.importedFromWay != null)
+                    a.Value = Path.Combine(Path.GetDirectoryName(proc.importedFromWay), a.Value);
                 XmlAttribute ac = node == null || !db ? null : node.Attributes[a.TagName + TAG_AC];
                 if (ac != null) a.AC = isAcOn(ac.Value);
             }
