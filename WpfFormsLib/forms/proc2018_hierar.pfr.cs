@@ -29,8 +29,9 @@ namespace WpfFormsLib.forms
 
         /// <summary>
         /// Puts each property of the object (a plugin's row, RefPluginGeneric.afterAllExt2) into the
-        /// value of the chosen razdel, at any depth, whose Id is the property's name; shows the
-        /// razdel again; process (the plugin's processObjectValue) may change each value first.
+        /// value of the chosen razdel, at any depth, whose Id is the property's name, and into its
+        /// shown field: the panel stays, so what the plugin then writes into the panel of its button
+        /// is kept; process (the plugin's processObjectValue) may change each value first.
         /// </summary>
         public void setValuesFromObject(object o, Func<string, string, string> process = null)
         {
@@ -42,8 +43,8 @@ namespace WpfFormsLib.forms
                 PanelAtrib a = light.getAtribByIdFromDeep(pi.Name);
                 string v = Convert.ToString(pi.GetValue(o, null)) ?? "";
                 if (a != null) a.Value = process == null ? v : process(pi.Name, v);
+                if (a != null && shownFields.TryGetValue(a, out classes.nabivalka.IEditableAtrib f)) f.setText(a.Value);
             }
-            visualizeViaTree();
             if (nabi != null) nabi.setMody(true);
         }
 
