@@ -1389,6 +1389,7 @@ namespace WpfFormsRes.forms.fns.ndfl2.ver505
                 }
             }
             refreshNamesOnVkladkas();
+            if (stackPerson.Children.Count > 0) person_Click(stackPerson.Children[0], null);
         }
         void loadSpravkaAndAddToPerson(Person person,XmlNode nDoc1)
         {
