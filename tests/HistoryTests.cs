@@ -4,6 +4,8 @@ using System.Data;
 using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Text;
 using System.Xml;
 using CommonDataProviderLib;
 using WpfFormsLib.classes;
@@ -35,6 +37,30 @@ namespace WpfForms.Tests
             }
         }
 
+        /// <summary>
+        /// Keeps the history rows as the server would: a save adds a row and its update marks rows
+        /// deleted; every other statement gives the rows not deleted.
+        /// </summary>
+        class HistoryDb : SqlProvider
+        {
+            readonly DataTable table = historyTable();
+
+            public HistoryDb() : base("") { }
+
+            public override List<Dictionary<string, object>> ExecuteQuery(string sql, params SqlParameter[] pars)
+            {
+                Dictionary<string, object> p = pars.ToDictionary(x => x.ParameterName, x => x.Value);
+                string filter = "fh_date_delete is null";
+                if (sql.Contains("insert into history"))
+                    filter = "fh_form_code = " + table.Rows.Add(table.Rows.Count + 1, p["@corr"], p["@period"])[0];
+                else if (sql.StartsWith("update history"))
+                    foreach (DataRow r in table.Select(string.Format("{0} and fh_period = '{1}' and fh_corr = {2} and fh_form_code <> {3}",
+                        filter, p["@period"], p["@corr"], p["@code"])))
+                        r["fh_date_delete"] = DateTime.Now;
+                return readRows(new DataView(table, filter, null, DataViewRowState.CurrentRows).ToTable().CreateDataReader());
+            }
+        }
+
         static DataTable historyTable(params object[][] rows)
         {
             DataTable t = new DataTable();
@@ -46,8 +72,8 @@ namespace WpfForms.Tests
             return t;
         }
 
-        /// <summary>A q_zp_zdrav form of abonent 5 for the period, its file store a new folder.</summary>
-        static FormInfo openForm(DataTable rows, string period, int corr, out TableProvider sql)
+        /// <summary>A form (q_zp_zdrav by default) of abonent 5 for the period, its file store a new folder.</summary>
+        static FormInfo openForm(SqlProvider sql, string period, int corr, string form = "q_zp_zdrav")
         {
             Abonent abn = new Abonent { Id = 5, Inn = "7701234567" };
             FormInfo info = new FormInfo
@@ -56,10 +82,9 @@ namespace WpfForms.Tests
                 Corr = corr,
                 FilePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())
             };
-            sql = new TableProvider(rows);
             info.setSql(sql);
             Type t = WpfForms.FormStart.getFormTypes(typeof(WpfFormsRes.forms.rs.un_p2_1).Assembly, abn)
-                .Single(x => x.Name == "q_zp_zdrav");
+                .Single(x => x.Name == form);
             WpfForms.FormStart.createForm(t, abn, info);
             return info;
         }
@@ -95,7 +120,8 @@ namespace WpfForms.Tests
                 new object[] { 3L, (short)1, "kvartal_1-2026" },
                 new object[] { 4L, (short)0, "kvartal_2-2026" },
                 new object[] { 5L, (short)0, "kvartal_4-2025" });
-            FormInfo q2 = openForm(rows, "kvartal_2-2026", 0, out TableProvider sql);
+            TableProvider sql = new TableProvider(rows);
+            FormInfo q2 = openForm(sql, "kvartal_2-2026", 0);
             Directory.CreateDirectory(q2.FilePath);
             for (int i = 1; i <= 5; i++)
                 File.WriteAllText(Path.Combine(q2.FilePath, i + ".xml"), "<r n='" + i + "'/>");
@@ -105,7 +131,7 @@ namespace WpfForms.Tests
             Assert.Equal("4", readN(q2.readLastSaved()));
             Assert.Null(q2.readByPeriod(PerCat.Kvart, 3, 2026));
 
-            FormInfo q1 = openForm(rows, "kvartal_1-2026", 0, out sql);
+            FormInfo q1 = openForm(sql, "kvartal_1-2026", 0);
             q1.FilePath = q2.FilePath;
             Assert.Null(q1.getPreviosDocHard());
             Assert.Equal("1", readN(q1.readLastSaved()));
@@ -125,7 +151,8 @@ namespace WpfForms.Tests
             DataTable code = new DataTable();
             code.Columns.Add("fh_form_code", typeof(int));
             code.Rows.Add(9);
-            FormInfo info = openForm(code, "yearHalf_2-2025", 1, out TableProvider sql);
+            TableProvider sql = new TableProvider(code);
+            FormInfo info = openForm(sql, "yearHalf_2-2025", 1);
             byte[] data = { 60, 114, 47, 62 };
 
             Assert.Equal(9, info.save(data));
@@ -135,6 +162,18 @@ namespace WpfForms.Tests
             Assert.Equal(1, pars["@corr"]);
             Assert.Equal(5, pars["@abn"]);
             Assert.Equal("q_zp_zdrav", pars["@name"]);
+        }
+
+        [Fact]
+        public void SavingAgainLeavesTheLatestSaveToTheCarryOverOfNdfl6()
+        {
+            HistoryDb db = new HistoryDb();
+            FormInfo q1 = openForm(db, "kvartal_1-2026", 0, "ndfl_6");
+            foreach (string sum in new[] { "100", "250" })
+                q1.save(Encoding.UTF8.GetBytes("<Файл><Документ><НДФЛ6><ОбобщПоказ УдержНалИт='" + sum + "'/></НДФЛ6></Документ></Файл>"));
+            FormInfo q2 = openForm(db, "kvartal_2-2026", 0, "ndfl_6");
+            q2.FilePath = q1.FilePath;
+            Assert.Equal(250L, typeof(WpfFormsRes.forms.fns.ndfl.ndfl_6).GetMethod("getPrevious070", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(q2.Proc, null));
         }
     }
 }

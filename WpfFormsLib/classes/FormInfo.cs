@@ -110,7 +110,9 @@ namespace WpfFormsLib.classes
 
         /// <summary>
         /// Adds a history row for the abonent, this form (its form row is added when missing),
-        /// period and correction, and puts the data into the file store under the row's code.
+        /// period and correction, puts the data into the file store under the row's code and
+        /// marks the earlier rows of that period and correction deleted, so the latest save is the
+        /// one live filing.
         /// </summary>
         public int save(byte[] data)
         {
@@ -123,6 +125,13 @@ namespace WpfFormsLib.classes
             int code = (int)rows[0]["FH_FORM_CODE"];
             Directory.CreateDirectory(FilePath);
             File.WriteAllBytes(Path.Combine(FilePath, code + ".xml"), data);
+            Sql.ExecuteQuery(
+                "update history set fh_date_delete = getdate() where fh_abn_id = @abn and fh_period = @period"
+                + " and fh_corr = @corr and fh_form_code <> @code and fh_date_delete is null"
+                + " and fh_form_id in (select form_id from form where form_name = @name)",
+                new SqlParameter("@name", getFormName()), new SqlParameter("@abn", Proc.getAbn().Id),
+                new SqlParameter("@period", PeriodOnForm.getFull()), new SqlParameter("@corr", Corr),
+                new SqlParameter("@code", code));
             return code;
         }
     }
