@@ -111,6 +111,15 @@ namespace WpfFormsRes.forms.fns.ndfl
             }
 
             setCustomValuesToForm("НаимОрг", naimorg);
+
+            // The shared layout's СвРеоргЮЛ is written by ndfl_6_502 only (5.01 has none): here
+            // it is neither shown nor checked.
+            if (!(this is ndfl_6_502))
+            {
+                PanelMul reorg = findFirstPanelMulById(pageFirst, "СвРеоргЮЛ");
+                reorg.Pass = true;
+                reorg.Visibility = Visibility.Collapsed;
+            }
         }
         #endregion
 
