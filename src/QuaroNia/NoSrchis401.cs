@@ -33,6 +33,8 @@ namespace QuaroNia {
 			// organisation-name panel.
 			if (abn.PredstIsUl && abn.isUP) {
 				pEnabled = pSvPred.findPanelByTagName("ФИО");
+				// The organisation's name is the text of НаимОргПред, not the НаимОрг generic_nbo fills.
+				pSvPred.setValueToTextBoxById("НаимОргПодпис", abn.PredstNaimOrg);
 			} else {
 				pEnabled = pSvPred.findPanelByTagName("НаимОргПред");
 			}
