@@ -39,11 +39,14 @@ namespace WpfFormsLib
         }
 
         /// <summary>
-        /// Loads the nested panels from the panel's element n: clonePanel makes another panel like
-        /// the given one, setValuesAndStates1 sets a field from a node.
+        /// Loads the nested panels from the panel's element n, the repeatable ones first made
+        /// (clonePanel, after the last) or taken away to as many as n has elements of their tag;
+        /// setValuesAndStates1 sets a field from a node.
         /// </summary>
         public virtual void restoreInnerNodes(XmlNode n, Func<PanelMul, PanelMul> clonePanel, Action<ITagableAttrib, XmlNode> setValuesAndStates1, FormProcGeneric proc)
         {
+            foreach (string tag in getPanelsOfElement().Where(p => p.IsClonable && !p.IsInline).Select(p => p.TagName).Distinct().ToList())
+                fitToCount(getPanelsOfElement().Where(p => p.TagName == tag).ToList(), n.SelectNodes(tag).Count, clonePanel);
             proc.loadPanels(getPanelsOfElement(), n);
         }
 
