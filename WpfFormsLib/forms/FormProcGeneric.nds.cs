@@ -111,7 +111,10 @@ namespace WpfFormsLib.forms
 
         #endregion
 
-        /// <summary>The copy gets the source's values: its whole content (isUseModernCloning), else field by field.</summary>
+        /// <summary>
+        /// The copy gets the source's values: its whole content (isUseModernCloning), else field by
+        /// field once its repeatable panels are as many as the source's.
+        /// </summary>
         public void copyPanelValues(PanelMul from, PanelMul to)
         {
             if (isUseModernCloning())
@@ -119,9 +122,19 @@ namespace WpfFormsLib.forms
                 to.takeChild(getCloneOfElement(Encoding.UTF8.GetBytes(from.serializeToXmlFull(this)), from, true));
                 return;
             }
+            fitRepeated(from, to);
             List<IEditableAtrib> src = from.getAllAtribs1();
             List<IEditableAtrib> dst = to.getAllAtribs1();
             for (int i = 0; i < Math.Min(src.Count, dst.Count); i++) dst[i].setText(src[i].getText());
+        }
+
+        /// <summary>The repeatable panels in to made (clonePanelPure) or taken away to as many of each layout as in from, at every depth.</summary>
+        void fitRepeated(PanelMul from, PanelMul to)
+        {
+            foreach (IGrouping<GridSplittered2, PanelMul> g in from.getPanels().Where(p => p.IsClonable).GroupBy(p => p.Fake))
+                PanelMul.fitToCount(to.getPanels().Where(p => p.Fake == g.Key).ToList(), g.Count(), clonePanelPure);
+            List<PanelMul> src = from.getPanels(), dst = to.getPanels();
+            for (int i = 0; i < Math.Min(src.Count, dst.Count); i++) fitRepeated(src[i], dst[i]);
         }
 
         #region page sets written apart
