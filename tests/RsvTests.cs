@@ -30,6 +30,17 @@ namespace WpfForms.Tests
         }
 
         [Fact]
+        public void EmployeeButtonHasAClearButtonOnlyWhereTheFormClearsIt()
+        {
+            Abonent abn = new Abonent { Inn = "7701234567", Kpp = "770101001" };
+            Func<string, FormProcGeneric> open = n => FormStart.createForm(typeof(WpfFormsRes.forms.rs.un_p2_1).Assembly.GetTypes()
+                .Single(x => x.Name == n), abn, new FormInfo { PeriodOnForm = PeriodInfo.parse("kvartal_1-2026") });
+            Assert.False(open("NoRaschsv501n").isRefButtonClearable("custom:RefPluginEmploRsv"));
+            Assert.True(open("NoRaschsv502").isRefButtonClearable("custom:RefPluginEmploRsv"));
+            Assert.True(open("pfr_szv_stazh").isRefButtonClearable("custom:RefPluginEmploPfr"));
+        }
+
+        [Fact]
         public void ControlRulesAreXPathsFromThePanelsElement()
         {
             XmlDocument doc = new XmlDocument();

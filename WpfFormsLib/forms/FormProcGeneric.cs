@@ -247,7 +247,8 @@ namespace WpfFormsLib.forms
         /// A cell of a panel's grid for a layout cell: a border of the layout's width around a
         /// grid whose first child is the control; a text field has beside it the button that opens
         /// its reference list, shown while the field has one, and for a plugin's list the button
-        /// that clears what it filled (as a RefButton has). A nested panel is its own cell.
+        /// that clears what it filled (as a RefButton has where something clears it,
+        /// isRefButtonClearable). A nested panel is its own cell.
         /// </summary>
         public FrameworkElement wrapCell(FrameworkElement e, IFake fake)
         {
@@ -273,7 +274,7 @@ namespace WpfFormsLib.forms
                 };
                 tb.RefButt = b;
             }
-            else if (e is classes.fake.boxes.RefButton rb)
+            else if (e is classes.fake.boxes.RefButton rb && isRefButtonClearable(rb.RefText))
                 addClearButton(holder, rb, null);
             Border cell = new Border { Child = holder, Padding = new Thickness(2) };
             if (a.Width > 0) cell.Width = a.Width;

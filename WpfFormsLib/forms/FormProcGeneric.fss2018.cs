@@ -37,5 +37,16 @@ namespace WpfFormsLib.forms
             }
             return true;
         }
+
+        /// <summary>
+        /// A RefButton with this RefText has a clear button where something clears what it filled:
+        /// the clear method a method button names (callButtonMethod), else the form's own
+        /// clearMultyFields.
+        /// </summary>
+        public virtual bool isRefButtonClearable(string refText)
+        {
+            if (refText != null && refText.StartsWith(REF_METHOD)) return refText.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Length > 1;
+            return GetType().GetMethod(nameof(clearMultyFields)).DeclaringType.Assembly != typeof(FormProcGeneric).Assembly;
+        }
     }
 }

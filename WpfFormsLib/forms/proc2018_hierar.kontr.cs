@@ -22,5 +22,11 @@ namespace WpfFormsLib.forms
             if (plugin != null) plugin.clearMultiFields(this, b);
             else base.clearMultyFields(b, nabi, t);
         }
+
+        /// <summary>Besides, a RefButton of an employee plugin (the plugin's clearMultiFields).</summary>
+        public override bool isRefButtonClearable(string refText)
+        {
+            return RefPluginGeneric.create(refText, this) is RefPluginEmplo || base.isRefButtonClearable(refText);
+        }
     }
 }
