@@ -145,12 +145,16 @@ namespace WpfFormsLib.forms
             return getPages().Where(p => p.Id == id).ToArray();
         }
 
-        /// <summary>The pages (of the form and of its page sets) with the TagName under tc; without such a page, the panels with it at any depth.</summary>
+        /// <summary>
+        /// The pages (of the form and of its page sets) with the TagName under tc; without such a page,
+        /// the panels with it under the pages that have no element of their own (IsInline).
+        /// </summary>
         public PanelMul[] getRazdelsByTagName(TabControl tc, string tag)
         {
-            PanelMul[] pages = getRazdelsAll(tc).SelectMany(e => e is classes.fake.TabControl1 t ? t.getPanels() : new List<PanelMul> { e as PanelMul })
-                .Where(p => p != null && p.TagName == tag).ToArray();
-            return pages.Length > 0 ? pages : getPanelsUnder(tc).Where(p => p.TagName == tag).ToArray();
+            List<PanelMul> all = getRazdelsAll(tc).SelectMany(e => e is classes.fake.TabControl1 t ? t.getPanels() : new List<PanelMul> { e as PanelMul })
+                .Where(p => p != null).ToList();
+            PanelMul[] pages = all.Where(p => p.TagName == tag).ToArray();
+            return pages.Length > 0 ? pages : all.Where(p => p.IsInline).SelectMany(getPanelsUnder).Where(p => p.TagName == tag).ToArray();
         }
 
         public PanelMul getRazdelByTagName(TabControl tc, string tag)
