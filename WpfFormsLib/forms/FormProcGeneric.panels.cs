@@ -154,11 +154,11 @@ namespace WpfFormsLib.forms
         {
         }
 
-        /// <summary>An empty copy of the panel, made from its layout, put after the last panel of its Id.</summary>
+        /// <summary>An empty copy of the panel, made from its layout, put after the last panel of its Id and TagName.</summary>
         public PanelMul clonePanelPure(PanelMul p)
         {
             PanelMul clone = (PanelMul)getElementFromIFake(p.Fake);
-            PanelMul last = p.getSiblings().Last(x => x.Id == p.Id);
+            PanelMul last = p.getSiblings().Last(x => x.Id == p.Id && x.TagName == p.TagName);
             if (p.OwnerTabs != null) p.OwnerTabs.insertPageAfter(last, clone);
             else if (p.IsPage)
             {
@@ -172,12 +172,12 @@ namespace WpfFormsLib.forms
         }
 
         /// <summary>
-        /// The template and the panels of its Id after it, made as many as the nodes (at least one
-        /// stays): the i-th panel is for the i-th node.
+        /// The template and the panels of its Id and TagName after it, made as many as the nodes (at
+        /// least one stays): the i-th panel is for the i-th node.
         /// </summary>
         public List<PanelMul> xmlClonePanelsFromNodesList(PanelMul template, XmlNodeList nodes)
         {
-            List<PanelMul> res = template.getSiblings().Where(p => p.Id == template.Id).ToList();
+            List<PanelMul> res = template.getSiblings().Where(p => p.Id == template.Id && p.TagName == template.TagName).ToList();
             res = res.Skip(res.IndexOf(template)).ToList();
             while (res.Count < nodes.Count) res.Add(clonePanelPure(res[res.Count - 1]));
             while (res.Count > Math.Max(nodes.Count, 1))
