@@ -252,13 +252,15 @@ namespace WpfFormsLib.forms
 
         /// <summary>
         /// Loads the pages after the first from the main node again, with as many of each
-        /// repeatable panel (IsClonable, by Id) as the file has elements of its tag; a panel that
-        /// may be switched off is on when the file has its element (PanelMul.restoreExcl).
+        /// repeatable page (first) and panel (IsClonable, by Id) as the file has elements of its tag;
+        /// a panel that may be switched off is on when the file has its element (PanelMul.restoreExcl).
         /// </summary>
         public virtual void xmlLoadAuto(XmlDocument doc)
         {
             XmlNode main = doc.DocumentElement.SelectSingleNode(isNeedsMainTag() ? "Документ/" + getMainNodeName() : "Документ");
             if (main == null) return;
+            foreach (PanelMul t in getPages().Where(p => p.IsClonable && string.IsNullOrEmpty(p.Ref)).GroupBy(p => new { p.Id, p.TagName }).Select(g => g.First()).ToList())
+                xmlClonePanelsFromNodesList(t, main.SelectNodes(t.TagName));
             List<PanelMul> pages = getPages().Where(p => p != pageFirst && string.IsNullOrEmpty(p.Ref)).ToList();
             Dictionary<string, int> used = new Dictionary<string, int>();
             foreach (PanelMul p in pages) expandRepeated(p, nextNode(main, p, used));
