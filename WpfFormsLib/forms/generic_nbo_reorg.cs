@@ -187,7 +187,7 @@ namespace WpfFormsLib.forms
         protected internal override string processAtrValue(TextBox1 tb)
         {
             string s = base.processAtrValue(tb);
-            return getMainOfAlt(tb) != null && s.Length > 0 && !s.StartsWith("-") ? "-" + s : s;
+            return !IsDatabaseSaveLoad && getMainOfAlt(tb) != null && s.Length > 0 && !s.StartsWith("-") ? "-" + s : s;
         }
 
         /// <summary>In a file only the filled one of a pair is written.</summary>
