@@ -177,6 +177,7 @@ namespace WpfForms.Tests
             fio.setAtrValueByTag("Имя", "Петр");
             XmlDocument file = write(p, false);
             Assert.Equal("Сидоров", file.SelectSingleNode("//НПЮЛ/СведРукОрг/@Фамилия").Value);
+            Assert.Equal("Сидоров", file.SelectSingleNode("Файл/Документ/СвПред/ФИОПред/@Фамилия").Value);
             proc2018_generic q = open("NoEdupr402h");
             q.xmlLoadFromDoc(file);
             Assert.Equal("Петр", write(q, false).SelectSingleNode("//НПЮЛ/СведРукОрг/@Имя").Value);

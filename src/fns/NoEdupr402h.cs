@@ -26,7 +26,7 @@ namespace WpfFormsRes.forms.fns
             base.createResBefore0();
             PanelLight pl_sv_pred = lightMain.getPanelByXpath("Документ/СвПред");
             // The representative section is skipped whenever abn.isUP is true.
-            pl_sv_pred.Pass = !abn.isUP;
+            pl_sv_pred.Pass = abn.isUP;
 
             PanelLight pl_nploul = lightMain.getPanelByXpath("Документ/СвНП/НПЮЛ");
             if (pl_nploul != null && abn.isUl() && !abn.isUP)
