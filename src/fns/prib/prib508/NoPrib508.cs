@@ -352,7 +352,7 @@ namespace WpfFormsRes.forms.fns.prib.prib508
             foreach (var ssv in sv)
             {
                 if (ssv.Excluded || ssv.IsEmptyText)
-                    return;
+                    continue;
                 PanelLight sumHead = ssv.getPanelByXpath("ДохНалПер");
                 PanelLight ФЛ = ssv.getPanelByXpath("ФЛПолучДох");
                 string gr = ФЛ.getAtribValueByTagname("Гражд");
