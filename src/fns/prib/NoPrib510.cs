@@ -331,13 +331,15 @@ namespace WpfFormsRes.forms.fns.prib
 
         /// <summary>
         /// Fills "ПредИнвВыч" for each "РасчИнвВыч" entry with AC set. With code 5, it sums
-        /// "ПредВеличИнв" over all included "ПредВелИнвНеОб" entries. With any other code, it sums
-        /// "ПредВелИнв" over the "ПредВелИнвОб" entries whose КПП matches.
+        /// "ПредВеличИнв" over the included "ПредВелИнвНеОб" entries of its sheet 02. With any
+        /// other code, it sums "ПредВелИнв" over its sheet's "ПредВелИнвОб" entries whose КПП
+        /// matches.
         /// </summary>
         void calc_pril7a_030(List<PanelError> a)
         {
             List<PanelLight> lfs2 = getRazdelsByAbsoluteTag("РасчИнвВыч");
-            // These lists are document-wide and not limited to the same "РасчНал" section as el.
+            // These lists are document-wide; only the entries under the same "ИнвНалВыч" as el
+            // count.
             List<PanelLight> lfs_ob = getRazdelsByAbsoluteTag("ПредВелИнвНеОб");
             List<PanelLight> lfs_oob = getRazdelsByAbsoluteTag("ПредВелИнвОб");
             foreach (PanelLight el in lfs2)
@@ -368,7 +370,7 @@ namespace WpfFormsRes.forms.fns.prib
                 {
                     lfs_ob.ForEach(p7b =>
                     {
-                        if (p7b.Excluded) return;
+                        if (p7b.Excluded || p7b.ParentHierar.Parent != el.ParentHierar.Parent) return;
 
                         string val = p7b.getAtribValueByTagname("ПредВеличИнв");
                         if (!string.IsNullOrWhiteSpace(val))
@@ -389,7 +391,7 @@ namespace WpfFormsRes.forms.fns.prib
 
                     lfs_oob.ForEach(p7v =>
                     {
-                        if (p7v.Excluded) return;
+                        if (p7v.Excluded || p7v.ParentHierar.Parent != el.ParentHierar.Parent) return;
 
                         string b = p7v.getAtribValueByTagname("КППМест");
                         if (string.IsNullOrWhiteSpace(b)) return;
