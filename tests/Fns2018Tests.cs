@@ -196,6 +196,17 @@ namespace WpfForms.Tests
         }
 
         [Fact]
+        public void ProfitTaxAppendix2NeedsItsTotalsInEachIncludedCopy()
+        {
+            proc2018_generic p = open("NoPrib508");
+            PanelHierar h = p.getAllHierars().Single(x => x.TagName == "СведДохФЛ");
+            PanelLight second = p.createHierarhFromElemNode(h.getNodeElem(), h.Parent, h).Light;
+            second.Excluded = false;
+            second.setAtrValueByTag("Тип", "01");
+            Assert.Contains(p.control(), e => e.Text.Contains("Блок [Общие суммы дохода и налога"));
+        }
+
+        [Fact]
         public void ProfitTaxMacrosAreTheFormsChecks()
         {
             proc2018_generic p = open("NoPrib509");
@@ -252,6 +263,12 @@ namespace WpfForms.Tests
             Assert.Empty(p.calc());
             Assert.Equal(new[] { "200", "40" }, new[] { "НалБазаДоля", "СумНалСуб" }.Select(ob.getAtribValueByTagname));
             Assert.Equal("7", a.getAtribValueByTagname("ПредИнвВыч"));
+            PanelLight ob2 = p.createHierarhFromElemNode(list2.getNodeElem(), list2.Parent, list2).getChildRazdelByXpath("ИнвНалВыч/ПредВелИнвОб").Light;
+            ob2.Excluded = false;
+            ob2.setAtrValueByTag("КППМест", "770101001");
+            ob2.setAtrValueByTag("ПредВелИнв", "3");
+            p.calc();
+            Assert.Equal("7", a.getAtribValueByTagname("ПредИнвВыч"));
 
             a.setAtrValueByTag("ОбРасч", "5");
             Assert.Contains(p.control(), e => e.Text.Contains("= 5") && e.Light.TagName == "ПредВелИнвНеОб");
@@ -290,6 +307,11 @@ namespace WpfForms.Tests
             Assert.Contains(p.control(), e => e.Text == "Такое сочетание КБК/ОКТМО отсутствует в разделе 1: 18210701011011000110 / 45000001");
             okt.setAtrValueByTag("ОКТМО", "45000000");
             Assert.DoesNotContain(p.control(), e => e.Text.Contains("КБК/ОКТМО"));
+            PanelLight coal = p.getRazdelByAbsoluteTag("ИсчУплНалУг");
+            coal.Excluded = false;
+            coal.setAtrValueByTag("ОКТМО", "45000000");
+            coal.getPanelOwnByTagName("РасчНалВидУгл").setAtrValueByTag("КБК", "18210701030011000110");
+            Assert.Single(p.control(), e => e.Text.EndsWith(": 18210701030011000110 / 45000000"));
         }
 
         [Fact]
@@ -313,6 +335,23 @@ namespace WpfForms.Tests
                 Assert.Contains(res, e => e.Text.Contains("'Сведения о физическом лице'") && e.Light == r33);
                 Assert.Equal(name == "NoDohinorg502", res.Any(e => e.Text.StartsWith("ст. 040 + ст. 050") && e.ErrType == ErrorType.WARNING));
             }
+        }
+
+        [Fact]
+        public void IncomeOfForeignOrganisationsSection1TotalLeavesOutExcludedAndBadSection32Amounts()
+        {
+            proc2018_generic p = open("NoDohinorg502");
+            p.getRazdelByAbsoluteTag("СумНалПУ").getPanelOwnByTagName("СумНалПУКод").setAtrValueByTag("НалПУ", "90");
+            PanelLight r3 = p.getRazdelByAbsoluteTag("РасчВыплДох");
+            r3.Excluded = false;
+            PanelHierar h = r3.getPanelsOwnByTagNameFull("ДохРасчНал")[0].ParentHierar;
+            h.Light.setAtrValueByTag("СумНалогР", "90");
+            PanelLight excl = p.createHierarhFromElemNode(h.getNodeElem(), h.Parent, h).Light;
+            excl.setAtrValueByTag("СумНалогР", "50");
+            excl.Excluded = true;
+            Assert.DoesNotContain(p.control(), e => e.Text.StartsWith("Сумма стр. 040 Раздела 1"));
+            h.Light.setAtrValueByTag("СумНалогР", "90.5");
+            Assert.Contains(p.control(), e => e.Atrib == h.Light.getAtribByTagname("СумНалогР"));
         }
     }
 }

@@ -182,8 +182,8 @@ namespace WpfFormsRes.forms.fns.dohinorg
     }
 
     /// <summary>
-    /// Cross-checks the section 1 tax total against the sum of tax amounts over every 3.2 block; a
-    /// mismatch is only a warning.
+    /// Cross-checks the section 1 tax total against the sum of tax amounts over the included 3.2
+    /// blocks; a mismatch is only a warning.
     /// </summary>
     private void checkErr4(List<WpfFormsLib.classes.nabivalka.panelext.PanelError> res)
     {
@@ -211,16 +211,18 @@ namespace WpfFormsRes.forms.fns.dohinorg
         if (bad1 || !has1) return;
         var DohRashNals = getRazdelsByAbsoluteTag(RAZDEL_32_ДохРасчНал);
         bool has2 = false;
+        bool bad2 = false;
         long SumDohRashNal = 0;
         DohRashNals.ForEach(p => {
             var s = p.getAtribValueByTagname("СумНалогР");
-            if (string.IsNullOrWhiteSpace(s)) return;
+            if (p.Excluded || string.IsNullOrWhiteSpace(s)) return;
             has2 = true;
-            // Unlike the section 1 sum, Int64.Parse throws on a non-numeric or overflowing value
-            // here, and excluded 3.2 blocks are counted too.
-            SumDohRashNal += Int64.Parse(s);
+            // As for section 1, an unparsable value skips the check; excluded 3.2 blocks are
+            // not counted.
+            long val;
+            if (long.TryParse(s, out val)) SumDohRashNal += val; else bad2 = true;
         });
-        if (!has2) return;
+        if (!has2 || bad2) return;
 
         if (SumNalPu != SumDohRashNal)
         {
