@@ -152,6 +152,7 @@ namespace WpfFormsRes.forms.fns.boupr
                 ostatNa.setValuesFromAtribs(xOstatNa);
                 ostatKon.setValuesFromAtribs(xOstatKon);
                 postupilo.setValuesFromAtribsTopLevel(xPostupilo);
+                isp.setValuesFromAtribsTopLevel(xIsp);
             }
         }
 
