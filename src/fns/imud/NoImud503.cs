@@ -613,9 +613,9 @@ namespace WpfFormsRes.forms.fns.imud {
 						else
 							es = getSumRazdel2( pRazd2, lstKod );
 					}
-					// When any section 2 block has property-kind code 4, section 3 adds nothing to
-					// the total for this pair.
-					if( lstKod.Contains( "4" ) ) {
+					// When any block of an included section 2 has property-kind code 4, section 3
+					// adds nothing to the total for this pair.
+					if( lstKod.Contains( "4" ) && !pRazd2.Excluded ) {
 						isp = 0;
 					} else {
 						if( pRazd3.Excluded )
