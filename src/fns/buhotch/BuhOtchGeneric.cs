@@ -431,12 +431,11 @@ namespace WpfFormsRes.forms.fns.buhotch {
             var pp = p.findPanelByTagName("Поступ");
             var n0 = nz.SelectSingleNode("Поступ");
             if (n0 != null && pp != null) {
+                pp.restoreExcl(n0);
                 load1(pp, n0, panVpis);
                 pp.setValueToTextBoxById(s2, XmlUtils.ReadAttr(n0, "СумПред"));
                 pp.setValueToTextBoxById(s1, XmlUtils.ReadAttr(n0, "СумОтч"));
                 setVpis(n0, v1, pp.findPanelByTagName("holder"), panVpis);
-                //
-                pp.restoreExcl(n0);
             }
             s1 = "post" + num.ToString() + "1";
             s2 = "post" + num.ToString() + "2";
@@ -463,8 +462,8 @@ namespace WpfFormsRes.forms.fns.buhotch {
         /// загрузка "отчета о движении денег"
         /// </summary>
         protected void loadDvizhDen(XmlDocument doc) {
-            // Any failure while loading the cash flow page is swallowed, so a damaged section
-            // leaves the rest of the report loaded.
+            // A failure while loading the cash flow page is shown to the user, and the rest of
+            // the report still loads.
             try {
                 var dvi = doc.DocumentElement.SelectSingleNode("Документ/ДвижениеДен");
                 if (dvi == null) return;
@@ -481,7 +480,8 @@ namespace WpfFormsRes.forms.fns.buhotch {
                 loadSingle(doc, "Документ/ДвижениеДен/ОстКонОтч", pageDvizhDen);
                 loadSingle(doc, "Документ/ДвижениеДен/ВлИзмКурс", pageDvizhDen);
             }
-            catch (Exception) {
+            catch (Exception ex) {
+                engineLib.runEx(ex);
             }
         }
 
