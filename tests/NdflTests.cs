@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Xml;
 using WpfFormsLib.classes;
@@ -123,6 +124,15 @@ namespace WpfForms.Tests
             Assert.Empty(pl.check(true));
             Assert.Empty(pl.calc());
             Assert.Equal("130", second.getAtribValueByTagname("НалИсчисл"));
+        }
+
+        [Fact]
+        public void FileIsNamedByTheReceivingAndTheFinalTaxOffice()
+        {
+            Abonent two = new Abonent { Inn = "7701234567", Kpp = "770101001", Taxcode1 = "7701", Taxcode2 = "7702" };
+            NoNdfl2_505 p = (NoNdfl2_505)FormStart.createForm(typeof(NoNdfl2_505), two, year("5.05"));
+            string name = (string)typeof(NoNdfl2_505).GetMethod("getFilename1", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(p, new object[] { "" });
+            Assert.StartsWith("NO_NDFL2_7701_7702_7701234567770101001_", name);
         }
 
         static proc2018_generic open(string name, FormInfo info)

@@ -109,7 +109,7 @@ namespace WpfFormsRes.forms.fns.ndfl2.ver505
         }
         string getTaxcodeFromTitul()
         {
-            string str = abn.Taxcode1;
+            string str = abn.Taxcode2Anyway;
             return str;
         }
         string getKpp()
@@ -971,7 +971,7 @@ namespace WpfFormsRes.forms.fns.ndfl2.ver505
             procSpravkas((spravka) =>
             {
                 spravka.setAtrValueByTag("ОтчетГод", FormInfo.PeriodOnForm.Year.ToString());
-                spravka.setAtrValueByTag("КодНО", abn.Taxcode1);
+                spravka.setAtrValueByTag("КодНО", getTaxcodeFromTitul());
                 spravka.setAtrValueByTag("ДатаДок", DateTime.Now.ToShortDateString());
                 PanelLight pl = spravka.getPanelOwnByTagName("Подписант");
                 pl.setAtrValueByTagIfAC("ПрПодп", pr1);
@@ -1218,6 +1218,8 @@ namespace WpfFormsRes.forms.fns.ndfl2.ver505
         public void navigateToError(PanelError pe, string pathExt, int i)
         {
             bool needVisualisePerson = true, needVisualiseSpravka = true;
+            // Edits made after the check are stored before another certificate is shown.
+            if (curPersonIndex != pe.Index || curSpravkaIndex != (int)pe.Tag1) saveCurrentSpravka();
             if (curPersonIndex != pe.Index)
             {
                 clearAllPersonRadio();
@@ -1513,6 +1515,8 @@ namespace WpfFormsRes.forms.fns.ndfl2.ver505
             if (stackPerson.Children.Count == 0)
             {
                 initNewDoc();
+                turnSpravkaButtons(false);
+                curPerson = null;
             }
             else
             {
