@@ -375,7 +375,7 @@ namespace WpfFormsRes.classes.forms.envd
                     Int64 v010 = Int64.Parse(t010.getText());
                     // Half of 010 may be fractional, so 040 = 500 passes against 010 = 1001 only
                     // if it reaches 500.5; it fails.
-                    float half = (float)v010 / 2;
+                    decimal half = (decimal)v010 / 2;
                     Int64 v040 = Int64.Parse(t040.getText());
                     if (v040 < half) addError(list, t040, "не должна быть меньше, чем 50% от", t010);
                 }
