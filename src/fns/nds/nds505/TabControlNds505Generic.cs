@@ -113,8 +113,12 @@ namespace WpfFormsRes.forms.fns.nds.nds505 {
 			// IsPrint makes write() serialize in database mode, so excluded-state filtering of
 			// attributes is bypassed for the printout.
 			proc.IsPrint = true;
-			string filename = writeAsFile(dir, proc);
-			proc.IsPrint = false;
+			string filename;
+			try {
+				filename = writeAsFile(dir, proc);
+			} finally {
+				proc.IsPrint = false;
+			}
 			// Null here means only that the import path points to a missing file.
 			if (filename == null) {
 				engineLib.tell("Файл не найден");
@@ -208,7 +212,8 @@ namespace WpfFormsRes.forms.fns.nds.nds505 {
                     Dispatcher.Invoke(DispatcherPriority.Background, new ThreadStart(() => { }));
                     form1.setProgr((double)i / (double)holders1.Count);
                 }
-                
+                // Another page may now be first or last, so the page rules are applied again.
+                resetPages();
                 // Marks the form as modified so the reordering gets saved.
                 proc.Nabivalka.setMody(true);
             } catch (Exception ex1) {
@@ -381,41 +386,42 @@ namespace WpfFormsRes.forms.fns.nds.nds505 {
 				return pathTarget1;
 			}
 			var full_ = Path.Combine(dir, idFile + ".xml");
-			// Always overwrites any file of the same name. The stream is closed only through
-			// w.Close, so an exception before that leaves it open.
-			var targetStream1 = new FileStream(full_, FileMode.Create);
-			var w = new XmlTextWriter(targetStream1, proc.getEncoding());
-			w.Formatting = Formatting.Indented;
-			w.Indentation = 5;
-			w.IndentChar = ' ';
-			w.WriteStartDocument();
-			w.WriteStartElement("Файл");
-			w.WriteAttributeString("ИдФайл", idFile);
-			w.WriteAttributeString("ВерсФорм", (proc as generic_nbo).getVersForm1());
-			w.WriteAttributeString("ВерсПрог", (proc as generic_nbo).getVersProg());
-			w.WriteStartElement("Документ");
-			w.WriteAttributeString("НомКорр", proc.FormInfo.Corr.ToString());
-			w.WriteAttributeString("Индекс", getIndex());
-			string onlyIfCorr1 = getPrizSvedAtribName();
-			var onlyIfCorrValue1 = PanelFirstIncluded.findTextBoxValueTrimmed(onlyIfCorr1);
-			// The ПризнСвед attribute is written only in a correction (Corr > 0) and only when it
-			// has a value.
-			if (!string.IsNullOrWhiteSpace(onlyIfCorrValue1) && proc.FormInfo.Corr > 0) w.WriteAttributeString(onlyIfCorr1, onlyIfCorrValue1);
-			// With Corr > 0 and ПризнСвед "1", the Документ element is left empty on purpose.
-			if (proc.FormInfo.Corr > 0 && onlyIfCorrValue1 == "1") {
-				//используем сведения из предыдущего файла с тем же ИНН/КПП/отчетам и периодом
-			} else {
-				if (IsHasUnion) {
-					w.WriteStartElement(Union);
-					writeUnionAtribs(w, proc);
+			// Always overwrites any file of the same name. The stream is closed even when writing
+			// fails.
+			using (var targetStream1 = new FileStream(full_, FileMode.Create))
+			using (var w = new XmlTextWriter(targetStream1, proc.getEncoding())) {
+				w.Formatting = Formatting.Indented;
+				w.Indentation = 5;
+				w.IndentChar = ' ';
+				w.WriteStartDocument();
+				w.WriteStartElement("Файл");
+				w.WriteAttributeString("ИдФайл", idFile);
+				w.WriteAttributeString("ВерсФорм", (proc as generic_nbo).getVersForm1());
+				w.WriteAttributeString("ВерсПрог", (proc as generic_nbo).getVersProg());
+				w.WriteStartElement("Документ");
+				w.WriteAttributeString("НомКорр", proc.FormInfo.Corr.ToString());
+				w.WriteAttributeString("Индекс", getIndex());
+				string onlyIfCorr1 = getPrizSvedAtribName();
+				var onlyIfCorrValue1 = PanelFirstIncluded.findTextBoxValueTrimmed(onlyIfCorr1);
+				// The ПризнСвед attribute is written only in a correction (Corr > 0) and only when it
+				// has a value.
+				if (!string.IsNullOrWhiteSpace(onlyIfCorrValue1) && proc.FormInfo.Corr > 0) w.WriteAttributeString(onlyIfCorr1, onlyIfCorrValue1);
+				// With Corr > 0 and ПризнСвед "1", the Документ element is left empty on purpose.
+				if (proc.FormInfo.Corr > 0 && onlyIfCorrValue1 == "1") {
+					//используем сведения из предыдущего файла с тем же ИНН/КПП/отчетам и периодом
+				} else {
+					if (IsHasUnion) {
+						w.WriteStartElement(Union);
+						writeUnionAtribs(w, proc);
+					}
+					write(w, proc, proc.getStringBuilder());
+					if (IsHasUnion) w.WriteEndElement();
 				}
-				write(w, proc, proc.getStringBuilder());
-				if (IsHasUnion) w.WriteEndElement();
+				w.WriteEndElement();
+				w.WriteEndElement();
+				w.WriteEndDocument();
+				w.Flush(); w.Close();
 			}
-			w.WriteEndElement();
-			w.WriteEndElement();
-			w.WriteEndDocument();
-			w.Flush(); w.Close();
 			return full_;
 		}
 		public override void write(XmlTextWriter w, FormProcGeneric proc, StringBuilder sb) {
@@ -434,8 +440,11 @@ namespace WpfFormsRes.forms.fns.nds.nds505 {
 				// Database mode is switched on only for this one page and then restored, so the
 				// caller's flag is unchanged.
 				if (proc.IsPrint) proc.IsDatabaseSaveLoad = true;
-				p1.procTags(w, proc, sb, "");
-				proc.IsDatabaseSaveLoad = idl1;
+				try {
+					p1.procTags(w, proc, sb, "");
+				} finally {
+					proc.IsDatabaseSaveLoad = idl1;
+				}
 			}
 		}
 		public string TagnameInMainFile {
@@ -550,6 +559,9 @@ namespace WpfFormsRes.forms.fns.nds.nds505 {
 			var res1 = dlg.ShowDialog();
 			if (res1 == true) {
 				if (!engineLib.ask("Хотите заменить все вкладки раздела данными из внешнего файла?")) return;
+				// The file is parsed before the tabs are cleared, so a file that cannot be read
+				// leaves the pages as they were.
+				try { new XmlDocument().Load(dlg.FileName); } catch (Exception ex1) { engineLib.runEx(ex1); return; }
 				// Keeps only the first tab and swaps its panel for a blank one, then fills it from
 				// the file. The grid is expected to hold the panel as child index 1.
 				while (Items.Count > 1) {
