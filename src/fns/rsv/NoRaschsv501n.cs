@@ -835,7 +835,7 @@ namespace WpfFormsRes.forms.fns.rsv
 
         /// <summary>
         /// Fills person fields from the chosen employee only for the id_emplo button. The birth
-        /// year and date are set only when a date is known. Any failure is shown as a message
+        /// year and date are cleared when no date is known. Any failure is shown as a message
         /// instead of being thrown.
         /// </summary>
         internal void setEmplo(RefButton b, WpfFormsLib.classes.nabivalka.abn.EmploItem e)
@@ -859,6 +859,11 @@ namespace WpfFormsRes.forms.fns.rsv
                         string Год = dt.Year.ToString();
                         pf.setValueToTextBoxByTagName("ГодРожд", Год);
                         pf.setValueToAnyAtribByTagName("ДатаРожд", dt.ToShortDateString());
+                    }
+                    else
+                    {
+                        pf.setValueToTextBoxByTagName("ГодРожд", "");
+                        pf.setValueToAnyAtribByTagName("ДатаРожд", "");
                     }
                 }
                 catch (Exception ex)

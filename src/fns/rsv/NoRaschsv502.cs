@@ -61,8 +61,8 @@ namespace WpfFormsRes.forms.fns.rsv {
                 parent.setValueToTextBoxByTagName("СерНомДок", e.SerNom);
                 parent.setValueToTextBoxByTagName("Гражд", e.Grazhd);
                 parent.setValueToTextBoxByTagName("КодВидДок", e.KodUdLich);
-                // With no birth date, both the year and the date fields keep their previous values
-                // rather than being cleared.
+                // With no birth date, both the year and the date fields are cleared, so no earlier
+                // employee's values stay behind.
                 if (e.Date1 != null) {
                     DateTime d = e.Date1.Value;
                     // The year box gets only the year, for example 1985 from 12.03.1985. The date
@@ -71,6 +71,9 @@ namespace WpfFormsRes.forms.fns.rsv {
                     parent.setValueToTextBoxByTagName("ГодРожд", year);
 
                     parent.setValueToAnyAtribByTagName("ДатаРожд", d.ToShortDateString());
+                } else {
+                    parent.setValueToTextBoxByTagName("ГодРожд", "");
+                    parent.setValueToAnyAtribByTagName("ДатаРожд", "");
                 }
             }
             catch (Exception ex) {
