@@ -74,7 +74,7 @@ namespace WpfFormsRes.forms.fns.ndfl
             // The stored declaration is loaded with no resolver, so it never fetches external DTDs
             // or entities.
             doc.XmlResolver = null;
-            doc.Load(st);
+            using (st) doc.Load(st);
 
             XmlNode n1_node = doc.DocumentElement.SelectSingleNode("Документ/НДФЛ6/ОбобщПоказ/@УдержНалИт");
 

@@ -62,7 +62,7 @@ namespace WpfFormsRes.forms.fns.rsv {
 
                 Stream s = FormInfo.readFormByFilestoreCode(list[0].FormCode);
                 XmlDocument d = new XmlDocument();
-                d.Load(s);
+                using (s) d.Load(s);
                 return d;
             }
             return base.DocPrevLoad();
