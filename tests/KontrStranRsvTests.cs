@@ -187,6 +187,25 @@ namespace WpfForms.Tests
         }
 
         [Fact]
+        public void FormationTimeIsWrittenInUtcOnAMachineOfAnotherZone()
+        {
+            string tz = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Europe/Moscow");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                string stamp = write(open("OnStranotch501", ul()), false).SelectSingleNode("Файл/Документ/@ДатаВрФорм").Value;
+                DateTime utc = XmlConvert.ToDateTime(stamp, XmlDateTimeSerializationMode.Utc);
+                Assert.InRange(utc, DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", tz);
+                TimeZoneInfo.ClearCachedData();
+            }
+        }
+
+        [Fact]
         public void CorrectionMustRenumberTheSectionsItChanges()
         {
             string store = newStore();

@@ -107,9 +107,8 @@ namespace WpfFormsRes.forms.fns.on
         {
             base.writeDocAtribs2018(w);
 
-            // The time is local but written with a literal ".0Z" suffix; the format string adds no
-            // UTC conversion.
-            w.WriteAttributeString("ДатаВрФорм", DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss.0Z"));
+            // The time is written in UTC, as its ".0Z" suffix says.
+            w.WriteAttributeString("ДатаВрФорм", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.0Z"));
 
         }
 
@@ -219,9 +218,9 @@ namespace WpfFormsRes.forms.fns.on
                 Stream ins = this.FormInfo.readFormByFilestoreCode(fi.FormCode);
                 /* загрузить атомарную форму в xml документ */
                 XmlDocument doc = new XmlDocument();
-                // The stream is not disposed here; the previous filing is read whole into memory
-                // before comparison.
-                doc.Load(ins);
+                // The previous filing is read whole into memory before comparison and the stream
+                // is closed.
+                using (ins) doc.Load(ins);
 
                 /* найти в файле узел документ */
                 XmlNode xd = doc.DocumentElement.SelectSingleNode("Документ");
