@@ -111,6 +111,10 @@ namespace WpfForms.Tests
             Assert.Contains(res, e => e.Light == later && e.Text.Contains("раздел 4"));
             num.Value = "1";
             Assert.DoesNotContain(p.control(), e => e.Atrib == num);
+            num.Value = "2";
+            p.getRazdelByAbsoluteTag("СвПредмСдН").Excluded = true;
+            later.Excluded = true;
+            Assert.DoesNotContain(p.control(), e => e.Atrib == num || e.Light == later);
         }
 
         [Fact]

@@ -43,7 +43,7 @@ namespace WpfFormsRes.forms.fns.on.kontr
 
             foreach (var hr2 in ltСвКонтрСд.ParentHierar.listChildHierarhs)
             {
-                if (hr2.TagName == "СвПредмСдН")
+                if (hr2.TagName == "СвПредмСдН" && !hr2.Light.Excluded)
                 {
                     foreach (var hr3 in hr2.listChildHierarhs)
                     {
@@ -68,7 +68,7 @@ namespace WpfFormsRes.forms.fns.on.kontr
                     }
                 }
 
-                if (hr2.TagName == "СвСдПослРеал")
+                if (hr2.TagName == "СвСдПослРеал" && !hr2.Light.Excluded)
                 {
                     var ta = hr2.Light.findAtribByXpath("СвСделка/@НомДрУчСд");
                     var val = ta.Value;

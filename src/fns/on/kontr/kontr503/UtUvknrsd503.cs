@@ -275,7 +275,7 @@ namespace WpfFormsRes.forms.fns.on.kontr.kontr503
         /// <summary>
         /// Warns when a participant number in НомУчСд under СвПредмСдН matches no sibling
         /// СвОргУчаст or СвФЛУчаст. Excluded participants and blank numbers are left out of the
-        /// known set, and blank references are never checked.
+        /// known set, and blank references and excluded subjects are never checked.
         /// </summary>
         protected virtual void checkНомерДругогоУчастникаСделки(PanelLight light, List<PanelError> res)
         {
@@ -292,7 +292,7 @@ namespace WpfFormsRes.forms.fns.on.kontr.kontr503
             }
             foreach (PanelHierar hchild in light.ParentHierar.listChildHierarhs)
             {
-                if (hchild.TagName == "СвПредмСдН")
+                if (hchild.TagName == "СвПредмСдН" && !hchild.Light.Excluded)
                 {
                     foreach (PanelHierar hgrand in hchild.listChildHierarhs)
                     {

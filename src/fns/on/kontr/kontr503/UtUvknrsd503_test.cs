@@ -297,11 +297,11 @@ namespace WpfFormsRes.forms.fns.on.kontr.kontr503
                 }
             }
             // Pass two checks that every non-blank НомУчСд in the property subject sections refers
-            // to a collected participant number. A blank reference is skipped, and a miss is only
-            // a warning.
+            // to a collected participant number. A blank reference or an excluded subject is
+            // skipped, and a miss is only a warning.
             foreach (var h in light.ParentHierar.listChildHierarhs)
             {
-                if(h.TagName=="СвПредмСдН")
+                if(h.TagName=="СвПредмСдН" && !h.Light.Excluded)
                 {
                     foreach(var h2 in h.listChildHierarhs) 
                     {
