@@ -111,6 +111,10 @@ namespace WpfForms.Tests
             Assert.Contains(res, e => e.Light == later && e.Text.Contains("раздел 4"));
             num.Value = "1";
             Assert.DoesNotContain(p.control(), e => e.Atrib == num);
+            num.Value = "2";
+            p.getRazdelByAbsoluteTag("СвПредмСдН").Excluded = true;
+            later.Excluded = true;
+            Assert.DoesNotContain(p.control(), e => e.Atrib == num || e.Light == later);
         }
 
         [Fact]
@@ -184,6 +188,25 @@ namespace WpfForms.Tests
 
             proc2018_generic corr = open("OnStranotch501", ul(), corr: 1);
             Assert.DoesNotContain(corr.control(), e => e.Atrib != null && e.Atrib.TagName == "СтатУчМГ");
+        }
+
+        [Fact]
+        public void FormationTimeIsWrittenInUtcOnAMachineOfAnotherZone()
+        {
+            string tz = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Europe/Moscow");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                string stamp = write(open("OnStranotch501", ul()), false).SelectSingleNode("Файл/Документ/@ДатаВрФорм").Value;
+                DateTime utc = XmlConvert.ToDateTime(stamp, XmlDateTimeSerializationMode.Utc);
+                Assert.InRange(utc, DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", tz);
+                TimeZoneInfo.ClearCachedData();
+            }
         }
 
         [Fact]
