@@ -5,6 +5,7 @@ using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Serialization;
 using System.Xml;
 using CommonDataProviderLib;
 using FiasService;
@@ -12,6 +13,7 @@ using WpfFormsLib.classes;
 using WpfFormsLib.classes.nabivalka.abn;
 using WpfFormsLib.classes.nabivalka.panelext;
 using WpfFormsLib.forms;
+using WpfFormsRes.forms.fss;
 using Xunit;
 using static WpfForms.Tests.Forms2018;
 
@@ -259,6 +261,24 @@ namespace WpfForms.Tests
             for (int i = 1; i <= 5; i++)
                 Assert.All(list("doc_type" + i), f => Assert.Contains(f.Replace("|u", ""), tags));
             Assert.Equal(new[] { "ADDR_A1", "ADDR2_A1" }, tags.Where(s => s.EndsWith("_A1")));
+        }
+
+        [Fact]
+        public void RegisterPassportNumberIsTwoSpacedPairsAndSixDigits()
+        {
+            fss_reestr_ln_2020 p = (fss_reestr_ln_2020)FormatterServices.GetUninitializedObject(typeof(fss_reestr_ln_2020));
+            MethodInfo check = typeof(fss_reestr_ln_2020).GetMethod("check_ser_nom", BindingFlags.NonPublic | BindingFlags.Instance);
+            Func<string, int> errors = no =>
+            {
+                PanelLight row = new PanelLight(p);
+                row.addAtribExtra(p, "ID_TYPE", "21");
+                row.addAtribExtra(p, "ID_NO", no);
+                List<PanelError> res = new List<PanelError>();
+                check.Invoke(p, new object[] { row, res });
+                return res.Count;
+            };
+            Assert.Equal(0, errors("45 06 123456"));
+            Assert.Equal(1, errors("45 06 12 456"));
         }
     }
 }

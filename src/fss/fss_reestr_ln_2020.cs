@@ -552,12 +552,11 @@ namespace WpfFormsRes.forms.fss
                     addErrorHierarObjects(res, row, A, err);
                     return;
                 }
-                // Spaces must sit at positions 2 and 5; after removing all spaces, every remaining
-                // character must be a digit, so a space anywhere else leaves 12 characters with a
-                // third space and fails.
+                // Spaces must sit at positions 2 and 5; after removing all spaces, exactly 10
+                // characters must remain and all be digits, so a space anywhere else fails.
                 bool b2= s.Substring(2, 1) == " " && s.Substring(5, 1) == " ";
                 string ss=s.Replace(" ", "");
-                bool b3 = true;
+                bool b3 = ss.Length == 10;
                 foreach (var c in ss)
                 {
                     if (!Char.IsDigit(c))
