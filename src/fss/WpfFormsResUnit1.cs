@@ -47,10 +47,12 @@ namespace WpfFormsRes.forms.fss
                 hhs.Sort((FormHistoryInfo h1, FormHistoryInfo h2) => {
                     return h2.Corr.CompareTo(h1.Corr);
                 });
-                Stream stream = FormInfo.readFormByFilestoreCode(hhs[0].FormCode);
-                XmlDocument doc = new XmlDocument();
-                doc.Load(stream);
-                return doc;
+                using (Stream stream = FormInfo.readFormByFilestoreCode(hhs[0].FormCode))
+                {
+                    XmlDocument doc = new XmlDocument();
+                    doc.Load(stream);
+                    return doc;
+                }
             }
             else
                 return base.DocPrevLoad();
@@ -531,6 +533,10 @@ namespace WpfFormsRes.forms.fss
 
                     string fName = System.IO.Path.GetFileName(ofd.FileName);
 
+                    // Substring(1) drops the leading dot of the extension. For a file with no
+                    // extension, GetExtension returns an empty string, Substring throws, and the
+                    // catch below shows that message to the user before any field is changed.
+                    string ext = System.IO.Path.GetExtension(ofd.FileName).Substring(1);
                     PanelMul PanelMul1 = (PanelMul)CommonHelper.getAncestorByType(typeof(PanelMul), rb);
                     PanelMul1.setValueToTextBoxByTagName("v011:name", fName);
                     PanelMul1.setValueToTextBoxByTagName("v011:nameFull", ofd.FileName);
@@ -539,10 +545,6 @@ namespace WpfFormsRes.forms.fss
 
                     PanelMul1.setValueToTextBoxByTagName("v011:size", fInfo.Length.ToString());
 
-                    // Substring(1) drops the leading dot of the extension. For a file with no
-                    // extension, GetExtension returns an empty string, Substring throws, and the
-                    // catch below shows that message to the user.
-                    string ext = System.IO.Path.GetExtension(ofd.FileName).Substring(1);
                     PanelMul1.setValueToTextBoxByTagName("v011:ext", ext);
                     PanelMul1.setValueToTextBoxByTagName("v011:mimeType", FileUtils.getMimeType(ofd.FileName));
 

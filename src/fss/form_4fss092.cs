@@ -109,24 +109,27 @@ namespace WpfFormsRes.forms.fss {
             }
             // Both streams are null when nothing was filed, and the calc item then gets null
             // documents.
-            if (s1 != null) {
-                var arr = ReadFully(s1);
-                var x1 = getEncoding().GetString(arr);
-                // The opening F4REPORT tag is replaced by a bare "<F4REPORT>", dropping whatever
-                // attributes it had, before LoadXml; this assumes the tag is found, since the
-                // first match is indexed without a check.
-                var l1 = CommonUtils.getSpecialTags(ref x1, "<F4REPORT", ">");
-                x1 = x1.Replace(l1[0], "<F4REPORT>");
-                doc1 = new XmlDocument();
-                doc1.LoadXml(x1);
-            }
-            if (s2 != null) {
-                var arr = ReadFully(s2);
-                var x1 = getEncoding().GetString(arr);
-                var l1 = CommonUtils.getSpecialTags(ref x1, "<F4REPORT", ">");
-                x1 = x1.Replace(l1[0], "<F4REPORT>");
-                doc2 = new XmlDocument();
-                doc2.LoadXml(x1);
+            using (s1)
+            using (s2) {
+                if (s1 != null) {
+                    var arr = ReadFully(s1);
+                    var x1 = getEncoding().GetString(arr);
+                    // The opening F4REPORT tag is replaced by a bare "<F4REPORT>", dropping whatever
+                    // attributes it had, before LoadXml; this assumes the tag is found, since the
+                    // first match is indexed without a check.
+                    var l1 = CommonUtils.getSpecialTags(ref x1, "<F4REPORT", ">");
+                    x1 = x1.Replace(l1[0], "<F4REPORT>");
+                    doc1 = new XmlDocument();
+                    doc1.LoadXml(x1);
+                }
+                if (s2 != null) {
+                    var arr = ReadFully(s2);
+                    var x1 = getEncoding().GetString(arr);
+                    var l1 = CommonUtils.getSpecialTags(ref x1, "<F4REPORT", ">");
+                    x1 = x1.Replace(l1[0], "<F4REPORT>");
+                    doc2 = new XmlDocument();
+                    doc2.LoadXml(x1);
+                }
             }
 
             // doc1 is the previous-period report and doc2 the current one; either may be null.
