@@ -132,7 +132,8 @@ namespace WpfFormsRes.forms.fss {
                 }
             }
 
-            // doc1 is the previous-period report and doc2 the current one; either may be null.
+            // doc1 is the previous-period report and doc2 the previous report of the same year
+            // (PREVCUR, none in the first quarter); either may be null.
             CalcedItemFss92 c1id1 = new CalcedItemFss92(t1, feRoot1, proc1, tab1, doc1, doc2, nsm);
             return c1id1;
         }
