@@ -282,6 +282,35 @@ namespace WpfForms.Tests
         }
 
         [Fact]
+        public void UnifiedFormSumsTheDsvInKopecksAndTellsPositionsApartByEachField()
+        {
+            proc2018_hierar p = open("efs1_272_3d");
+            PanelLight dsv = p.getRazdelByAbsoluteTag("ДСВ");
+            dsv.Excluded = false;
+            dsv.setAtrValueByTag("СуммаДСВРаботников", "0.3");
+            PanelLight reestr = dsv.getPanelOwnByTagName("РеестрДСВ");
+            reestr.addPanelLike(reestr.listPanels[0]);
+            reestr.listPanels[0].findAtribByXpath("СуммаДСВРаботника/@СуммаДСВРаботника1").Value = "0.1";
+            reestr.listPanels[1].findAtribByXpath("СуммаДСВРаботника/@СуммаДСВРаботника1").Value = "0.2";
+            Assert.DoesNotContain(p.control(), e => e.Text.Contains("Итог не равен сумме ДСВ"));
+
+            // Two positions whose code and kind of contract differ but join into the same text ("12" + "3", "1" + "23").
+            PanelLight szp = p.getRazdelByAbsoluteTag("СЗПГос");
+            szp.Excluded = false;
+            PanelHierar pos = szp.ParentHierar.listChildHierarhs.First(h => h.TagName == "СведенияОДолжности");
+            PanelHierar pos2 = p.createHierarhFromElemNode(pos.getNodeElem(), pos.Parent, null);
+            pos.Light.setAtrValueByTag("ЕФС:КодДолжности", "12");
+            pos.Light.findAtribByXpath("Договор/@Вид").Value = "3";
+            pos2.Light.setAtrValueByTag("ЕФС:КодДолжности", "1");
+            pos2.Light.findAtribByXpath("Договор/@Вид").Value = "23";
+            Func<bool> repeated = () => p.control().Any(e => e.Text.Contains("Повторяются сведения о замещении"));
+            Assert.False(repeated());
+            pos2.Light.setAtrValueByTag("ЕФС:КодДолжности", "12");
+            pos2.Light.findAtribByXpath("Договор/@Вид").Value = "3";
+            Assert.True(repeated());
+        }
+
+        [Fact]
         public void CopiedEventGetsANewUuid()
         {
             proc2018_hierar p = open("efs1_272_3d");

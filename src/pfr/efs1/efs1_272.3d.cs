@@ -561,7 +561,8 @@ namespace WpfFormsRes.forms.pfr.efs1
             // If any ЗЛ has its sum section excluded, the total is not compared at all.
             if (pass) return;
 
-            if (sum != v1)
+            // Compared in kopecks: the double sum of amounts with kopecks is not exact.
+            if (Math.Round(sum, 2) != Math.Round(v1, 2))
             {
                 addErrorHierarObjectsWithInnerDescr(res, pa1);
             }
@@ -1319,7 +1320,7 @@ namespace WpfFormsRes.forms.pfr.efs1
             {
                 var pKod = pp.getAtribValueByTagname("Код");
                 var pVal = pp.getAtribValueByTagname("Значение");
-                tmp1 = tmp1 + pKod + pVal;
+                tmp1 = tmp1 + pKod + "\u0002" + pVal + "\u0002";
             });
 
             var kq = p.getPanelOwnByTagName("Квалификация");
@@ -1328,15 +1329,16 @@ namespace WpfFormsRes.forms.pfr.efs1
             razms.ForEach(pp =>
             {
                 var f1 = pp.getAtribValueByTagname("РазмерФЧ1");
-                tmp2 += f1;
+                tmp2 += f1 + "\u0002";
             });
 
             var tm1 = p.findAtribValueByXpath(@"Период/@УТ2:С");
             var tm2 = p.findAtribValueByXpath(@"Период/@УТ2:По");
 
-            // The key joins the fields in a fixed order with no separators. Reordering the parts
-            // changes which records match.
-            var res1 = t1 + t2 + t3 + t4 + t5 + t6 + t7 + t8 + tmp1 + tmp2 + tm1 + tm2;
+            // The key joins the fields in a fixed order, parted by control characters that no value
+            // holds (\u0001 between the fields, \u0002 after each list value), so different fields
+            // never join into the same text. Reordering the parts changes which records match.
+            var res1 = string.Join("\u0001", t1, t2, t3, t4, t5, t6, t7, t8, tmp1, tmp2, tm1, tm2);
 
             return res1;
         }
