@@ -337,7 +337,7 @@ namespace WpfForms.Tests
             ((proc2018_generic)p).calc();
             Assert.Equal(new[] { "1", "2", "3" }, list.listPanels.Select(z => z.getAtribValueByTagname("НомерПП")));
             Assert.Equal("3", p.lightMain.findAtribValueByXpath("СЗВ-М/ОтчетныйПериод/Месяц/@Месяц"));
-            Assert.Matches(@"^\d{4}-\d\d-\d\dT\d\d:\d\d:\d\d-0", p.lightMain.findAtribValueByXpath("СлужебнаяИнформация/@АФ:ДатаВремя"));
+            Assert.Matches(@"^\d{4}-\d\d-\d\dT\d\d:\d\d:\d\d" + Regex.Escape(DateTime.Now.ToString("zzz")) + "$", p.lightMain.findAtribValueByXpath("СлужебнаяИнформация/@АФ:ДатаВремя"));
         }
     }
 }

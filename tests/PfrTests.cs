@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Xml;
 using CommonWpfLib.XSD.facet_ui;
 using WpfFormsLib;
@@ -112,6 +113,18 @@ namespace WpfForms.Tests
             Abonent fromFile = szvm.readAbonentDataFromXml(good);
             Assert.True(szvm.compareAbonents(fromFile, new Abonent { Inn = "7701234567", PfrRegNom = "087-101-000001" }));
             Assert.False(szvm.compareAbonents(fromFile, new Abonent { Inn = "7701234567", PfrRegNom = "087-101-000002" }));
+        }
+
+        [Fact]
+        public void MonthlyListStampsItsTimeWithTheLocalOffset()
+        {
+            FormProcGeneric szvm = FormStart.createForm(typeof(pfr_szv_m), new Abonent(), new FormInfo());
+            StringWriter sw = new StringWriter();
+            XmlTextWriter w = new XmlTextWriter(sw) { Namespaces = false };
+            w.WriteStartElement("x");
+            szvm.endInfo(w);
+            w.WriteEndElement();
+            Assert.Matches(@"ДатаВремя>\d{4}-\d\d-\d\dT\d\d:\d\d:\d\d" + Regex.Escape(DateTime.Now.ToString("zzz")) + "<", sw.ToString());
         }
 
         [Fact]

@@ -471,10 +471,9 @@ namespace WpfFormsRes.forms.pfr.szv
 			DateTime dt = DateTime.Now;
 			TimeZone curTimeZone = TimeZone.CurrentTimeZone;
 			TimeSpan currentOffset = curTimeZone.GetUtcOffset(DateTime.Now);
-			// The offset is formatted as "-0" plus the hour part, so only a single-digit offset
-			// keeps the two-digit form; for example an offset of 3 hours gives
-			// "2024-01-15T10:00:00-03:00".
-			string st = dt.ToString("yyyy-MM-ddTHH:mm:ss") + string.Format("-0{0}:00", currentOffset.Hours);
+			// The offset is written with its sign, two-digit hours and minutes; for example an
+			// offset of 3 hours gives "2024-01-15T10:00:00+03:00".
+			string st = dt.ToString("yyyy-MM-ddTHH:mm:ss") + (currentOffset < TimeSpan.Zero ? "-" : "+") + currentOffset.ToString(@"hh\:mm");
 			w.WriteString(st);
 			end(w);
 			start(w, "АФ2:ПрограммаПодготовки");

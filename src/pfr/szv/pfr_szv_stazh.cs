@@ -144,7 +144,7 @@ namespace WpfFormsRes.forms.pfr.szv
                 w.WriteStartElement("СлужебнаяИнформация");
                 write1(w, "АФ:GUID", Guid.NewGuid().ToString());
                 write1(w, "АФ:ВОтветНа", Guid.NewGuid().ToString());
-                write1(w, "АФ:ДатаВремя", DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss.0Z"));
+                write1(w, "АФ:ДатаВремя", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.0Z"));
                 write1(w, "АФ2:ПрограммаПодготовки", engineLib.getProgName());
                 w.WriteEndElement();
             }

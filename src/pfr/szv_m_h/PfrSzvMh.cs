@@ -28,9 +28,9 @@ namespace WpfFormsRes.forms.pfr.szv_m_h
             // included.
             var tsp = ts.GetUtcOffset(DateTime.Now);
             var sDt = System.DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss");
-            // The suffix always uses a minus sign and only the hour part, e.g. 3 hours gives
-            // "-03:00"; minutes are dropped.
-            var sFinal = String.Format("-0{0}:00", tsp.Hours);
+            // The suffix is the offset's sign, two-digit hours and minutes, e.g. 3 hours gives
+            // "+03:00".
+            var sFinal = (tsp < TimeSpan.Zero ? "-" : "+") + tsp.ToString(@"hh\:mm");
             sDt += sFinal;
             tt.Value = sDt;
 
