@@ -65,11 +65,10 @@ namespace WpfFormsRes.forms.pfr.szvtd
                 if (fhi.Period == curPer)
                     continue;
 
-                System.IO.Stream stream = proc.FormInfo.readFormByFilestoreCode(fhi.FormCode);
-
                 XmlDocument xd = new XmlDocument();
                 xd.XmlResolver = null;
-                xd.Load(stream);
+                using (System.IO.Stream stream = proc.FormInfo.readFormByFilestoreCode(fhi.FormCode))
+                    xd.Load(stream);
 
                 string xpath = ns + ":СЗВ-ТД/" + ns + ":ЗЛ";
                 XmlNodeList xnl = xd.DocumentElement.SelectNodes(xpath, nsm);

@@ -102,11 +102,11 @@ namespace WpfFormsRes.forms.pfr.szvtd
                 if (item.Period == period)
                     continue;
                 //данные за прошлые годы
-                Stream stream = proc.FormInfo.readFormByFilestoreCode(item.FormCode);
                 XmlDocument doc = new XmlDocument();
                 // Each saved form is loaded in full; a stream that is not valid XML makes Load
                 // throw and aborts the whole list.
-                doc.Load(stream);
+                using (Stream stream = proc.FormInfo.readFormByFilestoreCode(item.FormCode))
+                    doc.Load(stream);
 
                 string xp1 = getXpForZLpages(pr);
                 XmlNodeList mers_zl_nodes = doc.DocumentElement.SelectNodes(xp1, nsm);
@@ -196,9 +196,9 @@ namespace WpfFormsRes.forms.pfr.szvtd
                 if (item.Period == period)
                     continue;
                 //данные за прошлые годы
-                Stream stream = proc.FormInfo.readFormByFilestoreCode(item.FormCode);
                 XmlDocument doc = new XmlDocument();
-                doc.Load(stream);
+                using (Stream stream = proc.FormInfo.readFormByFilestoreCode(item.FormCode))
+                    doc.Load(stream);
 
                 string xp1 = getXpForZLpages(pr);
                 XmlNodeList mers_zl_nodes = doc.DocumentElement.SelectNodes(xp1, nsm_sz);
@@ -396,9 +396,9 @@ namespace WpfFormsRes.forms.pfr.szvtd
                 if (item.Period == period)
                     continue;
                 //данные за прошлые годы
-                Stream stream = proc.FormInfo.readFormByFilestoreCode(item.FormCode);
                 XmlDocument doc = new XmlDocument();
-                doc.Load(stream);
+                using (Stream stream = proc.FormInfo.readFormByFilestoreCode(item.FormCode))
+                    doc.Load(stream);
 
                 string xp1 = getXpForZLpages(pr);
                 XmlNodeList mers_zl_nodes = doc.DocumentElement.SelectNodes(xp1, nsm);
