@@ -44,7 +44,10 @@ namespace WpfFormsRes.forms.pfr.rsv
             // Closes the wrapper when no Раздел31 panel came, before the base closes its own
             // elements.
             if (isOpenTag)
+            {
                 end(w);
+                isOpenTag = false;
+            }
             base.endInfo(w);
         }
 
