@@ -144,7 +144,7 @@ namespace WpfFormsRes.forms.pfr.szv
                 w.WriteStartElement("СлужебнаяИнформация");
                 write1(w, "АФ:GUID", Guid.NewGuid().ToString());
                 write1(w, "АФ:ВОтветНа", Guid.NewGuid().ToString());
-                write1(w, "АФ:ДатаВремя", DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss.0Z"));
+                write1(w, "АФ:ДатаВремя", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.0Z"));
                 write1(w, "АФ2:ПрограммаПодготовки", engineLib.getProgName());
                 w.WriteEndElement();
             }
@@ -1179,7 +1179,7 @@ namespace WpfFormsRes.forms.pfr.szv
                     }
                     if (!pNakop.IsEmptyText)
                     {
-                        if (!canS) addError(a, pStrah, "Заполняется только для отчетных периодов с 2002 по 2013 годы. Для прочих отчетных периодов не заполняется");
+                        if (!canS) addError(a, pNakop, "Заполняется только для отчетных периодов с 2002 по 2013 годы. Для прочих отчетных периодов не заполняется");
                     }
                 }
                 if (typeCurrent == SzvTypes.Korr)
@@ -1192,12 +1192,12 @@ namespace WpfFormsRes.forms.pfr.szv
                     if (!pNakop.IsEmptyText)
                     {
                         if (!canS || tbTI.Text.Trim() != "2")
-                            addError(a, pStrah, "Заполняется только для отчетных периодов с 2002 по 2013 годы и если 'Тип сведений'='ОСОБ'. Для прочих отчетных периодов не заполняется");
+                            addError(a, pNakop, "Заполняется только для отчетных периодов с 2002 по 2013 годы и если 'Тип сведений'='ОСОБ'. Для прочих отчетных периодов не заполняется");
                     }
                 }
                 if (!pTarif.IsEmptyText)
                 {
-                    if (!canT) addError(a, pStrah, "Заполняется только для отчетных периодов с 2014 года. Для прочих отчетных периодов не заполняется");
+                    if (!canT) addError(a, pTarif, "Заполняется только для отчетных периодов с 2014 года. Для прочих отчетных периодов не заполняется");
                 }
             }
         }
