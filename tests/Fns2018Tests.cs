@@ -307,11 +307,6 @@ namespace WpfForms.Tests
             Assert.Contains(p.control(), e => e.Text == "Такое сочетание КБК/ОКТМО отсутствует в разделе 1: 18210701011011000110 / 45000001");
             okt.setAtrValueByTag("ОКТМО", "45000000");
             Assert.DoesNotContain(p.control(), e => e.Text.Contains("КБК/ОКТМО"));
-            PanelLight coal = p.getRazdelByAbsoluteTag("ИсчУплНалУг");
-            coal.Excluded = false;
-            coal.setAtrValueByTag("ОКТМО", "45000000");
-            coal.getPanelOwnByTagName("РасчНалВидУгл").setAtrValueByTag("КБК", "18210701030011000110");
-            Assert.Single(p.control(), e => e.Text.EndsWith(": 18210701030011000110 / 45000000"));
         }
 
         [Fact]

@@ -300,13 +300,14 @@ namespace WpfFormsRes.forms.fns.ndpi
                     PanelHierar hNdpi = p.ParentHierar;
 
                     // Sections 2, 3 and 8 keep the budget code on the section and territories in
-                    // child sections; 4 holds both on one panel; 5 and 7 (coal) use their own
-                    // nested layouts, each handled by its own method.
+                    // child sections; 4 and 7 hold both on one panel; 5 and the coal section use
+                    // their own nested layouts, each handled by its own method.
                     int checked_238 = 0;
                     checked_238 += checkKbkOktmo_238(hNdpi, res, "ИсчНалНефт", "ПокРасчНал");
                     checked_238 += checkKbkOktmo_238(hNdpi, res, "ИсчНалГаз", "ПокРасчНал");
                     checked_238 += checkKbkOktmo_238(hNdpi, res, "ИсчНалНефтНДД", "РасчНалУч");
                     checked_238 += checkKbkOktmo_47(hNdpi, res, "ИсчУплНалНов");
+                    checked_238 += checkKbkOktmo_47(hNdpi, res, "ИсчУплНалУг");
                     checked_238 += checkKbkOktmo_5(hNdpi, res);
                     checked_238 += checkKbkOktmo_711(hNdpi, res);
 

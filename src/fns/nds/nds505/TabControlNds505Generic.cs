@@ -388,40 +388,39 @@ namespace WpfFormsRes.forms.fns.nds.nds505 {
 			var full_ = Path.Combine(dir, idFile + ".xml");
 			// Always overwrites any file of the same name. The stream is closed even when writing
 			// fails.
-			using (var targetStream1 = new FileStream(full_, FileMode.Create))
-			using (var w = new XmlTextWriter(targetStream1, proc.getEncoding())) {
-				w.Formatting = Formatting.Indented;
-				w.Indentation = 5;
-				w.IndentChar = ' ';
-				w.WriteStartDocument();
-				w.WriteStartElement("Файл");
-				w.WriteAttributeString("ИдФайл", idFile);
-				w.WriteAttributeString("ВерсФорм", (proc as generic_nbo).getVersForm1());
-				w.WriteAttributeString("ВерсПрог", (proc as generic_nbo).getVersProg());
-				w.WriteStartElement("Документ");
-				w.WriteAttributeString("НомКорр", proc.FormInfo.Corr.ToString());
-				w.WriteAttributeString("Индекс", getIndex());
-				string onlyIfCorr1 = getPrizSvedAtribName();
-				var onlyIfCorrValue1 = PanelFirstIncluded.findTextBoxValueTrimmed(onlyIfCorr1);
-				// The ПризнСвед attribute is written only in a correction (Corr > 0) and only when it
-				// has a value.
-				if (!string.IsNullOrWhiteSpace(onlyIfCorrValue1) && proc.FormInfo.Corr > 0) w.WriteAttributeString(onlyIfCorr1, onlyIfCorrValue1);
-				// With Corr > 0 and ПризнСвед "1", the Документ element is left empty on purpose.
-				if (proc.FormInfo.Corr > 0 && onlyIfCorrValue1 == "1") {
-					//используем сведения из предыдущего файла с тем же ИНН/КПП/отчетам и периодом
-				} else {
-					if (IsHasUnion) {
-						w.WriteStartElement(Union);
-						writeUnionAtribs(w, proc);
-					}
-					write(w, proc, proc.getStringBuilder());
-					if (IsHasUnion) w.WriteEndElement();
+			using var targetStream1 = new FileStream(full_, FileMode.Create);
+			using var w = new XmlTextWriter(targetStream1, proc.getEncoding());
+			w.Formatting = Formatting.Indented;
+			w.Indentation = 5;
+			w.IndentChar = ' ';
+			w.WriteStartDocument();
+			w.WriteStartElement("Файл");
+			w.WriteAttributeString("ИдФайл", idFile);
+			w.WriteAttributeString("ВерсФорм", (proc as generic_nbo).getVersForm1());
+			w.WriteAttributeString("ВерсПрог", (proc as generic_nbo).getVersProg());
+			w.WriteStartElement("Документ");
+			w.WriteAttributeString("НомКорр", proc.FormInfo.Corr.ToString());
+			w.WriteAttributeString("Индекс", getIndex());
+			string onlyIfCorr1 = getPrizSvedAtribName();
+			var onlyIfCorrValue1 = PanelFirstIncluded.findTextBoxValueTrimmed(onlyIfCorr1);
+			// The ПризнСвед attribute is written only in a correction (Corr > 0) and only when it
+			// has a value.
+			if (!string.IsNullOrWhiteSpace(onlyIfCorrValue1) && proc.FormInfo.Corr > 0) w.WriteAttributeString(onlyIfCorr1, onlyIfCorrValue1);
+			// With Corr > 0 and ПризнСвед "1", the Документ element is left empty on purpose.
+			if (proc.FormInfo.Corr > 0 && onlyIfCorrValue1 == "1") {
+				//используем сведения из предыдущего файла с тем же ИНН/КПП/отчетам и периодом
+			} else {
+				if (IsHasUnion) {
+					w.WriteStartElement(Union);
+					writeUnionAtribs(w, proc);
 				}
-				w.WriteEndElement();
-				w.WriteEndElement();
-				w.WriteEndDocument();
-				w.Flush(); w.Close();
+				write(w, proc, proc.getStringBuilder());
+				if (IsHasUnion) w.WriteEndElement();
 			}
+			w.WriteEndElement();
+			w.WriteEndElement();
+			w.WriteEndDocument();
+			w.Flush(); w.Close();
 			return full_;
 		}
 		public override void write(XmlTextWriter w, FormProcGeneric proc, StringBuilder sb) {
