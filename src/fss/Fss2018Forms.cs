@@ -102,8 +102,6 @@ namespace WpfFormsRes.forms.fss
         {
             List<PanelLight> listerr = new List<PanelLight>();
 
-            bool printing = IsPrint;
-
             lightMain = updateLightMain(hierarMain, listerr);
 
 
@@ -124,7 +122,7 @@ namespace WpfFormsRes.forms.fss
                 // back from the root element in the same order.
                 if (IsDatabaseSaveLoad)
                 {
-                    foreach (string tag in arr)
+                    foreach (string tag in switchableRazdels)
                         saveRazdelExcluding(w, tag);
                 }
 
@@ -192,7 +190,7 @@ namespace WpfFormsRes.forms.fss
         /// exist as a section and, on database load, as an attribute, or setRazdelExcluding fails
         /// on a null attribute.
         /// </summary>
-        string[] arr = "table11,table2,table3,table4".Split(',');
+        string[] switchableRazdels = "table11,table2,table3,table4".Split(',');
 
         private void saveRazdelExcluding(XmlTextWriter w, string tag)
         {
@@ -217,9 +215,9 @@ namespace WpfFormsRes.forms.fss
             setVisualOn(r, !b);
         }
 
-        private void runAtribs(XmlTextWriter w, PanelLight tit)
+        private void runAtribs(XmlTextWriter w, PanelLight panel)
         {
-            tit.listAtribs.ForEach((PanelAtrib atrLight) => {
+            panel.listAtribs.ForEach((PanelAtrib atrLight) => {
                 // Optional attributes without a value are left out. Required ones are written even
                 // when empty, so the output shows that they are missing.
                 if (atrLight.IsEmpty && !atrLight.Required)
@@ -263,13 +261,12 @@ namespace WpfFormsRes.forms.fss
 
         public override void xmlLoadFromDoc(System.Xml.XmlDocument doc)
         {
-            PanelHierar h = hierarMain;
             XmlNamespaceManager nsm = getNsm();
             // Excluded flags are restored first, so the section data loaded afterwards starts from
             // the saved on/off state.
             if (IsDatabaseSaveLoad)
             {
-                foreach (string tag in arr)
+                foreach (string tag in switchableRazdels)
                 {
                     setRazdelExcluding(doc, tag);
                 }
@@ -377,8 +374,6 @@ namespace WpfFormsRes.forms.fss
 
         public override void xmlLoadFromDoc(XmlDocument doc)
         {
-            string str = doc.OuterXml;
-
             XmlNamespaceManager nsm = getNsm();
 
             string path = "authorities/authority/mnemonic";
@@ -438,7 +433,7 @@ namespace WpfFormsRes.forms.fss
 
     public class fss_313 : proc2018_hierar
     {
-        string import1 = null;
+        string importDir = null;
 
         protected override void controlManual(List<PanelError> res)
         {
@@ -474,7 +469,7 @@ namespace WpfFormsRes.forms.fss
             // paths of the letter and its attachments as that directory plus each stored name.
             if(!IsDatabaseSaveLoad)
             {
-                import1 = Path.GetDirectoryName(importedFromWay);
+                importDir = Path.GetDirectoryName(importedFromWay);
             }
         }
 
@@ -486,13 +481,13 @@ namespace WpfFormsRes.forms.fss
         protected override void beforeVisualize(PanelLight current)
         {
             base.beforeVisualize(current);
-            if (null != import1)
+            if (null != importDir)
             {
                 PanelLight letter = current.getPanelOwnByTagName("v011:letter");
 
                 PanelAtrib aName = letter.getAtribByTagname("v011:name");
                 PanelAtrib aNameFull = letter.getAtribByTagname("v011:nameFull");
-                aNameFull.Value = import1 + "\\" + aName.Value;
+                aNameFull.Value = importDir + "\\" + aName.Value;
 
 
                 List<PanelLight> lstProvideDocs = current.getPanelsOwnByTagName("v011:provideDocs");
@@ -503,7 +498,7 @@ namespace WpfFormsRes.forms.fss
 
                     aName = attachment.getAtribByTagname("v011:name");
                     aNameFull = attachment.getAtribByTagname("v011:nameFull");
-                    aNameFull.Value = import1 + "\\" + aName.Value;
+                    aNameFull.Value = importDir + "\\" + aName.Value;
 
                 });
             }
@@ -540,8 +535,8 @@ namespace WpfFormsRes.forms.fss
                     PanelMul PanelMul1 = (PanelMul)CommonHelper.getAncestorByType(typeof(PanelMul), rb);
                     PanelMul1.setValueToTextBoxByTagName("v011:name", fName);
                     PanelMul1.setValueToTextBoxByTagName("v011:nameFull", ofd.FileName);
-                    string base641 = Convert.ToBase64String(System.IO.File.ReadAllBytes(ofd.FileName));
-                    PanelMul1.setValueToTextBoxByTagName("v011:content", base641);
+                    string base64 = Convert.ToBase64String(System.IO.File.ReadAllBytes(ofd.FileName));
+                    PanelMul1.setValueToTextBoxByTagName("v011:content", base64);
 
                     PanelMul1.setValueToTextBoxByTagName("v011:size", fInfo.Length.ToString());
 
