@@ -117,9 +117,7 @@ namespace WpfFormsRes.forms.fss {
 
     // 1.5 п/п Платежные поручения
     private List<PanelMul> getPaymOrders(PanelMul p) {
-      List<PanelMul> l = p.findPanelsByTagName(PAYM_ORDER);
-
-      return l;
+      return p.findPanelsByTagName(PAYM_ORDER);
     }
 
     protected override void afterOpenTagWriting(XmlTextWriter w, UIElement ui, string tag) {
@@ -168,13 +166,12 @@ namespace WpfFormsRes.forms.fss {
         if (a.IsEmpty)
           continue;
 
-        string s = (a as ITagableAttrib).getText();
+        string s = a.getText();
         double v = FormProcGeneric.getDouble(s, false);
         sum += v;
       }
 
-      string ss = getStringFromDouble(sum);
-      attr(w, atrName, ss);
+      attr(w, atrName, getStringFromDouble(sum));
 
     }
 
@@ -249,11 +246,10 @@ namespace WpfFormsRes.forms.fss {
       // Result is clamped at zero: v2 - v1 only when v2 exceeds v1, e.g. v1=100, v2=250 gives 150,
       // but v1=300, v2=250 gives 0.
       double dd = dd2 > dd1 ? dd2 - dd1 : 0;
-      string ddd = getStringFromDouble(dd);
 
       // Written only when the target field is in auto-calc mode, which procRazdels1_7 turns on for
       // InsDebt and T7R34C1.
-      tb.setTextIfAC(ddd);
+      tb.setTextIfAC(getStringFromDouble(dd));
     }
     protected override void calc1() {
       DateTime t1 = DateTime.Now;
@@ -519,7 +515,7 @@ namespace WpfFormsRes.forms.fss {
     }
 
     // 3я таблица 4 раздела
-    void calc42(string idSrc, string div, string s1, string s2, string s3) {
+    void calc42(string idTarget, string div, string s1, string s2, string s3) {
       double? d0 = getDoubleOrNullById(tab1, div);
       if (!d0.HasValue)
         return;
@@ -528,7 +524,7 @@ namespace WpfFormsRes.forms.fss {
       // A zero divisor shows the DIV_ZERO text instead of a number; a blank or unparseable divisor
       // leaves the target unchanged.
       if (d == 0) {
-        setCustomValuesToForm(idSrc, DIV_ZERO);
+        setCustomValuesToForm(idTarget, DIV_ZERO);
       } else {
         double Di1 = getDoubleById(s1, true);
         double Di2 = getDoubleById(s2, true);
@@ -536,7 +532,7 @@ namespace WpfFormsRes.forms.fss {
 
         // Σ (Di1 +Di2 +Di3) / Di4  x 100%
         double d43 = (Di1 + Di2 + Di3) / d * 100;
-        setCustomValuesToForm(idSrc, d43);
+        setCustomValuesToForm(idTarget, d43);
       }
     }
 
@@ -618,8 +614,7 @@ namespace WpfFormsRes.forms.fss {
     }
 
     private PanelMul getAnotherPanel() {
-      PanelMul p = findFirstPanelMulById("tag_another");
-      return p;
+      return findFirstPanelMulById("tag_another");
     }
 
     // станд установить признак корректировки
@@ -644,15 +639,15 @@ namespace WpfFormsRes.forms.fss {
       // Assumes a section whose id starts with "tabl1" exists; indexing [0] throws if none is
       // found.
       pRazd1 = findRazdelByIdStart("tabl1")[0];
-      pRazd1.processAtribById("InsDebt", bank => {
-        bank.CanAC = true;
-        bank.AC = true;
+      pRazd1.processAtribById("InsDebt", atrib => {
+        atrib.CanAC = true;
+        atrib.AC = true;
       });
 
       // pRazd7 must be set first; loadReferences assigns it before calling this method.
-      pRazd7.processAtribById("T7R34C1", bank => {
-        bank.CanAC = true;
-        bank.AC = true;
+      pRazd7.processAtribById("T7R34C1", atrib => {
+        atrib.CanAC = true;
+        atrib.AC = true;
       });
 
 
@@ -808,8 +803,7 @@ namespace WpfFormsRes.forms.fss {
         }
       }
 
-      string ss = sb.ToString();
-      return ss;
+      return sb.ToString();
     }
 
     protected override string getDateFormat() {
@@ -840,8 +834,7 @@ namespace WpfFormsRes.forms.fss {
 
       string regNum = (pageFirst as PanelMul).findTextBoxValueByIdTrimmed("REG_NUM");
       // Example: REG_NUM 1234567890, year 2015, quarter 2 gives "1234567890_2015_06.xml".
-      string ss = $"{regNum}_{FormInfo.PeriodOnForm.Year}_{qr.PadLeft(2, '0')}.xml";
-      return ss;
+      return $"{regNum}_{FormInfo.PeriodOnForm.Year}_{qr.PadLeft(2, '0')}.xml";
     }
 
     // 1.5 separated
@@ -870,9 +863,7 @@ namespace WpfFormsRes.forms.fss {
 
     protected override XmlNode getNodeViaNsm(XmlDocument doc) {
       string s = "a:extra_node_rennefen_uchet/a:excludedPages";
-      XmlNode n1 = doc.DocumentElement.SelectSingleNode(s, nsm);
-
-      return n1;
+      return doc.DocumentElement.SelectSingleNode(s, nsm);
     }
 
     protected override void afterRefPressed(TextBox1 textBox1, Button btn, string valNew, string valOld, string[] sarr) {
@@ -958,7 +949,7 @@ namespace WpfFormsRes.forms.fss {
       if (dtAttrib.IsEmpty)
         return null;
 
-      string s = (dtAttrib as ITagableAttrib).getText();
+      string s = dtAttrib.getText();
       DateTime dt = DateTime.Now;
       if (!DateTime.TryParse(s, out dt))
         return null;
@@ -1004,8 +995,7 @@ namespace WpfFormsRes.forms.fss {
     }
 
     protected string getBudjetValue() {
-      string a = findAtribValueById(BUD);
-      return a;
+      return findAtribValueById(BUD);
     }
 
 
