@@ -18,7 +18,7 @@ namespace WpfFormsRes.forms.fss {
         private PanelMul pKSE;
         private PanelMul pTab1;
         private PanelMul pTab5;
-        private static string sss = "sum6_10;sum7_2;sum7_2_full;sum7_8;sum7_13;sum7_15_full;sum7_16_full;a1018;sum7_15;sum7_16;sum8;sum9;sum6new;sum63;sum64;sum65;sum7_10";
+        private static string extraFieldIds = "sum6_10;sum7_2;sum7_2_full;sum7_8;sum7_13;sum7_15_full;sum7_16_full;a1018;sum7_15;sum7_16;sum8;sum9;sum6new;sum63;sum64;sum65;sum7_10";
         private bool calcLocal = false;
         protected override string getVersion() {
             return "0.92";
@@ -81,7 +81,7 @@ namespace WpfFormsRes.forms.fss {
         /// Ids of the extra computed fields written under "fields" by writeExtraInfo and read back
         /// in xmlLoadFromDoc.
         /// </summary>
-        private List<string> names1 = new List<string>(sss.Split(';'));
+        private List<string> extraFieldIdList = new List<string>(extraFieldIds.Split(';'));
         protected override CalcedItemGeneric getCalcItem(IEditableAtrib t1, FrameworkElement feRoot1, FormProcGeneric proc1) {
             var numPer = FormInfo.PeriodOnForm.Period.Num;
             XmlDocument doc1 = null, doc2 = null;
@@ -134,8 +134,7 @@ namespace WpfFormsRes.forms.fss {
 
             // doc1 is the previous-period report and doc2 the previous report of the same year
             // (PREVCUR, none in the first quarter); either may be null.
-            CalcedItemFss92 c1id1 = new CalcedItemFss92(t1, feRoot1, proc1, tab1, doc1, doc2, nsm);
-            return c1id1;
+            return new CalcedItemFss92(t1, feRoot1, proc1, tab1, doc1, doc2, nsm);
         }
 
         /// <summary>
@@ -165,7 +164,7 @@ namespace WpfFormsRes.forms.fss {
                 addErrorWarn(a, pKSE, err);
             if (lastFilled) {
                 var okveds = pKSE.getAllAtribsByTagName("OKVED");
-                var matched = okveds.Where(b => ((ITagableAttrib)b).getText().Trim() == tbOkved.Text.Trim()).ToList();
+                var matched = okveds.Where(b => b.getText().Trim() == tbOkved.Text.Trim()).ToList();
                 if (matched.Count == 0)
                     addErrorWarn(a, pKSE, err);
             }
@@ -186,7 +185,7 @@ namespace WpfFormsRes.forms.fss {
             var lc1 = new List<CalcedItemGeneric>();
             // One Formula calc item is built per check string added to each box in listCheckMore.
             foreach (var tb1 in listCheckMore) {
-                var tf1 = (FrameworkElement)FormProcGeneric.getTabItemByElement(tb1);
+                var tf1 = FormProcGeneric.getTabItemByElement(tb1);
                 for (int i1 = 0; i1 < tb1.checkList.Count; i1++) {
                     CalcedItemGeneric ci1 = new CalcedItem2(tb1, tf1, this, tab1);
                     ci1.init(CalcType.Formula, i1);
@@ -213,8 +212,8 @@ namespace WpfFormsRes.forms.fss {
             var pTab6Excl = pTab61.Excluded;
 
             var pF4Info = getRazdelByTagName(tab1, "F4INFO");
-            var dFns = pF4Info.findTextBoxValueByIdTrimmed("IS_INV");
-            var condition = string.IsNullOrWhiteSpace(s1) && pTab6Excl && (dFns == "0" || string.IsNullOrWhiteSpace(dFns));
+            var isInv = pF4Info.findTextBoxValueByIdTrimmed("IS_INV");
+            var condition = string.IsNullOrWhiteSpace(s1) && pTab6Excl && (isInv == "0" || string.IsNullOrWhiteSpace(isInv));
             if (!condition)
                 Console.WriteLine("не соблюдено условие для проверки");
             else {
@@ -261,12 +260,12 @@ namespace WpfFormsRes.forms.fss {
             pTab1 = getRazdelByTagName(tab1, "F4INFO");
             pTab5 = getRazdelByTagName(tab1, "tab5");
             setMoreCheckFormulas();
-            tbOkved = (TextBox1)findTextBoxByIdFree(pageFirst, "ОКВЭД");
+            tbOkved = findTextBoxByIdFree(pageFirst, "ОКВЭД");
 
             // abn.isUP selects "2" for the signer field; otherwise it is "1".
-            var kpp_ = abn.isUP ? "2" : "1";
+            var prPodp = abn.isUP ? "2" : "1";
             //___найти контроль по id и установить значение
-            setCustomValuesToForm(ID_PR_PODP, kpp_);
+            setCustomValuesToForm(ID_PR_PODP, prPodp);
         }
 
         private void setMoreCheckFormulas() {
@@ -389,7 +388,7 @@ namespace WpfFormsRes.forms.fss {
                 t1.AC = false;
             }
             var titl = doc.DocumentElement.SelectSingleNode("a:TITLE", nsm);
-            var tb1 = (TextBox1)findTextBoxByIdFree(pageFirst, "ОКВЭД");
+            var tb1 = findTextBoxByIdFree(pageFirst, "ОКВЭД");
             tb1.parseNode(titl);
             //новые поля
             var l1 = doc.DocumentElement.SelectNodes("a:extra_node_rennefen_uchet/a:fields/a:field", nsm);
@@ -398,7 +397,7 @@ namespace WpfFormsRes.forms.fss {
             foreach (XmlNode n1 in l1) {
                 try {
                     var id1 = n1.Attributes["id"].Value;
-                    TextBox1 tb = (TextBox1)findTextBoxByIdFree(tab1, id1) ;
+                    TextBox1 tb = findTextBoxByIdFree(tab1, id1) ;
                     if (tb == null) {
                         continue;
                     }
@@ -414,8 +413,8 @@ namespace WpfFormsRes.forms.fss {
         protected override void writeExtraInfo(XmlTextWriter w) {
             base.writeExtraInfo(w);
 
-            // Distinct keeps a repeated id in sss from being written twice.
-            var li3 = names1.Select(a => a).Distinct().ToList();
+            // Distinct keeps a repeated id in extraFieldIds from being written twice.
+            var li3 = extraFieldIdList.Select(a => a).Distinct().ToList();
             w.WriteStartElement("fields");
             foreach (var s1 in li3) {
                 var tb1 = findTextBoxByIdFree(tab1, s1);
