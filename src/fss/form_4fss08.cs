@@ -132,12 +132,12 @@ namespace WpfFormsRes.forms.fss
         {
 
             FormProcGeneric.PODPISANT pm = getPodpisantData();
-            string devz = string.Format("{0},{1},{2}", pm.f, pm.i, pm.o);
+            string fio = string.Format("{0},{1},{2}", pm.f, pm.i, pm.o);
             // The signer name is written only when at least one of surname, name or patronymic is
             // non-blank; the document name is written in every case.
-            bool emp = string.IsNullOrWhiteSpace(devz.Replace(",", ""));
+            bool emp = string.IsNullOrWhiteSpace(fio.Replace(",", ""));
             
-            if (!emp) setCustomValuesToForm("CEO", devz);
+            if (!emp) setCustomValuesToForm("CEO", fio);
             setCustomValuesToForm(ID_NAIM_DOC, pm.doc);
 
         }
@@ -149,7 +149,7 @@ namespace WpfFormsRes.forms.fss
         /// Adds a warning only when both fields hold parseable numbers and the comparer returns a
         /// message; blank or non-numeric input yields no error.
         /// </summary>
-        void common1(string id1, string id2, List<ErrorItem> listErr, Func<double, double, string> getCompare)
+        void compareAndWarn(string id1, string id2, List<ErrorItem> listErr, Func<double, double, string> getCompare)
         {
             ITagableAttrib e1 = findFirstElementById<ITagableAttrib>(id1);
             ITagableAttrib e2 = findFirstElementById<ITagableAttrib>(id2);
@@ -173,7 +173,7 @@ namespace WpfFormsRes.forms.fss
         /// </summary>
         void lesserOrEqual(string s1, string s2, List<ErrorItem> listErr)
         {
-            common1(s1, s2, listErr, (double d1, double d2) =>
+            compareAndWarn(s1, s2, listErr, (double d1, double d2) =>
             {
                 bool good = d1 <= d2;
                 if (good) return null;
