@@ -36,9 +36,9 @@ namespace WpfFormsRes.forms.fss {
         protected override void readNonFirstPrevPeriod(int numPer, out Stream stream1, out Stream streamCur) {
             stream1 = null;
             streamCur = null;
-            var s1 = FormInfo.PeriodOnForm.Period.Cat.ToString() + "_" + (numPer - 1).ToString() + "-" +
+            var prevPeriod = FormInfo.PeriodOnForm.Period.Cat.ToString() + "_" + (numPer - 1).ToString() + "-" +
                      FormInfo.PeriodOnForm.Year.ToString();
-            if (s1 == "kvartal_2-2017" && FormInfo.Sql != null) {
+            if (prevPeriod == "kvartal_2-2017" && FormInfo.Sql != null) {
                 var lr = FormInfo.Sql.ExecuteQuery(
                     "select * from history left outer join form on fh_form_id=form_id where form_name='form_4fss092' and fh_date_delete is null and fh_period = 'kvartal_2-2017'");
                 if (lr == null || lr.Count==0)
