@@ -273,7 +273,7 @@ namespace WpfFormsRes.forms.fss
             catch (Exception ex)
             {
                 engineLib.log(ex.ToString());
-                engineLib.tell("Ошибка загрузки данных");
+                engineLib.tell(ERR_DATA);
             }
         }
         /// <summary>
@@ -282,13 +282,13 @@ namespace WpfFormsRes.forms.fss
         /// </summary>
         void writeFio(XmlNode srv, string field, PanelMul pm, XmlNamespaceManager nsm)
         {
-            XmlNode n211 = srv.SelectSingleNode("ns2:surname", nsm);
-            XmlNode n212 = srv.SelectSingleNode("ns2:name", nsm);
-            XmlNode n213 = srv.SelectSingleNode("ns2:patronymic", nsm);
+            XmlNode nSurname = srv.SelectSingleNode("ns2:surname", nsm);
+            XmlNode nName = srv.SelectSingleNode("ns2:name", nsm);
+            XmlNode nPatronymic = srv.SelectSingleNode("ns2:patronymic", nsm);
             string fio = "";
-            if (n211 != null) fio += n211.InnerText.Trim() + " ";
-            if (n212 != null) fio += n212.InnerText.Trim() + " ";
-            if (n213 != null) fio += n213.InnerText.Trim();
+            if (nSurname != null) fio += nSurname.InnerText.Trim() + " ";
+            if (nName != null) fio += nName.InnerText.Trim() + " ";
+            if (nPatronymic != null) fio += nPatronymic.InnerText.Trim();
             pm.setValueToAnyAtribByTagName(field, fio.Trim());
         }
         protected override PanelMul visualize1(PanelLight current)
@@ -536,20 +536,20 @@ namespace WpfFormsRes.forms.fss
         {
             //Если [Вид удостоверения личности]=21, то для поля [Серия и номер документа] обязательна маска ввода: «SS SS NNNNNN».
             //Где: «SS SS» – серия, «NNNNNN» – номер Паспорта Гражданина РФ; «S» и «N» - цифровые символы ([0-9]);	пробел между 2-ми и 3-м цифровыми символами и пробел между 4-м и 5-м цифровыми символами – обязателен;	пробелы в других позициях не допустимы.//;
-            PanelAtrib A0 = row.getAtribByTagname("ID_TYPE");
-            if (A0.IsEmpty || A0.Value != "21")
+            PanelAtrib aIdType = row.getAtribByTagname("ID_TYPE");
+            if (aIdType.IsEmpty || aIdType.Value != "21")
                 return;
-            PanelAtrib A = row.getAtribByTagname("ID_NO");
+            PanelAtrib aIdNo = row.getAtribByTagname("ID_NO");
             
-            if (A.IsNotEmpty)
+            if (aIdNo.IsNotEmpty)
             {
                 string err="Если [Вид удостоверения личности]=21, то для поля [Серия и номер документа] обязательна маска ввода:«SS SS NNNNNN».Где:«SS SS» –серия, «NNNNNN» –номер Паспорта Гражданина РФ;«S» и «N» -цифровые символы([0-9]); пробел между 2-ми 3-м, а также между 4-м и 5-мцифровыми символами–обязателен;пробелы в других позициях не допустимы.";
-                string s=A.Value;
+                string s=aIdNo.Value;
                 // The required mask "SS SS NNNNNN" is exactly 12 characters long.
                 bool b1=s.Length==12;
                 if (!b1)
                 {
-                    addErrorHierarObjects(res, row, A, err);
+                    addErrorHierarObjects(res, row, aIdNo, err);
                     return;
                 }
                 // Spaces must sit at positions 2 and 5; after removing all spaces, exactly 10
@@ -566,7 +566,7 @@ namespace WpfFormsRes.forms.fss
                 }
                 bool b4 = b2 && b3;
                 if(!b4){
-                    addErrorHierarObjects(res, row, A, err);
+                    addErrorHierarObjects(res, row, aIdNo, err);
                 }
             }
 
