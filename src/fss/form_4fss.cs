@@ -430,7 +430,7 @@ namespace WpfFormsRes.forms.fss {
 
 
     // сумма поэлементно, через запятую или пробел, элементы берутся из mapTab5
-    void sumElemsAndAddToIdOneString11(UIElement uiBase, string id, string s) {
+    void sumElemsFromTab5AndAddToId(UIElement uiBase, string id, string s) {
 
       string[] l1 = s.Split(", ".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
       string[] l = l1.Select(ss => ss.Trim()).ToArray();
@@ -707,9 +707,9 @@ namespace WpfFormsRes.forms.fss {
       XmlNode n1 = doc.DocumentElement.SelectSingleNode("a:TITLE", nsm);
 
       // записать адрес
-      XmlAttribute At1 = n1.Attributes["CADDR"];
-      if (At1 != null) {
-        string s = At1.Value;
+      XmlAttribute aCaddr = n1.Attributes["CADDR"];
+      if (aCaddr != null) {
+        string s = aCaddr.Value;
         // The split positions mirror getCadrFromForm: index 2 goes to a5 and index 3 to a3,
         // matching the write order a1, a2, a5, a3, a6..a9. Changing either side alone swaps those
         // fields on reload.
