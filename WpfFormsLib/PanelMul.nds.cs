@@ -56,7 +56,7 @@ namespace WpfFormsLib
             PanelMul p = (PanelMul)proc.getElementFromIFake(Fake);
             p.OwnerTabs = OwnerTabs;
             p.ParentPanel = ParentPanel;
-            initialByGrid.Add((UIElement)p.Child, p);
+            initialByGrid.Add(p.Child, p);
             return p;
         }
 
