@@ -23,7 +23,7 @@ namespace WpfFormsRes.forms
             return false;
         }
         
-        public string mamas(IEditableAtrib e)
+        public string fixedValue(IEditableAtrib e)
         {
             return "64";
         }
@@ -54,12 +54,12 @@ namespace WpfFormsRes.forms
         public ManualCalcInfo xxx(WpfFormsLib.classes.nabivalka.panelext.PanelAtrib p, string formula)
         {
             var res = new ManualCalcInfo();
-            var panelFirstStraited = getRazdelByAbsoluteTag("Tag0");
-            var pp = panelFirstStraited.getAtribByTagname("a1");
+            var tag0 = getRazdelByAbsoluteTag("Tag0");
+            var a1 = tag0.getAtribByTagname("a1");
             // Until a1 is calculated the result lists it as pending so the formula can be retried.
-            if (pp.Calced)
+            if (a1.Calced)
             {
-                p.Value = pp.Value + "zzzz";
+                p.Value = a1.Value + "zzzz";
                 res.isAllCalced = true;
                 return res;
             }
