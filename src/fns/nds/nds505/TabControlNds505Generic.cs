@@ -129,30 +129,30 @@ namespace WpfFormsRes.forms.fns.nds.nds505 {
 				engineLib.tell("Не найден шаблон " + fullXsl);
 				return;
 			}
-			string html = PanelNabivalka.Visualize(filename, fullXsl);
-			if (string.IsNullOrWhiteSpace(html)) {
-				engineLib.tell("Визуализированный файл не найден: " + html);
+			string htmlFile = PanelNabivalka.Visualize(filename, fullXsl);
+			if (string.IsNullOrWhiteSpace(htmlFile)) {
+				engineLib.tell("Визуализированный файл не найден: " + htmlFile);
 				return;
 			}
-			BarcodeCreator bc1 = new BarcodeCreator(html);
+			BarcodeCreator bc1 = new BarcodeCreator(htmlFile);
 			var s = bc1.generate();
 			// The rendered HTML file is edited in place as Windows-1251, so the template must emit
 			// that encoding.
-			replaceInnKppInHtml(html, innNds1, kppNds1);
-			if (string.IsNullOrWhiteSpace(html)) {
+			replaceInnKppInHtml(htmlFile, innNds1, kppNds1);
+			if (string.IsNullOrWhiteSpace(htmlFile)) {
 				engineLib.tell("Не удалось сформировать документ для визуализации!");
 				return;
 			}
-			FormShowHtml.showHtml(html, Path.GetFileName(filename));
+			FormShowHtml.showHtml(htmlFile, Path.GetFileName(filename));
 		}
-		void replaceInnKppInHtml(string html, string inn, string kpp) {
+		void replaceInnKppInHtml(string htmlFile, string inn, string kpp) {
 			// The parameter holds a file path, not markup; the file is read and rewritten in
 			// Windows-1251.
-			var s = File.ReadAllText(html, Encoding.GetEncoding(1251));
+			var s = File.ReadAllText(htmlFile, Encoding.GetEncoding(1251));
 			StringBuilder b1 = new StringBuilder(s);
 			b1.Replace("INN_STUB", inn);
 			b1.Replace("KPP_STUB", kpp);
-			File.WriteAllText(html, b1.ToString(), Encoding.GetEncoding(1251));
+			File.WriteAllText(htmlFile, b1.ToString(), Encoding.GetEncoding(1251));
 		}
         /// <summary>
         /// Returning null from an override hides the sort button and blocks sorting.
@@ -435,14 +435,14 @@ namespace WpfFormsRes.forms.fns.nds.nds505 {
 					if (IdsFirst != null) p1.setAtribsToPass(IdsFirst);
 					if (IdsLast != null) p1.setAtribsToPass(IdsLast);
 				}
-				var idl1 = proc.IsDatabaseSaveLoad;
+				var wasDatabaseSaveLoad = proc.IsDatabaseSaveLoad;
 				// Database mode is switched on only for this one page and then restored, so the
 				// caller's flag is unchanged.
 				if (proc.IsPrint) proc.IsDatabaseSaveLoad = true;
 				try {
 					p1.procTags(w, proc, sb, "");
 				} finally {
-					proc.IsDatabaseSaveLoad = idl1;
+					proc.IsDatabaseSaveLoad = wasDatabaseSaveLoad;
 				}
 			}
 		}
@@ -484,12 +484,12 @@ namespace WpfFormsRes.forms.fns.nds.nds505 {
 		public void resetPages() {
 			// IdsFirst fields are editable only on the first included page, and IdsLast fields
 			// only on the last one. On all other pages they are blanked and skipped.
-			runFirst(IdsFirst, (i, c) => i != 0);
-			runFirst(IdsLast, (i, c) => i != c - 1);
+			applyPageRule(IdsFirst, (i, c) => i != 0);
+			applyPageRule(IdsLast, (i, c) => i != c - 1);
 			
 		}
-		void runFirst(string[] IdsFirst1, Func<int, int, bool> isHard) {
-			if (IdsFirst1 != null) foreach (var id1 in IdsFirst1) {
+		void applyPageRule(string[] ids, Func<int, int, bool> isHard) {
+			if (ids != null) foreach (var id1 in ids) {
 					var pages1 = getPanels();
 					// Counts only included pages, so "first" and "last" ignore excluded pages.
 					var vps1 = pages1.Where(p => !p.Excluded).ToList();
