@@ -224,8 +224,7 @@ namespace WpfFormsRes.forms.fns.nds
         public override string getFilterForImportFile(Abonent abn1)
         {
             String st1 = getFilePrefix() + "_";
-            string rettmp = string.Format("Файлы {0}*.xml|{0}*.xml", st1);
-            return rettmp;
+            return string.Format("Файлы {0}*.xml|{0}*.xml", st1);
         }
         
         public override void xmlLoadFromDoc(XmlDocument doc)
@@ -245,7 +244,7 @@ namespace WpfFormsRes.forms.fns.nds
             {
                 XmlNode ndsn = doc.DocumentElement.SelectSingleNode("Документ/НДС");
                 var t1s = getInnerTabControls("ВыстСчФ_173.5");
-                TabControl1 t1 = t1s[0] as TabControl1;
+                TabControl1 t1 = t1s[0];
                 xmlLoadRootRazdels(t1, ndsn);
 
                 (t1 as TabControlNds505Generic).resetPages();
@@ -259,7 +258,7 @@ namespace WpfFormsRes.forms.fns.nds
             // Choosing references also marks those appendices as included.
             if (!IsDatabaseSaveLoad)
             {
-                Dictionary<string, string> map = getInnerTagsCount(doc);
+                Dictionary<string, string> map = getInnerTagFiles(doc);
                 if (map.Count > 0)
                 {
                     string s1 = "В импортируемом документе имеются ссылки на файлы приложений. Если в приложениях много данных, загрузка может занять очень большое время. Действительно хотите загрузить эти данные (если не хотите - программа просто использует имена файлов как ссылки при выгрузке)?";
@@ -285,7 +284,7 @@ namespace WpfFormsRes.forms.fns.nds
         private TabControlNds505Generic getTabByMaintagFilename(string s)
         {
             TabControlNds505Generic ret = null;
-            processPrils(true, (t) => { if(ret==null && (t as TabControlNds505Generic).TagnameInMainFile == s) ret = (t as TabControlNds505Generic); });
+            processPrils(true, (t) => { if(ret==null && t.TagnameInMainFile == s) ret = t; });
             return ret;
         }
 
@@ -299,8 +298,7 @@ namespace WpfFormsRes.forms.fns.nds
             List<String> miss = new List<string>();
             processPrils(true, (t) => 
                 {
-                    TabControlNds505Generic t1 = t as TabControlNds505Generic;
-                    XmlNode n1 = doc.DocumentElement.SelectSingleNode("Документ/НДС/" + t1.TagnameInMainFile);
+                    XmlNode n1 = doc.DocumentElement.SelectSingleNode("Документ/НДС/" + t.TagnameInMainFile);
                     if (n1 != null)
                     {
                         if (n1.Attributes.Count > 0)
@@ -312,7 +310,7 @@ namespace WpfFormsRes.forms.fns.nds
                                 string file1 = System.IO.Path.Combine(folder, val);
                                 if (System.IO.File.Exists(file1))
                                 {
-                                    t1.loadOuterDoc(file1);
+                                    t.loadOuterDoc(file1);
                                 }
                                 else
                                 {
@@ -336,13 +334,12 @@ namespace WpfFormsRes.forms.fns.nds
         /// has no attributes, or has a blank first attribute is left out. An empty map means there
         /// is nothing to ask the user about.
         /// </summary>
-        private Dictionary<string,string> getInnerTagsCount(XmlDocument doc)
+        private Dictionary<string,string> getInnerTagFiles(XmlDocument doc)
         {
             Dictionary<string, string> map = new Dictionary<string,string>();
             processPrils(true, (t) =>
                 {
-                    TabControlNds505Generic t1 = t as TabControlNds505Generic;
-                    XmlNode n1 = doc.DocumentElement.SelectSingleNode("Документ/НДС/" + t1.TagnameInMainFile);
+                    XmlNode n1 = doc.DocumentElement.SelectSingleNode("Документ/НДС/" + t.TagnameInMainFile);
                     if (n1 != null)
                     {
                         if (n1.Attributes.Count > 0)
@@ -352,7 +349,7 @@ namespace WpfFormsRes.forms.fns.nds
                             {
                                 string folder = System.IO.Path.GetDirectoryName(importedFromWay);
                                 string file1 = System.IO.Path.Combine(folder, val);
-                                map.Add(t1.TagnameInMainFile, file1);
+                                map.Add(t.TagnameInMainFile, file1);
                             }
                         }
                     }
@@ -453,7 +450,6 @@ namespace WpfFormsRes.forms.fns.nds
 
         protected override string getRefContentPeriods()
         {
-            FormInfo fi = FormInfo;
             if (FormInfo.PeriodOnForm.Period.Cat == PerCat.Квартальный)
             {
                 return getPerContKvart();
