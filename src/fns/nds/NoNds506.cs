@@ -271,9 +271,7 @@ namespace WpfFormsRes.forms.fns.nds
 
             // The flags are set before base.calc runs, so that computation sees the updated title
             // values.
-            var res = base.calc();
-
-            return res;
+            return base.calc();
         }
 
         private int getIncludeCount(string name, string razd)
@@ -284,8 +282,7 @@ namespace WpfFormsRes.forms.fns.nds
             // down, at the first child of the first child.
             if (razd=="Файл12") h1 = h.listChildHierarhs[0];
             else h1 = h.listChildHierarhs[0].listChildHierarhs[0];
-            int cou = h1.Light.Excluded ? 0 : 1;
-            return cou;
+            return h1.Light.Excluded ? 0 : 1;
         }
 
         private void setPrizn(PanelLight tit, string name, string razd, bool create)
@@ -388,9 +385,8 @@ namespace WpfFormsRes.forms.fns.nds
         {
             // Accepts 214, 215, 216, 231 or 331 for any KPP pair except 76, 36, 4T and 5G, so a
             // pair of "50" with 214 passes here.
-            bool c4 = (s56 != "76" && s56 != "36" && s56 != "4T" && s56 != "5G" &&
+            return (s56 != "76" && s56 != "36" && s56 != "4T" && s56 != "5G" &&
                 (po == "214" || po == "215" || po == "216" || po == "231" || po == "331"));
-            return c4;
         }
 
         private void checkPoMestuKpp56_big(List<PanelError> res, PanelAtrib tbPoMestu, PanelAtrib kpp, PanelHierar hDocument)
@@ -491,14 +487,14 @@ namespace WpfFormsRes.forms.fns.nds
         {
             var hPril = hierarMain.getChildRazdelByXpath("Документ\\НДС\\"+s);
 
-            PanelHierar hPril8;
+            PanelHierar hRazdel;
             if (s=="Файл12")
             {
-                hPril8 = hPril.listChildHierarhs[0];
+                hRazdel = hPril.listChildHierarhs[0];
             }
-            else hPril8 = hPril.listChildHierarhs[0].listChildHierarhs[0];
+            else hRazdel = hPril.listChildHierarhs[0].listChildHierarhs[0];
 
-            return hPril8;
+            return hRazdel;
         }
 
         private void checkRazd3Pril1(List<PanelError> res)
@@ -671,7 +667,7 @@ namespace WpfFormsRes.forms.fns.nds
             }
         }
 
-        private void appendPriznak(XmlNode nDocument1, string file8)
+        private void appendPriznak(XmlNode nDocument1, string fileTag)
         {
             XmlAttribute attr1 = null;
             foreach (XmlAttribute xa in nDocument1.Attributes)
@@ -686,7 +682,7 @@ namespace WpfFormsRes.forms.fns.nds
                 // проверить, есть ли нода внутри раздела НДС
                 if (nDocument1.ChildNodes.Count==0)
                 {
-                    string rsNode = mapOutTags[file8];
+                    string rsNode = mapOutTags[fileTag];
                     var ndsUr = nDocument1.OwnerDocument.CreateElement(rsNode);
                     nDocument1.AppendChild(ndsUr);
                 }
@@ -701,11 +697,11 @@ namespace WpfFormsRes.forms.fns.nds
         {
             // The attached paths are saved as extra data only in database mode; xmlLoadFromDoc
             // reads them back in the same mode.
-            if (IsDatabaseSaveLoad) return www;
+            if (IsDatabaseSaveLoad) return writeOuterPrils;
             else return null;
         }
 
-        void www(XmlTextWriter w)
+        void writeOuterPrils(XmlTextWriter w)
         {
             w.WriteStartElement("prils");
             foreach (var s in mapOuters)
@@ -1022,24 +1018,24 @@ namespace WpfFormsRes.forms.fns.nds
 
             PanelHierar hTitul = hierarMain.getChildRazdelByXpath("Документ");
             PanelAtrib pKpp = hTitul.Light.getAtribByTagname("КПП");
-            string v = "1";
+            string inn = "1";
             string kpp = "";
             // For a legal entity both INN and KPP are put in; otherwise INN of the individual goes
             // in and KPP_STUB is replaced by an empty string.
             if (abn.isUl())
             {
-                v = hTitul.Light.getAtribByTagname("ИННЮЛ").Value;
+                inn = hTitul.Light.getAtribByTagname("ИННЮЛ").Value;
                 kpp = pKpp.Value;
             }
             else
             {
-                v = hTitul.Light.getAtribByTagname("ИННФЛ").Value;
+                inn = hTitul.Light.getAtribByTagname("ИННФЛ").Value;
             }
 
             // надо поправить в файле 
             string s = File.ReadAllText(fn, Encoding.GetEncoding(1251));
             StringBuilder sb = new StringBuilder(s);
-            sb.Replace("INN_STUB", v);
+            sb.Replace("INN_STUB", inn);
             sb.Replace("KPP_STUB", kpp);
             File.WriteAllText(fn, sb.ToString(), Encoding.GetEncoding(1251));
 
