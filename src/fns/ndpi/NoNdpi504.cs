@@ -196,7 +196,7 @@ namespace WpfFormsRes.forms.fns.ndpi {
         /// Fields whose choice triggers the duplicate pair check in afterRefPressed. Each id ends
         /// in its section digit.
         /// </summary>
-        List<string> list1 = new List<string>{"kbk4", "kbk2", "kbk3", "kbk5", "kbk7" , 
+        List<string> pairFieldIds = new List<string>{"kbk4", "kbk2", "kbk3", "kbk5", "kbk7" , 
             "oktmo2", "oktmo3", "oktmo4", "oktmo5", "oktmo7"};
         /// <summary>
         /// Sections that carry a KBK+OKTMO pair. Every entry must be a key of mapFilter.
@@ -315,8 +315,7 @@ namespace WpfFormsRes.forms.fns.ndpi {
                 lstPrepare.Add(kod + "-" + kvp.Value);
             }
             sarr = lstPrepare.ToArray();
-            string res = string.Join("\r\n", sarr);
-            return res;
+            return string.Join("\r\n", sarr);
         }
 
 
@@ -432,8 +431,7 @@ namespace WpfFormsRes.forms.fns.ndpi {
         private List<string> getKbkSubListByRazdelNumber(string razdNomer) {
             if (razdNomer != null && mapFilter.ContainsKey(razdNomer)) {
                 var mapAllKbk = PanelReference.getMapFromRefName("kbkrefauto");
-                var lstKbk = getKbkListFromMap(mapAllKbk, mapFilter[razdNomer]);
-                return lstKbk;
+                return getKbkListFromMap(mapAllKbk, mapFilter[razdNomer]);
             }
             else return null;
         }
@@ -485,8 +483,7 @@ namespace WpfFormsRes.forms.fns.ndpi {
                 }
             }
             if (listRes.Count == 0) return null;
-            string res1 = string.Join("\r\n", listRes.ToArray());
-            return res1;
+            return string.Join("\r\n", listRes.ToArray());
         }
 
         
@@ -570,7 +567,7 @@ namespace WpfFormsRes.forms.fns.ndpi {
             int nstr = 100;
             foreach (var pair1 in mapPairs) {
                 if (pair1.isNotFull) continue;
-                ((TextBox)pair1.NalPu).Text = nstr.ToString();
+                pair1.NalPu.Text = nstr.ToString();
                 ++nstr;
                 double sum2 = getSumFromPair(pair1, "2");
                 double sum3 = getSumFromPair(pair1, "3");
@@ -583,7 +580,7 @@ namespace WpfFormsRes.forms.fns.ndpi {
                 sumAll += sum4;
                 sumAll += sum5;
                 sumAll += sum7;
-                ((TextBox)pair1.NalPu).Text = getStringFromDouble(sumAll);
+                pair1.NalPu.Text = getStringFromDouble(sumAll);
             }
         }
 
@@ -591,7 +588,7 @@ namespace WpfFormsRes.forms.fns.ndpi {
             var panels = getRazdelsByKbk(pair1.kbk, razdNum);
             double dblRes = 0;
             foreach (PanelMul p in panels) {
-                double dblOktmo = getPanelsByOktmo(p, pair1.oktmo, razdNum);
+                double dblOktmo = getSumByOktmo(p, pair1.oktmo, razdNum);
                 dblRes += dblOktmo;
             }
             return dblRes;
@@ -628,7 +625,7 @@ namespace WpfFormsRes.forms.fns.ndpi {
         /// Adds the sums of every OKTMO block whose text equals oktmo exactly. Two blocks with the
         /// same OKTMO are both counted, and no match gives 0.
         /// </summary>
-        private double getPanelsByOktmo(PanelMul panParentKbk, string oktmo, string razdNum) {
+        private double getSumByOktmo(PanelMul panParentKbk, string oktmo, string razdNum) {
             PanelMul[] panels = getPanelsWithOktmoFromPanelKbk(panParentKbk, razdNum);
             List<double> allOktmos = new List<double>();
             string idTbOktmo = "oktmo" + razdNum;
@@ -698,12 +695,10 @@ namespace WpfFormsRes.forms.fns.ndpi {
                 throw new ArgumentOutOfRangeException("razdNum");
         }
         private string get110valFromRazd5(PanelMul p) {
-            string s110 = p.findTextBoxValueTrimmed("5.110");
-            return s110;
+            return p.findTextBoxValueTrimmed("5.110");
         }
         private string get110valFromRazd4(PanelMul p) {
-            string s110 = p.findTextBoxValueTrimmed("КодДПИ41");
-            return s110;
+            return p.findTextBoxValueTrimmed("КодДПИ41");
         }
         private string getNameRazdel(string num) {
             return "razdel" + num;
@@ -740,7 +735,7 @@ namespace WpfFormsRes.forms.fns.ndpi {
         /// </summary>
         protected override void afterRefPressed(TextBox1 cbr, System.Windows.Controls.Button btn,
             string val, string valOld, string[] sarr) {
-            if (list1.Contains(cbr.Id)) {
+            if (pairFieldIds.Contains(cbr.Id)) {
                 string numStr = cbr.Id.Substring(cbr.Id.Length - 1, 1);
                 PanelMul pClone = getParentalRootPanelMul(cbr);
                 if (pClone != null) {
@@ -1000,10 +995,10 @@ namespace WpfFormsRes.forms.fns.ndpi {
         /// </summary>
         public override void loadReferencesPure() {
             base.loadReferencesPure();
-            string resKpp = getRefStringFromFreeStrings(koddpi);
-            mapRefsLocal.Add("КодДпи", resKpp);
-            resKpp = getRefStringFromFreeStrings(kodOsnov);
-            mapRefsLocal.Add("КодОснов", resKpp);
+            string refContent = getRefStringFromFreeStrings(koddpi);
+            mapRefsLocal.Add("КодДпи", refContent);
+            refContent = getRefStringFromFreeStrings(kodOsnov);
+            mapRefsLocal.Add("КодОснов", refContent);
         }
 
         /// <summary>
@@ -1019,8 +1014,7 @@ namespace WpfFormsRes.forms.fns.ndpi {
         }
 
         private Dictionary<string, string> getKbkListForThisForm() {
-            var mapAllKbk = PanelReference.getMapFromRefName("kbkrefauto");
-            return mapAllKbk;
+            return PanelReference.getMapFromRefName("kbkrefauto");
         }
 
         /// <summary>
@@ -1055,7 +1049,7 @@ namespace WpfFormsRes.forms.fns.ndpi {
             var mapAll = getKbkSubLists();
             var listAllKbk = getKbkListForThisForm();
             foreach (string r in razdNumbers) {
-                string name = getNameRazdel(r.ToString());
+                string name = getNameRazdel(r);
                 processRazdels((p) => {
                     if (p.Id != null && p.Id == name) {
                         checkKbkMatchToRazdel(p, listAllKbk, mapAll, r, errs);
@@ -1081,13 +1075,13 @@ namespace WpfFormsRes.forms.fns.ndpi {
         /// "00000000000000000000". "18210701011011000110" is flagged. An empty KBK is not checked.
         /// </summary>
         private void checkZeroes1(List<ErrorItem> errs, PanelMul p, string dpiId, string kbkId, string kbkVal) {
-            TextBox1 tbvr41 = p.findTextBoxById(dpiId);
-            TextBox1 tbkbk4 = p.findTextBoxById(kbkId);
-            if (!tbkbk4.IsEmpty) {
-                var stK4 = tbkbk4.getText();
-                var stK4WithoutZeroes = stK4.Replace("0", "");
-                var stK4IsFiled = stK4WithoutZeroes.Length > 0;
-                if (tbvr41.getText() == kbkVal && stK4IsFiled) addError(errs, tbkbk4, "должно содержать только нули, если", tbvr41, ("равно " + kbkVal + EXPLAIN_KBK));
+            TextBox1 tbDpi = p.findTextBoxById(dpiId);
+            TextBox1 tbKbk = p.findTextBoxById(kbkId);
+            if (!tbKbk.IsEmpty) {
+                var stKbk = tbKbk.getText();
+                var stKbkWithoutZeroes = stKbk.Replace("0", "");
+                var stKbkIsFilled = stKbkWithoutZeroes.Length > 0;
+                if (tbDpi.getText() == kbkVal && stKbkIsFilled) addError(errs, tbKbk, "должно содержать только нули, если", tbDpi, ("равно " + kbkVal + EXPLAIN_KBK));
             }
         }
 
@@ -1119,7 +1113,7 @@ namespace WpfFormsRes.forms.fns.ndpi {
         /// </summary>
         private void checkKbkMatchToRazdel(PanelMul p, Dictionary<string, string> listAllKbk,
             Dictionary<string, List<string>> mapAll, string r, List<ErrorItem> errs) {
-            TextBox1 tbKbk1 = p.findTextBoxById(getNameKbk(r.ToString()));
+            TextBox1 tbKbk1 = p.findTextBoxById(getNameKbk(r));
             if (tbKbk1.IsEmpty) return;
             var kbk1 = tbKbk1.getText();
             if (!listAllKbk.ContainsKey(kbk1)) {
@@ -1138,8 +1132,7 @@ namespace WpfFormsRes.forms.fns.ndpi {
         }
 
         private string getNoKbkThisFormString(string kbk) {
-            var s = string.Format("такого КБК ({0}) не может быть для этой формы", kbk);
-            return s;
+            return string.Format("такого КБК ({0}) не может быть для этой формы", kbk);
         }
 
         protected override string getRefContentPeriodsReorg() {
