@@ -152,9 +152,7 @@ namespace WpfFormsRes.forms.fns.ndpi
             if ("-1".Equals(razdNomer)) return null;
 
             Dictionary<string, string> targetRef = PanelReference.getMapFromRefName("КБК" + razdNomer);
-            List<string> kbkList = targetRef.Keys.Select(a => a).ToList();
-
-            return kbkList;
+            return targetRef.Keys.ToList();
         }
 
         private List<StructKbkOktmo> getKbkOktmoPairs(string razdNomer)
@@ -205,8 +203,7 @@ namespace WpfFormsRes.forms.fns.ndpi
             // empty picker.
             if (resList.Count == 0) return null;
 
-            string r = string.Join("\r\n", resList.ToArray());
-            return r;
+            return string.Join("\r\n", resList.ToArray());
         }
 
         private string getKbkFromRazdel1(TextBox1 tbTarget)
@@ -302,21 +299,21 @@ namespace WpfFormsRes.forms.fns.ndpi
                     // Sections 2, 3 and 8 keep the budget code on the section and territories in
                     // child sections; 4 and 7 hold both on one panel; 5 and the coal section use
                     // their own nested layouts, each handled by its own method.
-                    int checked_238 = 0;
-                    checked_238 += checkKbkOktmo_238(hNdpi, res, "ИсчНалНефт", "ПокРасчНал");
-                    checked_238 += checkKbkOktmo_238(hNdpi, res, "ИсчНалГаз", "ПокРасчНал");
-                    checked_238 += checkKbkOktmo_238(hNdpi, res, "ИсчНалНефтНДД", "РасчНалУч");
-                    checked_238 += checkKbkOktmo_47(hNdpi, res, "ИсчУплНалНов");
-                    checked_238 += checkKbkOktmo_47(hNdpi, res, "ИсчУплНалУг");
-                    checked_238 += checkKbkOktmo_5(hNdpi, res);
-                    checked_238 += checkKbkOktmo_711(hNdpi, res);
+                    int matchedPairs = 0;
+                    matchedPairs += checkKbkOktmo_238(hNdpi, res, "ИсчНалНефт", "ПокРасчНал");
+                    matchedPairs += checkKbkOktmo_238(hNdpi, res, "ИсчНалГаз", "ПокРасчНал");
+                    matchedPairs += checkKbkOktmo_238(hNdpi, res, "ИсчНалНефтНДД", "РасчНалУч");
+                    matchedPairs += checkKbkOktmo_47(hNdpi, res, "ИсчУплНалНов");
+                    matchedPairs += checkKbkOktmo_47(hNdpi, res, "ИсчУплНалУг");
+                    matchedPairs += checkKbkOktmo_5(hNdpi, res);
+                    matchedPairs += checkKbkOktmo_711(hNdpi, res);
 
                     // Pairs are formatted "kbk / oktmo" so they compare directly with the strings
                     // built in the section checks.
                     List<string> exist = getPairsFromRazdel1();
                     // Raised once, only when section 1 has complete pairs and no section 2-5 or
                     // 7-8 pair matches any of them.
-                    if (exist.Count > 0 && checked_238 == 0)
+                    if (exist.Count > 0 && matchedPairs == 0)
                     {
                         PanelHierar pr = this.hierarMain.getChildRazdelByXpath("Документ\\НДПИ\\СумНалПУ");
                         res.Add(new PanelError() { Text = "Если выбрана пара значений КБК/ОКТМО в разделе 1, то должен быть хотя бы один раздел 2-5 или 7-8 с такой же парой", RazdelName = pr.DisplayName, TreeViewItem = pr.ParentTreeViewItem });
@@ -492,8 +489,7 @@ namespace WpfFormsRes.forms.fns.ndpi
             List<StructKbkOktmo> sPyList = getKbkOktmoPairs("-1");
             // Half-filled pairs are dropped and repeats merged, so a pair is either present or
             // not.
-            List<string> res = sPyList.Where(a => !string.IsNullOrWhiteSpace(a.kbk) && !string.IsNullOrWhiteSpace(a.oktmo)).Select(a => a.kbk + " / " + a.oktmo).Distinct().ToList();
-            return res;
+            return sPyList.Where(a => !string.IsNullOrWhiteSpace(a.kbk) && !string.IsNullOrWhiteSpace(a.oktmo)).Select(a => a.kbk + " / " + a.oktmo).Distinct().ToList();
         }
 
         private int checkKbkOktmo_238(PanelHierar hNdpi, List<PanelError> err, string raz, string subraz)
@@ -521,15 +517,15 @@ namespace WpfFormsRes.forms.fns.ndpi
                 {
                     if (hsubChild.Light.Excluded) continue;
 
-                    string kbkLight = hsubChild.Light.getAtribValueByTagname("ОКТМО");
-                    if (string.IsNullOrWhiteSpace(kbkLight))
+                    string oktmoLight = hsubChild.Light.getAtribValueByTagname("ОКТМО");
+                    if (string.IsNullOrWhiteSpace(oktmoLight))
                     {
                         continue;
                     }
 
                     // Code from the section, territory from each non-excluded child section of
                     // type subraz.
-                    string joined = kbk + " / " + kbkLight;
+                    string joined = kbk + " / " + oktmoLight;
                     bool exists = exist.Contains(joined);
                     if (!exists)
                     {
