@@ -79,7 +79,7 @@ namespace WpfFormsRes.forms.fns.ndfl
             XmlNode n1_node = doc.DocumentElement.SelectSingleNode("Документ/НДФЛ6/ОбобщПоказ/@УдержНалИт");
 
             if (n1_node != null) {
-                string val1 = ((XmlAttribute)n1_node).Value;
+                string val1 = n1_node.Value;
                 long val1_2;
                 // A value with a fractional part fails long.TryParse and contributes nothing
                 // rather than being rounded.
@@ -149,8 +149,7 @@ namespace WpfFormsRes.forms.fns.ndfl
         }
         public override string getFormFilename()
         {
-            string f_name = "ndfl_6";
-            return f_name;
+            return "ndfl_6";
         }
 
         public override void xmlLoadFromDoc(XmlDocument s)
@@ -256,8 +255,8 @@ namespace WpfFormsRes.forms.fns.ndfl
             PanelMul razdel2 = findFirstPanelMulById(RAZDEL_2);
             if (!razdel2.Excluded)
             {
-                PanelMul[] d100_arr = findPanelMulById(razdel2, "СумДата"); 
-                foreach (PanelMul p in d100_arr)
+                PanelMul[] sumDataPanels = findPanelMulById(razdel2, "СумДата"); 
+                foreach (PanelMul p in sumDataPanels)
                 {
                     var d100 = findDatePickerById(p, "d100");
                     var d110 = findDatePickerById(p, "d110");
@@ -436,8 +435,8 @@ namespace WpfFormsRes.forms.fns.ndfl
             PanelMul razdel2 = findFirstPanelMulById(RAZDEL_2);
             if (!razdel2.Excluded)
             {
-                PanelMul[] d100_arr = findPanelMulById(razdel2, "СумДата");
-                foreach (PanelMul p in d100_arr)
+                PanelMul[] sumDataPanels = findPanelMulById(razdel2, "СумДата");
+                foreach (PanelMul p in sumDataPanels)
                 {
                     var d110 = findDatePickerById(p, "d110");
                     var d120 = findDatePickerById(p, "d120");
