@@ -79,7 +79,6 @@ namespace WpfFormsRes.forms.fns.ndfl2.ver505
         {
             tab1 = new TabControl();
             readStyles(doc);
-            ResourceDictionary resDict = tab1.Resources;
             resDic = tab1.Resources;
             object templ = engineLib.getResource("tabControlNdfl2Template");
             doc1 = doc;
@@ -88,7 +87,6 @@ namespace WpfFormsRes.forms.fns.ndfl2.ver505
             nodeCuTempl = doc1.DocumentElement.SelectSingleNode("tabs/tab/GridSplittered2");
             dock = new DockPanel2018();
 
-            PanelLight uc;
             FrameworkElement ele1 = getUpperContentPanel();  
            
             dock.Children.Add(ele1);
@@ -109,8 +107,7 @@ namespace WpfFormsRes.forms.fns.ndfl2.ver505
         }
         string getTaxcodeFromTitul()
         {
-            string str = abn.Taxcode2Anyway;
-            return str;
+            return abn.Taxcode2Anyway;
         }
         string getKpp()
         {
@@ -292,7 +289,7 @@ namespace WpfFormsRes.forms.fns.ndfl2.ver505
                 {
                     pp = new Person(nodeCuTempl,this);
                     pp.addSpravkaWithLoadingStructure(this);
-                    FrameworkElement ele1 = addPersonVkladka(pp);
+                    addPersonVkladka(pp);
                 }
                 curPerson = pp;
                 curSpravkaIndex = 0;
@@ -691,7 +688,7 @@ namespace WpfFormsRes.forms.fns.ndfl2.ver505
         /// Writes a single file with blank sign and territory code holding every certificate;
         /// nothing is written when there are no persons.
         /// </summary>
-        public override void createRes1(Stream targetStream, bool preee)
+        public override void createRes1(Stream targetStream, bool isPreview)
         {
             if (stackPerson.Children.Count == 0) return;
             saveCurrentSpravka();
@@ -723,7 +720,6 @@ namespace WpfFormsRes.forms.fns.ndfl2.ver505
             procSpravkas((p) =>
             {
                 p.runThruPanels();
-                int gg = 11;
             });
             return new List<ErrorItem>();
         }
@@ -755,7 +751,7 @@ namespace WpfFormsRes.forms.fns.ndfl2.ver505
            
             Person person = new Person(nodeCuTempl,this);
             person.addSpravkaWithLoadingStructure(this);
-            FrameworkElement ele1 = addPersonVkladka(person);
+            addPersonVkladka(person);
             setAbonentInfo();
             curPerson = person;
             curSpravkaIndex = 0;
@@ -920,8 +916,7 @@ namespace WpfFormsRes.forms.fns.ndfl2.ver505
         void spravka_ClickWithoutSave(object sender)
         {
             RadioButton rb = sender as RadioButton;
-            int i1 = (int)rb.Tag;
-            curSpravkaIndex = i1;
+            curSpravkaIndex = (int)rb.Tag;
             visualize();
         }
 
@@ -1000,7 +995,6 @@ namespace WpfFormsRes.forms.fns.ndfl2.ver505
                     plFio.setAtrValueByTagIfAC("Имя", abn.Ima);
                     plFio.setAtrValueByTagIfAC("Отчество", abn.Otch);
                 }
-                int gg = 1;
             });
         }
         #endregion
@@ -1071,8 +1065,7 @@ namespace WpfFormsRes.forms.fns.ndfl2.ver505
                     res.Add(pe);
                 }
                 else hashes.Add(fullHash);
-                bool ss = checkSpravkas(per);
-                if (!ss)
+                if (!checkSpravkas(per))
                 {
                     PanelError pe = new PanelError();
                     pe.Index = i;
@@ -1089,13 +1082,13 @@ namespace WpfFormsRes.forms.fns.ndfl2.ver505
         bool checkSpravkas(Person p)
         {
             if (p.CountSpravka == 1) return true;
-            string z = null;
+            string firstHash = null;
             for (int i = 0; i < p.CountSpravka; i++)
             {
                 PanelLight s = p.getSpravkaByIndex(i);
-                string t = getHashOfSpravka(s);
-                if (i == 0) z = t;
-                else if(!z.Equals(t))
+                string hash = getHashOfSpravka(s);
+                if (i == 0) firstHash = hash;
+                else if(!firstHash.Equals(hash))
                 {
                     return false; 
                 }
@@ -1409,8 +1402,8 @@ namespace WpfFormsRes.forms.fns.ndfl2.ver505
             Abonent abn = new Abonent();
             XmlNode xn = doc.DocumentElement.SelectSingleNode("СвРекв/СвФЛ/@ИННФЛ");
             XmlNode xn1 = doc.DocumentElement.SelectSingleNode("СвРекв/СвЮЛ/@ИННЮЛ");
-            if (xn != null) abn.Inn =( xn as XmlAttribute).Value;
-            else if (xn1 != null) abn.Inn = (xn1 as XmlAttribute).Value;
+            if (xn != null) abn.Inn = xn.Value;
+            else if (xn1 != null) abn.Inn = xn1.Value;
             return abn;
         }
 
@@ -1461,7 +1454,7 @@ namespace WpfFormsRes.forms.fns.ndfl2.ver505
             List<PanelLight> spravkas = getCopySpravkas();
             Person person = new Person(nodeCuTempl,this);
             foreach (PanelLight pl in spravkas) person.addSpravka(pl);
-            FrameworkElement ele1 = addPersonVkladka(person);
+            addPersonVkladka(person);
             setAbonentInfo();
             curPerson = person;
             curSpravkaIndex = 0;
@@ -1661,13 +1654,12 @@ namespace WpfFormsRes.forms.fns.ndfl2.ver505
                     ei1 = w.getSelected();
                 }
                 else return;
-                RadioButton onlyOne = null;
+                RadioButton lastAdded = null;
                 foreach (EmploItem ei in ei1)
                 {
                     Person p = new Person(nodeCuTempl,this);
                     p.addSpravkaWithLoadingStructure(this);
-                    FrameworkElement ff = addPersonVkladka(p);
-                    onlyOne = ff as RadioButton;
+                    lastAdded = addPersonVkladka(p) as RadioButton;
                     PanelLight spr = p.getSpravkaByIndex(0);
                     PanelLight poluchDoh = spr.getPanelOwnByTagName("ПолучДох");
                     PanelLight ids = poluchDoh.getPanelOwnByTagName("УдЛичнФЛ");
@@ -1687,7 +1679,7 @@ namespace WpfFormsRes.forms.fns.ndfl2.ver505
 
                 setAbonentInfo();
                 // The last added tab is opened; with no selection nothing is opened.
-                if(onlyOne!=null)person_Click(onlyOne, null);
+                if(lastAdded!=null)person_Click(lastAdded, null);
                 refreshNamesOnVkladkas();
                 nabi.setMody();
             }
