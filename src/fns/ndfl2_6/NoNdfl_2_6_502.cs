@@ -79,8 +79,7 @@ namespace WpfFormsRes.forms.fns.ndfl2_6
             PanelLight razD = getRazdelByAbsoluteTag("Документ");
             string per = razD.getAtribValueByTagname("Период");
 
-            bool isPeriodGood = goodsPeriods.Contains(per);
-            return isPeriodGood;
+            return goodsPeriods.Contains(per);
         }
 
         /// <summary>
@@ -392,12 +391,12 @@ namespace WpfFormsRes.forms.fns.ndfl2_6
                             "Сумма дохода раздела 2 по ставке " + s1.stavka + "% и КБК " + s1.kbk + " не равна общей сумме доходов из раздела 2 всех справок",
                             s1.razdel, ErrorType.WARNING);
                     }
-                    comapeLongs(res, s1.sum140, s2.sum140, "140", s1, 2);
-                    comapeLongs(res, s1.sum150, s2.sum150, "150", s1, 2);
-                    comapeLongs(res, s1.sum155, s2.sum155, "155", s1, 2);
-                    comapeLongs(res, s1.sum160, s2.sum160, "160", s1, 2);
-                    comapeLongs(res, s1.sum170, s2.sum170, "170", s1, 4);
-                    comapeLongs(res, s1.sum180, s2.sum180, "180", s1, 2);
+                    compareLongs(res, s1.sum140, s2.sum140, "140", s1, 2);
+                    compareLongs(res, s1.sum150, s2.sum150, "150", s1, 2);
+                    compareLongs(res, s1.sum155, s2.sum155, "155", s1, 2);
+                    compareLongs(res, s1.sum160, s2.sum160, "160", s1, 2);
+                    compareLongs(res, s1.sum170, s2.sum170, "170", s1, 4);
+                    compareLongs(res, s1.sum180, s2.sum180, "180", s1, 2);
                 }
             }
         }
@@ -405,7 +404,7 @@ namespace WpfFormsRes.forms.fns.ndfl2_6
         /// <summary>
         /// razd is the certificate section number shown in the message. It is 4 only for line 170.
         /// </summary>
-        private void comapeLongs(List<PanelError> res, long x1, long x2, string kod, Sums110_140 mi1, int razd)
+        private void compareLongs(List<PanelError> res, long x1, long x2, string kod, Sums110_140 mi1, int razd)
         {
             if (x1 != x2)
             {
