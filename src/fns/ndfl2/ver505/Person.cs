@@ -207,8 +207,7 @@ public class Person
         string prizn = p.getAtribValueByTagname("Признак");
         PanelLight pSvNa = p.getPanelOwnByTagName("СвНА");
         string okt = pSvNa.getAtribValueByTagname("ОКТМО");
-        string s = prizn + "_" + okt;
-        return s;
+        return prizn + "_" + okt;
     }
 
     /// <summary>
@@ -268,8 +267,7 @@ public class Person
         string prizn = p.getAtribValueByTagname("Признак");
         PanelLight pSvNA = p.getPanelOwnByTagName("СвНА");
         string okt = pSvNA.getAtribValueByTagname("ОКТМО");
-        string s = string.Format("Справка [Признак: {0}, ОКТМО: {1}]", prizn, okt);
-        return s;
+        return string.Format("Справка [Признак: {0}, ОКТМО: {1}]", prizn, okt);
     }
 };
 }
