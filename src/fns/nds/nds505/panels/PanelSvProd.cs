@@ -20,7 +20,7 @@ namespace WpfFormsRes.forms.fns.nds.nds505.panels
 		/// Operation codes that make this block mandatory; they match the ranges spelled out in the
 		/// error text.
 		/// </summary>
-		private List<int> numbers = new List<int> {
+		private List<int> mandatoryOperCodes = new List<int> {
 			1,
 			2,
 			13,
@@ -120,8 +120,8 @@ namespace WpfFormsRes.forms.fns.nds.nds505.panels
 			PanelMul pmParent = PanelMul.getFirstParentPanelMul(this);
 			// The operation-code rule applies only under purchase-book rows; any other parent
 			// skips it.
-			bool flag = pmParent.TagName == "КнПокСтр" || pmParent.TagName == "КнПокДЛСтр";
-			if (!flag) return;
+			bool isPurchaseBookRow = pmParent.TagName == "КнПокСтр" || pmParent.TagName == "КнПокДЛСтр";
+			if (!isPurchaseBookRow) return;
 
 			List<IEditableAtrib> atribs = pmParent.getAllAtribsByTagName("КодВидОпер");
 			foreach (IEditableAtrib atrib in atribs)
@@ -134,7 +134,7 @@ namespace WpfFormsRes.forms.fns.nds.nds505.panels
 				bool isParsed = int.TryParse(text, out textValue);
 				if (isParsed)
 				{
-					if (this.numbers.Contains(textValue))
+					if (this.mandatoryOperCodes.Contains(textValue))
 					{
 						ErrorItem.addError(res, this, "блок обязателен к заполнению при наличии элемента КодВидОпер со значением из перечня: 01-02, 13, 15-18, 22, 24-28, 32, 34, 36, 41-44");
 						// One error per block is enough, however many codes match.
