@@ -778,13 +778,13 @@ namespace WpfFormsRes.forms.fns.ndpi {
             if (nodeOne != null) {
                 PanelMul panelOne = pMain.findPanelByTagName(strSubnodeOne);
                 setValuesToPanelWithStates(panelOne, nodeOne);
-                var nDanDpiUgUch = nodeOne.SelectNodes(strSubnodeMany);
+                var nodesMany = nodeOne.SelectNodes(strSubnodeMany);
                 var nextPanelOne = panelOne.findPanelByTagName(strSubnodeMany);
                 // Cloned panels are returned in node order, so index i of the panels pairs with
                 // index i of the nodes.
-                var otsiljRows = xmlClonePanelsFromNodesList(nextPanelOne, nDanDpiUgUch);
+                var otsiljRows = xmlClonePanelsFromNodesList(nextPanelOne, nodesMany);
                 for (int i5 = 0; i5 < otsiljRows.Count; i5++) {
-                    setValuesToPanelWithStates(otsiljRows[i5], nDanDpiUgUch[i5]);
+                    setValuesToPanelWithStates(otsiljRows[i5], nodesMany[i5]);
                 }
             }
         }
@@ -877,9 +877,9 @@ namespace WpfFormsRes.forms.fns.ndpi {
                 var panelList1 = xmlClonePanelsFromNodesList(panel5, s1);
                 for (int i1 = 0; i1 < s1.Count; i1++) {
                     setValuesToPanelWithStates(panelList1[i1], s1[i1]);
-                    PanelMul panelOktmo = panelList1[i1].findPanelByTagName("КолДПИЗалОсн");
+                    PanelMul panelOsn = panelList1[i1].findPanelByTagName("КолДПИЗалОсн");
                     var povtorsList = s1[i1].SelectNodes("КолДПИЗалОсн");
-                    var panelList2 = xmlClonePanelsFromNodesList(panelOktmo, povtorsList);
+                    var panelList2 = xmlClonePanelsFromNodesList(panelOsn, povtorsList);
                     for (int i2 = 0; i2 < povtorsList.Count; i2++) {
                         setValuesToPanelWithStates(panelList2[i2], povtorsList[i2]);
                     }
