@@ -614,36 +614,36 @@ namespace WpfFormsRes.forms.fns.nds
                     string numPril = sr[1];
 
                     // если есть внутри файл 10, 11, 12 или иной, то загрузить
-                    var node10 = doc.DocumentElement.SelectSingleNode("Документ/НДС/" + rsName);
+                    var nodePril = doc.DocumentElement.SelectSingleNode("Документ/НДС/" + rsName);
                     // The first attribute of the node is taken as the name of the appendix file,
                     // looked up in the folder of importedFromWay.
-                    if (node10!=null && node10.Attributes.Count>0)
+                    if (nodePril!=null && nodePril.Attributes.Count>0)
                     {
-                        var attr = node10.Attributes[0];
+                        var attr = nodePril.Attributes[0];
                         // значит есть файл для импорта
                         string dir = Path.GetDirectoryName(importedFromWay);
                         // предполагается, что загружаемый файл лежит там же, что и этот
-                        string fn10 = Path.Combine(dir, attr.Value);
-                        if (File.Exists(fn10))
+                        string fnPril = Path.Combine(dir, attr.Value);
+                        if (File.Exists(fnPril))
                         {
-                            XmlDocument doc10 = new XmlDocument();
+                            XmlDocument docPril = new XmlDocument();
                             // With no resolver, external entities and DTDs in the appendix file
                             // are not fetched.
-                            doc10.XmlResolver = null;
-                            doc10.Load(fn10);
-                            var node10Doc = doc10.DocumentElement.SelectSingleNode("Документ");
+                            docPril.XmlResolver = null;
+                            docPril.Load(fnPril);
+                            var nodePrilDoc = docPril.DocumentElement.SelectSingleNode("Документ");
                             // The node must be imported into doc before it can be appended to that
                             // document.
-                            XmlNode node10DocClone = doc.ImportNode(node10Doc, true);
+                            XmlNode nodePrilDocClone = doc.ImportNode(nodePrilDoc, true);
                             var nodeNdsR = doc.DocumentElement.SelectSingleNode("Документ/НДС");
                             string name = "Файл" + numPril;
-                            var node10r = doc.CreateElement(name);
-                            node10r.AppendChild(node10DocClone);
+                            var nodeFile = doc.CreateElement(name);
+                            nodeFile.AppendChild(nodePrilDocClone);
 
                             // из атрибутов файла импорта взять и положить один признак
-                            this.appendPriznak(node10DocClone, name);
+                            this.appendPriznak(nodePrilDocClone, name);
 
-                            nodeNdsR.AppendChild(node10r);
+                            nodeNdsR.AppendChild(nodeFile);
                         }
                     }
                 }
