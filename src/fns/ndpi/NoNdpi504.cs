@@ -837,13 +837,13 @@ namespace WpfFormsRes.forms.fns.ndpi {
         /// Each clone is marked not Excluded, so loaded sections take part in calculation and
         /// checks.
         /// </summary>
-        private void runByTag(XmlNode nNdpi, TabItem t4, string s, Action<TabItem, XmlNode> run1) {
+        private void runByTag(XmlNode nNdpi, TabItem tab, string s, Action<TabItem, XmlNode> run1) {
             var nPis = nNdpi.SelectNodes(s);
             if (nPis.Count == 0) return;
-            var tabsOtsilj4 = getClonedTabs(t4, nPis);
-            for (int i = 0; i < tabsOtsilj4.Count; i++) {
-                run1(tabsOtsilj4[i], nPis[i]);
-                PanelMul panel = getMainElementOfTabItem(tabsOtsilj4[i]) as PanelMul;
+            var clonedTabs = getClonedTabs(tab, nPis);
+            for (int i = 0; i < clonedTabs.Count; i++) {
+                run1(clonedTabs[i], nPis[i]);
+                PanelMul panel = getMainElementOfTabItem(clonedTabs[i]) as PanelMul;
                 panel.Excluded = false;
             }
         }
