@@ -58,12 +58,12 @@ namespace WpfFormsRes.forms.fns.ndfl
             List<FormHistoryInfo> hlist = FormInfo.getListHistory();
             if (hlist.Count == 0) return 0;
 
-            int y1 = FormInfo.PeriodOnForm.Year;
-            int n1 = FormInfo.PeriodOnForm.Period.Num; // 1...4
+            int year = FormInfo.PeriodOnForm.Year;
+            int periodNum = FormInfo.PeriodOnForm.Period.Num; // 1...4
 
             // Earlier years are never considered, so the first period of a year always carries
             // over 0.
-            List<FormHistoryInfo> lfil = hlist.Where(a => (a.PeriodYear == y1 && a.PeriodNum < n1)).OrderByDescending(a => a.PeriodNum).ToList();
+            List<FormHistoryInfo> lfil = hlist.Where(a => (a.PeriodYear == year && a.PeriodNum < periodNum)).OrderByDescending(a => a.PeriodNum).ToList();
             if (lfil.Count == 0) return 0;
 
             long res = 0;
