@@ -102,9 +102,9 @@ namespace WpfFormsRes.forms.fns.nds.nds505 {
 			return fullXsl;
 		}
 		void print_Click(object sender, RoutedEventArgs e) {
-			NoNds505 formPureProc1 = proc as NoNds505;
-			string innNds1 = formPureProc1.getInn(), kppNds1 = formPureProc1.getKpp();
-			var idFile1 = formPureProc1.getIdFile1();
+			NoNds505 ndsForm = proc as NoNds505;
+			string innNds1 = ndsForm.getInn(), kppNds1 = ndsForm.getKpp();
+			var idFile1 = ndsForm.getIdFile1();
 			// The id file must be rebuilt before writing, because the file name is derived from
 			// the current INN/KPP-based id of the main form.
 			createIdFile(idFile1);
