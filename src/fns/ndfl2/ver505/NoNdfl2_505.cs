@@ -961,22 +961,22 @@ namespace WpfFormsRes.forms.fns.ndfl2.ver505
         }
         protected override void setAbonentInfo()
         {
-            string pr1 = abn.isUP ? "2" : "1";
-            PODPISANT po1 = getPodpisantInfo(pr1);
+            string prPodp = abn.isUP ? "2" : "1";
+            PODPISANT podpisant = getPodpisantInfo(prPodp);
             procSpravkas((spravka) =>
             {
                 spravka.setAtrValueByTag("ОтчетГод", FormInfo.PeriodOnForm.Year.ToString());
                 spravka.setAtrValueByTag("КодНО", getTaxcodeFromTitul());
                 spravka.setAtrValueByTag("ДатаДок", DateTime.Now.ToShortDateString());
                 PanelLight pl = spravka.getPanelOwnByTagName("Подписант");
-                pl.setAtrValueByTagIfAC("ПрПодп", pr1);
+                pl.setAtrValueByTagIfAC("ПрПодп", prPodp);
                 PanelLight pl2 = pl.getPanelOwnByTagName("ФИО");
                 PanelLight pl3 = pl.getPanelOwnByTagName("СвПред");
-                pl2.setAtrValueByTagIfAC("Фамилия", po1.f);
-                pl2.setAtrValueByTagIfAC("Имя", po1.i);
-                pl2.setAtrValueByTagIfAC("Отчество", po1.o);
-                pl3.setAtrValueByTagIfAC("НаимДок", po1.doc);
-                pl3.setAtrValueByTagIfAC("НаимОрг", po1.org);
+                pl2.setAtrValueByTagIfAC("Фамилия", podpisant.f);
+                pl2.setAtrValueByTagIfAC("Имя", podpisant.i);
+                pl2.setAtrValueByTagIfAC("Отчество", podpisant.o);
+                pl3.setAtrValueByTagIfAC("НаимДок", podpisant.doc);
+                pl3.setAtrValueByTagIfAC("НаимОрг", podpisant.org);
                 PanelLight plAbonentInfo = spravka.getPanelOwnByTagName("СвНА");
                 plAbonentInfo.setAtrValueByTagIfAC("Тлф", abn.Phone);
                 if (abn.isUl())
@@ -1182,10 +1182,10 @@ namespace WpfFormsRes.forms.fns.ndfl2.ver505
             if (svreorg != null)
             {
                 if (!abn.isUl()) return;
-                string s2 = spravka.getAtribValueByTagname("Признак");
+                string priznak = spravka.getAtribValueByTagname("Признак");
                 // Reorganisation data becomes required for signs 3 and 4. Its number and reason
                 // code are required only when a reorganisation form other than 0 is set.
-                if (s2 == "3" || s2 == "4")
+                if (priznak == "3" || priznak == "4")
                 {
                     svreorg.AutoActive = true;
                 }
