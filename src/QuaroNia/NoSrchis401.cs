@@ -27,20 +27,20 @@ namespace QuaroNia {
 			base.setFioPodpisanta();
 
 			PanelMul pSvPred = findFirstPanelMulById(pageFirst, "СвПред");
-			PanelMul pEnabled;
+			PanelMul pHidden;
 			// Exactly one representative sub-panel is passed over and hidden: the name panel when
 			// the representative is an organisation and isUP is set, otherwise the
 			// organisation-name panel.
 			if (abn.PredstIsUl && abn.isUP) {
-				pEnabled = pSvPred.findPanelByTagName("ФИО");
+				pHidden = pSvPred.findPanelByTagName("ФИО");
 				// The organisation's name is the text of НаимОргПред, not the НаимОрг generic_nbo fills.
 				pSvPred.setValueToTextBoxById("НаимОргПодпис", abn.PredstNaimOrg);
 			} else {
-				pEnabled = pSvPred.findPanelByTagName("НаимОргПред");
+				pHidden = pSvPred.findPanelByTagName("НаимОргПред");
 			}
 
-			pEnabled.Pass = true;
-			pEnabled.Visibility = Visibility.Collapsed;
+			pHidden.Pass = true;
+			pHidden.Visibility = Visibility.Collapsed;
 		}
 
 		protected override string getFilePrefix() { return "NO_SRCHIS"; }
@@ -80,9 +80,8 @@ namespace QuaroNia {
 
 				//Описание сведений о реорганизуемой организации (далее - РЕОРГАНИЗУЕМОЙ ОРГАНИЗАЦИИ),
 				//или ликвидируемой организации (далее – ЛИКВИДИРУЕМОЙ ОРГАНИЗАЦИИ)
-				string knd = Knd;
 				start(w, "ОписПерСвед",
-						"КНД", knd
+						"КНД", Knd
 					);
 				
 				writeAttrFoundedById(w, "ДатаДок1");
@@ -101,8 +100,8 @@ namespace QuaroNia {
 			// handling.
 			if (pm.TagName == "НПЮЛ" || pm.TagName == "НПИП") {
 
-				PanelMul pSvFlFesl1 = findFirstPanelMulById("Подписант");
-				PanelMul pSvPred = pSvFlFesl1.findPanelById("СвПред");//Сведения о представителе на основании доверенности
+				PanelMul pPodpisant = findFirstPanelMulById("Подписант");
+				PanelMul pSvPred = pPodpisant.findPanelById("СвПред");//Сведения о представителе на основании доверенности
 				if (abn.isUl()) {
 					if (abn.isUP) { //Доверительный управляющий всегда через ФИО
 						//Сведения о представителе на основании доверенности
@@ -132,10 +131,10 @@ namespace QuaroNia {
 			PanelMul pFio = pSvPred.findPanelByTagName("ФИО");//Сведения о представителе на основании доверенности
 			// The panel's tag name is swapped only for this write and restored afterwards, so the
 			// same panel still maps to "ФИО" when loading and on later writes.
-			string oldTagPchio = pFio.TagName;
+			string oldTagName = pFio.TagName;
 			pFio.TagName = "ФИОПред";
 			pSvPred.procTags(w, this, sbResLog, ""); //Сведения о представителе на основании доверенности
-			pFio.TagName = oldTagPchio;
+			pFio.TagName = oldTagName;
 		}
 
 		public override void endInfo(XmlTextWriter w)
@@ -167,11 +166,11 @@ namespace QuaroNia {
 
 			//Ошибка в схеме у них
 			PanelMul pSvPred = findFirstPanelMulById("СвПред");//Сведения о представителе на основании доверенности
-			PanelMul pEnabled = pSvPred.findPanelByTagName("НаимОргПред");
+			PanelMul pNaimOrgPred = pSvPred.findPanelByTagName("НаимОргПред");
 			// The representative organisation name, the representative block and the document name
 			// are required only for a legal entity filed through a managing body (isUl and isUP);
 			// otherwise all three are optional.
-			bool required = pEnabled.Required = abn.isUl() && abn.isUP;
+			bool required = pNaimOrgPred.Required = abn.isUl() && abn.isUP;
 			pSvPred.Required = required;
 			TextBox1 pNaimDokPred = findTextBoxById("НаимДок");
 			pNaimDokPred.Required = required;
