@@ -77,7 +77,7 @@ namespace WpfFormsRes.classes.forms.envd
                 {
                     var kolFiz = findAtribValueById_dbl(razdel2, "ФизПокМес" + ii);
                     var kolDays = findAtribValueById_dbl(razdel2, "КолДнейМес" + ii);
-                    var extraDays = "";
+                    var nalBazaStr = "";
                     var kolDaysRatio = 1d;
                     // A zero or empty day count means the whole month, so the ratio stays 1;
                     // otherwise 15 days of a 30-day month gives 0.5.
@@ -89,14 +89,14 @@ namespace WpfFormsRes.classes.forms.envd
                     // With base 13485, 3 units and ratio 0.5 the month's base is 20227.5, written
                     // unrounded.
                     var nalBaza = razm * kolFiz * kolDaysRatio;
-                    extraDays = getStringFromDouble(nalBaza);
+                    nalBazaStr = getStringFromDouble(nalBaza);
                     var tbToSet = razdel2.findTextBoxById("НалБазаМес" + ii);
                     // Only auto-calculated boxes are overwritten, so a value typed by the user
                     // survives recalculation.
                     if (tbToSet.AC)
                     {
-                        extraDays = tbToSet.getRestrictedValue(extraDays);
-                        tbToSet.setTextIfAC(extraDays);
+                        nalBazaStr = tbToSet.getRestrictedValue(nalBazaStr);
+                        tbToSet.setTextIfAC(nalBazaStr);
                     }
                 }
 
@@ -124,13 +124,13 @@ namespace WpfFormsRes.classes.forms.envd
                     var resStr = this.getIntegerStr(doubleRes);
                     setCustomValuesToForm(razdel2, SUMMA_ISCHISL, resStr);
 
-                    var ifExist = findAtribValueById(razdel2, "lblOktmo");
-                    if (!String.IsNullOrWhiteSpace(ifExist))
+                    var oktmo = findAtribValueById(razdel2, "lblOktmo");
+                    if (!String.IsNullOrWhiteSpace(oktmo))
                     {
                         // Each page's tax is rounded before summing, so the area total equals the
                         // sum of the displayed page amounts.
-                        if (mapOktmo.ContainsKey(ifExist)) mapOktmo[ifExist] += getDoubleRound(doubleRes);
-                        else mapOktmo.Add(ifExist, getDoubleRound(doubleRes));
+                        if (mapOktmo.ContainsKey(oktmo)) mapOktmo[oktmo] += getDoubleRound(doubleRes);
+                        else mapOktmo.Add(oktmo, getDoubleRound(doubleRes));
                     }
                 }
             });
@@ -299,22 +299,19 @@ namespace WpfFormsRes.classes.forms.envd
         {
             // The last tab holds section 3 with lines 010 and 040.
             var lastTab = this.tab1.Items.Count - 1;
-            var res = getMainElementOfTabItemByIndexAsPanelMul(lastTab);
-            return res;
+            return getMainElementOfTabItemByIndexAsPanelMul(lastTab);
         }
 
         private TextBox1 get010()
         {
             var p = getPanelLast();
-            var tClast = p.findTextBoxById("СумНалИсчислОбщ");
-            return tClast;
+            return p.findTextBoxById("СумНалИсчислОбщ");
         }
 
         private TextBox1 get040()
         {
             var p = getPanelLast();
-            var tClast = p.findTextBoxById("НалПУРасч_3");
-            return tClast;
+            return p.findTextBoxById("НалПУРасч_3");
         }
 
         #endregion Доступ к полям
@@ -426,7 +423,6 @@ namespace WpfFormsRes.classes.forms.envd
         protected override void loadReferences()
         {
             base.loadReferences();
-            var cdr = engineLib.mapRefsLocal;
             var tt = findTextBoxByIdFree(pageFirst, "ОКТМО");
             if (tt != null)
             {
@@ -489,7 +485,6 @@ namespace WpfFormsRes.classes.forms.envd
                 getClonedTabs(tiRazdel2, n_rnv);
                 // ищем панели второго раздела:
                 var panelsRazd2 = new List<PanelMul>();
-                var iii = 0;
                 processRazdels(delegate (PanelMul p)
                {
                    if (p.Id != null && p.Id == pRazd2.Id)
@@ -552,9 +547,9 @@ namespace WpfFormsRes.classes.forms.envd
         {
             // The area code sits on the parent node, not on the calculation node itself.
             var pn = n.ParentNode;
-            var okctm = CommonLib.XmlUtils.ReadAttr(pn, "ОКТМО");
-            if (string.IsNullOrWhiteSpace(okctm)) okctm = CommonLib.XmlUtils.ReadAttr(pn, "ОКАТО");
-            if (!string.IsNullOrWhiteSpace(okctm)) p.setValueToTextBoxById("lblOktmo", okctm);
+            var oktmo = CommonLib.XmlUtils.ReadAttr(pn, "ОКТМО");
+            if (string.IsNullOrWhiteSpace(oktmo)) oktmo = CommonLib.XmlUtils.ReadAttr(pn, "ОКАТО");
+            if (!string.IsNullOrWhiteSpace(oktmo)) p.setValueToTextBoxById("lblOktmo", oktmo);
             p.setValueToTextBoxByTagNameFromAtr("КодВД", n);
 
             // доливку нужно с панели, создавать панель заранее (даже если нет узла)
@@ -612,8 +607,6 @@ namespace WpfFormsRes.classes.forms.envd
         protected override void afterPanelClone(PanelMul panelOld, PanelMul panelNew)
         {
             base.afterPanelClone(panelOld, panelNew);
-            var old = panelOld.Id;
-            var neW = panelNew.Id;
             if (panelNew.Id == "oktmoChild")
             {
                 // значит клонировали второй раздел - обновить заголовки
@@ -692,10 +685,10 @@ namespace WpfFormsRes.classes.forms.envd
             var num = FormInfo.PeriodOnForm.Period.Num;
             // Converts quarter and month-in-quarter to calendar month: quarter 3, month 2 gives 8.
             var mon = (num - 1) * 3 + numMonthInQuart;
-            var dying = DateTime.DaysInMonth(FormInfo.PeriodOnForm.Year, mon);
-            var zz = new DateTime(FormInfo.PeriodOnForm.Year, mon, 1);
-            log(string.Format("получаем дней в {0},{1}: {2}", zz.ToString("MMMM"), zz.Year, dying));
-            return dying;
+            var daysInMonth = DateTime.DaysInMonth(FormInfo.PeriodOnForm.Year, mon);
+            var firstDay = new DateTime(FormInfo.PeriodOnForm.Year, mon, 1);
+            log(string.Format("получаем дней в {0},{1}: {2}", firstDay.ToString("MMMM"), firstDay.Year, daysInMonth));
+            return daysInMonth;
         }
     }
 }
