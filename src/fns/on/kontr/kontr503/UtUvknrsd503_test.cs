@@ -161,20 +161,20 @@ namespace WpfFormsRes.forms.fns.on.kontr.kontr503
             object el = pmul.getElementByXpath("СвНП/НПЮЛ", this);
             List<PanelMul> list = el as List<PanelMul>;
             PanelMul pmul1 = list[0];
-            TextBox1 tb_fam = pmul1.findTextBoxById("НаимОрг");
+            TextBox1 tb_naimOrg = pmul1.findTextBoxById("НаимОрг");
             // AC is cleared so that automatic pre-fill no longer replaces the organisation name
             // set here.
-            tb_fam.AC = false;
-            tb_fam.Text = nm;
+            tb_naimOrg.AC = false;
+            tb_naimOrg.Text = nm;
         }
 
         //Необходимо только при реструктуризации 1110018. Там мы узнаем, на какую ИФНС нам следует подать документ.
         public void setTaxCode(string tax)
         {
             PanelMul pmul = getCurrentPanelMul();
-            TextBox1 tb_fam = pmul.findTextBoxById("КодНО");
-            tb_fam.AC = false;
-            tb_fam.Text = tax;
+            TextBox1 tb_kodNo = pmul.findTextBoxById("КодНО");
+            tb_kodNo.AC = false;
+            tb_kodNo.Text = tax;
         }
 
 
@@ -282,7 +282,7 @@ namespace WpfFormsRes.forms.fns.on.kontr.kontr503
 
         private void checkНомерДругогоУчастникаСделки(PanelLight light, List<PanelError> res)
         {
-            var ssPorYastnik = new List<string>();//Перечень всех порядковых номеров участников сделки
+            var nums = new List<string>();//Перечень всех порядковых номеров участников сделки
             // Pass one collects the distinct, non-blank sequence numbers of participant sections
             // (organisation or individual) that are not excluded. Blank and duplicate values are
             // skipped, so duplicates are not reported here.
@@ -291,9 +291,9 @@ namespace WpfFormsRes.forms.fns.on.kontr.kontr503
                 if ((h.TagName == "СвОргУчаст" || h.TagName == "СвФЛУчаст") && !h.Light.Excluded)
                 {
                     var v = h.Light.getAtribValueByTagname("НомПорСд");
-                    if (String.IsNullOrWhiteSpace(v) || ssPorYastnik.Contains(v))
+                    if (String.IsNullOrWhiteSpace(v) || nums.Contains(v))
                         continue;
-                    ssPorYastnik.Add(v);
+                    nums.Add(v);
                 }
             }
             // Pass two checks that every non-blank НомУчСд in the property subject sections refers
@@ -309,7 +309,7 @@ namespace WpfFormsRes.forms.fns.on.kontr.kontr503
                         var a = НомУчСд.Value;
                         if (String.IsNullOrWhiteSpace(a))
                             continue;
-                        if (!ssPorYastnik.Contains(a))
+                        if (!nums.Contains(a))
                         {
                             var er = PanelError.createForTreeView(h2.Light,"Не найден раздел 2 или 3, в котором был бы указан порядковый номер участника сделки, равный полю",НомУчСд);
                             er.ErrType = ErrorType.warning;
@@ -370,8 +370,7 @@ namespace WpfFormsRes.forms.fns.on.kontr.kontr503
             {
                 //внутри УЛ
                 PanelLight nplight = snp.getPanelOwnByTagName(TAG_NPUL);
-                string inn = nplight.getAtribValueByTagname("ИННЮЛ");
-                return inn;
+                return nplight.getAtribValueByTagname("ИННЮЛ");
             }
             else
             {
@@ -413,8 +412,7 @@ UT_UVKNRSD  - Уведомление о контролируемых сделк�
                 taxcode1 = abn.Taxcode1;
 
             //gguid вставлять оба раза. Еще раз на сервере вставят
-            string ids = $"UT_UVKNRSD_{taxcode1}_{taxcode2}_{inn}{kpp}_{DateTime.Now.ToString("yyyyMMdd")}_{guid}";
-            return ids;
+            return $"UT_UVKNRSD_{taxcode1}_{taxcode2}_{inn}{kpp}_{DateTime.Now.ToString("yyyyMMdd")}_{guid}";
         }
 
         public string getInn()
@@ -457,14 +455,12 @@ UT_UVKNRSD  - Уведомление о контролируемых сделк�
         {
             PanelLight snp = getFirstPanel().getPanelOwnByTagName("СвНП");
             PanelLight nplight = snp.getPanelOwnByTagName(TAG_NPUL);
-            string kpp = nplight.getAtribValueByTagname("КПП");
-            return kpp;
+            return nplight.getAtribValueByTagname("КПП");
         }
 
         private string getTaxcodeFromTitul()
         {
-            string taxcode = getFirstPanel().getAtribValueByTagname("КодНО");
-            return taxcode;
+            return getFirstPanel().getAtribValueByTagname("КодНО");
         }
 
         /// <summary>
@@ -474,8 +470,7 @@ UT_UVKNRSD  - Уведомление о контролируемых сделк�
         /// <returns></returns>
         public override Abonent readAbonentDataFromXml(XmlDocument doc)
         {
-            Abonent abn = getAbonent(doc);
-            return abn;
+            return getAbonent(doc);
         }
 
         private XmlNode getNodeNpUl(XmlDocument doc)
@@ -497,16 +492,16 @@ UT_UVKNRSD  - Уведомление о контролируемых сделк�
         {
             // The flag is reset on every read, so it reflects only the last document loaded.
             hasNoInn = false;
-            Abonent abn = new Abonent();
+            Abonent ab = new Abonent();
             var npNode = getNodeNpUl(doc);
             if (npNode == null)
                 throw new Exception("Не найден подходящий узел для загрузки данных абонента");
 
             if (npNode.Name == TAG_NPUL)
             {
-                abn.Inn = CommonLib.XmlUtils.ReadAttr(npNode, "ИННЮЛ");
-                abn.Kpp = CommonLib.XmlUtils.ReadAttr(npNode, "КПП");
-                abn.NaimOrg = CommonLib.XmlUtils.ReadAttr(npNode, "НаимОрг");
+                ab.Inn = CommonLib.XmlUtils.ReadAttr(npNode, "ИННЮЛ");
+                ab.Kpp = CommonLib.XmlUtils.ReadAttr(npNode, "КПП");
+                ab.NaimOrg = CommonLib.XmlUtils.ReadAttr(npNode, "НаимОрг");
             }
             else if (npNode.Name == TAG_NPFL)
             {
@@ -521,13 +516,13 @@ UT_UVKNRSD  - Уведомление о контролируемых сделк�
                 {
                     // The INN is read as the element's inner text here, whereas for a legal entity
                     // it is read as an attribute.
-                    abn.Inn = innflNode.InnerText;
+                    ab.Inn = innflNode.InnerText;
                 }
             }
             else
                 throw new Exception("Неизвестный тег: " + npNode.Name);
 
-            return abn;
+            return ab;
         }
 
         public override bool compareAbonents(Abonent ab2, Abonent abCurr)
