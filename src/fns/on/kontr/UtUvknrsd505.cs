@@ -18,7 +18,7 @@ namespace WpfFormsRes.forms.fns.on.kontr
             // values and duplicates are skipped and excluded sections are ignored.
             var nomDrUchs = new List<string>();
             // Numbers from section 4 (СвУчПослРеал), collected the same way.
-            var drUchSdDrUchs = new List<string>();
+            var nomUchPoslReals = new List<string>();
 
             // All numbers are collected first so the references below can point to sections that
             // come later in the tree.
@@ -35,9 +35,9 @@ namespace WpfFormsRes.forms.fns.on.kontr
                 if (hr1.TagName == "СвУчПослРеал" && !hr1.Light.Excluded)
                 {
                     var nomUchS = hr1.Light.getAtribValueByTagname("НомУчСдЛиста");
-                    if (string.IsNullOrWhiteSpace(nomUchS) || drUchSdDrUchs.Contains(nomUchS))
+                    if (string.IsNullOrWhiteSpace(nomUchS) || nomUchPoslReals.Contains(nomUchS))
                         continue;
-                    drUchSdDrUchs.Add(nomUchS);
+                    nomUchPoslReals.Add(nomUchS);
                 }
             }
 
@@ -75,7 +75,7 @@ namespace WpfFormsRes.forms.fns.on.kontr
                     // A blank НомДрУчСд means this subsequent-sale block has nothing to match.
                     if (string.IsNullOrWhiteSpace(val))
                         continue;
-                    if (!drUchSdDrUchs.Contains(val))
+                    if (!nomUchPoslReals.Contains(val))
                     {
                         var er = PanelError.createForTreeView(hr2.Light,
                             "Не найден раздел 4, в котором был бы указан порядковый номер участника сделки, равный полю",

@@ -78,15 +78,15 @@ namespace WpfFormsRes.forms.fns.on.kontr.kontr503
         {
             // "2" marks a representative signer and "1" the taxpayer itself. The same code selects
             // the signer info and is written to ПрПодп.
-            var pp = abn.isUP ? "2" : "1";
-            FormProcGeneric.PODPISANT podp = getPodpisantInfo(pp);
+            var prPodp = abn.isUP ? "2" : "1";
+            FormProcGeneric.PODPISANT podp = getPodpisantInfo(prPodp);
             var lfirst = getFirstPanel();
             lfirst.setAtrValueByTagIfAC("ОтчетГод", this.FormInfo.PeriodOnForm.Year.ToString());
             var Код = abn.IsSameTaxcode ? abn.Taxcode1 : abn.Taxcode2;
             lfirst.setAtrValueByTagIfAC("КодНО", Код);
 
             var lPodpisant = lfirst.getPanelOwnByTagName("Подписант");
-            lPodpisant.setAtrValueByTagIfAC("ПрПодп", pp);
+            lPodpisant.setAtrValueByTagIfAC("ПрПодп", prPodp);
             var lPodpFio = lPodpisant.getPanelOwnByTagName("ФИО");
             var lplunomochie = lPodpisant.getPanelOwnByTagName("СвПред");
             setPodpFio(podp);
@@ -351,15 +351,13 @@ namespace WpfFormsRes.forms.fns.on.kontr.kontr503
             if (abn.isUl())
             {
                 var f = getFirstPanel();
-                var l = f.getAtribValueByTagname("ИННЮЛ");
-                return l;
+                return f.getAtribValueByTagname("ИННЮЛ");
             }
             else
             {
                 var lFLtit = getFirstPanel();
                 var l = lFLtit.getPanelByXpath("СвНП/НПФЛ/ИННФЛ");
-                var innFLtit = l.getAtribValueByTagname("ИНН");
-                return innFLtit;
+                return l.getAtribValueByTagname("ИНН");
             }
         }
 
@@ -382,7 +380,7 @@ namespace WpfFormsRes.forms.fns.on.kontr.kontr503
             // The first tax code falls back to the title's КодНО only when the abonent has the
             // same tax code. Otherwise Taxcode1 is used while the second slot still takes the
             // title value.
-            string file = String.Format("{0}_{1}_{2}_{3}{4}_{5}_{6}",
+            return String.Format("{0}_{1}_{2}_{3}{4}_{5}_{6}",
                 "UT_UVKNRSD",
                 tax,
                 taxtitul,
@@ -391,7 +389,6 @@ namespace WpfFormsRes.forms.fns.on.kontr.kontr503
                 DateTime.Now.ToString("yyyyMMdd"),
                 guid
             );
-            return file;
         }
 
         public string getInn()
@@ -435,21 +432,18 @@ namespace WpfFormsRes.forms.fns.on.kontr.kontr503
         {
             var lnp = getFirstPanel().getPanelOwnByTagName("СвНП");
             var l = getFirstPanel();
-            var kpp = l.getAtribValueByTagname("КПП");
-            return kpp;
+            return l.getAtribValueByTagname("КПП");
         }
 
         private string getTaxcodeFromTitul()
         {
             var titul = getFirstPanel();
-            var ret = titul.getAtribValueByTagname("КодНО");
-            return ret;
+            return titul.getAtribValueByTagname("КодНО");
         }
 
         public override Abonent readAbonentDataFromXml2018(XmlDocument doc, XmlDocument docTempl)
         {
-            Abonent ret = getAbonent(doc);
-            return ret;
+            return getAbonent(doc);
         }
 
         /// <summary>
