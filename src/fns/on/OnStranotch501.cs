@@ -148,11 +148,11 @@ namespace WpfFormsRes.forms.fns.on
             if (string.IsNullOrWhiteSpace(spravka.TagName))
             {
                 /* раздел 1 */
-                PanelLight raz2 = spravka.getPanelByXpath("СвНП/Раздел1");
+                PanelLight razdel1 = spravka.getPanelByXpath("СвНП/Раздел1");
                 PanelAtrib pNomRosMatK = spravka.getAtribByTagname("НомРосМатК");
 
                 PanelAtrib pNomInMatK = spravka.getAtribByTagname("НомИнМатК");
-                PanelAtrib pStatus = raz2.getAtribByTagname("СтатУчМГ");
+                PanelAtrib pStatus = razdel1.getAtribByTagname("СтатУчМГ");
                 // Both parent numbers are reset each pass so a stale requirement does not survive
                 // a status change.
                 pNomRosMatK.Required = false;
@@ -174,8 +174,8 @@ namespace WpfFormsRes.forms.fns.on
             }
             else
             {
-                List<PanelLight> uuu = spravka.getPanelsOwnByTagName("УчастникМГ");
-                foreach (PanelLight pUchMg in uuu)
+                List<PanelLight> uchastniki = spravka.getPanelsOwnByTagName("УчастникМГ");
+                foreach (PanelLight pUchMg in uchastniki)
                 {
                     // The trailing flag differs between the two calls, so НомНП and ИННЮЛ are tied
                     // to СтрНалРезид = RU in opposite ways.
@@ -183,12 +183,12 @@ namespace WpfFormsRes.forms.fns.on
                     setReqToAtribManual(pUchMg, "ИННЮЛ", "СтрНалРезид", "RU", false);
 
                     PanelLight st = pUchMg.getPanelOwnByTagName("СвСтранТипДоп");
-                    List<PanelLight> luk = st.getPanelsOwnByTagName("ТипЭкДеят");
+                    List<PanelLight> tipEkDeyat = st.getPanelsOwnByTagName("ТипЭкДеят");
                     // Codes are compared after trimming, so surrounding whitespace in an entered
                     // activity code still matches "CBC513".
-                    List<string> lkkk = luk.Select(t => t.getFullText().Trim()).ToList();
+                    List<string> tipEkDeyatCodes = tipEkDeyat.Select(t => t.getFullText().Trim()).ToList();
                     PanelAtrib dopUch = st.getAtribByTagname("ДопИнфУч");
-                    dopUch.Required = lkkk.Contains("CBC513");
+                    dopUch.Required = tipEkDeyatCodes.Contains("CBC513");
                     dopUch.RequireReason = "ТипЭкДеят=CBC513";
                 }
             }
@@ -406,7 +406,7 @@ namespace WpfFormsRes.forms.fns.on
             string strana = raz2.getAtribValueByTagname("СтрНалРезид");
             // Stays true unless some participant has a non-blank country different from a
             // non-blank section country; blanks on either side never fail.
-            Boolean pp = true;
+            Boolean sameCountry = true;
             List<PanelLight> uch = raz2.getPanelsOwnByTagName("УчастникМГ");
             foreach (PanelLight ppu in uch)
             {
@@ -414,7 +414,7 @@ namespace WpfFormsRes.forms.fns.on
                 if (!string.IsNullOrWhiteSpace(strana) &&
                     !string.IsNullOrWhiteSpace(pUch.Value) && strana != pUch.Value)
                 {
-                    pp = false;
+                    sameCountry = false;
 
                 }
                 // The ОГРН check is applied to every participant, whether or not its country
@@ -422,7 +422,7 @@ namespace WpfFormsRes.forms.fns.on
                 checkOgrn(a, ppu, i);
             }
 
-            if (!pp)
+            if (!sameCountry)
             {
                 this.addError2018(a, i, "На всех блоках УчастникМГ должно быть такое же значение страны налогового резидентсва, как и на самом разделе");
             }

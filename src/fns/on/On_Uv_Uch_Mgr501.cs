@@ -236,11 +236,11 @@ namespace WpfFormsRes.forms.fns.on
             if (string.IsNullOrWhiteSpace(razdel.TagName))
             {
                 /* раздел 1 */
-                PanelLight raz2 = razdel.getPanelOwnByTagName("СвНП");
+                PanelLight svNp = razdel.getPanelOwnByTagName("СвНП");
                 PanelAtrib pNomRosMatK = razdel.getAtribByTagname("НомРосМатК");
 
                 PanelAtrib pNomInMatK = razdel.getAtribByTagname("НомИнМатК");
-                PanelAtrib pStatus = raz2.getAtribByTagname("СтатУчМГ");
+                PanelAtrib pStatus = svNp.getAtribByTagname("СтатУчМГ");
                 pNomRosMatK.Required = false;
                 pNomInMatK.Required = false;
 

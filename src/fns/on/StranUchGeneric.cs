@@ -29,14 +29,14 @@ namespace WpfFormsRes.forms.fns.on
         {
 
             base.createResBefore();
-            String fORMAT = "yyyy-MM-dd";
+            String dateFormat = "yyyy-MM-dd";
             PanelLight fp = getFirstPanel().getPanelOwnByTagName("ОтчПер");
             PanelAtribDate patr = fp.getAtribByTagname("ДатаОконч") as PanelAtribDate;
             // Both period dates are written as yyyy-MM-dd; the cast assumes both attributes are
             // PanelAtribDate, otherwise patr is null here.
-            patr.DateFormat = fORMAT;
+            patr.DateFormat = dateFormat;
             patr = fp.getAtribByTagname("ДатаНач") as PanelAtribDate;
-            patr.DateFormat = fORMAT;
+            patr.DateFormat = dateFormat;
         }
 
     }
