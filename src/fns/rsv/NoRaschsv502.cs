@@ -85,7 +85,7 @@ namespace WpfFormsRes.forms.fns.rsv {
         /// Reports an error when both section 1 and section 2 are excluded, since the form needs at
         /// least one of them.
         /// </summary>
-        protected virtual void checkRazdel2OrRazdel2(List<PanelError> res) {
+        protected virtual void checkRazdel1OrRazdel2(List<PanelError> res) {
             PanelLight p1 = getRazdelByAbsoluteTag("ОбязПлатСВ");
             PanelLight p2 = getRazdelByAbsoluteTag("ОбязПлатСВ_КФХ");
             if ((p1.Excluded && p2.Excluded)) {
@@ -95,7 +95,7 @@ namespace WpfFormsRes.forms.fns.rsv {
 
         protected override void controlManual(List<PanelError> res) {
             base.controlManual(res);
-            checkRazdel2OrRazdel2(res);
+            checkRazdel1OrRazdel2(res);
 
             checkRazdel1_zero(res);
         }
@@ -126,8 +126,8 @@ namespace WpfFormsRes.forms.fns.rsv {
             , List<PanelError> res, PanelLight razd)
         {            
             List<PanelLight> b120 = block110_120.getPanelsOwnByTagName(tagBlock120);
-            PanelLight b22 = block110_120.getPanelOwnByTagName("УплПерОСС");
-            string str110 = b22.getAtribValueByTagname("СумСВУплПер");
+            PanelLight uplPerOss = block110_120.getPanelOwnByTagName("УплПерОСС");
+            string str110 = uplPerOss.getAtribValueByTagname("СумСВУплПер");
 
             b120.ForEach(p => {
                 if ((p.AutoActive) && (!p.IsEmptyText)) {

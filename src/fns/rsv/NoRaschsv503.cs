@@ -88,7 +88,7 @@ namespace WpfFormsRes.forms.fns.rsv {
         /// Overridden as empty, so the rule that section 1 or section 2 must be included is not
         /// enforced here.
         /// </summary>
-        protected override void checkRazdel2OrRazdel2(List<PanelError> res) {
+        protected override void checkRazdel1OrRazdel2(List<PanelError> res) {
         }
 
         protected override void controlManual(List<PanelError> res) {
