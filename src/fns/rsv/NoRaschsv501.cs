@@ -79,8 +79,7 @@ namespace WpfFormsRes.forms.fns.rsv
         }
         private string getKodTarifa(PanelMul p)
         {
-            string kod = p.findTextBoxValueTrimmed(ID_TARIF_PLAT);          
-            return kod;
+            return p.findTextBoxValueTrimmed(ID_TARIF_PLAT);          
         }
         protected override void afterPanelClone(PanelMul panelOld, PanelMul panelNew)
         {
@@ -387,13 +386,11 @@ namespace WpfFormsRes.forms.fns.rsv
 
         protected override string getRefContentPeriodsReorg()
         {
-            string s = getRefContentReorgDefaultKvartal();
-            return s;
+            return getRefContentReorgDefaultKvartal();
         }
         protected override string getRefContentPeriods()
         {
-            string s = getPerContKvartNarastItog();
-            return s;
+            return getPerContKvartNarastItog();
         }
         public override bool isRazdelCanBeCopyWhileAdded(PanelMul pMul)
         {

@@ -32,15 +32,15 @@ namespace WpfFormsRes.forms.fns.rsv
         {
             // Only legal entities are checked.
             if (!abn.isUl()) return;
-            String unknownCode = tbFormReorg.getText();
+            String kodReorg = tbFormReorg.getText();
             if (tbFormReorg.IsEmpty && (!tbInnReorg.IsEmpty || !tbKppReorg.IsEmpty))
             {
                 addError(list, tbFormReorg, "Не выбрано значение, хотя заполнены ИНН или КПП");
             }
-            if (unknownCode == "0" && !tbInnReorg.IsEmpty) addError(list, tbInnReorg, "должен отсутствовать если", tbFormReorg, "равен 0");
-            if (unknownCode == "0" && !tbKppReorg.IsEmpty) addError(list, tbKppReorg, "должен отсутствовать если", tbFormReorg, "равен 0");
+            if (kodReorg == "0" && !tbInnReorg.IsEmpty) addError(list, tbInnReorg, "должен отсутствовать если", tbFormReorg, "равен 0");
+            if (kodReorg == "0" && !tbKppReorg.IsEmpty) addError(list, tbKppReorg, "должен отсутствовать если", tbFormReorg, "равен 0");
             // при 1,2,3 и т.д.
-            if (!String.IsNullOrWhiteSpace(unknownCode) && unknownCode != "0" && unknownCode != "9")
+            if (!String.IsNullOrWhiteSpace(kodReorg) && kodReorg != "0" && kodReorg != "9")
             {
                 object[] arr = new object[] { "обязателен при", tbFormReorg, "не равном 0 или 9" };
                 if (tbInnReorg.IsEmpty)
@@ -342,7 +342,7 @@ namespace WpfFormsRes.forms.fns.rsv
                     if (!list[0].StartsWith("РасчСВ_ОМС[")) list.RemoveAt(0); else { }
                     WpfFormsLib.classes.fake.TabControl1 tabCurr = d as WpfFormsLib.classes.fake.TabControl1;
                     string tagnameTab = tabCurr.PanelFirst.TagName;
-                    Grid grid = ((TabControl1)d).Parent as Grid;
+                    Grid grid = tabCurr.Parent as Grid;
                     TabItem item = grid.Parent as TabItem;
                     List<FrameworkElement> ls2 = getRazdelsAll(tab1);
                     // k is the 1-based position of this tab among tabs whose first panel has the
@@ -353,7 +353,7 @@ namespace WpfFormsRes.forms.fns.rsv
                     {
                         if (ed is WpfFormsLib.classes.fake.TabControl1 && ((WpfFormsLib.classes.fake.TabControl1)ed).PanelFirst.TagName == tagnameTab)
                         {
-                            if (((WpfFormsLib.classes.fake.TabControl1)ed) == tabCurr)
+                            if (ed == tabCurr)
                             {
                                 break;
                             }
@@ -370,16 +370,14 @@ namespace WpfFormsRes.forms.fns.rsv
             {
                 list.Add("@" + tsum.TagName);
             }
-            string path = String.Join("/", list);
-            return path;
+            return String.Join("/", list);
         }
 
         private double getD(string s)
         {
             // Blank or whitespace counts as 0 rather than a parse failure.
             if (String.IsNullOrWhiteSpace(s)) return 0;
-            double d = CommonUtils.getDoubleFromAnyCulture(s);
-            return d;
+            return CommonUtils.getDoubleFromAnyCulture(s);
         }
 
         protected override string getFilePrefix()
@@ -639,13 +637,11 @@ namespace WpfFormsRes.forms.fns.rsv
 
         protected override String getRefContentPeriodsReorg()
         {
-            string s = base.getRefContentReorgDefaultKvartal();
-            return s;
+            return base.getRefContentReorgDefaultKvartal();
         }
         protected override string getRefContentPeriods()
         {
-            string s = base.getPerContKvartNarastItog();
-            return s;
+            return base.getPerContKvartNarastItog();
         }
 
         protected override string getOtchestvo()
