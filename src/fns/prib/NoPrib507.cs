@@ -137,8 +137,7 @@ namespace WpfFormsRes.forms.fns.prib {
         }
 
         private List<TabControl1> getTabControlsList2() {
-            var res = getInnerTabControls("РасчНал");
-            return res;
+            return getInnerTabControls("РасчНал");
         }
 
         /// <summary>
@@ -166,8 +165,7 @@ namespace WpfFormsRes.forms.fns.prib {
         private bool getMinimum() {
             if (tbPoMestu.IsEmpty) return false;
             var s1 = tbPoMestu.getText();
-            var b1 = s1 == "235" || s1 == "238" || s1 == "231";
-            return b1;
+            return s1 == "235" || s1 == "238" || s1 == "231";
         }
 
         /// <summary>

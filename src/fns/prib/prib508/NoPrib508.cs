@@ -101,11 +101,10 @@ namespace WpfFormsRes.forms.fns.prib.prib508
         }
         string get_descrB2()
         {
-            string s = "не заполняются в случае, если сумма показателей строки 140 Раздела Б2 Листа 09 Декларации и строки 070 Раздела Б3 Листа 09 Декларации, заполненных в отношении данной контролируемой иностранной компании, не превышает:\r\n" +
+            return "не заполняются в случае, если сумма показателей строки 140 Раздела Б2 Листа 09 Декларации и строки 070 Раздела Б3 Листа 09 Декларации, заполненных в отношении данной контролируемой иностранной компании, не превышает:\r\n" +
                 "            50 000 000,00 рублей – при расчете прибыли за 2015 год,\r\n" +
                 "            30 000 000,00 рублей – при расчете прибыли за 2016 год,\r\n" +
                 "            10 000 000,00 рублей – при расчете прибыли за 2017 и последующие годы.";
-            return s;
         }
         /// <summary>
         /// Flags this field when it is filled and line 140 plus line 070 of РасчОперЦБ does not
@@ -201,14 +200,12 @@ namespace WpfFormsRes.forms.fns.prib.prib508
         PanelAtrib getPeriod()
         {
             PanelLight pl = getRazdelByAbsoluteTag("Документ");
-            PanelAtrib atrPeriod = pl.getAtribByTagname("Период");
-            return atrPeriod;
+            return pl.getAtribByTagname("Период");
         }
         PanelAtrib getPoMestu()
         {
             PanelLight pl = getRazdelByAbsoluteTag("Документ");
-            PanelAtrib atrPoMestu = pl.getAtribByTagname("ПоМесту");
-            return atrPoMestu;
+            return pl.getAtribByTagname("ПоМесту");
         }
         /// <summary>
         /// Returns the 5th and 6th characters of the registration code, or null unless it is
@@ -299,17 +296,17 @@ namespace WpfFormsRes.forms.fns.prib.prib508
             // nothing is reported.
             PanelLight pl = getRazdelByAbsoluteTag("Документ");
             PanelAtrib atrПоМесту = pl.getAtribByTagname("ПоМесту");
-            string unipm = atrПоМесту.Value;
-            if (string.IsNullOrWhiteSpace(unipm))
+            string poMestu = atrПоМесту.Value;
+            if (string.IsNullOrWhiteSpace(poMestu))
                 return;
             PanelAtrib atrPeriod = pl.getAtribByTagname("Период");
-            string unnper = atrPeriod.Value;
+            string period = atrPeriod.Value;
             PanelLight pr = getRazdelByAbsoluteTag("НалПУ");
             PanelsHolder holderPodrazd11 = new PanelsHolder(pr, "НалПУАв");
             List<string> podrazd11Codes = getPoMestuFor1_1();
             // Subsection 1.1 is forbidden for the codes in getPoMestuFor1_1 and required for every
             // other code. The error is attached to НалПУ itself.
-            if (podrazd11Codes.Contains(unipm))
+            if (podrazd11Codes.Contains(poMestu))
             {
                 if (holderPodrazd11.CountFull > 0)
                     addErrorHierar(res, "подраздел 1.1 должен отсутствовать если значение поля По месту содержит одно из значений: " + string.Join(" | ", podrazd11Codes), pr);
@@ -319,8 +316,8 @@ namespace WpfFormsRes.forms.fns.prib.prib508
                 if (holderPodrazd11.CountEmpty > 0)
                     addErrorHierar(res, "подраздел 1.1 обязателен к заполнению при текущем значении поля По месту", pr);
             }
-            checkNalPu_1_2(res, unipm, unnper, new PanelsHolder(pr, "НалПУМес"), pr);
-            checkNalPu_1_3(res, unipm, new PanelsHolder(pr, "НалПУПроц"), pr);
+            checkNalPu_1_2(res, poMestu, period, new PanelsHolder(pr, "НалПУМес"), pr);
+            checkNalPu_1_3(res, poMestu, new PanelsHolder(pr, "НалПУПроц"), pr);
         }
         protected virtual void checkNalPu_1_2(List<PanelError> res, string pomestu, string period, PanelsHolder holderMes, PanelLight pNalPu)
         {
@@ -509,8 +506,8 @@ namespace WpfFormsRes.forms.fns.prib.prib508
         /// </summary>
         private void check8_кодОснования(List<PanelError> res)
         {
-            List<PanelLight> xxx = getRazdelsByAbsoluteTag("ДохРасхКор");
-            foreach (var spr in xxx)
+            List<PanelLight> korSections = getRazdelsByAbsoluteTag("ДохРасхКор");
+            foreach (var spr in korSections)
             {
                 List<PanelLight> codes = spr.getPanelsOwnByTagName("ОснСделКонтр");
                 bool oneCode = false;
