@@ -69,7 +69,7 @@ namespace WpfFormsRes.forms.fns.prib
                 List<PanelHierar> lstRosVych = phInvNalVych.getChildsByTagName("РасчИнвВыч");
                 List<PanelHierar> onlyIncluded = lstRosVych.Where(x => !x.Light.Excluded).ToList();
 
-                List<string> ochMest = new List<string>();
+                List<string> obRaschCodes = new List<string>();
 
                 // The list keeps each code once, so Count counts distinct codes. For example, {5,
                 // 5, 2} gives 2, which triggers the mix error.
@@ -79,18 +79,18 @@ namespace WpfFormsRes.forms.fns.prib
                     if (oPa.IsEmpty)
                         continue;
 
-                    if (!ochMest.Contains(oPa.Value))
-                        ochMest.Add(oPa.Value);
+                    if (!obRaschCodes.Contains(oPa.Value))
+                        obRaschCodes.Add(oPa.Value);
                 }
 
                 // Count > 1 is only reached when some entry is included, so onlyIncluded[0] exists
                 // here.
-                if (ochMest.Contains("5") && ochMest.Count > 1)
+                if (obRaschCodes.Contains("5") && obRaschCodes.Count > 1)
                 {
                     addErrorHierarObjects(res, onlyIncluded[0].Light, "Если присутствует Приложение 7(А) к Листу 02 с 'Расчет составлен (код)'=5, то не может быть приложений с другими кодами (1..4)");
                 }
 
-                if (ochMest.Contains("5") && ochMest.Count == 1)
+                if (obRaschCodes.Contains("5") && obRaschCodes.Count == 1)
                 {
                     List<PanelHierar> spredInNeObol = phInvNalVych.getChildsByTagName("ПредВелИнвНеОб");
                     List<PanelHierar> onlyIncludedNeObol = spredInNeObol.Where(x => !x.Light.Excluded).ToList();
@@ -105,7 +105,7 @@ namespace WpfFormsRes.forms.fns.prib
 
                 // This check runs independently of the one for code 5, so a mix of 5 and 1..4 can
                 // also report this error.
-                if (ochMest.Contains("1") || ochMest.Contains("2") || ochMest.Contains("3") || ochMest.Contains("4"))
+                if (obRaschCodes.Contains("1") || obRaschCodes.Contains("2") || obRaschCodes.Contains("3") || obRaschCodes.Contains("4"))
                 {
                     List<PanelHierar> sobOob = phInvNalVych.getChildsByTagName("ПредВелИнвОб");
 
@@ -124,8 +124,7 @@ namespace WpfFormsRes.forms.fns.prib
         List<PanelHierar> getOnlyIncluded(PanelHierar invGroup, string v)
         {
             List<PanelHierar> all = invGroup.getChildsByTagName(v);
-            List<PanelHierar> onlyIncluded = all.Where(x => !x.Light.Excluded).ToList();
-            return onlyIncluded;
+            return all.Where(x => !x.Light.Excluded).ToList();
         }
 
         protected override void calcBefore()
@@ -148,13 +147,13 @@ namespace WpfFormsRes.forms.fns.prib
         void manual_calcFromPril5_to_7V_50()
         {
             List<PanelLight> lfs = getRazdelsByAbsoluteTag("РасчНал");
-            foreach (PanelLight symn in lfs)
+            foreach (PanelLight raschNal in lfs)
             {
                 Dictionary<string, long> map1 = new Dictionary<string, long>();
 
                 //пр5 строка 50
-                List<PanelHierar> lstAdjCluaseSubRFInf3 = symn.ParentHierar.getChildRazdelsByXpath("РаспрНалСубРФ");
-                lstAdjCluaseSubRFInf3.ForEach(h5 =>
+                List<PanelHierar> lstRasprNalSubRF = raschNal.ParentHierar.getChildRazdelsByXpath("РаспрНалСубРФ");
+                lstRasprNalSubRF.ForEach(h5 =>
                 {
                     if (h5.Light.Excluded) return;
 
@@ -176,10 +175,10 @@ namespace WpfFormsRes.forms.fns.prib
                     }
                 });
 
-                PanelHierar phInvNalVych = symn.ParentHierar.getChildRazdelByXpath("ИнвНалВыч");
-                List<PanelHierar> lstssobNeObol = phInvNalVych.getChildRazdelsByXpath("ПредВелИнвОб");
+                PanelHierar phInvNalVych = raschNal.ParentHierar.getChildRazdelByXpath("ИнвНалВыч");
+                List<PanelHierar> lstPredVelInvOb = phInvNalVych.getChildRazdelsByXpath("ПредВелИнвОб");
 
-                lstssobNeObol.ForEach(h7 =>
+                lstPredVelInvOb.ForEach(h7 =>
                 {
                     PanelLight pls = h7.Light;
                     if (pls.Excluded) return;
@@ -215,8 +214,8 @@ namespace WpfFormsRes.forms.fns.prib
 
             ManualCalcInfo manualCalcInfo = new ManualCalcInfo();
             
-            string oSssobNeObol_kppPok = vkla.getAtribValueByTagname("КППМест");
-            if (string.IsNullOrWhiteSpace(oSssobNeObol_kppPok))
+            string kppMest = vkla.getAtribValueByTagname("КППМест");
+            if (string.IsNullOrWhiteSpace(kppMest))
             {
                 manualCalcInfo.isAllCalced = true;
                 return manualCalcInfo;
@@ -225,13 +224,13 @@ namespace WpfFormsRes.forms.fns.prib
             
             // The "РасчНал" section is taken as the grandparent of vkla; this depends on that
             // nesting depth.
-            PanelLight symn = vkla.ParentHierar.Parent.Parent.Light;
+            PanelLight raschNal = vkla.ParentHierar.Parent.Parent.Light;
 
             Dictionary<string, long> map2 = new Dictionary<string, long>();
 
             //пр5 строка 50
-            List<PanelHierar> lstAdjCluaseSubRFInf3 = symn.ParentHierar.getChildRazdelsByXpath("РаспрНалСубРФ");
-            lstAdjCluaseSubRFInf3.ForEach(h5 =>
+            List<PanelHierar> lstRasprNalSubRF = raschNal.ParentHierar.getChildRazdelsByXpath("РаспрНалСубРФ");
+            lstRasprNalSubRF.ForEach(h5 =>
             {
                 if (h5.Light.Excluded) return;
 
@@ -251,9 +250,9 @@ namespace WpfFormsRes.forms.fns.prib
                 }
             });
 
-            if (map2.ContainsKey(oSssobNeObol_kppPok))
+            if (map2.ContainsKey(kppMest))
             {
-                p7v010.Value = map2[oSssobNeObol_kppPok].ToString();
+                p7v010.Value = map2[kppMest].ToString();
             }
 
             manualCalcInfo.isAllCalced = true;
@@ -272,21 +271,21 @@ namespace WpfFormsRes.forms.fns.prib
 
             bool allCalced = true;
 
-            string oSssobNeObol_kppPok = vkla.getAtribValueByTagname("КППМест");
-            if (string.IsNullOrWhiteSpace(oSssobNeObol_kppPok))
+            string kppMest = vkla.getAtribValueByTagname("КППМест");
+            if (string.IsNullOrWhiteSpace(kppMest))
             {
                 manualCalcInfo.isAllCalced = true;
                 return manualCalcInfo;
             }
 
 
-            PanelLight symn = vkla.ParentHierar.Parent.Parent.Light;
+            PanelLight raschNal = vkla.ParentHierar.Parent.Parent.Light;
 
             Dictionary<string, long> map2 = new Dictionary<string, long>();
 
             //пр5 строка 70
-            List<PanelHierar> lstAdjCluaseSubRFInf3 = symn.ParentHierar.getChildRazdelsByXpath("РаспрНалСубРФ");
-            lstAdjCluaseSubRFInf3.ForEach(h5 =>
+            List<PanelHierar> lstRasprNalSubRF = raschNal.ParentHierar.getChildRazdelsByXpath("РаспрНалСубРФ");
+            lstRasprNalSubRF.ForEach(h5 =>
             {
                 if (h5.Light.Excluded) return;
 
@@ -320,9 +319,9 @@ namespace WpfFormsRes.forms.fns.prib
                 return manualCalcInfo;
             }
 
-            if (map2.ContainsKey(oSssobNeObol_kppPok))
+            if (map2.ContainsKey(kppMest))
             {
-                p7v030.Value = map2[oSssobNeObol_kppPok].ToString();
+                p7v030.Value = map2[kppMest].ToString();
             }
 
             manualCalcInfo.isAllCalced = true;
@@ -340,8 +339,8 @@ namespace WpfFormsRes.forms.fns.prib
             List<PanelLight> lfs2 = getRazdelsByAbsoluteTag("РасчИнвВыч");
             // These lists are document-wide; only the entries under the same "ИнвНалВыч" as el
             // count.
-            List<PanelLight> lfs_ob = getRazdelsByAbsoluteTag("ПредВелИнвНеОб");
-            List<PanelLight> lfs_oob = getRazdelsByAbsoluteTag("ПредВелИнвОб");
+            List<PanelLight> lfsNeOb = getRazdelsByAbsoluteTag("ПредВелИнвНеОб");
+            List<PanelLight> lfsOb = getRazdelsByAbsoluteTag("ПредВелИнвОб");
             foreach (PanelLight el in lfs2)
             {
                 if (el.Excluded)
@@ -368,7 +367,7 @@ namespace WpfFormsRes.forms.fns.prib
 
                 if (obRasch == "5")
                 {
-                    lfs_ob.ForEach(p7b =>
+                    lfsNeOb.ForEach(p7b =>
                     {
                         if (p7b.Excluded || p7b.ParentHierar.Parent != el.ParentHierar.Parent) return;
 
@@ -389,7 +388,7 @@ namespace WpfFormsRes.forms.fns.prib
                         continue;
                     }
 
-                    lfs_oob.ForEach(p7v =>
+                    lfsOb.ForEach(p7v =>
                     {
                         if (p7v.Excluded || p7v.ParentHierar.Parent != el.ParentHierar.Parent) return;
 
