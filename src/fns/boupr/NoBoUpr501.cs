@@ -55,7 +55,7 @@ namespace WpfFormsRes.forms.fns.boupr
             // Assumes at least one section tagged with this prefix exists; an empty result throws
             // here.
             PanelMul b1 = findRazdelsByTagNameStart("ОтчетИзмКап")[0];
-            Barcode1 b=(Barcode1)b1.findBarcode();
+            Barcode1 b=b1.findBarcode();
             b.TagName = "15901057";
         }
 

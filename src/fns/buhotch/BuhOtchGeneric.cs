@@ -70,7 +70,6 @@ namespace WpfFormsRes.forms.fns.buhotch {
             var tbOkei = prp.findTextBoxByTagName(ID_OKEI);
             tbOkei.RefText = "okei";
             //
-            var map = engineLib.mapRefsLocal;
             addRefFromClassifById(pageFirst, "ОКОПФ", abn.OkopfList, "ОКОПФ", "ОКОПФ");
             addRefFromClassifById(pageFirst, "ОКФС", abn.OkfsList, "ОКФС", "ОКФС");
         }
@@ -89,8 +88,7 @@ namespace WpfFormsRes.forms.fns.buhotch {
 
         private PanelMul getPanelWithNPatribs() {
             var pList = findPanelMulByTagname(pageFirst, ID_PANEL_ATRIBS_NP);
-            var panmul = pList[0];
-            return panmul;
+            return pList[0];
         }
 
         public override
@@ -260,7 +258,6 @@ namespace WpfFormsRes.forms.fns.buhotch {
             var nv = doc.DocumentElement.SelectSingleNode(xp);
             if (nv == null) return;
             string fName = (nv as XmlAttribute).Value;
-            string sWay = importedFromWay;
             // Attachment names in the report are bare file names, resolved against the folder the
             // report was imported from.
             string folderWorig = Path.GetDirectoryName(importedFromWay);
@@ -323,8 +320,7 @@ namespace WpfFormsRes.forms.fns.buhotch {
 
         protected PanelMul getPanelTitul() {
             var tp = getMainElementOfTabItemByIndex(0);
-            var panMul = findFirstPanelMulById(tp, "111");
-            return panMul;
+            return findFirstPanelMulById(tp, "111");
         }
         protected override void writeExtraAtribsForSvNp(XmlTextWriter w) {
             base.writeExtraAtribsForSvNp(w);
@@ -381,10 +377,10 @@ namespace WpfFormsRes.forms.fns.buhotch {
             var childs1 = nodeVneOb.SelectNodes(UVEL);
             // Rows are picked by year id and by the increase or decrease tag, so each year fills
             // only its own rows.
-            List<PanelMul> ddET3 = balRas.findSomePanels((p) => p.Id == god1 && p.TagName == UVEL);
+            List<PanelMul> templates = balRas.findSomePanels((p) => p.Id == god1 && p.TagName == UVEL);
             // One clone is made from the first matching template for each node, so the loop index
             // matches both lists. An empty match list throws.
-            List<PanelMul> list1 = xmlClonePanelsFromNodesList(ddET3[0], childs1);
+            List<PanelMul> list1 = xmlClonePanelsFromNodesList(templates[0], childs1);
             for (int i = 0; i < childs1.Count; i++) setValuesToPanelWithStates(list1[i], childs1[i]);
         }
         protected void loadGod(PanelMul balanceRas, PanelMul god, XmlNode izm, string god1) {
@@ -590,10 +586,9 @@ namespace WpfFormsRes.forms.fns.buhotch {
             // given.
             if (!tb1.IsInteger) return;
             if (tb1.IsEmpty) return;
-            double d1 = d;
             double d2 = tb1.getDouble();
             //
-            if (d1 != d2)
+            if (d != d2)
                 addError(a, tb1, ErrorItem.LVL_WARN,
                   erText);
         }
@@ -633,8 +628,7 @@ namespace WpfFormsRes.forms.fns.buhotch {
 
         private string getOkopfFromTitle() {
             var panmul = getPanelWithNPatribs();
-            var s = panmul.findTextBoxValueTrimmed("ОКОПФ");
-            return s;
+            return panmul.findTextBoxValueTrimmed("ОКОПФ");
         }
 
         protected PanelMul getRazdelPribUb() {
@@ -743,8 +737,7 @@ namespace WpfFormsRes.forms.fns.buhotch {
             // flag set only for "1".
             if (fake.Descr == "0") return base.getTextBox(fake);
             else {
-                var bu1 = new TextBoxBuhOtch(fake.Descr == "1");
-                return bu1;
+                return new TextBoxBuhOtch(fake.Descr == "1");
             }
         }
 

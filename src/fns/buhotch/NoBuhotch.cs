@@ -275,22 +275,22 @@ namespace WpfFormsRes.forms.fns.buhotch {
          PanelMul activ_1 = getMainElementOfTabItemByIndex(2) as PanelMul;
          PanelMul rasch = getMainElementOfTabItemByIndex(3) as PanelMul;
 
-         PanelMul texBox = this.findFirstPanelMulById(activ_1, "ВнеОбА");
+         PanelMul block = this.findFirstPanelMulById(activ_1, "ВнеОбА");
          XmlNode activ = doc.DocumentElement.SelectSingleNode("Документ/Баланс/Актив");
          XmlNode passiv = doc.DocumentElement.SelectSingleNode("Документ/Баланс/Пассив");
 
          XmlNode nodeVneOb;
          if (activ != null) {
             nodeVneOb = activ.SelectSingleNode("ВнеОбА");
-            load1(texBox, nodeVneOb, rasch);
-            PanelMul itogo1 = texBox.findPanelByTagName("itogo1");
+            load1(block, nodeVneOb, rasch);
+            PanelMul itogo1 = block.findPanelByTagName("itogo1");
             setValuesToPanelWithStates(itogo1, nodeVneOb);
             loadAddVpok("ВПокВнеОбА", nodeVneOb, rasch);
 
-            texBox = this.findFirstPanelMulById(activ_1, "ОбА");
+            block = this.findFirstPanelMulById(activ_1, "ОбА");
             nodeVneOb = activ.SelectSingleNode("ОбА");
-            load1(texBox, nodeVneOb, rasch);
-            itogo1 = texBox.findPanelByTagName("itogo2");
+            load1(block, nodeVneOb, rasch);
+            itogo1 = block.findPanelByTagName("itogo2");
             setValuesToPanelWithStates(itogo1, nodeVneOb);
             loadAddVpok("ВПокОбА", nodeVneOb, rasch);
          }
@@ -341,20 +341,20 @@ namespace WpfFormsRes.forms.fns.buhotch {
             }
          }
 
-         texBox = this.findFirstPanelMulById(activ_1, "ДолгосрОбяз");
+         block = this.findFirstPanelMulById(activ_1, "ДолгосрОбяз");
          XmlNode passiv2 = doc.DocumentElement.SelectSingleNode("Документ/Баланс/Пассив/ДолгосрОбяз");
          if (passiv2 != null) {
-            load1(texBox, passiv2, rasch);
-            itogo = texBox.findPanelByTagName("itogo6");
+            load1(block, passiv2, rasch);
+            itogo = block.findPanelByTagName("itogo6");
             setValuesToPanelWithStates(itogo, passiv2);
             loadAddVpok("ВПокДолгОб", passiv2, rasch);
          }
 
-         texBox = this.findFirstPanelMulById(activ_1, "КраткосрОбяз");
+         block = this.findFirstPanelMulById(activ_1, "КраткосрОбяз");
          XmlNode passiv3 = doc.DocumentElement.SelectSingleNode("Документ/Баланс/Пассив/КраткосрОбяз");
          if (passiv3 != null) {
-            load1(texBox, passiv3, rasch);
-            itogo = texBox.findPanelByTagName("itogo7");
+            load1(block, passiv3, rasch);
+            itogo = block.findPanelByTagName("itogo7");
             setValuesToPanelWithStates(itogo, passiv3);
             loadAddVpok("ВПокКратОб", passiv3, rasch);
          }
@@ -508,10 +508,10 @@ namespace WpfFormsRes.forms.fns.buhotch {
       }
 
       protected override List<string> getListOfOkopf() {
-         string index = "71 | 74 | 76 | 77 | 78 | 80 | 81 | 82 | 83 | 84 | 85 | 86 | 88 | 89 | 93 | 94 | 96 | 97\r\n|20101 | 20102 | 20103 | 20104 | 20105 | 20106 \r\n| 20107 | 20108 | 20109 | 20110 | 20111 | 20112 \r\n| 20113 | 20114 | 20115 | 20120 | 20121 | 20200 \r\n| 20201 | 20202 | 20210 | 20211 | 20217 | 20601 \r\n| 20603 | 20604 | 20605 | 20606 | 20607 | 20608 \r\n| 20609 | 20610 | 20611 | 20612 | 20613 | 20614 \r\n| 20615 | 20616 | 20617 | 20618 | 20619 | 20620 \r\n| 20701 | 20716 | 20900 | 20902 | 20904 | 20905 \r\n| 20906 | 20908 | 21001 | 21002 | 21003 | 21100 | 21200";
+         string okopfs = "71 | 74 | 76 | 77 | 78 | 80 | 81 | 82 | 83 | 84 | 85 | 86 | 88 | 89 | 93 | 94 | 96 | 97\r\n|20101 | 20102 | 20103 | 20104 | 20105 | 20106 \r\n| 20107 | 20108 | 20109 | 20110 | 20111 | 20112 \r\n| 20113 | 20114 | 20115 | 20120 | 20121 | 20200 \r\n| 20201 | 20202 | 20210 | 20211 | 20217 | 20601 \r\n| 20603 | 20604 | 20605 | 20606 | 20607 | 20608 \r\n| 20609 | 20610 | 20611 | 20612 | 20613 | 20614 \r\n| 20615 | 20616 | 20617 | 20618 | 20619 | 20620 \r\n| 20701 | 20716 | 20900 | 20902 | 20904 | 20905 \r\n| 20906 | 20908 | 21001 | 21002 | 21003 | 21100 | 21200";
          // Both spaces and "|" and line breaks count as separators, and empty entries are dropped,
          // so the layout of the string does not affect the result.
-         string[] li = index.Split(" |\r\n".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+         string[] li = okopfs.Split(" |\r\n".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
          return new List<string>(li);
       }
 
