@@ -18,8 +18,7 @@ namespace WpfFormsRes.forms.fns
             var lightNP = panelDoc.Light.getPanelByXpath("СвНП/НПЮЛ");
             if (lightNP != null)
             {
-                var kppSend = lightNP.getAtribValueByTagname("КПП");
-                return kppSend;
+                return lightNP.getAtribValueByTagname("КПП");
             }
             else
             {
@@ -52,8 +51,7 @@ namespace WpfFormsRes.forms.fns
         protected override string getSecondTaxcodeForFilenameAtrib()
         {
             var panelDocPart = getFirstPanel();
-            var val = panelDocPart.getAtribValueByTagname("КодНО");
-            return val;
+            return panelDocPart.getAtribValueByTagname("КодНО");
         }
 
         protected override string getInnKppForFilenameAtrib()

@@ -100,14 +100,12 @@ namespace WpfFormsRes.forms.fns.dohinorg
     private string getNomCorr()
     {
         var s = getRazdelByAbsoluteTag("Документ");
-        var NomКорр = s.getAtribValueByTagname("НомКорр");
-        return NomКорр;
+        return s.getAtribValueByTagname("НомКорр");
     }
     private List<WpfFormsLib.classes.nabivalka.panelext.PanelLight> getNalVyplDohKod()
     {
         var RazdelNalVyplДох = getRazdelByAbsoluteTag("НалВыплДох");
-        List<WpfFormsLib.classes.nabivalka.panelext.PanelLight> NalVyplDohKods = RazdelNalVyplДох.getPanelsOwnByTagName(NAL_VYPL_DOH_KOD_BLOCK);
-        return NalVyplDohKods;
+        return RazdelNalVyplДох.getPanelsOwnByTagName(NAL_VYPL_DOH_KOD_BLOCK);
     }
     protected virtual void check40_50_140(List<WpfFormsLib.classes.nabivalka.panelext.PanelError> res)
     {

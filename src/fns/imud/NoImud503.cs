@@ -103,8 +103,7 @@ namespace WpfFormsRes.forms.fns.imud {
 		}
 
 		private PanelMul[] getParentPanels() {
-			var arr = findPanelMulById( page1, "parentOktmoMul" );
-			return arr;
+			return findPanelMulById( page1, "parentOktmoMul" );
 		}
 
 		private bool isRazdel2Or3( PanelMul pm ) {
@@ -859,8 +858,7 @@ namespace WpfFormsRes.forms.fns.imud {
 				if( tb.IsEmpty )
 					return base.processAtrValue( tb );
 				string s = tb.getText();
-				string res = "-" + s;
-				return res;
+				return "-" + s;
 			} else if( listIdSlashed.Contains( tb.Id ) ) {
 				return getSecondSlashValue( tb );
 			} else
