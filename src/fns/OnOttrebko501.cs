@@ -68,14 +68,14 @@ namespace WpfFormsRes.forms.fns
             if (pl.ParentHierar != null && pl.ParentHierar.Parent != null && (pl.ParentHierar.Parent.TagName == TAG_DOC_UL || pl.ParentHierar.Parent.TagName == TAG_DOC_FL))
             {
                 bool res = true;
-                PanelAtrib pasik = pl.ParentHierar.Parent.Light.getAtribByTagname("ПризнДок");
-                if (pasik.IsNotEmpty)
+                PanelAtrib priznDok = pl.ParentHierar.Parent.Light.getAtribByTagname("ПризнДок");
+                if (priznDok.IsNotEmpty)
                 {
                     Dictionary<string, string> map = pl.ParentHierar.Parent.TagName == TAG_DOC_UL ? mapul : mapfl;
                     // Throws if a child tag is missing from the map, so every child section must
                     // be listed here.
-                    string val1 = map[pl.TagName];
-                    if (val1 == pasik.Value)
+                    string kod = map[pl.TagName];
+                    if (kod == priznDok.Value)
                     {
                         res = false;
                     }

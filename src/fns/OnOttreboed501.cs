@@ -8,10 +8,10 @@ namespace WpfFormsRes.forms.fns {
     public class OnOttreboed501 : proc2018_hierar {
 
         /// <summary>
-        /// The order of these tags matters: useWhen3 reads list[0] as the ТКС section and list[1]
-        /// as the ПО section, and it never checks list[2].
+        /// The order of these tags matters: useWhen3 reads docTags[0] as the ТКС section and docTags[1]
+        /// as the ПО section, and it never checks docTags[2].
         /// </summary>
-        private List<string> list = new List<string>("ДокТКС,ДокУстПО,ДокСКПЭП".Split(','));
+        private List<string> docTags = new List<string>("ДокТКС,ДокУстПО,ДокСКПЭП".Split(','));
 
         const string PriznName = "Признак истребуемого документа";
 
@@ -27,9 +27,9 @@ namespace WpfFormsRes.forms.fns {
             checkUseWhen(res, "ДокУстПО", "02");
             checkUseWhen(res, "ДокСКПЭП", "03");
 
-            List<PanelLight> prs1 = getRazdelsByAbsoluteTag(list[0]);
-            List<PanelLight> prs2 = getRazdelsByAbsoluteTag(list[1]);
-            List<PanelLight> prs3 = getRazdelsByAbsoluteTag(list[2]);
+            List<PanelLight> prs1 = getRazdelsByAbsoluteTag(docTags[0]);
+            List<PanelLight> prs2 = getRazdelsByAbsoluteTag(docTags[1]);
+            List<PanelLight> prs3 = getRazdelsByAbsoluteTag(docTags[2]);
 
             // prs1 is a fresh list from getRazdelsByAbsoluteTag, so appending to it joins the
             // three sections into one pass.
@@ -51,8 +51,8 @@ namespace WpfFormsRes.forms.fns {
         /// counts as neither, so filled fields are reported.
         /// </summary>
         private void useWhen3(List<PanelError> res) {
-            List<PanelLight> prs1 = getRazdelsByAbsoluteTag(list[0]);
-            List<PanelLight> prs2 = getRazdelsByAbsoluteTag(list[1]);
+            List<PanelLight> prs1 = getRazdelsByAbsoluteTag(docTags[0]);
+            List<PanelLight> prs2 = getRazdelsByAbsoluteTag(docTags[1]);
             prs1.AddRange(prs2);
 
             prs1.ForEach(r => {
@@ -67,9 +67,9 @@ namespace WpfFormsRes.forms.fns {
                 PanelAtrib p2 = pan.getAtribByTagname("ДатаДокОсн");
 
                 string val = null;
-                // Anything that is not the ТКС section comes from list[1], so the else branch
+                // Anything that is not the ТКС section comes from docTags[1], so the else branch
                 // reads ВидДокПО.
-                if(r.TagName==list[0]){
+                if(r.TagName==docTags[0]){
                     val=r.getAtribValueByTagname("ВидДокТКС");
                     if(val!="02" && val!="04"){
                         if(p1.IsNotEmpty) {
@@ -114,7 +114,6 @@ namespace WpfFormsRes.forms.fns {
             if(pan.Excluded)
                 return;
 
-            // This local list hides the field of the same name.
             List<PanelLight> list = pan.getPanelsOwnByTagName(tag);
             list.ForEach(p => {
                 if(!p.IsEmptyText) {

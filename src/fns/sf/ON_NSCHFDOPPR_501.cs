@@ -42,9 +42,9 @@ namespace WpfFormsRes.forms.fns.sf
                         {
                             if (!kiz.IsEmptyText) full_kiz = true;
                         });
-                    lstNomUpak.ForEach((PanelLight kiz) =>
+                    lstNomUpak.ForEach((PanelLight upak) =>
                         {
-                            if (!kiz.IsEmptyText) full_numupak = true;
+                            if (!upak.IsEmptyText) full_numupak = true;
                         });
                     // Both groups may be empty; the error is raised only when both hold a value
                     // within the same identification entry.
