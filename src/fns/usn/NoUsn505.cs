@@ -258,18 +258,18 @@ namespace WpfFormsRes.forms.fns.usn
 				if(c.NodeType!=XmlNodeType.Element)
 					continue;
 
-				PanelMul clone = p.findPanelByTagName(c.Name);
-				if(clone==null)
+				PanelMul sub = p.findPanelByTagName(c.Name);
+				if(sub==null)
 					continue;
 
 				if(c.Name=="НалБазаУбыт") {
-					clone = p.findPanelById("НалБазаУбыт");
+					sub = p.findPanelById("НалБазаУбыт");
 				}
 				if(c.Name=="Исчисл") {
-					clone = p.findPanelById("Исчисл1");
+					sub = p.findPanelById("Исчисл1");
 				}
 
-				setValuesToPanelWithStates(clone, c);
+				setValuesToPanelWithStates(sub, c);
 			}
 		}
 
@@ -429,8 +429,7 @@ namespace WpfFormsRes.forms.fns.usn
 		protected override string processTagName(ITagableAttrib a) {
 			if(a.Descr=="alt" && !IsDatabaseSaveLoad) {
 				// Drops the last character of "alt" tags, so t2401 is written as t240.
-				string res = a.TagName.Substring(0, a.TagName.Length-1);
-				return res;
+				return a.TagName.Substring(0, a.TagName.Length-1);
 			} else
 				return base.processTagName(a);
 		}
@@ -448,8 +447,7 @@ namespace WpfFormsRes.forms.fns.usn
 50 - последний налоговый период при реорганизации (ликвидации) организации (при прекращении деятельности в качестве индивидуального предпринимателя)
 95 - последний налоговый период при переходе на иной режим налогообложения
 96 - последний налоговый период при прекращении предпринимательской деятельности, в отношении которой налогоплательщиком применялась упрощенная система налогообложения";
-			string s2 = getRefStringFromFreeStrings(s1);
-			return s2;
+			return getRefStringFromFreeStrings(s1);
 		}
 
 		public override List<ErrorItem> check() {
@@ -519,9 +517,9 @@ namespace WpfFormsRes.forms.fns.usn
 			if(pan.Excluded)
 				return;
 
-			PanelMul pmin = pan.findPanelByTagName("НалБазаУбыт");
-			PanelMul pmin1 = pan.findPanelByTagName("НалБазаУбыт1");
-			if(pmin.IsEmptyText && pmin1.IsEmptyText)
+			PanelMul pNalBazaUbyt = pan.findPanelByTagName("НалБазаУбыт");
+			PanelMul pNalBazaUbyt1 = pan.findPanelByTagName("НалБазаУбыт1");
+			if(pNalBazaUbyt.IsEmptyText && pNalBazaUbyt1.IsEmptyText)
 				addError(list, pan, "Должны быть заполнены панели [Налоговая база...] или [Сумма полученного убытка...]");
 			addErrorCannotBeBoth(list, pan, "t240", "t250");
 			addErrorCannotBeBoth(list, pan, "t241", "t251");
