@@ -124,9 +124,9 @@ namespace WpfFormsRes.forms.fns.on.kontr.kontr503
                 }
             }
 
-            var lprnudl = getFirstPanel();
+            var lTitul = getFirstPanel();
             var corr = FormInfo.Corr.ToString();
-            lprnudl.setAtrValueByTagIfAC("НомКорр", corr);
+            lTitul.setAtrValueByTagIfAC("НомКорр", corr);
         }
 
         private void setPodpFio(FormProcGeneric.PODPISANT p)
