@@ -414,7 +414,7 @@ namespace WpfFormsRes.forms.fns.usn
 
 			// The merged НалБазаУбыт element is written right after Расход closes, and only when
 			// at least one pair has a value.
-			if((p as IElement).TagName=="Расход" && !IsDatabaseSaveLoad) {
+			if(p.TagName=="Расход" && !IsDatabaseSaveLoad) {
 				List<string[]> list = getAlterList();
 				if(list.Count>0) {
 					start(w, "НалБазаУбыт");
