@@ -39,7 +39,7 @@ namespace WpfFormsRes.forms.fns
 		}
 
 		/// <summary>
-		/// Closes the Документ element opened in beforeInfo; the two must stay paired.
+		/// Closes the Документ element opened in beginInfo; the two must stay paired.
 		/// </summary>
 		public override void endInfo(XmlTextWriter w) {
 			end(w);
