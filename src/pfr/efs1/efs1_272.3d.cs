@@ -775,7 +775,6 @@ namespace WpfFormsRes.forms.pfr.efs1
             var patb = pa1.atrib as PanelAtrib;
             if (patb.IsEmpty) return;
             if (patb.Value != "ДЛОТПУСК") return;
-            var pgot = pa1.pl;
             var otVl = pa1.pl.getPanelOwnByTagName("ЕФС:ОУТ");
             var atrOsn = pa1.pl.findAtribByXpath(@"ЕФС:ВЛ/ЕФС:Основание/@attr1");
             // ДЛОТПУСК needs both a filled ОУТ and a basis in ВЛ.

@@ -147,7 +147,6 @@ namespace WpfFormsRes.forms.pfr.szv
             }
             proc1.setFormInfo(inf);
             proc1.setAbonent(proc.getAbn());
-            string fullStr = forNewProc.OuterXml;
             proc1.init(forNewProc);
             PanelNabivalka nab = new PanelNabivalka( proc1 , proc1.getAbn() ); 
             PanelMul panelFirst = proc1.PageFirst as PanelMul;
@@ -240,7 +239,7 @@ namespace WpfFormsRes.forms.pfr.szv
                     try
                     {
                         win0 = new WinProgress("Идет загрузка данных");
-                        Window wp = CommonHelper.getParentalWindow((object)this);
+                        Window wp = CommonHelper.getParentalWindow(this);
                         win0.Owner = wp;
                         win0.Show();
                         loadDataToDialog(proc1);
@@ -324,7 +323,6 @@ namespace WpfFormsRes.forms.pfr.szv
                 ">"
             );
             doc.LoadXml(par);
-            string qq = doc.DocumentElement.OuterXml;
             XmlNamespaceManager nsmgr = (proc1 as pfr_szv_stazh).getManager( doc , getTypeOfPage()  ) ;
             (proc1.PageFirst as PanelMul).loadPfr(doc.DocumentElement, proc1, nsmgr, proc1.clonePanelPure);
         }
@@ -347,7 +345,6 @@ namespace WpfFormsRes.forms.pfr.szv
 
             XmlNamespaceManager nsm;
             XmlDocument doc = getFullDocument(out nsm);
-            string qq = doc.DocumentElement.OuterXml;
             foreach (var kkk0 in mapOrig)
             {
                 writeValue(kkk0.Key, "");
@@ -457,7 +454,6 @@ namespace WpfFormsRes.forms.pfr.szv
 
             XmlNamespaceManager nsm;
             XmlDocument res = getFullDocument(out nsm);
-            string qq = res.DocumentElement.OuterXml;
             XmlNode nd;
             // Takes the first child of the wrapper "root" element; that is the stored block
             // itself.
@@ -477,7 +473,7 @@ namespace WpfFormsRes.forms.pfr.szv
 
             PanelMul panelFirst = proc1.PageFirst as PanelMul;
             panelFirst.loadPfr(nd, proc1, nsm, proc1.clonePanelPure);
-            var errs0 = proc1.runThruPanels();
+            proc1.runThruPanels();
             proc1.clearCalcedFields();
 
             var errs = proc1.checkOnlyForCalc();
@@ -518,7 +514,6 @@ namespace WpfFormsRes.forms.pfr.szv
             List<string> allNamespaces = pp.getListWithAllNamespaces();
             foreach (string ns in allNamespaces)
                 xml = xml.Replace(ns, "");
-            FormProcGeneric proc1 = proc;
             verbose();
         }
 
@@ -536,7 +531,6 @@ namespace WpfFormsRes.forms.pfr.szv
             base.afterAddOrClone(panOld, full);
             if (full)
             {
-                string str1 = xml;
                 xml = (panOld as PanelMulSzvBase).getXml();
                 if (!string.IsNullOrWhiteSpace(xml))
                     verbose();

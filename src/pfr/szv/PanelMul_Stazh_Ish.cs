@@ -34,7 +34,6 @@ namespace WpfFormsRes.forms.pfr.szv
         {
             base.verbose1(doc, nsm);
 
-            string q = doc.DocumentElement.OuterXml;
             XmlNode dateFrom = doc.DocumentElement.SelectSingleNode(
                 "a:СтажевыйПериод/ИС:Период/УТ:С", nsm);
             XmlNode dateTo = doc.DocumentElement.SelectSingleNode(

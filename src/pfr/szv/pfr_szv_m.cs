@@ -235,7 +235,7 @@ namespace WpfFormsRes.forms.pfr.szv
 			XmlNode xmlInnFl = n.SelectSingleNode(pref, nsm);
 			if (xmlInnFl != null)
 			{
-				setACattrPure((FrameworkElement)t, xmlInnFl, "_AC_");
+				setACattrPure(t, xmlInnFl, "_AC_");
 				t.Text = xmlInnFl.InnerText;
 			}
 		}

@@ -51,9 +51,6 @@ namespace WpfFormsRes.forms.pfr.szv
         public override void clearMultyFields(Button b, PanelNabivalka nabi, TextBox1 t)
         {
             base.clearMultyFields(b, nabi, t);
-            FormInfo info = FormInfo;
-
-            int n = 1;
             TextBox1 tbLocal = engineLib.getTextBoxFromButton(b);
             try {
                 TabItem ti = CommonWpfLib.utils.CommonHelper.getAncestor(typeof(TabItem), b) as TabItem;
@@ -213,9 +210,6 @@ namespace WpfFormsRes.forms.pfr.szv
         }
         public override void xmlLoadFromDoc(XmlDocument doc)
         {
-            // Saved before base loading, but the later branching reads typeCurrent as it stands
-            // after base.xmlLoadFromDoc and the radio restore.
-            SzvTypes currType = typeCurrent;
             base.xmlLoadFromDoc(doc);
 
             SzvTypes t = getTypeByInnerTag(doc);
@@ -877,8 +871,6 @@ namespace WpfFormsRes.forms.pfr.szv
             // The grounds block of the summary section is excluded for correction and
             // service-period reports.
             setExcludeRazdel5Odv(tag1 == SZV_KORR || tag1 == SZV_STAZH);
-
-            var type1 = typeCurrent;
         }
 
         private void setExcludeRazdel5Odv(bool excl)
@@ -1406,7 +1398,6 @@ namespace WpfFormsRes.forms.pfr.szv
         /// </summary>
         public override string getFilename()
         {
-            var abn = this.abn;
             string ss = abn.PfrCodeTO.Replace("-","");
             string s = $@"ПФР_{abn.PfrRegNom}_{ss}_{getCode()}_{DateTime.Now.ToString("yyyyMMdd")}_{guid}.xml";
             return s;

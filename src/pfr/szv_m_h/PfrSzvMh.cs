@@ -18,7 +18,6 @@ namespace WpfFormsRes.forms.pfr.szv_m_h
         protected override void calcManual(List<PanelError> res)
         {
             base.calcManual(res);
-            var hr = hierarMain;
             var panel = hierarMain.Light;
 
             // найти атрибуты, которые нужно высчитывать вручную - дата и время формирования

@@ -35,7 +35,6 @@ namespace WpfFormsRes.forms.pfr.szvtd
             }
         private void clearAC()
             {
-            PanelHierar ph = hierarMain;
             PanelLight light_tab_sprav = base.getRazdelByAbsoluteTag("СЗВ-ТД");
             PanelAtrib pa = light_tab_sprav.findAtribByXpath(@"Руководитель\УТ2:Должность\@ф");
             // The head's position is made not required unless the subscriber is a legal entity and
@@ -184,7 +183,6 @@ namespace WpfFormsRes.forms.pfr.szvtd
                 sb2.Append(pi.Value.Trim());
                 }
             //каждый 0 - если ввод в одно, то второе должно быть обязательно
-            int s = 1;
             if (sb1.ToString().Trim().Length > 0 && sb2.ToString().Trim().Length > 0)
                 {
                 addErrorHierar(res, "Не могут одновременно заполняться поля Статья/Пункт и блок Основание увольнения", p);
