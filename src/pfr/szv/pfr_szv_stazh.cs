@@ -1206,9 +1206,9 @@ namespace WpfFormsRes.forms.pfr.szv
             {
                 PanelMul p2 = p1.findPanelByTagName("ДатаУвольнения");
                 string ss = p2.getAllText();
-                // y comes from setPeriodOnForm; a set dismissal date must be December 31 of that
-                // year, for example "2017-12-31".
-                string s = $"{y}-12-31";
+                // checkYear comes from setPeriodOnForm; a set dismissal date must be December 31 of
+                // that year, for example "2017-12-31".
+                string s = $"{checkYear}-12-31";
                 if (!string.IsNullOrWhiteSpace(ss) && ss != s) addError(list, p2, $"дата увольнения или {s} или не заполняется");
 
                 checkDates(list, p1);
@@ -1256,12 +1256,12 @@ namespace WpfFormsRes.forms.pfr.szv
         }
 
 
-        int y;
-        string t = "---";
-        public void setPeriodOnForm(int y1, string t1)
+        int checkYear;
+        string checkYearLabel = "---";
+        public void setPeriodOnForm(int year, string yearLabel)
         {
-            y = y1;
-            t = t1;
+            checkYear = year;
+            checkYearLabel = yearLabel;
         }
         private void checkDates(List<ErrorItem> a, PanelMul p)
         {
@@ -1272,9 +1272,9 @@ namespace WpfFormsRes.forms.pfr.szv
         {
             DatePicker1 d = p.findAtribByTagName(tag) as DatePicker1;
             // A year of 0 means no period has been set, and the check is skipped.
-            if (y != 0 && d.SelectedDate.HasValue && d.SelectedDate.Value.Year != y)
+            if (checkYear != 0 && d.SelectedDate.HasValue && d.SelectedDate.Value.Year != checkYear)
             {
-                    addError(a, d, $"Год должен быть равен {t}, {y}");
+                    addError(a, d, $"Год должен быть равен {checkYearLabel}, {checkYear}");
             }
         }
         /// <summary>
@@ -1489,7 +1489,7 @@ namespace WpfFormsRes.forms.pfr.szv
             if (isFull)
             {
                 log1("full");
-                bool b = IsDatabaseSaveLoad;
+                bool wasDatabaseSaveLoad = IsDatabaseSaveLoad;
                 // Database mode is switched on during the clone so markers like PUSTO_DB survive
                 // the round-trip, and is restored afterwards.
                 IsDatabaseSaveLoad = true;
@@ -1546,7 +1546,7 @@ namespace WpfFormsRes.forms.pfr.szv
                 XmlNamespaceManager nsm = getManager(doc);
                 
                 newPanel.loadPfr(n, this, nsm, clonePanelPure);
-                IsDatabaseSaveLoad = b;
+                IsDatabaseSaveLoad = wasDatabaseSaveLoad;
             }
             log1("завершили");
             // The child is detached from the temporary panel so it can be placed in another
