@@ -121,8 +121,8 @@ namespace WpfFormsRes.forms.pfr.szv
 
 		public override Abonent readAbonentDataFromXml(XmlDocument doc)
 		{
-			bool neew = isDocNewVer(doc);
-			XmlNamespaceManager nsmgr = getNamespace(doc, neew);
+			bool newVer = isDocNewVer(doc);
+			XmlNamespaceManager nsmgr = getNamespace(doc, newVer);
 			XmlNode snn = doc.DocumentElement.SelectSingleNode("a:СЗВ-М/a:Страхователь/a:ИНН", nsmgr);
 			XmlNode snr = doc.DocumentElement.SelectSingleNode("a:СЗВ-М/a:Страхователь/a:РегНомер", nsmgr);
 			string inn = "";
@@ -192,8 +192,8 @@ namespace WpfFormsRes.forms.pfr.szv
 		public override void xmlLoadFromDoc(XmlDocument doc)
 		{
 			base.xmlLoadFromDoc(doc);
-			bool neew = isDocNewVer(doc);
-			XmlNamespaceManager nsmgr = getNamespace(doc, neew);
+			bool newVer = isDocNewVer(doc);
+			XmlNamespaceManager nsmgr = getNamespace(doc, newVer);
 			XmlNode szvm = doc.DocumentElement.SelectSingleNode("a:СЗВ-М", nsmgr);
 			restoreZL(tab1, "ТипФормы", "a:ТипФормы", szvm, nsmgr);
 			PanelMul pmStrah = findFirstPanelMulById("Страхователь");
@@ -227,16 +227,16 @@ namespace WpfFormsRes.forms.pfr.szv
 			}
 		}
 
-		private void restoreZL(FrameworkElement pm, string id, string pref, XmlNode n, XmlNamespaceManager nsm)
+		private void restoreZL(FrameworkElement pm, string id, string xpath, XmlNode n, XmlNamespaceManager nsm)
 		{
 			TextBox1 t = findTextBoxById(pm, id);
 			// A missing node leaves the text box as it was rather than clearing it, so absent
 			// optional fields such as Отчество keep their previous value.
-			XmlNode xmlInnFl = n.SelectSingleNode(pref, nsm);
-			if (xmlInnFl != null)
+			XmlNode node = n.SelectSingleNode(xpath, nsm);
+			if (node != null)
 			{
-				setACattrPure(t, xmlInnFl, "_AC_");
-				t.Text = xmlInnFl.InnerText;
+				setACattrPure(t, node, "_AC_");
+				t.Text = node.InnerText;
 			}
 		}
 
@@ -347,8 +347,7 @@ namespace WpfFormsRes.forms.pfr.szv
 		public override List<ErrorItem> check()
 		{
 			List<ErrorItem> errs = base.check();
-			string innChecker = new string('0', 12);
-			if (tbInnMain.Text == innChecker) addError(errs, tbInnMain, "ИНН не может состоять из 12 нулей");
+			if (tbInnMain.Text == INN_12) addError(errs, tbInnMain, "ИНН не может состоять из 12 нулей");
 			// A 10-digit ИНН belongs to a legal entity, so it is rejected when the abonent is an
 			// individual; a 12-digit ИНН with a КПП is rejected in turn.
 			if (!abn.isUl() && tbInnMain.Text.Length == 10)
@@ -367,20 +366,20 @@ namespace WpfFormsRes.forms.pfr.szv
 			if (tbYear.Text.Length == 4 && TextUtils.IsDigitString(tbYear.Text))
 			{
 				string year = tbYear.Text;
-				string errUl = null;
+				string errYear = null;
 				if (year[0] != '2')
 				{
-					errUl = "Первая цифра должна быть '2'";
+					errYear = "Первая цифра должна быть '2'";
 				}
 				else
 				{
 					int x = int.Parse(year);
-					if (x < 2016) errUl = "Год не может быть указан меньше 2016";
+					if (x < 2016) errYear = "Год не может быть указан меньше 2016";
 				}
 
-				if (errUl != null)
+				if (errYear != null)
 				{
-					ErrorItem ei = ErrorItem.create(tbYear, errUl);
+					ErrorItem ei = ErrorItem.create(tbYear, errYear);
 					errs.Add(ei);
 				}
 			}
@@ -392,10 +391,10 @@ namespace WpfFormsRes.forms.pfr.szv
 				errs.Add(ei);
 			}
 			List<ITagableAttrib> snilsArr = findElementsById<ITagableAttrib>(tab1, "СНИЛС");
-			List<string> addListStr = snilsArr.Select((s) => s.getText()).Distinct().ToList();
+			List<string> snilsDistinct = snilsArr.Select((s) => s.getText()).Distinct().ToList();
 			// Empty СНИЛС values are included in this comparison, so two panels with no СНИЛС also
 			// count as duplicates.
-			if (snilsArr.Count != addListStr.Count)
+			if (snilsArr.Count != snilsDistinct.Count)
 				addError(errs, null, "Все СНИЛС в документе должны быть уникальными");
 			return errs;
 		}
@@ -403,10 +402,10 @@ namespace WpfFormsRes.forms.pfr.szv
 		public override string isPanelCanBeDeleted(PanelMul pm)
 		{
 			Panel panel = pm.Parent as Panel;
-			int ind = panel.Children.Count;
+			int count = panel.Children.Count;
 			// The list always keeps at least one panel, since import and numbering work on
 			// existing panels.
-			if (ind == 1) return "Нельзя удалить последнюю панель";
+			if (count == 1) return "Нельзя удалить последнюю панель";
 			return base.isPanelCanBeDeleted(pm);
 		}
 
