@@ -34,10 +34,10 @@ namespace WpfFormsRes.forms.pfr.szv {
 
             // Overlap check runs first, so both kinds of error are collected in one pass.
             checkStazh(res);
-            checkSunPeriod(res);
+            checkSumPeriod(res);
         }
 
-        private void checkSunPeriod(List<PanelError> res) {
+        private void checkSumPeriod(List<PanelError> res) {
             List<PanelLight> rzls = getRazdelsByAbsoluteTag("ЗЛ");
             foreach (PanelLight rzl in rzls) {
                 List<PanelLight> stazhs = rzl.getPanelsOwnByTagName("СтажевыйПериод");
@@ -144,11 +144,11 @@ namespace WpfFormsRes.forms.pfr.szv {
 
         private List<string> getDops(PanelLight sta) {
             string xpath = IS4 + ":ДопСведенияИС";
-            List<PanelLight> second = sta.getPanelsOwnByTagName(IS4 + ":ЛьготныйСтаж");
+            List<PanelLight> lgots = sta.getPanelsOwnByTagName(IS4 + ":ЛьготныйСтаж");
             List<string> list = new List<string>();
-            foreach (PanelLight stazh in second) {
+            foreach (PanelLight lgot in lgots) {
                 // Each benefit sub-block adds at most one code; empty attributes are skipped.
-                PanelAtrib atr = stazh.findAtribByXpath(xpath + "\\@attr1");
+                PanelAtrib atr = lgot.findAtribByXpath(xpath + "\\@attr1");
                 if (!atr.IsEmpty) {
                     list.Add(atr.Value);
                 }
