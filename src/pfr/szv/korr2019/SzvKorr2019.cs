@@ -25,9 +25,9 @@ namespace WpfFormsRes.forms.pfr.szv.korr2019
                 l.Add(year + "-");
 
                 string per;
-                string curPer = getPeriodsString(year + "", out per);
+                string yearCodes = getPeriodsString(year + "", out per);
 
-                addRefToMapOrUpdate("korr_per" + year, curPer);
+                addRefToMapOrUpdate("korr_per" + year, yearCodes);
             }
             engineLib.mapRefsLocal.Add("korr", String.Join("\r\n", l));
 
@@ -157,16 +157,16 @@ namespace WpfFormsRes.forms.pfr.szv.korr2019
                 string val = vv.Value;
                 // Keyed by period code and year, e.g. code "4" in 1996 gives "4_1996"; several
                 // labels in one year never share a code, so each key is added once.
-                string final0 = val + "_" + year;
-                if (!mapDates1.ContainsKey(final0))
+                string key = val + "_" + year;
+                if (!mapDates1.ContainsKey(key))
                 {
                     DateTime d1 = getPeriod1(val, year);
-                    mapDates1.Add(final0, d1);
+                    mapDates1.Add(key, d1);
                 }
-                if (!mapDates2.ContainsKey(final0))
+                if (!mapDates2.ContainsKey(key))
                 {
                     DateTime d2 = getPeriod2(val, year);
-                    mapDates2.Add(final0, d2);
+                    mapDates2.Add(key, d2);
                 }
             }
         }
