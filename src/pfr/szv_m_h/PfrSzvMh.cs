@@ -21,7 +21,7 @@ namespace WpfFormsRes.forms.pfr.szv_m_h
             var panel = hierarMain.Light;
 
             // найти атрибуты, которые нужно высчитывать вручную - дата и время формирования
-            var tt = panel.findAtribByXpath("СлужебнаяИнформация/@АФ:ДатаВремя");
+            var atrDateTime = panel.findAtribByXpath("СлужебнаяИнформация/@АФ:ДатаВремя");
             var ts = TimeZone.CurrentTimeZone;
             // Offset is the local zone's UTC offset for the current moment, so daylight time is
             // included.
@@ -31,11 +31,11 @@ namespace WpfFormsRes.forms.pfr.szv_m_h
             // "+03:00".
             var sFinal = (tsp < TimeSpan.Zero ? "-" : "+") + tsp.ToString(@"hh\:mm");
             sDt += sFinal;
-            tt.Value = sDt;
+            atrDateTime.Value = sDt;
 
             // записать отчетный период, как следует
-            var ttd = panel.findAtribByXpath("СЗВ-М/ОтчетныйПериод/Месяц/@Месяц");
-            ttd.Value = FormInfo.PeriodOnForm.getSubPeriodNumber();
+            var atrMonth = panel.findAtribByXpath("СЗВ-М/ОтчетныйПериод/Месяц/@Месяц");
+            atrMonth.Value = FormInfo.PeriodOnForm.getSubPeriodNumber();
 
             // вычислять нумерацию
             var panels = panel.getPanelsByXPathFull(@"СЗВ-М/СписокЗЛ/ЗЛ");
