@@ -310,30 +310,30 @@ namespace WpfFormsRes.forms.pfr.szvtd
             PanelLight pl = p.getParentByPoints(points);
             PanelLight pl_dr = pl.getPanelOwnByTagName("ДатаРождения");
             PanelLight pl_dro = pl.getPanelOwnByTagName("ДатаРожденияОсобая");
-            string s1 = "";
+            string birthDate = "";
             // When the special birth date block is excluded, the plain birth date is used;
             // otherwise day, month and year must all be filled or the check is skipped.
             if (pl_dro.Excluded)
             {
-                s1 = pl_dr.getAtribByIndex(0).Value;
-                if (string.IsNullOrWhiteSpace(s1)) return;
+                birthDate = pl_dr.getAtribByIndex(0).Value;
+                if (string.IsNullOrWhiteSpace(birthDate)) return;
             }
             else
             {
                 //если незаполнены, то выходим
-                string s2 = pl_dro.getAtribValueByTagname("УТ2:День");
-                string s3 = pl_dro.getAtribValueByTagname("УТ2:Месяц");
-                string s4 = pl_dro.getAtribValueByTagname("УТ2:Год");
-                if (s2.Trim() != "" && s3.Trim() != "" && s4.Trim() != "")
+                string day = pl_dro.getAtribValueByTagname("УТ2:День");
+                string month = pl_dro.getAtribValueByTagname("УТ2:Месяц");
+                string year = pl_dro.getAtribValueByTagname("УТ2:Год");
+                if (day.Trim() != "" && month.Trim() != "" && year.Trim() != "")
                 {
-                    s1 = s2 + "." + s3 + "." + s4;
+                    birthDate = day + "." + month + "." + year;
                 }
                 else return;
             }
 
             //конвертация дат в объекты
             DateTime dtmom = DateTime.Parse(p.Value);
-            DateTime dtbirth = DateTime.Parse(s1);
+            DateTime dtbirth = DateTime.Parse(birthDate);
             if (dtmom < dtbirth)
             {
                 addErrorHierarObjects(res, pa1.TreeViewItem, pa1.RazdelName, p, "не может быть меньше даты рождения");
