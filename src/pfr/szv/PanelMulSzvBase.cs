@@ -345,9 +345,9 @@ namespace WpfFormsRes.forms.pfr.szv
 
             XmlNamespaceManager nsm;
             XmlDocument doc = getFullDocument(out nsm);
-            foreach (var kkk0 in mapOrig)
+            foreach (var cell in mapOrig)
             {
-                writeValue(kkk0.Key, "");
+                writeValue(cell.Key, "");
             }
             updateNumber();
 
@@ -556,12 +556,12 @@ namespace WpfFormsRes.forms.pfr.szv
         private Dictionary<string, TextBlock1> getMapFromOrigTable()
         {
             Dictionary<string, TextBlock1> res = new Dictionary<string, TextBlock1>();
-            var tmp = CommonWpfLib.utils.CommonHelper.getChildren3(gridOrig);
-            foreach (var vvv in tmp)
+            var children = CommonWpfLib.utils.CommonHelper.getChildren3(gridOrig);
+            foreach (var child in children)
             {
-                if (vvv is TextBlock1)
+                if (child is TextBlock1)
                 {
-                    TextBlock1 tb = vvv as TextBlock1;
+                    TextBlock1 tb = child as TextBlock1;
                     if (!string.IsNullOrWhiteSpace(tb.Id)
                         && !res.ContainsKey(tb.Id)
                         )
