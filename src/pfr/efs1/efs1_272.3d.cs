@@ -739,10 +739,10 @@ namespace WpfFormsRes.forms.pfr.efs1
             var pZl = patb.Parent.Parent.Parent;
             // The share attribute is read from ЕФС:ТУ of the grandparent ЗЛ-level panel, not from
             // the period panel itself.
-            var pOUT = pZl.getPanelOwnByTagName("ЕФС:ТУ");
+            var pTU = pZl.getPanelOwnByTagName("ЕФС:ТУ");
             var pCh = pGot.getPanelOwnByTagName("ВС2:ВыработкаВчасах");
             var pCl = pGot.getPanelOwnByTagName("ВС2:ВыработкаКалендарная");
-            var pDol = pOUT.getAtribByTagname("ЕФС:ДоляСтавки");
+            var pDol = pTU.getAtribByTagname("ЕФС:ДоляСтавки");
             var atrCh = pCh.getAtribByTagname("ВС2:Часы");
 
             // && binds tighter than ||. The rule returns either when the hours block is included
@@ -761,8 +761,8 @@ namespace WpfFormsRes.forms.pfr.efs1
                 var atrMin = pCh.getAtribByTagname("ВС2:Минуты");
                 // When the hours block is included and non-zero, Минуты must be exactly "0" and ТУ
                 // must carry ДоляСтавки.
-                var noChastzero = atrMin.Value == "0" && pDol.IsNotEmpty;
-                if (!noChastzero)
+                var minutesZeroAndShare = atrMin.Value == "0" && pDol.IsNotEmpty;
+                if (!minutesZeroAndShare)
                     addErrorHierarObjectsWithInnerDescr(res, pa1);
             }
 
@@ -775,11 +775,11 @@ namespace WpfFormsRes.forms.pfr.efs1
             var patb = pa1.atrib as PanelAtrib;
             if (patb.IsEmpty) return;
             if (patb.Value != "ДЛОТПУСК") return;
-            var otVl = pa1.pl.getPanelOwnByTagName("ЕФС:ОУТ");
+            var pOut = pa1.pl.getPanelOwnByTagName("ЕФС:ОУТ");
             var atrOsn = pa1.pl.findAtribByXpath(@"ЕФС:ВЛ/ЕФС:Основание/@attr1");
             // ДЛОТПУСК needs both a filled ОУТ and a basis in ВЛ.
-            var noII44 = !otVl.IsEmptyText && atrOsn.IsNotEmpty;
-            if (!noII44)
+            var hasOutAndBasis = !pOut.IsEmptyText && atrOsn.IsNotEmpty;
+            if (!hasOutAndBasis)
                 addErrorHierarObjectsWithInnerDescr(res, pa1);
         }
 
@@ -809,8 +809,8 @@ namespace WpfFormsRes.forms.pfr.efs1
                         var dd2 = (DateTime)d2;
                         // The end date is compared with the current clock, so the result of this
                         // check depends on when it is run.
-                        var noYearNow = dd1.Year >= year && dd2 <= DateTime.Now;
-                        if (!noYearNow)
+                        var inYearToNow = dd1.Year >= year && dd2 <= DateTime.Now;
+                        if (!inYearToNow)
                         {
                             addErrorHierarObjectsWithInnerDescr(res, pa1);
                         }
@@ -1051,14 +1051,12 @@ namespace WpfFormsRes.forms.pfr.efs1
         string getOutPos(PanelLight plgot)
         {
             var pOut = plgot.getPanelOwnByTagName("ЕФС:ОУТ");
-            var var = pOut.getAtribValueByTagname("ЕФС:ПозицияСписка");
-            return var;
+            return pOut.getAtribValueByTagname("ЕФС:ПозицияСписка");
         }
         string getOutKod(PanelLight plgot)
         {
             var pOut = plgot.getPanelOwnByTagName("ЕФС:ОУТ");
-            var ok = pOut.getAtribValueByTagname("ЕФС:Код");
-            return ok;
+            return pOut.getAtribValueByTagname("ЕФС:Код");
         }
 
         [CodeInnerAttribute("ВС.ЕФС-СЗВ-СТАЖ.1.35")]
@@ -1313,22 +1311,22 @@ namespace WpfFormsRes.forms.pfr.efs1
             var t7 = p.findAtribValueByXpath(@"Квалификация/@Уровень");
             var t8 = p.findAtribValueByXpath(@"Квалификация/@ШтатЕд");
 
-            string tmp1 = "";
+            string socuzText = "";
             var socuz = p.getPanelsOwnByTagName("СоУЗ");
             socuz.ForEach(pp =>
             {
                 var pKod = pp.getAtribValueByTagname("Код");
                 var pVal = pp.getAtribValueByTagname("Значение");
-                tmp1 = tmp1 + pKod + "\u0002" + pVal + "\u0002";
+                socuzText = socuzText + pKod + "\u0002" + pVal + "\u0002";
             });
 
             var kq = p.getPanelOwnByTagName("Квалификация");
-            string tmp2 = "";
+            string razmText = "";
             var razms = kq.getPanelsOwnByTagName("РазмерФЧ");
             razms.ForEach(pp =>
             {
                 var f1 = pp.getAtribValueByTagname("РазмерФЧ1");
-                tmp2 += f1 + "\u0002";
+                razmText += f1 + "\u0002";
             });
 
             var tm1 = p.findAtribValueByXpath(@"Период/@УТ2:С");
@@ -1337,7 +1335,7 @@ namespace WpfFormsRes.forms.pfr.efs1
             // The key joins the fields in a fixed order, parted by control characters that no value
             // holds (\u0001 between the fields, \u0002 after each list value), so different fields
             // never join into the same text. Reordering the parts changes which records match.
-            var res1 = string.Join("\u0001", t1, t2, t3, t4, t5, t6, t7, t8, tmp1, tmp2, tm1, tm2);
+            var res1 = string.Join("\u0001", t1, t2, t3, t4, t5, t6, t7, t8, socuzText, razmText, tm1, tm2);
 
             return res1;
         }
