@@ -59,7 +59,7 @@ namespace WpfFormsRes.forms.pfr.szvtd
             // a saved report are skipped.
             WpfFormsLib.classes.nabivalka.panelext.PanelAtrib pa = plUs.findAtribByXpath("УТ2:СНИЛС/@#snils");
 
-            List<string[]> l = new List<string[]>();
+            List<string[]> rows = new List<string[]>();
             foreach (FormHistoryInfo fhi in listHistory)
             {
                 if (fhi.Period == curPer)
@@ -144,7 +144,7 @@ namespace WpfFormsRes.forms.pfr.szvtd
                                    pi.ToString()
                                 };
 
-                        l.Add(strs);
+                        rows.Add(strs);
 
                         // listObjects gets one entry per row, in the same order, with raw values
                         // instead of display text. It is never cleared here, so a second getList
@@ -162,7 +162,7 @@ namespace WpfFormsRes.forms.pfr.szvtd
             }
 
 
-            return l;
+            return rows;
         }
 
         public override double getWidthForRefWindow()
