@@ -23,7 +23,6 @@ namespace WpfFormsRes.forms.pfr.szv {
             PanelMul[] fios = proc.findPanelMulByTagname1(currentTab, "ФИО");
 
             PanelMul[] SNILSs = proc.findPanelMulByTagname1(currentTab, "СНИЛС");
-            PanelMul[] SNILSs1 = proc.findPanelMulByTagname1(currentTab, "СНИЛС1");
 
             // Only the first matching panel is filled, and resArr must carry at least six entries;
             // index 5 is read for the insurance number.
