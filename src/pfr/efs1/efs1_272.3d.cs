@@ -829,12 +829,12 @@ namespace WpfFormsRes.forms.pfr.efs1
             if (!isw) return;
             var pgd = pa1.pl;
 
-            var pouts = pgd.isChildIncludeAndFilled("ЕФС:ОУТ");
-            var pinvs = pgd.isChildIncludeAndFilled("ЕФС:ИС");
-            var pjz = pgd.isChildIncludeAndFilled("ЕФС:ВЛ");
+            var hasOut = pgd.isChildIncludeAndFilled("ЕФС:ОУТ");
+            var hasIs = pgd.isChildIncludeAndFilled("ЕФС:ИС");
+            var hasVl = pgd.isChildIncludeAndFilled("ЕФС:ВЛ");
 
             // For these leave bases any filled and included ОУТ, ИС or ВЛ block is an error.
-            var res1 = pouts || pinvs || pjz;
+            var res1 = hasOut || hasIs || hasVl;
             if (res1)
             {
                 addErrorHierarObjectsWithInnerDescr(res, pa1);
@@ -1145,7 +1145,7 @@ namespace WpfFormsRes.forms.pfr.efs1
         private bool isNoValues(PanelLight stazh)
         {
             var stazhsInclude = getChildsLgotStazhIncluded(stazh);
-            var onev = true;
+            var noneListed = true;
             foreach (var si in stazhsInclude)
             {
                 var dopis = Lgot.getDopSvedIs(si);
@@ -1154,13 +1154,13 @@ namespace WpfFormsRes.forms.pfr.efs1
                 {
                     // One matching child is enough to exclude the whole period from rules 1.37 and
                     // 1.38.
-                    onev = false;
+                    noneListed = false;
                 }
             }
 
             // The result is true when no included child has a listed value, including when there
             // are no included children.
-            return onev;
+            return noneListed;
         }
 
         [CodeInnerAttribute("ВС.ЕФС-СЗВ-СТАЖ.1.38")]
