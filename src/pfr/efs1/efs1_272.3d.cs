@@ -55,11 +55,11 @@ namespace WpfFormsRes.forms.pfr.efs1
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                // The exception is rethrown after being captured, so callers still see the
+                // The exception is rethrown, so callers still see the
                 // failure.
-                var s1 = ex.ToString(); throw;
+                throw;
             }
         }
 
