@@ -1,522 +1,352 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text;
 using System.Xml;
 using WpfFormsLib.classes.nabivalka.panelext;
 using System.Windows.Controls;
 using WpfFormsLib.forms;
 using WpfFormsLib.classes;
-using System.IO;
 using WpfFormsLib.classes.refplugins;
 using System.Windows;
-
 
 namespace WpfFormsRes.forms.pfr.szvtd
     {
     /// <summary>
-    /// Reference plugin that lists work events saved in earlier periods for the current person, so
-    /// their UUIDs can be picked and reused. getList fills the table rows and, as a side effect,
-    /// the objects returned by getListExt.
+    /// Form processor that names each person tab by surname and initials, checks dismissal grounds
+    /// and required sections, and clears UUIDs when sections are copied.
     /// </summary>
-    public class PluginSzvtdUUID_260 : RefPluginGeneric
+    public class SzvTd : proc2018_hierar
         {
-        /// <summary>
-        /// Maps the numeric event kind code to its display name; codes not in the map are shown as
-        /// they are.
-        /// </summary>
-        private Dictionary<string, string> mapVid = new System.Collections.Generic.Dictionary<string, string>()
-                        {
-                { "1","Прием" }, { "2","Перевод" },  { "3","Переименование" },  { "4","Установление (Присвоение)" },
-                {"5","Увольнение"},  {"6","Запрет занимать должность (вид деятельности)"},
-                        };
-
-        /// <summary>
-        /// Filled in step with listValues, one object per row, so row i of the table and object i
-        /// here describe the same event. It is never cleared, so a second getList call on the same
-        /// instance appends duplicates.
-        /// </summary>
-        List<object> listObjects = new List<object>();
-
-        /// <summary>
-        /// Rows come from two sources in order: first the history of this form itself, then the
-        /// saved history of the form named by getFrmName. Both skip the period currently on the
-        /// form.
-        /// </summary>
-        public override List<string[]> getList(FormProcGeneric proc)
+        class SpravkaInfo
             {
-            List<FormHistoryInfo> listFull = proc.FormInfo.getListHistory();
-            List<string[]> listValues = new List<string[]>();
-            getList260(proc, listFull, listValues);
-            if (proc.FormInfo.Sql == null) return listValues;
-
-            // The name is pasted into the SQL text unquoted-escaped, so an override must return a
-            // plain name with no apostrophe.
-            string frmname = getFrmName();
-            // Takes only undeleted history rows for this subscriber, and only for the first form
-            // row that carries the given name.
-            string sql = string.Format("select * from history where fh_abn_id={0} "
-    + " and fh_form_id in( select top (1) form_id from form where form_name='{1}') and fh_date_delete is null", proc.getAbn().Id, frmname);
-            List<Dictionary<string, object>> data = proc.FormInfo.Sql.ExecuteQuery(sql);
-            List<FormHistoryInfo> listFhi = FormHistoryInfo.getList(data);
-            getList244(proc, listFhi, listValues);
-
-            return listValues;
+            public string Fam { get; set; }
+            public string Ima { get; set; }
+            public string Otch { get; set; }
             }
-
         /// <summary>
-        /// имя формы которая поддерживаетя (шаблона, пример - 244)
+        /// The AC flag is reset after every legacy and normal load, because loading can set it
+        /// again.
         /// </summary>
-        /// <returns></returns>
-        protected virtual string getFrmName()
+        protected override void initLegacy(XmlDocument doc)
             {
-            return "SzvTd";
+            base.initLegacy(doc);
+            clearAC();
             }
-
-        /// <summary>
-        /// отчеты для формы 244
-        /// </summary>
-        /// <param name="proc"></param>
-        /// <param name="listFull"></param>
-        /// <param name="listValues"></param>
-        public void getList244(FormProcGeneric proc, List<FormHistoryInfo> listFull, List<string[]> listValues)
+        private void clearAC()
             {
-            // The cast throws if the plugin is attached to a form whose processor is not a
-            // proc2018_hierar.
-            proc2018_hierar procH = (proc2018_hierar)proc;
-            // Older saved documents use their own namespace, so a manager bound to that schema is
-            // needed instead of the current form's default one.
-            XmlNamespaceManager nsm = getNsmForSzvTd(procH);
-            // Placeholder prefix that the namespace manager is expected to map to the form's main
-            // namespace; every XPath below is built from it.
-            string pr = "MADPREFIX";
-            string period = proc.FormInfo.PeriodOnForm.getFull();
-            PanelLight cur_light = procH.getCurPanelLight();
-            // Walks up from the current event panel to the person panel, whose SNILS is used to
-            // filter the saved people.
-            PanelLight light_zl = getZlFromLightOtme(cur_light);
-            PanelAtrib atrib_snils = getAtribSnils(light_zl);
-            foreach (FormHistoryInfo item in listFull)
+            PanelLight light_tab_sprav = base.getRazdelByAbsoluteTag("СЗВ-ТД");
+            PanelAtrib pa = light_tab_sprav.findAtribByXpath(@"Руководитель\УТ2:Должность\@ф");
+            // The head's position is made not required unless the subscriber is a legal entity and
+            // isUP is false.
+            if (!abn.isUl()||abn.isUP)
                 {
-                // Rows for the period on the form are not listed, since that data is what is being
-                // edited now.
-                if (item.Period == period)
-                    continue;
-                //данные за прошлые годы
-                XmlDocument doc = new XmlDocument();
-                // Each saved form is loaded in full; a stream that is not valid XML makes Load
-                // throw and aborts the whole list.
-                using (Stream stream = proc.FormInfo.readFormByFilestoreCode(item.FormCode))
-                    doc.Load(stream);
-
-                string xp1 = getXpForZLpages(pr);
-                XmlNodeList mers_zl_nodes = doc.DocumentElement.SelectNodes(xp1, nsm);
-                foreach (XmlNode mers_zl in mers_zl_nodes)
-                    {
-                    XmlNode node_name0 = mers_zl.SelectSingleNode("УТ2:ФИО/УТ2:Фамилия", nsm);
-                    XmlNode node_name1 = mers_zl.SelectSingleNode("УТ2:ФИО/УТ2:Имя", nsm);
-                    XmlNode node_name2 = mers_zl.SelectSingleNode("УТ2:ФИО/УТ2:Отчество", nsm);
-                    XmlNode node_snils = mers_zl.SelectSingleNode("УТ2:СНИЛС", nsm);
-                    // When the person on the form has a SNILS, saved people with a different,
-                    // non-empty SNILS are skipped. Saved people with no SNILS are kept and shown
-                    // for everyone.
-                    if (atrib_snils.IsNotEmpty)
-                        {
-                        //данные от получателя снилса
-                        if (node_snils != null && !string.IsNullOrEmpty(node_snils.InnerText))
-                            {
-                            //данные от получателя снилса, снилс не пустой, данные по указанному снилсу
-                            if (atrib_snils.Value != node_snils.InnerText)
-                                {
-                                continue;
-                                }
-                            }
-                        }
-                    string xp_mers = getMersFromZl(pr);
-                    XmlNodeList list_mers = mers_zl.SelectNodes(xp_mers, nsm);
-                    string prefix = getPrefix(pr);
-                    foreach (XmlNode mer_curr in list_mers)
-                        {
-                        XmlNode node_uuid = mer_curr.SelectSingleNode(prefix + ":UUID", nsm);
-
-                        XmlNode node_vid = mer_curr.SelectSingleNode(prefix + ":Вид", nsm);
-                        XmlNode node_date = mer_curr.SelectSingleNode(prefix + ":Дата", nsm);
-                        XmlNode node_sov = mer_curr.SelectSingleNode(prefix + ":ЯвляетсяСовместителем", nsm);
-                        string sv = getVal(node_vid);
-                        sv = verboseVid(sv);
-                        string sv_sov = getVal(node_sov);
-                        // Empty or missing flag and "0" both show as "нет", "1" as "да"; any other
-                        // value is shown unchanged.
-                        if (string.IsNullOrWhiteSpace(sv_sov))
-                            {
-                            sv_sov = "нет";
-                            }
-                        else if (sv_sov == "0")
-                            {
-                            sv_sov = "нет";
-                            }
-                        else if (sv_sov == "1")
-                            {
-                            sv_sov = "да";
-                            }
-                        PeriodInfo prd = PeriodInfo.parse(item.Period);
-                        // The eighth column stays empty here because this older schema has no
-                        // РаботаКС element; keeping it keeps the column count equal to getHeaders.
-                        string[] arr = { getVal(node_name0), getVal(node_name1), getVal(node_name2), getVal(node_snils), getVal(node_date), sv, sv_sov, "", getVal(node_uuid), prd.ToString() };
-                        listValues.Add(arr);
-                        // sever is empty for the same reason; the stored values are raw codes, not
-                        // the display text used in the row.
-                        listObjects.Add(new MyClazz1() { uuid = getVal(node_uuid), sovm = getVal(node_sov), vid = getVal(node_vid), date = getVal(node_date), sever = "", });
-                        }
-                    }
+                pa.AC = false;
                 }
             }
-        /// <summary>
-        /// Namespace URI of the saved form schema version that getList244 reads.
-        /// </summary>
-        protected virtual XmlNamespaceManager getNsmForSzvTd(proc2018_hierar ph)
+        public override List<PanelError> calc()
             {
-            XmlNamespaceManager nsm_sz = ph.getNsm("http://пф.рф/СЗВ-ТД/2019-12-20");
-            return nsm_sz;
+            List<PanelError> res = base.calc();
+            // Tab titles are refreshed after each recalculation so they follow edits to the name
+            // fields.
+            refreshNamesOnVkladkas();
+
+
+            return res;
             }
-        /// <summary>
-        /// Same as getList244 but for documents in the current form's namespace, which also carry
-        /// РаботаКС.
-        /// </summary>
-        public void getList260(FormProcGeneric proc, List<FormHistoryInfo> listFull, List<string[]> listValues)
+        public override void razdelAdd()
             {
-            proc2018_hierar procH = (proc2018_hierar)proc;
-            XmlNamespaceManager nsm_sz = procH.getNsm();
-            string pr = "MADPREFIX";
-            string period = proc.FormInfo.PeriodOnForm.getFull();
-            PanelLight cur_light = procH.getCurPanelLight();
-            PanelLight light_zl = getZlFromLightOtme(cur_light);
-            PanelAtrib atrib_snils = getAtribSnils(light_zl);
-            foreach (FormHistoryInfo item in listFull)
+            base.razdelAdd();
+            refreshNamesOnVkladkas();
+            }
+        public override void razdelCopy()
+            {
+            base.razdelCopy();
+            refreshNamesOnVkladkas();
+            }
+        private void refreshNamesOnVkladkas()
+            {
+            // Starts at 1 because tree item 0 is not a person tab.
+            for (int i = 1; i < tree1.Items.Count; i++)
                 {
-                if (item.Period == period)
-                    continue;
-                //данные за прошлые годы
-                XmlDocument doc = new XmlDocument();
-                using (Stream stream = proc.FormInfo.readFormByFilestoreCode(item.FormCode))
-                    doc.Load(stream);
-
-                string xp1 = getXpForZLpages(pr);
-                XmlNodeList mers_zl_nodes = doc.DocumentElement.SelectNodes(xp1, nsm_sz);
-                foreach (XmlNode mers_zl in mers_zl_nodes)
+                TreeViewItem tvi = (TreeViewItem)tree1.Items[i];
+                PanelTreeViewItem tvi0 = ((PanelTreeViewItem)tvi.Header);
+                PanelLight light = tvi0.Hierar.Light;
+                SpravkaInfo si = getSpravkaInfo(light);
+                bool has;
+                string tvitem = getFioForTitul(si.Fam, si.Ima, si.Otch, out has);
+                if (!has)
                     {
-                    XmlNode node_name0 = mers_zl.SelectSingleNode("УТ2:ФИО/УТ2:Фамилия", nsm_sz);
-                    XmlNode node_name1 = mers_zl.SelectSingleNode("УТ2:ФИО/УТ2:Имя", nsm_sz);
-                    XmlNode node_name2 = mers_zl.SelectSingleNode("УТ2:ФИО/УТ2:Отчество", nsm_sz);
-                    XmlNode node_snils = mers_zl.SelectSingleNode("УТ2:СНИЛС", nsm_sz);
-                    if (atrib_snils.IsNotEmpty)
-                        {
-                        //данные от получателя снилса
-                        if (node_snils != null && !string.IsNullOrEmpty(node_snils.InnerText))
-                            {
-                            //данные от получателя снилса, снилс не пустой, данные по указанному снилсу
-                            if (atrib_snils.Value != node_snils.InnerText)
-                                {
-                                continue;
-                                }
-                            }
-                        }
-                    string xp_mers = getMersFromZl(pr);
-                    XmlNodeList list_mers = mers_zl.SelectNodes(xp_mers, nsm_sz);
-                    string prefix = getPrefix(pr);
+                    // Shown when no surname or initial could be built.
+                    tvitem = "[неизвестный]";
+                    }
+                tvi0.setDisplay(tvitem);
+                }
+            }
 
-                    foreach (XmlNode mer_curr in list_mers)
-                        {
-                        XmlNode node_uuid = mer_curr.SelectSingleNode(prefix + ":UUID", nsm_sz);
+        private SpravkaInfo getSpravkaInfo(PanelLight light)
+            {
+            PanelAtrib pFam = light.findAtribByXpath(@"УТ2:ФИО/УТ2:Фамилия/@Фамилия");
+            // The name, first name and patronymic attributes are all looked up under the same
+            // attribute name "Фамилия".
+            PanelAtrib pIma = light.findAtribByXpath(@"УТ2:ФИО/УТ2:Имя/@Фамилия");
+            PanelAtrib pOtch = light.findAtribByXpath(@"УТ2:ФИО/УТ2:Отчество/@Фамилия");
+            SpravkaInfo res = new SpravkaInfo();
+            res.Fam = pFam.Value;
+            res.Ima = pIma.Value;
+            res.Otch = pOtch.Value;
+            return res;
+            }
 
-                        XmlNode node_vid = mer_curr.SelectSingleNode(prefix + ":Вид", nsm_sz);
-                        XmlNode node_date = mer_curr.SelectSingleNode(prefix + ":Дата", nsm_sz);
-                        XmlNode node_rabotaks = mer_curr.SelectSingleNode(prefix + ":РаботаКС", nsm_sz);
-                        XmlNode node_sov = mer_curr.SelectSingleNode(prefix + ":ЯвляетсяСовместителем", nsm_sz);
-                        string sv = getVal(node_vid);
-                        sv = verboseVid(sv);
-                        string sv_sov = getVal(node_sov);
-                        if (string.IsNullOrWhiteSpace(sv_sov))
-                            {
-                            sv_sov = "нет";
-                            }
-                        else if (sv_sov == "0")
-                            {
-                            sv_sov = "нет";
-                            }
-                        else if (sv_sov == "1")
-                            {
-                            sv_sov = "да";
-                            }
-                        PeriodInfo prd = PeriodInfo.parse(item.Period);
-                        // Column order must match getHeaders: name parts, SNILS, date, kind,
-                        // part-time flag, РаботаКС, UUID, period.
-                        string[] arr = { getVal(node_name0), getVal(node_name1), getVal(node_name2), getVal(node_snils), getVal(node_date), sv, sv_sov, getVal(node_rabotaks), getVal(node_uuid), prd.ToString() };
-                        listValues.Add(arr);
-                        listObjects.Add(new MyClazz1() { uuid = getVal(node_uuid), sovm = getVal(node_sov), vid = getVal(node_vid), date = getVal(node_date), sever = getVal(node_rabotaks), });
+        /// <summary>
+        /// Example: "Иванов", "Пётр", "Сергеевич" gives "Иванов П. С.". Blank parts are skipped; if
+        /// everything is blank, has is false.
+        /// </summary>
+        private string getFioForTitul(string Fam, string Ima, string Otch, out bool has)
+            {
+            has = true;
+            string res = Fam;
+            if (!string.IsNullOrWhiteSpace(Ima))
+                {
+                res = res + " " + Ima.Substring(0, 1) + ".";
+                }
+            if (!string.IsNullOrWhiteSpace(Otch))
+                {
+                res = res + " " + Otch.Substring(0, 1) + ".";
+                }
+            if (string.IsNullOrWhiteSpace(res))
+                {
+                res = "[]";
+                Fam = res;
+                has = false;
+                }
+
+            return res.Trim();
+            }
+        protected override void controlManual(List<PanelError> res)
+            {
+            base.controlManual(res);
+            procVkladkas((p) =>
+            {
+                if (p.TagName == "Мероприятие")
+                    {
+                    check_статья_или_основание(p, res);
+                    }
+            });
+            // Each person must have either an active Мероприятие, an active МероприятиеОтменяемое,
+            // or a filled Заявления block, and never both kinds of event at once. Excluded
+            // sections do not count.
+            for (int i = 1; i < tree1.Items.Count; i++)
+                {
+                TreeViewItem tvi = (TreeViewItem)tree1.Items[i];
+                PanelTreeViewItem panel_curr = ((PanelTreeViewItem)tvi.Header);
+                List<PanelHierar> list_mer = panel_curr.Hierar.getChildRazdelsByXpath(@"ТрудоваяДеятельность/Мероприятие");
+                List<PanelHierar> list_otm = panel_curr.Hierar.getChildRazdelsByXpath(@"ТрудоваяДеятельность/МероприятиеОтменяемое");
+                List<PanelHierar> list_mer2 = list_mer.Where(a => a.Light.Excluded == false).ToList();
+                List<PanelHierar> list_otm2 = list_otm.Where(a => a.Light.Excluded == false).ToList();
+
+                if (list_mer2.Count == 0 && list_otm2.Count == 0)
+                    {
+                    PanelLight panel_zajav = panel_curr.Hierar.Light.getPanelOwnByTagName("Заявления");
+                    if (panel_zajav.IsEmptyText)
+                        {
+                        addErrorHierarObjects(res, panel_curr.Hierar.Light, "В сведениях о трудовой деятельности должны быть заполнены блок 'Заявления' или один из разделов 'Мероприятие' или 'Мероприятие отменяемое'");
                         }
+                    }
+                if (list_mer2.Count!=0 && list_otm2.Count!=0)
+                    {
+                    addErrorHierarObjects(res, panel_curr.Hierar.Light, "У зарегистрированного лица не могут быть одновременно включены разделы 'Мероприятие' и 'Мероприятие отменяемое'");
                     }
                 }
             }
 
         /// <summary>
-        /// префикс используемый именно на данной форме - у форм разных вариантов отличается префикс в пределах одной группы
+        /// Dismissal basis may be given either as Статья/Пункт or as the ОснованиеУвольнения block,
+        /// never both. Kind 5 needs one of them, and the block needs the document plus at least one
+        /// of its parts.
         /// </summary>
-        /// <param name="pr"></param>
-        /// <returns></returns>
-        protected virtual string getPrefix(string pr)
+        protected virtual void check_статья_или_основание(PanelLight p, List<PanelError> res)
             {
-            return pr;
+            PanelAtrib pa_st = p.findAtribByXpath("Статья/@Статья");
+            PanelAtrib pa_pu = p.findAtribByXpath("Пункт/@Пункт");
+            StringBuilder sb1 = new StringBuilder();
+            sb1.Append(pa_st.Value.Trim());
+            sb1.Append(pa_pu.Value.Trim());
+            List<string> lss = new List<string>() {"НормативныйДокумент","Статья","Часть","Пункт","Подпункт" };
+            StringBuilder sb2 = new StringBuilder();
+            foreach (string item in lss)
+                {
+                // A lookup that finds no PanelAtrib gives null and then throws, so every listed
+                // element must exist in the block.
+                object o = p.findObjectByXpathDeep("ОснованиеУвольнения/@УТ2:" + item);
+                PanelAtrib pi = o as PanelAtrib;
+                sb2.Append(pi.Value.Trim());
+                }
+            //каждый 0 - если ввод в одно, то второе должно быть обязательно
+            if (sb1.ToString().Trim().Length > 0 && sb2.ToString().Trim().Length > 0)
+                {
+                addErrorHierar(res, "Не могут одновременно заполняться поля Статья/Пункт и блок Основание увольнения", p);
+                }
+            string vid = p.getAtribValueByTagname("Вид");
+            if (vid == "5")
+                {
+                if (sb1.ToString().Trim().Length == 0 && sb2.ToString().Trim().Length == 0)
+                    {
+                    addErrorHierar(res, "Если вид мероприятия принимает значение 'УВОЛЬНЕНИЕ' (5), то должны быть заполнены или Статья/Пункт или блок Основание увольнения", p);
+                    }
+                // This branch is entered only when Статья/Пункт is blank and the block holds some
+                // text.
+                if (sb1.ToString().Trim().Length == 0 && sb2.ToString().Length > 0)
+                    {
+                    string s1 = "Если заполняется блок 'Основание увольнения', то в обязательном порядке должны быть заполнены элементы 'Нормативный документ' и хотя бы один из элементов: 'Статья', 'Часть', 'Пункт', 'Подпункт'";
+                    object o1 = p.findObjectByXpathDeep("ОснованиеУвольнения/@УТ2:" + "НормативныйДокумент");
+                    PanelAtrib pi1 = o1 as PanelAtrib;
+                    if (pi1.IsEmpty)
+                        {
+                        addErrorHierarObjects(res, p, s1);
+                        }
+                    else
+                        {
+                        List<string> lss1 = new List<string>() { "Статья", "Часть", "Пункт", "Подпункт" };
+                        StringBuilder sb3 = new StringBuilder();
+                        foreach (string item in lss1)
+                            {
+                            object o = p.findObjectByXpathDeep("ОснованиеУвольнения/@УТ2:" + item);
+                            PanelAtrib pi = o as PanelAtrib;
+                            sb3.Append(pi.Value);
+                            }
+                        if (sb3.ToString().Length==0)
+                            {
+                            addErrorHierarObjects(res, p, s1);
+                            }
+                        }
+                    }
+                }
+
+            }
+
+        public override void xmlLoadFromDoc(XmlDocument doc)
+            {
+            base.xmlLoadFromDoc(doc);
+            refreshNamesOnVkladkas();
+            if (!IsDatabaseSaveLoad)
+                {
+                }
+
+            clearAC();
+            }
+
+        private void writeExtra(XmlTextWriter w)
+            {
+            }
+        protected override Action<XmlTextWriter> getWriteExtraDataMethod()
+            {
+            return writeExtra;
+            }
+        protected override void razdelAddAfter(PanelLight pnew)
+            {
+            base.razdelAddAfter(pnew);
             }
         /// <summary>
-        /// получить xpath до узла Мероприятие из ЗЛ
+        /// UUIDs must be unique per event, so any copied event, alone or inside a copied person,
+        /// starts with an empty UUID. An event with no UUID child throws here.
         /// </summary>
-        /// <param name="pr"></param>
-        /// <returns></returns>
-        protected virtual string getMersFromZl(string pr)
+        protected override void beforeLoadAtRazdelCoping(XmlNode n)
             {
-            return pr + ":ТрудоваяДеятельность/" + pr + ":Мероприятие";
-            }
-        protected virtual PanelAtrib getAtribSnils(PanelLight light_zl)
-            {
-            PanelAtrib atrib_snils = light_zl.findAtribByXpath("УТ2:СНИЛС/@#snils");
-            return atrib_snils;
-            }
-        protected virtual PanelLight getZlFromLightOtme(PanelLight lightOtme)
-            {
-            // Fixed depth of three levels from the event panel to the person panel; it must match
-            // the panel tree of the form.
-            return lightOtme.ParentHierar.Parent.Parent.Light;
-            }
-        protected virtual string getXpForZLpages(string pr)
-            {
-            // For example "MADPREFIX:СЗВ-ТД/MADPREFIX:ЗЛ", the person nodes directly under the
-            // root element.
-            string xp1 = pr + ":СЗВ-ТД/" + pr + ":ЗЛ";
-            return xp1;
-            }
-
-
-        public override double getWidthForRefWindow()
-            {
-            // Ten columns need a wide window; the value is in WPF device-independent units.
-            return 980;
-            }
-        public override string getTitleForWindow()
-            {
-            return "Сохраненные мероприятия";
-            }
-        private string verboseVid(string v)
-            {
-            v = v.Trim();
-            // Missing or blank kind shows as "-" so the column is never empty.
-            if (string.IsNullOrWhiteSpace(v)) return "-";
-            if (mapVid.ContainsKey(v)) return mapVid[v];
-            return v;
-            }
-
-        /// <summary>
-        /// Null node and null text both give "", so callers can build rows without null checks.
-        /// </summary>
-        public static string getVal(XmlNode n)
-            {
-            if (n == null) return "";
-            if (n.InnerText == null) return "";
-            return n.InnerText.Trim();
-            }
-
-        public override string[] getHeaders()
-            {
-            string[] arr1 = { "Фамилия", "Имя", "Отчество", "СНИЛС", "Дата мероприятия", "Вид мероприятия", "Является совместителем", "Работа в условиях КС", "Идентификатор", "Период" };
-            return arr1;
-            }
-
-        public override List<object> getListExt(FormProcGeneric proc1)
-            {
-            return listObjects;
-            }
-
-
-
-        }
-    public class MyClazz1
-        {
-        public string uuid { get; set; }
-        public string sovm { get; set; }
-        public string date { get; set; }
-        public string vid { get; set; }
-        public string sever { get; set; }
-        }
-
+            try
+                {
+                base.beforeLoadAtRazdelCoping(n);
+                if (n.Name == "Мероприятие")
+                    {
+                    XmlNode x1 = n.SelectSingleNode("UUID");
+                    x1.InnerText="";
+                    }
+                if (n.Name == "ЗЛ")
+                    {
+                    XmlNodeList xnl=n.SelectNodes("ТрудоваяДеятельность/Мероприятие");
+                    foreach (XmlNode item in xnl)
+                    {
+                        XmlNode x1 = item.SelectSingleNode("UUID");
+                        x1.InnerText="";
+                    }
+                    }
+                }
+            catch (Exception)
+                {
+                throw;
+                }
+      }
+      }
     /// <summary>
-    /// Plugin for the unified form, where the saved people sit under ЕФС-1/СЗВ and the events under
-    /// СЗВ-ТД/ТД. It reads only this form's own history, with no second source.
+    /// Variant where the dismissal-basis check is turned off in code and dates are checked against
+    /// the birth date.
     /// </summary>
-    public class PluginSzvtdUUID_2723d : RefPluginGeneric
+    public class SzvTd260d:SzvTd
+      {
+        protected override void check_статья_или_основание(PanelLight p, List<PanelError> res)
         {
+         //тут нет контроля - так как это делается в родителе по контроллу
+        }
         /// <summary>
-        /// Adds kinds 7 to 10, which this form allows on top of the six earlier ones.
+        /// Дата изменения индивидуальных сведений должна быть позднее даты рождения
         /// </summary>
-        private Dictionary<string, string> mapVid = new System.Collections.Generic.Dictionary<string, string>()
-                        {
-                {"1","Прием" },
-               {"2","Перевод" },
-                                {"3","Переименование" },
-                                {"4","Установление (Присвоение)" },
-                {"5","Увольнение"},
-                {"6","Запрет занимать должность (вид деятельности)"},
-                {"7","Приостановление"},
-				{"8","Возобновление"},
-				{"9","Начало договора ГПХ"},
-				{"10","Окончание договора ГПХ"},
-                        };
-
-        List<object> listObjects = new List<object>();
-
-        public override List<string[]> getList(FormProcGeneric proc)
+        /// <param name="pa1"></param>
+        /// <param name="res"></param>
+        public void m1(WpfFormsLib.forms.CheckInfo pa1, List<PanelError> res)
+        {
+            // m1 and m2 differ only in how many levels up the person panel lies from the checked
+            // date.
+            m_common(pa1, res, @"..\..\..");
+        }
+        public void m2(WpfFormsLib.forms.CheckInfo pa1, List<PanelError> res)
+        {
+            m_common(pa1, res, @"..\..\..\..");
+        }
+        public void m_common(WpfFormsLib.forms.CheckInfo pa1, List<PanelError> res,string points)
+        {
+            PanelAtrib p = pa1.atrib as PanelAtrib;
+            // An empty date is not checked.
+            if (p.IsEmpty) return;//контроль под атрибутом (такой есть)  деактивирует настоящий
+            PanelLight pl = p.getParentByPoints(points);
+            PanelLight pl_dr = pl.getPanelOwnByTagName("ДатаРождения");
+            PanelLight pl_dro = pl.getPanelOwnByTagName("ДатаРожденияОсобая");
+            string birthDate = "";
+            // When the special birth date block is excluded, the plain birth date is used;
+            // otherwise day, month and year must all be filled or the check is skipped.
+            if (pl_dro.Excluded)
             {
-            List<FormHistoryInfo> listFull = proc.FormInfo.getListHistory();
-            List<string[]> listValues = new List<string[]>();
-            getList273d(proc, listFull, listValues);
-            return listValues;
+                birthDate = pl_dr.getAtribByIndex(0).Value;
+                if (string.IsNullOrWhiteSpace(birthDate)) return;
             }
-
-
-
-        public void getList273d(FormProcGeneric proc, List<FormHistoryInfo> listFull, List<string[]> listValues)
+            else
             {
-            proc2018_hierar procH = (proc2018_hierar)proc;
-            XmlNamespaceManager nsm = procH.getNsm();
-            string pr = "MADPREFIX";
-            string period = proc.FormInfo.PeriodOnForm.getFull();
-            PanelLight cur_light = procH.getCurPanelLight();
-            PanelLight light_zl = getZlFromLightOtme(cur_light);
-            PanelAtrib atrib_snils = getAtribSnils(light_zl);
-            foreach (FormHistoryInfo item in listFull)
+                //если незаполнены, то выходим
+                string day = pl_dro.getAtribValueByTagname("УТ2:День");
+                string month = pl_dro.getAtribValueByTagname("УТ2:Месяц");
+                string year = pl_dro.getAtribValueByTagname("УТ2:Год");
+                if (day.Trim() != "" && month.Trim() != "" && year.Trim() != "")
                 {
-                if (item.Period == period)
-                    continue;
-                //данные за прошлые годы
-                XmlDocument doc = new XmlDocument();
-                using (Stream stream = proc.FormInfo.readFormByFilestoreCode(item.FormCode))
-                    doc.Load(stream);
-
-                string xp1 = getXpForZLpages(pr);
-                XmlNodeList mers_zl_nodes = doc.DocumentElement.SelectNodes(xp1, nsm);
-                foreach (XmlNode mers_zl in mers_zl_nodes)
-                    {
-                    XmlNode node_name0 = mers_zl.SelectSingleNode("УТ2:ФИО/УТ2:Фамилия", nsm);
-                    XmlNode node_name1 = mers_zl.SelectSingleNode("УТ2:ФИО/УТ2:Имя", nsm);
-                    XmlNode node_name2 = mers_zl.SelectSingleNode("УТ2:ФИО/УТ2:Отчество", nsm);
-                    XmlNode node_snils = mers_zl.SelectSingleNode("УТ2:СНИЛС", nsm);
-                    if (atrib_snils.IsNotEmpty)
-                        {
-                        //данные от получателя снилса
-                        if (node_snils != null && !string.IsNullOrEmpty(node_snils.InnerText))
-                            {
-                            //данные от получателя снилса, снилс не пустой, данные по указанному снилсу
-                            if (atrib_snils.Value != node_snils.InnerText)
-                                {
-                                continue;
-                                }
-                            }
-                        }
-                    string xp_mers = getMersFromZl(pr);
-                    XmlNodeList list_mers = mers_zl.SelectNodes(xp_mers, nsm);
-                    // Event children here are read with the fixed ЕФС prefix, whatever pr maps to.
-                    string prefix = "ЕФС";
-
-                    foreach (XmlNode mer_curr in list_mers)
-                        {
-                        // Events marked as excluded in the saved file are not offered for reuse.
-                        XmlAttribute a_excl = mer_curr.Attributes["__EXCL__"];
-                        if (a_excl != null && a_excl.Value.ToLower()=="true")
-                            {
-                            continue;
-                            }
-                        XmlNode node_uuid = mer_curr.SelectSingleNode(prefix + ":UUID", nsm);
-                        XmlNode node_vid = mer_curr.SelectSingleNode(prefix + ":Вид", nsm);
-                        XmlNode node_date = mer_curr.SelectSingleNode(prefix + ":Дата", nsm);
-                        XmlNode node_rabotaks = mer_curr.SelectSingleNode(prefix + ":РаботаКС", nsm);
-                        XmlNode node_sov = mer_curr.SelectSingleNode(prefix + ":ЯвляетсяСовместителем", nsm);
-                        string sv = getVal(node_vid);
-                        sv = verboseVid(sv);
-                        string sv_sov = getVal(node_sov);
-                        if (string.IsNullOrWhiteSpace(sv_sov))
-                            {
-                            sv_sov = "нет";
-                            }
-                        else if (sv_sov == "0")
-                            {
-                            sv_sov = "нет";
-                            }
-                        else if (sv_sov == "1")
-                            {
-                            sv_sov = "да";
-                            }
-                        PeriodInfo prd = PeriodInfo.parse(item.Period);
-                        string[] arr = { getVal(node_name0), getVal(node_name1), getVal(node_name2), getVal(node_snils), getVal(node_date), sv, sv_sov, getVal(node_rabotaks), getVal(node_uuid),
-                            prd.ToString() };
-                        listValues.Add(arr);
-                        listObjects.Add(new MyClazz1() { uuid = getVal(node_uuid), sovm = getVal(node_sov), vid = getVal(node_vid), date = getVal(node_date), sever = getVal(node_rabotaks), });
-                        }
-                    }
+                    birthDate = day + "." + month + "." + year;
                 }
+                else return;
             }
 
-        private string getVal(XmlNode n)
+            //конвертация дат в объекты
+            DateTime dtmom = DateTime.Parse(p.Value);
+            DateTime dtbirth = DateTime.Parse(birthDate);
+            if (dtmom < dtbirth)
             {
-            return PluginSzvtdUUID_260.getVal(n);
-            }
-        private string verboseVid(string v)
-            {
-            v = v.Trim();
-            if (string.IsNullOrWhiteSpace(v)) return "-";
-            if (mapVid.ContainsKey(v)) return mapVid[v];
-            return v;
+                addErrorHierarObjects(res, pa1.TreeViewItem, pa1.RazdelName, p, "не может быть меньше даты рождения");
             }
 
-        public override string[] getHeaders()
-            {
-            string[] arr1 = { "Фамилия", "Имя", "Отчество", "СНИЛС", "Дата мероприятия", "Вид мероприятия",
-                "Является совместителем", "Работа в условиях КС", "Идентификатор","Период" };
-            return arr1;
-            }
-
-        public override List<object> getListExt(FormProcGeneric proc1)
-            {
-            return listObjects;
-            }
+        }
 
 
-
-        private string getXpForZLpages(string pr)
-            {
-            //xpath до ЕФС-1/СЗВ/ЗЛ
-            string xp1 = pr + ":ЕФС-1/" + pr + ":СЗВ/" + pr + ":ЗЛ";
-            return xp1;
-            }
-        private PanelLight getZlFromLightOtme(PanelLight lightOtme)
-            {
-            // One level deeper than the older form, since the person panel sits one step further
-            // up in this tree.
-            return lightOtme.ParentHierar.Parent.Parent.Parent.Light;
-            }
-        private PanelAtrib getAtribSnils(PanelLight light_zl)
-            {
-            // Here the SNILS is an attribute of the person panel itself, not a child element.
-            PanelAtrib atrib_snils = light_zl.findAtribByXpath("@УТ2:СНИЛС");
-            return atrib_snils;
-            }
-        /// <summary>
-        /// получить xpath до узла Мероприятие из ЗЛ
-        /// </summary>
-        /// <param name="pr"></param>
-        /// <returns></returns>
-        private string getMersFromZl(string pr)
-            {
-            return pr + ":СЗВ-ТД/" + pr + ":ТД/" + pr + ":Мероприятие";
-            }
-
+        protected override void controlManual(List<PanelError> res)
+        {
+            base.controlManual(res);
+            
+        }
 
         }
     }
