@@ -270,7 +270,6 @@ namespace WpfFormsRes.forms.fns.buhotch {
       public override void xmlLoadFromDoc(XmlDocument doc) {
          base.xmlLoadFromDoc(doc);
 
-         DateTime dt1 = DateTime.Now;
 
          PanelMul activ_1 = getMainElementOfTabItemByIndex(2) as PanelMul;
          PanelMul rasch = getMainElementOfTabItemByIndex(3) as PanelMul;
@@ -374,7 +373,6 @@ namespace WpfFormsRes.forms.fns.buhotch {
 
          loadCelIsp(doc);
 
-         TimeSpan tr2 = DateTime.Now - dt1;
       }
 
       protected override PanelMul getRasDvizhDen() {

@@ -424,7 +424,6 @@ namespace WpfFormsRes.forms.fns.imud {
 				if( children.Count == 0 ) {
 					empty++;
 				}
-				int i1 = 0;
 			} );
 			if( empty > 0 )
 				addError( a, pmMain, "Для некоторых пар КБК/ОКТМО раздела 1 отключены оба дочерних раздела (2 и 3). Один из дочерних разделов должен быть включен" );
@@ -937,7 +936,6 @@ namespace WpfFormsRes.forms.fns.imud {
 
 		public override void init( XmlDocument doc ) {
 			base.init( doc );
-			string s = @"d:\doc\ФНС\1152026_5.03 NO_IMUD\NO_IMUD_1_084_00_05_03_01.xml";
 		}
 		private void setState( PanelMul p, string id, bool excl ) {
 			PanelMul p2 = p.findPanelById( id );

@@ -405,7 +405,6 @@ namespace WpfFormsRes.classes.forms.envd
         protected virtual void writeSumNalPu506(XmlTextWriter w)
         {
             start(w, "СумНалПУ");
-            var sp = new StackPanel();
             processAtribsOnlyFirstPanelById(ID_RAZDEL_3_BLOCK, w);
             end(w);
         }
