@@ -229,8 +229,7 @@ namespace WpfFormsRes.forms.fns.ndfl2_6
                     string keyDohLoc = stavka + "_" + kbk;
                     if (keysDoh.Contains(keyDohLoc))
                     {
-                        PanelError err = new PanelError("Комбинация ставки + кбк (" + stavka + ", " + kbk + ") в одной справке присутствует больше одного раза", spr);
-                        return err;
+                        return new PanelError("Комбинация ставки + кбк (" + stavka + ", " + kbk + ") в одной справке присутствует больше одного раза", spr);
                     }
                     keysDoh.Add(keyDohLoc);
                 }
@@ -257,8 +256,7 @@ namespace WpfFormsRes.forms.fns.ndfl2_6
                 string keyLoc = pa_stavka.Value + "_" + pa_kbk.Value;
                 if (keys.Contains(keyLoc))
                 {
-                    PanelError err = new PanelError("Комбинация ставки + кбк (" + pa_stavka.Value + ", " + pa_kbk.Value + ") встретилась второй раз", ras);
-                    return err;
+                    return new PanelError("Комбинация ставки + кбк (" + pa_stavka.Value + ", " + pa_kbk.Value + ") встретилась второй раз", ras);
                 }
                 keys.Add(keyLoc);
             }

@@ -155,8 +155,7 @@ namespace WpfFormsRes.forms.fns.nds
                 GridSplittered2 gs = tc.getPanelFirst();
                 if (mapPrilsPages.ContainsKey(gs.TagName))
                 {
-                    TabControlNds505Generic ret = (TabControlNds505Generic)Activator.CreateInstance(mapPrilsPages[gs.TagName]);
-                    return ret;
+                    return (TabControlNds505Generic)Activator.CreateInstance(mapPrilsPages[gs.TagName]);
                 }
                 else
                     return null;

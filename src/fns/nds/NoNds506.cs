@@ -102,8 +102,7 @@ namespace WpfFormsRes.forms.fns.nds
         PanelHierar getHierar812()
         {
             PanelTreeViewItem pp = curTreeViewItem.Header as PanelTreeViewItem;
-            PanelHierar hh = getHierar812(pp.Hierar);
-            return hh;
+            return getHierar812(pp.Hierar);
         }
 
         PanelHierar getHierar812(PanelHierar hh)

@@ -588,8 +588,7 @@ namespace WpfFormsRes.forms.fns.ndfl2.ver505
                 generic_nbo.getDateTimeSimple(),
                 Guid.NewGuid().ToString("N"));
             name += ".xml";
-            name = System.IO.Path.Combine(dir, name);
-            return name;
+            return System.IO.Path.Combine(dir, name);
         }
 
 
@@ -742,8 +741,7 @@ namespace WpfFormsRes.forms.fns.ndfl2.ver505
         {
             GridSplittered2 gsp = new GridSplittered2();
             gsp.initFromXml(nodeCuTempl);
-            PanelMul pm = gsp.getElement(this) as PanelMul;
-            return pm;
+            return gsp.getElement(this) as PanelMul;
         }
         void addPerson_Click()
         {
@@ -1409,8 +1407,7 @@ namespace WpfFormsRes.forms.fns.ndfl2.ver505
 
         public override List<ImportCheckItem> checkImportingFormat(XmlDocument doc)
         {
-            List<ImportCheckItem> res = new List<ImportCheckItem>();
-            return res;
+            return new List<ImportCheckItem>();
         }
 
         #endregion

@@ -59,8 +59,7 @@ namespace WpfFormsRes.forms.fns.nds.nds505 {
         public string getNumberFromPrefix() {
             string s = getPrefix();
             // Assumes the prefix starts with "NO_NDS."; for "NO_NDS.10" this returns "10".
-            s = s.Remove(0, "NO_NDS.".Length);
-            return s;
+            return s.Remove(0, "NO_NDS.".Length);
         }
         public string getFilenameImport() {
             return tbFilenameImport.Text;
@@ -98,8 +97,7 @@ namespace WpfFormsRes.forms.fns.nds.nds505 {
 			xsl1 = xsl1.ToLower();
 			string dirRes = "xml";
 			if (xsl1.EndsWith(".xsl")) dirRes = "forms";
-			string fullXsl = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, dirRes, xsl1);
-			return fullXsl;
+			return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, dirRes, xsl1);
 		}
 		void print_Click(object sender, RoutedEventArgs e) {
 			NoNds505 ndsForm = proc as NoNds505;
