@@ -782,9 +782,9 @@ namespace WpfFormsRes.forms.fns.ndpi {
                 var nextPanelOne = panelOne.findPanelByTagName(strSubnodeMany);
                 // Cloned panels are returned in node order, so index i of the panels pairs with
                 // index i of the nodes.
-                var otsiljRows = xmlClonePanelsFromNodesList(nextPanelOne, nodesMany);
-                for (int i5 = 0; i5 < otsiljRows.Count; i5++) {
-                    setValuesToPanelWithStates(otsiljRows[i5], nodesMany[i5]);
+                var panels = xmlClonePanelsFromNodesList(nextPanelOne, nodesMany);
+                for (int i5 = 0; i5 < panels.Count; i5++) {
+                    setValuesToPanelWithStates(panels[i5], nodesMany[i5]);
                 }
             }
         }
@@ -802,9 +802,9 @@ namespace WpfFormsRes.forms.fns.ndpi {
                 if (!string.IsNullOrWhiteSpace(s)) panelOne.setValueToTextBoxByTagName("ОКЕИ", s);
                 var nSumDpiCode = nDpi.SelectNodes("СумРасхДПИКод");
                 PanelMul panelRoot6 = panelOne.findPanelByTagName("СумРасхДПИКод");
-                var otsiljRows = xmlClonePanelsFromNodesList(panelRoot6, nSumDpiCode);
-                for (int i5 = 0; i5 < otsiljRows.Count; i5++) {
-                    setValuesToPanelWithStates(otsiljRows[i5], nSumDpiCode[i5]);
+                var panels = xmlClonePanelsFromNodesList(panelRoot6, nSumDpiCode);
+                for (int i5 = 0; i5 < panels.Count; i5++) {
+                    setValuesToPanelWithStates(panels[i5], nSumDpiCode[i5]);
                 }
             }
         }
@@ -818,16 +818,16 @@ namespace WpfFormsRes.forms.fns.ndpi {
             setValuesToPanelWithStates(panelRazd5, razd5);
             var nCount5 = n.SelectNodes("КолПИУчНал");
             PanelMul panelRoot5 = panelMain.findPanelByTagName("КолПИУчНал");
-            var otsiljRows = xmlClonePanelsFromNodesList(panelRoot5, nCount5);
-            for (int i5 = 0; i5 < otsiljRows.Count; i5++) {
+            var panels = xmlClonePanelsFromNodesList(panelRoot5, nCount5);
+            for (int i5 = 0; i5 < panels.Count; i5++) {
                 // Each КолПИУчНал row has its own nested КолПИНалОсн rows. They are cloned inside
                 // that row's panel, not in the outer panel.
-                setValuesToPanelWithStates(otsiljRows[i5], nCount5[i5]);
+                setValuesToPanelWithStates(panels[i5], nCount5[i5]);
                 var nCount5Osn = nCount5[i5].SelectNodes("КолПИНалОсн");
-                PanelMul panelRoot5Osn = otsiljRows[i5].findPanelByTagName("КолПИНалОсн");
-                var otsiljRows5Osn = xmlClonePanelsFromNodesList(panelRoot5Osn, nCount5Osn);
-                for (int i5Osn = 0; i5Osn < otsiljRows5Osn.Count; i5Osn++) {
-                    setValuesToPanelWithStates(otsiljRows5Osn[i5Osn], nCount5Osn[i5Osn]);
+                PanelMul panelRoot5Osn = panels[i5].findPanelByTagName("КолПИНалОсн");
+                var panels5Osn = xmlClonePanelsFromNodesList(panelRoot5Osn, nCount5Osn);
+                for (int i5Osn = 0; i5Osn < panels5Osn.Count; i5Osn++) {
+                    setValuesToPanelWithStates(panels5Osn[i5Osn], nCount5Osn[i5Osn]);
                 }
             }
         }
