@@ -899,22 +899,22 @@ namespace WpfFormsRes.forms.fns.ndpi {
                 // children go into their own sub-panels.
                 PanelMul node = panelList[i].findPanelByTagName("main1");
                 setValuesToPanelWithStates(node, sCMain[i]);
-                XmlNodeList povtors4_3 = sCMain[i].SelectNodes("ДобНефтУчНедр");
+                XmlNodeList povtorsUchNedr = sCMain[i].SelectNodes("ДобНефтУчНедр");
                 PanelMul node3 = panelList[i].findPanelByTagName("ДобНефтУчНедр");
-                var panelList3 = xmlClonePanelsFromNodesList(node3, povtors4_3);
+                var panelList3 = xmlClonePanelsFromNodesList(node3, povtorsUchNedr);
                 for (int i3 = 0; i3 < panelList3.Count; i3++) {
-                    setValuesToPanelWithStates(panelList3[i3], povtors4_3[i3]);
+                    setValuesToPanelWithStates(panelList3[i3], povtorsUchNedr[i3]);
                 }
-                var povtors4 = sCMain[i].SelectNodes("ДобНефтЗалеж");
+                var povtorsZalezh = sCMain[i].SelectNodes("ДобНефтЗалеж");
                 PanelMul node1 = panelList[i].findPanelByTagName("ДобНефтЗалеж");
-                var panelList1 = xmlClonePanelsFromNodesList(node1, povtors4);
-                for (int i1 = 0; i1 < povtors4.Count; i1++) {
-                    setValuesToPanelWithStates(panelList1[i1], povtors4[i1]);
-                    XmlNodeList povtors4NefOsn = povtors4[i1].SelectNodes("КолНефтОсн");
+                var panelList1 = xmlClonePanelsFromNodesList(node1, povtorsZalezh);
+                for (int i1 = 0; i1 < povtorsZalezh.Count; i1++) {
+                    setValuesToPanelWithStates(panelList1[i1], povtorsZalezh[i1]);
+                    XmlNodeList povtorsNefOsn = povtorsZalezh[i1].SelectNodes("КолНефтОсн");
                     PanelMul nodeNef = panelList1[i1].findPanelByTagName("КолНефтОсн");
-                    var panelListNef = xmlClonePanelsFromNodesList(nodeNef, povtors4NefOsn);
+                    var panelListNef = xmlClonePanelsFromNodesList(nodeNef, povtorsNefOsn);
                     for (int iNef = 0; iNef < panelListNef.Count; iNef++) {
-                        setValuesToPanelWithStates(panelListNef[iNef], povtors4NefOsn[iNef]);
+                        setValuesToPanelWithStates(panelListNef[iNef], povtorsNefOsn[iNef]);
                     }
                 }
             }
