@@ -547,20 +547,20 @@ namespace WpfFormsRes.forms.fns.ndfl2.ver505
                     List<string> lsFile = new List<string>();    
                     foreach (string pair in pairs)
                     {
-                        string file11 = mapFiles[pair];
-                        Stream target = new FileStream(file11, FileMode.Create);
+                        string fileName = mapFiles[pair];
+                        Stream target = new FileStream(fileName, FileMode.Create);
                         // The pair key is split on '_' into sign and territory code, so it must
                         // contain exactly that separator between the two values.
                         string[] pa = pair.Split('_');
-                        string idFile11 = System.IO.Path.GetFileNameWithoutExtension(file11);
+                        string idFile = System.IO.Path.GetFileNameWithoutExtension(fileName);
                         // Only certificates whose pair matches this file are written; the filter
                         // runs per certificate inside each selected person.
-                        writeOneStream(target, false, pa[0], pa[1], idFile11,eisSelected,p =>
+                        writeOneStream(target, false, pa[0], pa[1], idFile,eisSelected,p =>
                         {
                             string pair1 = Person.getPairPriznakOktmo(p);
                             return pair.Equals(pair1);
                         });
-                        lsFile.Add(file11);
+                        lsFile.Add(fileName);
                     }
                     resFile = lsFile;
                 }
@@ -597,11 +597,11 @@ namespace WpfFormsRes.forms.fns.ndfl2.ver505
         /// certificate, so it must be filled for every file. A null persons list writes all persons
         /// in tab order.
         /// </summary>
-        void writeOneStream(Stream targetStream, bool db1, string prizn, string oktmo, string idFile11,List<EmploItem> persons,Func<PanelLight, bool> isGood)
+        void writeOneStream(Stream targetStream, bool db, string prizn, string oktmo, string idFile,List<EmploItem> persons,Func<PanelLight, bool> isGood)
         {
             Console.WriteLine("writeOneStream");
             Console.WriteLine("IsDevMode:" + engineLib.IsDevMode.ToString());
-            Console.WriteLine("db:" + db1.ToString());
+            Console.WriteLine("db:" + db.ToString());
             using (XmlTextWriter w = new XmlTextWriter(targetStream, getEncoding()))
             {
                 w.Formatting = Formatting.Indented;
@@ -611,7 +611,7 @@ namespace WpfFormsRes.forms.fns.ndfl2.ver505
                 w.WriteStartElement("Файл");
                 w.WriteAttributeString("ВерсФорм",FormInfo.ProcInfo.Version);
                 w.WriteAttributeString("ВерсПрог", getVersProg());
-                w.WriteAttributeString("ИдФайл", idFile11);
+                w.WriteAttributeString("ИдФайл", idFile);
                 RadioButton rb = stackPerson.Children[0] as RadioButton;
                 Person person = rb.Tag as Person;
                 PanelLight spravka1 = person.getSpravkaByIndex(0);
@@ -620,10 +620,10 @@ namespace WpfFormsRes.forms.fns.ndfl2.ver505
                 w.WriteAttributeString("ОтчетГод", god);
                 w.WriteAttributeString("ПризнакФ", prizn);
                 w.WriteAttributeString("ОКТМО", oktmo);
-                writeAbonentInfo(spravka1, w, db1);
+                writeAbonentInfo(spravka1, w, db);
                 // Signer data is written only for export, not for the database form; Pass is
                 // turned off for the write and restored afterwards.
-                if (stackPerson.Children.Count > 0&&!db1)
+                if (stackPerson.Children.Count > 0&&!db)
                 {
                     PanelLight pl = spravka1.getPanelOwnByTagName("Подписант");
                     pl.Pass = false;
@@ -635,14 +635,14 @@ namespace WpfFormsRes.forms.fns.ndfl2.ver505
                 {
                     procPersons((person1, i, radio) =>
                     {
-                        person1.writeAllDocumentsAsRaw(w, db1,isGood);
+                        person1.writeAllDocumentsAsRaw(w, db,isGood);
                     });
                 }
                 else
                 {
                     for(int i = 0 ; i< persons.Count;i++)
                     {
-                        (persons[i].Tag as Person).writeAllDocumentsAsRaw(w, db1,isGood);
+                        (persons[i].Tag as Person).writeAllDocumentsAsRaw(w, db,isGood);
                     }
                 }
                 
