@@ -26,7 +26,7 @@ namespace WpfFormsRes.forms.fns.nds
         List<string> enableTags = new List<string>() { 
             "КнигаПокуп", "КнигаПокупДЛ", "КнигаПрод", "КнигаПродДЛ", "ЖУчВыстСчФ","ЖУчПолучСчФ"};
 
-        Dictionary<string, string> mapStra = new Dictionary<string, string>()
+        Dictionary<string, string> mapRowTags = new Dictionary<string, string>()
         { { "КнигаПокуп", "КнПокСтр" }, { "КнигаПокупДЛ", "КнПокДЛСтр" }, { "КнигаПрод", "КнПродСтр" },
             { "КнигаПродДЛ", "КнПродДЛСтр" }, { "ЖУчВыстСчФ", "ЖУчВыстСчФСтр" }, { "ЖУчПолучСчФ", "ЖУчПолучСчФСтр" } };
 
@@ -798,17 +798,17 @@ namespace WpfFormsRes.forms.fns.nds
 
                 string node;
                 // Файл12 rows sit directly under Документ; other appendices use the section tag
-                // and its row tag from mapStra.
+                // and its row tag from mapRowTags.
                 if (p.Hierar.Parent.Light.TagName == "Файл12")
                 {
                     node = "Документ/ВыстСчФ_173.5";
                 }
                 else
                 {
-                    // Only tags listed in mapStra can reach here; any other tag throws
+                    // Only tags listed in mapRowTags can reach here; any other tag throws
                     // KeyNotFoundException.
-                    string sCross = mapStra[p.Hierar.Light.TagName];
-                    node = "Документ/" + p.Hierar.Light.TagName + "/" + sCross;
+                    string rowTag = mapRowTags[p.Hierar.Light.TagName];
+                    node = "Документ/" + p.Hierar.Light.TagName + "/" + rowTag;
                 }
                 var mm = doc.DocumentElement.SelectNodes(node);
                 foreach (XmlNode n in mm)
