@@ -159,10 +159,10 @@ namespace WpfFormsRes.forms.fns.ndpi
         {
             List<StructKbkOktmo> res = new List<StructKbkOktmo>();
             PanelHierar sumNal = this.hierarMain.getChildRazdelByXpath("Документ\\НДПИ\\СумНалПУ");
-            List<PanelLight> sPyList = sumNal.Light.getPanelsOwnByTagName("СумПУ");
+            List<PanelLight> sPuList = sumNal.Light.getPanelsOwnByTagName("СумПУ");
 
 
-            foreach (PanelLight p in sPyList)
+            foreach (PanelLight p in sPuList)
             {
 
                 StructKbkOktmo tmpBean = getOnePair(p, razdNomer);
@@ -181,11 +181,11 @@ namespace WpfFormsRes.forms.fns.ndpi
             // looks up the reference "КБК7"; ids kbk2..kbk8 and oktmo2..oktmo8 rely on this
             // single-digit suffix.
             string kbkRaz = tbTarget.Id[tbTarget.Id.Length - 1].ToString();
-            List<StructKbkOktmo> sPyList = getKbkOktmoPairs(kbkRaz);
+            List<StructKbkOktmo> pairs = getKbkOktmoPairs(kbkRaz);
             Dictionary<string, string> refKbk = PanelReference.getMapFromRefName(refNameForRightSide);
 
             List<string> resList = new List<string>();
-            foreach (StructKbkOktmo p in sPyList)
+            foreach (StructKbkOktmo p in pairs)
             {
                 string kbk = getVal(p);
                 if (string.IsNullOrWhiteSpace(kbk)) continue;
@@ -349,15 +349,15 @@ namespace WpfFormsRes.forms.fns.ndpi
                 
                 foreach (PanelLight raspPu in RaspPu)
                 {
-                    string okatoLight = raspPu.getAtribValueByTagname("ОКТМО");
-                    if (string.IsNullOrWhiteSpace(okatoLight))
+                    string oktmo = raspPu.getAtribValueByTagname("ОКТМО");
+                    if (string.IsNullOrWhiteSpace(oktmo))
                     {
                         continue;
                     }
 
                     // The code comes from the section and the territory from each row, e.g. code A
                     // with rows T1 and T2 gives "A / T1" and "A / T2".
-                    string joined = kbk + " / " + okatoLight;
+                    string joined = kbk + " / " + oktmo;
                     bool exists = exist.Contains(joined);
                     if (!exists)
                     {
@@ -395,8 +395,8 @@ namespace WpfFormsRes.forms.fns.ndpi
             {
                 if (hchild.Light.Excluded) continue;
 
-                string okato = hchild.Light.getAtribValueByTagname("ОКТМО");
-                if (string.IsNullOrWhiteSpace(okato))
+                string oktmo = hchild.Light.getAtribValueByTagname("ОКТМО");
+                if (string.IsNullOrWhiteSpace(oktmo))
                 {
                     continue;
                 }
@@ -415,7 +415,7 @@ namespace WpfFormsRes.forms.fns.ndpi
 
                     // Here the territory sits on the section and the budget code on each row, the
                     // reverse of section 5.
-                    string joined = kbkLight + " / " + okato;
+                    string joined = kbkLight + " / " + oktmo;
                     bool exists = exist.Contains(joined);
                     if (!exists)
                     {
@@ -457,13 +457,13 @@ namespace WpfFormsRes.forms.fns.ndpi
                     continue;
                 }
 
-                string okatoLight = hchild.Light.getAtribValueByTagname("ОКТМО");
-                if (string.IsNullOrWhiteSpace(okatoLight))
+                string oktmo = hchild.Light.getAtribValueByTagname("ОКТМО");
+                if (string.IsNullOrWhiteSpace(oktmo))
                 {
                     continue;
                 }
 
-                string joined = kbk + " / " + okatoLight;
+                string joined = kbk + " / " + oktmo;
                 bool exists = exist.Contains(joined);
                 if (!exists)
                 {
@@ -486,10 +486,10 @@ namespace WpfFormsRes.forms.fns.ndpi
 
         private List<string> getPairsFromRazdel1()
         {
-            List<StructKbkOktmo> sPyList = getKbkOktmoPairs("-1");
+            List<StructKbkOktmo> pairs = getKbkOktmoPairs("-1");
             // Half-filled pairs are dropped and repeats merged, so a pair is either present or
             // not.
-            return sPyList.Where(a => !string.IsNullOrWhiteSpace(a.kbk) && !string.IsNullOrWhiteSpace(a.oktmo)).Select(a => a.kbk + " / " + a.oktmo).Distinct().ToList();
+            return pairs.Where(a => !string.IsNullOrWhiteSpace(a.kbk) && !string.IsNullOrWhiteSpace(a.oktmo)).Select(a => a.kbk + " / " + a.oktmo).Distinct().ToList();
         }
 
         private int checkKbkOktmo_238(PanelHierar hNdpi, List<PanelError> err, string raz, string subraz)
