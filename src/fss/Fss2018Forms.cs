@@ -289,14 +289,14 @@ namespace WpfFormsRes.forms.fss
 
             // table11 and table2 are switched on only when the file actually has F4CALC or F4DOGOV
             // rows. When there are none, their current state is left as it is.
-            XmlNodeList list1 = doc.DocumentElement.SelectNodes("MADPREFIX:F4CALC", nsm);
-            if (list1.Count > 0) {
+            XmlNodeList calcNodes = doc.DocumentElement.SelectNodes("MADPREFIX:F4CALC", nsm);
+            if (calcNodes.Count > 0) {
                 PanelLight table11Light = hierarMain.getChildByTagName("table11").Light;
                 table11Light.loadFromNode(doc.DocumentElement, true, nsm, "MADPREFIX");
                 setVisualOn(table11Light,true);
             }
-            XmlNodeList list2 = doc.DocumentElement.SelectNodes("MADPREFIX:F4DOGOV", nsm);
-            if (list2.Count > 0)
+            XmlNodeList dogovNodes = doc.DocumentElement.SelectNodes("MADPREFIX:F4DOGOV", nsm);
+            if (dogovNodes.Count > 0)
             {
                 PanelLight table2Light = hierarMain.getChildByTagName("table2").Light;
                 table2Light.loadFromNode(doc.DocumentElement, true, nsm, "MADPREFIX");
@@ -308,13 +308,13 @@ namespace WpfFormsRes.forms.fss
         {
             if (nRazdel != null)
             {
-                bool hasVAl = false;
+                bool hasVal = false;
                 pRazdel.listAtribs.ForEach((PanelAtrib a) =>
                 {
                     XmlAttribute xa = nRazdel.Attributes[a.TagName];
                     if (xa != null)
                     {
-                        hasVAl = true;
+                        hasVal = true;
                         a.Value = xa.Value;
 
                         string ac_name = a.TagName + "_AC_";
@@ -328,7 +328,7 @@ namespace WpfFormsRes.forms.fss
                 // On a file import, a section that received at least one attribute value is
                 // switched on. For database loads, the restored Excluded flags are kept as they
                 // are.
-                if (!IsDatabaseSaveLoad & hasVAl)
+                if (!IsDatabaseSaveLoad & hasVal)
                 {
                     pRazdel.Excluded = false;
                     setVisualOn(pRazdel, true);
@@ -507,8 +507,8 @@ namespace WpfFormsRes.forms.fss
 
         public void clear_file(RefButton rb)
         {
-            PanelMul PanelMul1 = (PanelMul)CommonHelper.getAncestorByType(typeof(PanelMul), rb);
-            PanelMul1.setValueToTextBoxByTagName("v011:nameFull", "");
+            PanelMul filePanel = (PanelMul)CommonHelper.getAncestorByType(typeof(PanelMul), rb);
+            filePanel.setValueToTextBoxByTagName("v011:nameFull", "");
         }
 
         public void select_file(RefButton rb)
@@ -532,16 +532,16 @@ namespace WpfFormsRes.forms.fss
                     // extension, GetExtension returns an empty string, Substring throws, and the
                     // catch below shows that message to the user before any field is changed.
                     string ext = System.IO.Path.GetExtension(ofd.FileName).Substring(1);
-                    PanelMul PanelMul1 = (PanelMul)CommonHelper.getAncestorByType(typeof(PanelMul), rb);
-                    PanelMul1.setValueToTextBoxByTagName("v011:name", fName);
-                    PanelMul1.setValueToTextBoxByTagName("v011:nameFull", ofd.FileName);
+                    PanelMul filePanel = (PanelMul)CommonHelper.getAncestorByType(typeof(PanelMul), rb);
+                    filePanel.setValueToTextBoxByTagName("v011:name", fName);
+                    filePanel.setValueToTextBoxByTagName("v011:nameFull", ofd.FileName);
                     string base64 = Convert.ToBase64String(System.IO.File.ReadAllBytes(ofd.FileName));
-                    PanelMul1.setValueToTextBoxByTagName("v011:content", base64);
+                    filePanel.setValueToTextBoxByTagName("v011:content", base64);
 
-                    PanelMul1.setValueToTextBoxByTagName("v011:size", fInfo.Length.ToString());
+                    filePanel.setValueToTextBoxByTagName("v011:size", fInfo.Length.ToString());
 
-                    PanelMul1.setValueToTextBoxByTagName("v011:ext", ext);
-                    PanelMul1.setValueToTextBoxByTagName("v011:mimeType", FileUtils.getMimeType(ofd.FileName));
+                    filePanel.setValueToTextBoxByTagName("v011:ext", ext);
+                    filePanel.setValueToTextBoxByTagName("v011:mimeType", FileUtils.getMimeType(ofd.FileName));
 
 
                 }
