@@ -29,18 +29,18 @@ namespace WpfFormsRes.forms.fss
 
         private void checkCountRazdelTwoPrevYears(List<PanelError> a)
         {
-            var root2 = getCurPanelLight();
-            var pl1 = root2.getPanelOwnByTagName("periodInfo");
-            var pl2 = pl1.getPanelOwnByTagName("twoPrevYears");
+            var current = getCurPanelLight();
+            var periodInfo = current.getPanelOwnByTagName("periodInfo");
+            var twoPrevYears = periodInfo.getPanelOwnByTagName("twoPrevYears");
             // Counts only the year panels directly inside twoPrevYears.
-            var cntYear = pl2.getPanelsOwnByTagNameFull("year").Count;
+            var cntYear = twoPrevYears.getPanelsOwnByTagNameFull("year").Count;
 
             // Fewer than two years is an error; the message asks for exactly two, but a third year
             // is not flagged here.
             if (cntYear < 2)
             {
-                addErrorHierarObjects(a, root2,
-                    new object[]{pl2, "необходимо указать два предшествующих года" }
+                addErrorHierarObjects(a, current,
+                    new object[]{twoPrevYears, "необходимо указать два предшествующих года" }
                     );
             }
 
