@@ -71,8 +71,8 @@ namespace WpfFormsRes.forms.fss {
     }
 
     // получить текст элемента по его ид, "" - нет искомых, иначе первый найденый
-    string getTextById(List<IElement> list1, string id) {
-      List<string> l = list1.Where(a => a.Id == id).Select(a => (a as ITagableAttrib).getText()).ToList();
+    string getTextById(List<IElement> elems, string id) {
+      List<string> l = elems.Where(a => a.Id == id).Select(a => (a as ITagableAttrib).getText()).ToList();
       if (l.Count == 0)
         return "";
       else
@@ -732,11 +732,11 @@ namespace WpfFormsRes.forms.fss {
       loadByAtribs(doc, "F4INF1");
       loadByAtribs(doc, "F4INFO");
 
-      string s11 = "F4REPORT/F4INF1/F4INOST";
-      string s12 = "F4REPORT/F4INF1/F4PAT";
+      string pathInost = "F4REPORT/F4INF1/F4INOST";
+      string pathPat = "F4REPORT/F4INF1/F4PAT";
 
-      xmlCreateMulty(doc, s11, "F4INOST", false, nsm);
-      xmlCreateMulty(doc, s12, "F4PAT", false, nsm);
+      xmlCreateMulty(doc, pathInost, "F4INOST", false, nsm);
+      xmlCreateMulty(doc, pathPat, "F4PAT", false, nsm);
 
       // загрузка платежек
       xmlCreateMulty(doc, "F4REPORT/F4INF1/PAYM_ORDER", "po1", false, nsm);
@@ -772,21 +772,21 @@ namespace WpfFormsRes.forms.fss {
       }
 
       // включить страницы, если в атрибутах есть данные
-      string s21 = getSpaced1(s11);
-      string s22 = getSpaced1(s12);
-      XmlNodeList l1 = doc.SelectNodes(s21, nsm);
-      XmlNodeList l2 = doc.SelectNodes(s22, nsm);
+      string xpathInost = getSpaced1(pathInost);
+      string xpathPat = getSpaced1(pathPat);
+      XmlNodeList l1 = doc.SelectNodes(xpathInost, nsm);
+      XmlNodeList l2 = doc.SelectNodes(xpathPat, nsm);
 
-      string s31 = getSumAtribs(l1);
-      if (!string.IsNullOrWhiteSpace(s31)) {
+      string textInost = getSumAtribs(l1);
+      if (!string.IsNullOrWhiteSpace(textInost)) {
         // Tab pages 4 and 8 are switched on only when their imported nodes carry any non-blank
         // attribute text.
         PanelMul pm = getMainElementOfTabItemByIndexAsPanelMul(4);
         pm.Excluded = false;
       }
 
-      string s32 = getSumAtribs(l2);
-      if (!string.IsNullOrWhiteSpace(s32)) {
+      string textPat = getSumAtribs(l2);
+      if (!string.IsNullOrWhiteSpace(textPat)) {
         PanelMul pm = getMainElementOfTabItemByIndexAsPanelMul(8);
         pm.Excluded = false;
       }
@@ -812,12 +812,12 @@ namespace WpfFormsRes.forms.fss {
 
     private void loadByAtribs(XmlDocument doc, string tag) {
       tag = "a:" + tag;
-      XmlNode tit = doc.DocumentElement.SelectSingleNode(tag, nsm);
-      if (tit == null)
+      XmlNode node = doc.DocumentElement.SelectSingleNode(tag, nsm);
+      if (node == null)
         return;
 
-      foreach (XmlAttribute at in tit.Attributes) {
-        xmlSetVal(tit, at.Name, true);
+      foreach (XmlAttribute at in node.Attributes) {
+        xmlSetVal(node, at.Name, true);
       }
     }
 
