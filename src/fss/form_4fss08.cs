@@ -131,14 +131,14 @@ namespace WpfFormsRes.forms.fss
         protected override void setFioPodpisanta()
         {
 
-            FormProcGeneric.PODPISANT pm = getPodpisantData();
-            string fio = string.Format("{0},{1},{2}", pm.f, pm.i, pm.o);
+            FormProcGeneric.PODPISANT podpisant = getPodpisantData();
+            string fio = string.Format("{0},{1},{2}", podpisant.f, podpisant.i, podpisant.o);
             // The signer name is written only when at least one of surname, name or patronymic is
             // non-blank; the document name is written in every case.
             bool emp = string.IsNullOrWhiteSpace(fio.Replace(",", ""));
             
             if (!emp) setCustomValuesToForm("CEO", fio);
-            setCustomValuesToForm(ID_NAIM_DOC, pm.doc);
+            setCustomValuesToForm(ID_NAIM_DOC, podpisant.doc);
 
         }
 
