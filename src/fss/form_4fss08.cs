@@ -217,15 +217,15 @@ namespace WpfFormsRes.forms.fss
             var v2 = CommonLib.XmlUtils.ReadAttr(n, s2);
             if (string.IsNullOrWhiteSpace(v1) || string.IsNullOrWhiteSpace(v2)) return;
             string exp = v1 + " " + sgn + " " + v2;
-            bool qr = WpfFormsLib.engineLib.calcBool(exp);
-            if(!qr)
+            bool ok = WpfFormsLib.engineLib.calcBool(exp);
+            if(!ok)
             {
                 FrameworkElement parent = getMainElementOfTabItemByIndex(x);
-                var qr2 = findElementsById(parent, s1,s2);
-                var ql = qr2.Select(c => c as IEditableAtrib).ToList();
-                var t1 = ql[0];
+                var found = findElementsById(parent, s1,s2);
+                var atribs = found.Select(c => c as IEditableAtrib).ToList();
+                var t1 = atribs[0];
                 // Assumes both ids are found on tab x and come back in the order s1, s2.
-                var t2 = ql[1];
+                var t2 = atribs[1];
                 addError(a, t1 as FrameworkElement, "должно быть", sgn, t2);
             }
         }
