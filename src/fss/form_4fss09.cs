@@ -24,8 +24,8 @@ namespace WpfFormsRes.forms.fss
         protected override void loadReferences()
         {
             base.loadReferences();
-            PanelMul[] pm5 = getRazdelsById("tab61");
-            razdel61 = pm5[0];
+            PanelMul[] razdels = getRazdelsById("tab61");
+            razdel61 = razdels[0];
         }
 
 
