@@ -269,18 +269,18 @@ namespace WpfFormsRes.forms.fss {
         }
 
         private void setMoreCheckFormulas() {
-            var tbSOUT1 = pTab1.findTextBoxById("T1R5C2");
-            tbSOUT1.addCheck("VALUE<=[T1R3C2]" +
+            var tbFotInv = pTab1.findTextBoxById("T1R5C2");
+            tbFotInv.addCheck("VALUE<=[T1R3C2]" +
                              "/*==!WARN!стр.4, гр.3 ≤ таб.1, стр.3, гр.3==*/");
             // A zero or blank titul T1R4C2 forces this box to be zero or blank; otherwise the
             // check passes.
-            tbSOUT1.addCheck("([titul\\T1R4C2]==0 || [titul\\T1R4C2]=='')" +
+            tbFotInv.addCheck("([titul\\T1R4C2]==0 || [titul\\T1R4C2]=='')" +
                              "?(VALUE==0 || VALUE=='' )" +
                              ":true " +
                              "/*==!WARN!стр.4, гр.3 д.б.=0, если на титульном показатель «Численность: работающих инвалидов» =0==*/");
 
             // Boxes added here get their checks run in check() through CalcedItem2.
-            listCheckMore.Add(tbSOUT1);
+            listCheckMore.Add(tbFotInv);
 
             var tbMedic_1_7 = pTab5.findTextBoxById("MED_C1");
             tbMedic_1_7.addCheck("([titul\\T1R6C2]==0 || [titul\\T1R6C2]=='')" +
@@ -327,8 +327,8 @@ namespace WpfFormsRes.forms.fss {
         private void checkCellAndSum(List<ErrorItem> a, string id, PanelMul pSrc,
                                      string idSum, PanelMul pDst, string err) {
             var strInSrc = pSrc.findTextBoxValueTrimmed(id);
-            var sumTags1 = pDst.findAtribValuesByTagName(idSum);
-            var sumVals1 = getSum1(sumTags1);
+            var unitValues = pDst.findAtribValuesByTagName(idSum);
+            var sumVals1 = getSum1(unitValues);
             if (double.IsNaN(sumVals1)) return;
             double cellValue;
             if (strInSrc == "")
