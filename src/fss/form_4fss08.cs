@@ -131,14 +131,14 @@ namespace WpfFormsRes.forms.fss
         protected override void setFioPodpisanta()
         {
 
-            FormProcGeneric.PODPISANT pm = getPodpisantData();
-            string fio = string.Format("{0},{1},{2}", pm.f, pm.i, pm.o);
+            FormProcGeneric.PODPISANT podpisant = getPodpisantData();
+            string fio = string.Format("{0},{1},{2}", podpisant.f, podpisant.i, podpisant.o);
             // The signer name is written only when at least one of surname, name or patronymic is
             // non-blank; the document name is written in every case.
             bool emp = string.IsNullOrWhiteSpace(fio.Replace(",", ""));
             
             if (!emp) setCustomValuesToForm("CEO", fio);
-            setCustomValuesToForm(ID_NAIM_DOC, pm.doc);
+            setCustomValuesToForm(ID_NAIM_DOC, podpisant.doc);
 
         }
 
@@ -217,15 +217,15 @@ namespace WpfFormsRes.forms.fss
             var v2 = CommonLib.XmlUtils.ReadAttr(n, s2);
             if (string.IsNullOrWhiteSpace(v1) || string.IsNullOrWhiteSpace(v2)) return;
             string exp = v1 + " " + sgn + " " + v2;
-            bool qr = WpfFormsLib.engineLib.calcBool(exp);
-            if(!qr)
+            bool ok = WpfFormsLib.engineLib.calcBool(exp);
+            if(!ok)
             {
                 FrameworkElement parent = getMainElementOfTabItemByIndex(x);
-                var qr2 = findElementsById(parent, s1,s2);
-                var ql = qr2.Select(c => c as IEditableAtrib).ToList();
-                var t1 = ql[0];
+                var found = findElementsById(parent, s1,s2);
+                var atribs = found.Select(c => c as IEditableAtrib).ToList();
+                var t1 = atribs[0];
                 // Assumes both ids are found on tab x and come back in the order s1, s2.
-                var t2 = ql[1];
+                var t2 = atribs[1];
                 addError(a, t1 as FrameworkElement, "должно быть", sgn, t2);
             }
         }
