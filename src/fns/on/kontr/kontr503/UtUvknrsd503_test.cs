@@ -484,8 +484,7 @@ UT_UVKNRSD  - Уведомление о контролируемых сделк�
             if (npNode != null)
                 return npNode;
 
-            npNode = snpNode.SelectSingleNode(TAG_NPFL);
-            return npNode;
+            return snpNode.SelectSingleNode(TAG_NPFL);
         }
 
         protected Abonent getAbonent(XmlDocument doc)
