@@ -88,10 +88,10 @@ namespace WpfFormsRes.forms.fns.on.kontr.kontr503
             var lPodpisant = lfirst.getPanelOwnByTagName("Подписант");
             lPodpisant.setAtrValueByTagIfAC("ПрПодп", prPodp);
             var lPodpFio = lPodpisant.getPanelOwnByTagName("ФИО");
-            var lplunomochie = lPodpisant.getPanelOwnByTagName("СвПред");
+            var lSvPred = lPodpisant.getPanelOwnByTagName("СвПред");
             setPodpFio(podp);
-            lplunomochie.setAtrValueByTagIfAC("НаимДок", podp.doc);
-            lplunomochie.setAtrValueByTagIfAC("НаимОрг", podp.org);
+            lSvPred.setAtrValueByTagIfAC("НаимДок", podp.doc);
+            lSvPred.setAtrValueByTagIfAC("НаимОрг", podp.org);
 
             var lSvNP = lfirst.getPanelOwnByTagName("СвНП");
             lSvNP.setAtrValueByTagIfAC("Тлф", abn.Phone);
@@ -133,13 +133,13 @@ namespace WpfFormsRes.forms.fns.on.kontr.kontr503
         {
             var l = getFirstPanel().getPanelOwnByTagName("Подписант");
             var lFio = l.getPanelOwnByTagName("ФИО");
-            var llunomochie = l.getPanelOwnByTagName("СвПред");
+            var lSvPred = l.getPanelOwnByTagName("СвПред");
 
             lFio.setAtrValueByTagIfAC("Фамилия", p.f);
             lFio.setAtrValueByTagIfAC("Имя", p.i);
             lFio.setAtrValueByTagIfAC("Отчество", p.o);
-            llunomochie.setAtrValueByTagIfAC("НаимДок", p.doc);
-            llunomochie.setAtrValueByTagIfAC("НаимОрг", p.org);
+            lSvPred.setAtrValueByTagIfAC("НаимДок", p.doc);
+            lSvPred.setAtrValueByTagIfAC("НаимОрг", p.org);
         }
 
         //для скриптов
@@ -205,13 +205,13 @@ namespace WpfFormsRes.forms.fns.on.kontr.kontr503
         private void checkInnfl_SvedFl_R3(PanelLight light, List<PanelError> res)
         {
             var lSvFl = light.getPanelByXpath("СвФЛ");
-            string fioposh = lSvFl.getFullText();
+            string fio = lSvFl.getFullText();
             var innFl = light.getPanelByXpath("ИННФЛ");
             var innAtr = innFl.getAtribByTagname("ИНН");
             string inn = innFl.getFullText();
 
             //3.1
-            if (!string.IsNullOrWhiteSpace(fioposh) && !string.IsNullOrWhiteSpace(inn))
+            if (!string.IsNullOrWhiteSpace(fio) && !string.IsNullOrWhiteSpace(inn))
             {
                 PanelError err = PanelError.createForTreeView(light, "может быть заполнен", innAtr, "или", lSvFl);
                 res.Add(err);
@@ -219,7 +219,7 @@ namespace WpfFormsRes.forms.fns.on.kontr.kontr503
 
 
             //3.2
-            if (string.IsNullOrWhiteSpace(fioposh) && string.IsNullOrWhiteSpace(inn))
+            if (string.IsNullOrWhiteSpace(fio) && string.IsNullOrWhiteSpace(inn))
             {
                 res.Add(PanelError.createForTreeView(light, innAtr, "или", lSvFl, "должны быть заполнены"));
             }
@@ -316,13 +316,13 @@ namespace WpfFormsRes.forms.fns.on.kontr.kontr503
             {
                 var lf = getFirstPanel();
                 var lNPFL = lf.getPanelByXpath("СвНП/НПФЛ/СвФЛ");
-                string fioposh = lNPFL.getFullText();
+                string fio = lNPFL.getFullText();
                 var innFl = lf.getPanelByXpath("СвНП/НПФЛ/ИННФЛ");
                 var innAtr = innFl.getAtribByTagname("ИНН");
                 string inn = innFl.getFullText();
 
                 //3.1
-                if (!string.IsNullOrWhiteSpace(fioposh) && !string.IsNullOrWhiteSpace(inn))
+                if (!string.IsNullOrWhiteSpace(fio) && !string.IsNullOrWhiteSpace(inn))
                 {
                     PanelError err = PanelError.createForTreeView(lf, "может быть заполнен", innAtr, "или", lNPFL);
                     res.Add(err);
@@ -338,7 +338,7 @@ namespace WpfFormsRes.forms.fns.on.kontr.kontr503
                 }
 
                 //3.2
-                if (string.IsNullOrWhiteSpace(fioposh) && string.IsNullOrWhiteSpace(inn))
+                if (string.IsNullOrWhiteSpace(fio) && string.IsNullOrWhiteSpace(inn))
                 {
                     res.Add(PanelError.createForTreeView(lf, innAtr, "или", lNPFL, "должны быть заполнены"));
                 }
@@ -456,8 +456,7 @@ namespace WpfFormsRes.forms.fns.on.kontr.kontr503
             XmlNode node = rootNode.SelectSingleNode("СвНП");
             XmlNode np = node.SelectSingleNode(TAG_NPUL);
             if (np != null) { return np; }
-            np = node.SelectSingleNode(TAG_NPFL);
-            return np;
+            return node.SelectSingleNode(TAG_NPFL);
         }
 
         protected Abonent getAbonent(XmlDocument doc)
