@@ -414,10 +414,10 @@ namespace WpfFormsRes.forms.fns.prib.prib508
             bool codeIsCorrectFor = codes.Contains(atr.Value);
             if (!codeIsCorrectFor)
             {
-                List<PanelHierar> all123 = hierarMain.getChildRazdelsByXpath("Документ\\Прибыль\\РасчНал");
-                foreach (PanelHierar spr123 in all123)
+                List<PanelHierar> raschNals = hierarMain.getChildRazdelsByXpath("Документ\\Прибыль\\РасчНал");
+                foreach (PanelHierar raschNal in raschNals)
                 {
-                    List<PanelHierar> приложение4кЛисту02 = spr123.getChildRazdelsByXpath("УбытУменНБ");
+                    List<PanelHierar> приложение4кЛисту02 = raschNal.getChildRazdelsByXpath("УбытУменНБ");
                     foreach (PanelHierar spr5 in приложение4кЛисту02)
                     {
                         if (!spr5.Light.Excluded)
@@ -439,12 +439,12 @@ namespace WpfFormsRes.forms.fns.prib.prib508
             {
                 if (atPoMestu.Value != "218")
                     return;
-                List<PanelHierar> all123 = hierarMain.getChildRazdelsByXpath("Документ\\Прибыль\\РасчНал");
-                foreach (PanelHierar spr123 in all123)
+                List<PanelHierar> raschNals = hierarMain.getChildRazdelsByXpath("Документ\\Прибыль\\РасчНал");
+                foreach (PanelHierar raschNal in raschNals)
                 {
-                    if (spr123.Light.Excluded)
+                    if (raschNal.Light.Excluded)
                         continue;
-                    List<PanelHierar> all = spr123.getChildRazdelsByXpath("РасчНалГруп");
+                    List<PanelHierar> all = raschNal.getChildRazdelsByXpath("РасчНалГруп");
                     // Excluded РасчНалГруп entries are reported only when none of them is
                     // included, so a single included entry is enough.
                     bool haveIncludedSpravkaNal = false;
@@ -468,7 +468,7 @@ namespace WpfFormsRes.forms.fns.prib.prib508
                     }
                     // Every excluded СумНБУчастКГН entry is reported, even when others are
                     // included.
-                    all = spr123.getChildRazdelsByXpath("ДохРасхУчГрупНБ/СумНБУчастКГН");
+                    all = raschNal.getChildRazdelsByXpath("ДохРасхУчГрупНБ/СумНБУчастКГН");
                     foreach (PanelHierar spr in all)
                     {
                         if (spr.Light.Excluded)
@@ -476,7 +476,7 @@ namespace WpfFormsRes.forms.fns.prib.prib508
                             addErrorHierar(res, "Приложение включается в декларацию, если код по месту нахождения = 218", spr.Light);
                         }
                     }
-                    all = spr123.getChildRazdelsByXpath("ДохРасхУчГрупНБ/ДохРасхУчастКГН");
+                    all = raschNal.getChildRazdelsByXpath("ДохРасхУчГрупНБ/ДохРасхУчастКГН");
                     bool haveIncldude = false;
                     foreach (PanelHierar spr in all)
                     {
