@@ -271,10 +271,10 @@ namespace WpfFormsRes.forms.fns.buhotch {
          base.xmlLoadFromDoc(doc);
 
 
-         PanelMul activ_1 = getMainElementOfTabItemByIndex(2) as PanelMul;
+         PanelMul balanceMain = getMainElementOfTabItemByIndex(2) as PanelMul;
          PanelMul rasch = getMainElementOfTabItemByIndex(3) as PanelMul;
 
-         PanelMul block = this.findFirstPanelMulById(activ_1, "ВнеОбА");
+         PanelMul block = this.findFirstPanelMulById(balanceMain, "ВнеОбА");
          XmlNode activ = doc.DocumentElement.SelectSingleNode("Документ/Баланс/Актив");
          XmlNode passiv = doc.DocumentElement.SelectSingleNode("Документ/Баланс/Пассив");
 
@@ -286,7 +286,7 @@ namespace WpfFormsRes.forms.fns.buhotch {
             setValuesToPanelWithStates(itogo1, nodeVneOb);
             loadAddVpok("ВПокВнеОбА", nodeVneOb, rasch);
 
-            block = this.findFirstPanelMulById(activ_1, "ОбА");
+            block = this.findFirstPanelMulById(balanceMain, "ОбА");
             nodeVneOb = activ.SelectSingleNode("ОбА");
             load1(block, nodeVneOb, rasch);
             itogo1 = block.findPanelByTagName("itogo2");
@@ -294,10 +294,10 @@ namespace WpfFormsRes.forms.fns.buhotch {
             loadAddVpok("ВПокОбА", nodeVneOb, rasch);
          }
 
-         PanelMul itogo = activ_1.findPanelByTagName("itogo3");
+         PanelMul itogo = balanceMain.findPanelByTagName("itogo3");
          setValuesToPanelWithStates(itogo, activ);
 
-         itogo = activ_1.findPanelByTagName("itogo8");
+         itogo = balanceMain.findPanelByTagName("itogo8");
          setValuesToPanelWithStates(itogo, passiv);
 
          XmlNode nodeExtra = doc.DocumentElement.SelectSingleNode("extra_node_rennefen_uchet");
@@ -319,8 +319,8 @@ namespace WpfFormsRes.forms.fns.buhotch {
          // of the КапРез node overrides that flag.
          if (IsDatabaseSaveLoad) {
             // при загрузке из БД - загрузка всего - и ЦелевФин и КапРез
-            loadKapResOrCelFin(activ_1, doc, rasch, KAP_RES, xpKap);
-            loadKapResOrCelFin(activ_1, doc, rasch, CELEV_FIN, xpCel);
+            loadKapResOrCelFin(balanceMain, doc, rasch, KAP_RES, xpKap);
+            loadKapResOrCelFin(balanceMain, doc, rasch, CELEV_FIN, xpCel);
          } else {
             // при загрузке из xml - загрузка одного из целевФин и КапРез
             XmlNode kap1 = doc.DocumentElement.SelectSingleNode(xpKap);
@@ -332,15 +332,15 @@ namespace WpfFormsRes.forms.fns.buhotch {
                blockKapRez.Excluded = false;
                blockCelevFin.Excluded = true;
 
-               loadKapResOrCelFin(activ_1, doc, rasch, KAP_RES, xpKap);
+               loadKapResOrCelFin(balanceMain, doc, rasch, KAP_RES, xpKap);
             } else {
                blockKapRez.Excluded = true;
                blockCelevFin.Excluded = false;
-               loadKapResOrCelFin(activ_1, doc, rasch, CELEV_FIN, xpCel);
+               loadKapResOrCelFin(balanceMain, doc, rasch, CELEV_FIN, xpCel);
             }
          }
 
-         block = this.findFirstPanelMulById(activ_1, "ДолгосрОбяз");
+         block = this.findFirstPanelMulById(balanceMain, "ДолгосрОбяз");
          XmlNode passiv2 = doc.DocumentElement.SelectSingleNode("Документ/Баланс/Пассив/ДолгосрОбяз");
          if (passiv2 != null) {
             load1(block, passiv2, rasch);
@@ -349,7 +349,7 @@ namespace WpfFormsRes.forms.fns.buhotch {
             loadAddVpok("ВПокДолгОб", passiv2, rasch);
          }
 
-         block = this.findFirstPanelMulById(activ_1, "КраткосрОбяз");
+         block = this.findFirstPanelMulById(balanceMain, "КраткосрОбяз");
          XmlNode passiv3 = doc.DocumentElement.SelectSingleNode("Документ/Баланс/Пассив/КраткосрОбяз");
          if (passiv3 != null) {
             load1(block, passiv3, rasch);
