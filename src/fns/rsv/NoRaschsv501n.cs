@@ -85,39 +85,39 @@ namespace WpfFormsRes.forms.fns.rsv
             List<TabControl1> tabs1 = getInnerTabControls("РасчСВ_ОПС_ОМС");
             tabs1.ForEach(t =>
             {
-                PanelMul prapor1 = t.PanelFirst.findPanelByTagName("РасчСВ_ОПС");
-                PanelMul temp = prapor1.findPanelByTagName("НачислСВ");
+                PanelMul raschSvOps = t.PanelFirst.findPanelByTagName("РасчСВ_ОПС");
+                PanelMul temp = raschSvOps.findPanelByTagName("НачислСВ");
                 string sum1 = temp.findTextBoxValueByTagNameTrimmed("СумВсегоПер");
                 s60_11 += getD(sum1);
-                PanelMul prapor2 = t.getPanelByTagName("РасчСВ_ОМС");
-                temp = prapor2.findPanelByTagName("НачислСВ");
+                PanelMul raschSvOms = t.getPanelByTagName("РасчСВ_ОМС");
+                temp = raschSvOms.findPanelByTagName("НачислСВ");
                 string sum2 = temp.findTextBoxValueByTagNameTrimmed("СумВсегоПер");
                 s60_12 += getD(sum2);
             });
-            PanelMul zd1 = getRazdelByTagName(tab1, "РасчСВ_ОСС.ВНМ");
-            PanelMul prikr = zd1.findPanelByTagName("УплСВПрев");
-            string sum3 = prikr.findPanelByTagName("УплВсегоПер").findTextBoxValueByTagNameTrimmed("Сумма");
-            string priz1 = prikr.findPanelByTagName("УплВсегоПер").findTextBoxValueByTagNameTrimmed("Признак");
+            PanelMul razdelOss = getRazdelByTagName(tab1, "РасчСВ_ОСС.ВНМ");
+            PanelMul uplSvPrev = razdelOss.findPanelByTagName("УплСВПрев");
+            string sum3 = uplSvPrev.findPanelByTagName("УплВсегоПер").findTextBoxValueByTagNameTrimmed("Сумма");
+            string priz1 = uplSvPrev.findPanelByTagName("УплВсегоПер").findTextBoxValueByTagNameTrimmed("Признак");
             double sum63 = getD(sum3);
 
             // обяз плат
-            PanelMul zdOb = findRazdelByTagNameStart("ОбязПлатСВ");
-            PanelMul prapor3 = zdOb.findPanelByTagName("УплПерОПС");
-            TextBox1 t110 = prapor3.findTextBoxByTagName("СумСВУплПер");
+            PanelMul razdelObyaz = findRazdelByTagNameStart("ОбязПлатСВ");
+            PanelMul uplPerOps = razdelObyaz.findPanelByTagName("УплПерОПС");
+            TextBox1 t110 = uplPerOps.findTextBoxByTagName("СумСВУплПер");
             if (t110.AC)
             {
                 t110.Text = s60_11.ToString();
             }
-            PanelMul prapor4 = zdOb.findPanelByTagName("УплПерОМС");
-            TextBox1 t111 = prapor4.findTextBoxByTagName("СумСВУплПер");
+            PanelMul uplPerOms = razdelObyaz.findPanelByTagName("УплПерОМС");
+            TextBox1 t111 = uplPerOms.findTextBoxByTagName("СумСВУплПер");
             if (t111.AC)
             {
                 t111.Text = s60_12.ToString();
             }
-            PanelMul zd76 = zdOb.findPanelByTagName("УплПревОСС").findPanelByTagName("УплПерОСС");
-            TextBox1 s71 = zd76.findTextBoxByTagName("СумСВУплПер");
-            PanelMul zd77 = zdOb.findPanelByTagName("УплПревОСС").findPanelByTagName("ПревРасхОСС");
-            TextBox1 s73 = zd77.findTextBoxByTagName("ПревРасхСВПер");
+            PanelMul uplPerOss = razdelObyaz.findPanelByTagName("УплПревОСС").findPanelByTagName("УплПерОСС");
+            TextBox1 s71 = uplPerOss.findTextBoxByTagName("СумСВУплПер");
+            PanelMul prevRashOss = razdelObyaz.findPanelByTagName("УплПревОСС").findPanelByTagName("ПревРасхОСС");
+            TextBox1 s73 = prevRashOss.findTextBoxByTagName("ПревРасхСВПер");
             // Both targets are cleared before the flag picks one, the same way as for the monthly
             // fields in calcStar.
             if (s71.AC)
@@ -159,18 +159,18 @@ namespace WpfFormsRes.forms.fns.rsv
             List<TabControl1> tabs1 = getInnerTabControls("РасчСВ_ОПС_ОМС");
             tabs1.ForEach(t =>
             {
-                PanelMul prapor1 = t.PanelFirst.findPanelByTagName("РасчСВ_ОПС");
-                PanelMul temp = prapor1.findPanelByTagName("НачислСВ");
+                PanelMul raschSvOps = t.PanelFirst.findPanelByTagName("РасчСВ_ОПС");
+                PanelMul temp = raschSvOps.findPanelByTagName("НачислСВ");
                 string sum1 = temp.findTextBoxValueByTagNameTrimmed("Сум1Посл3М");
                 string sum2 = temp.findTextBoxValueByTagNameTrimmed("Сум2Посл3М");
                 string sum3 = temp.findTextBoxValueByTagNameTrimmed("Сум3Посл3М");
                 string sum60 = temp.findTextBoxValueByTagNameTrimmed("СумВсегоПер");
-                PanelMul prapor1a;
+                PanelMul strokaOps;
                 foreach (string item in panels11)
                 {
-                    prapor1a = prapor1.findPanelByTagName(item);
-                    TextBox1 sum1За3м = prapor1a.findTextBoxByTagName("СумВсегоПосл3М");
-                    TextBox1 sumВсегоПер = prapor1a.findTextBoxByTagName("СумВсегоПер");
+                    strokaOps = raschSvOps.findPanelByTagName(item);
+                    TextBox1 sum1За3м = strokaOps.findTextBoxByTagName("СумВсегоПосл3М");
+                    TextBox1 sumВсегоПер = strokaOps.findTextBoxByTagName("СумВсегоПер");
                     // Only auto-calculated fields are overwritten; a field the user has taken over
                     // is left as typed.
                     if (!sumВсегоПер.AC)
@@ -190,20 +190,20 @@ namespace WpfFormsRes.forms.fns.rsv
                 s46_1Ab += getD(sum1);
                 s46_2Ab += getD(sum2);
                 s46_3Ab += getD(sum3);
-                PanelMul prapor2 = t.getPanelByTagName("РасчСВ_ОМС");
-                temp = prapor2.findPanelByTagName("НачислСВ");
+                PanelMul raschSvOms = t.getPanelByTagName("РасчСВ_ОМС");
+                temp = raschSvOms.findPanelByTagName("НачислСВ");
                 sum1 = temp.findTextBoxValueByTagNameTrimmed("Сум1Посл3М");
                 sum2 = temp.findTextBoxValueByTagNameTrimmed("Сум2Посл3М");
                 sum3 = temp.findTextBoxValueByTagNameTrimmed("Сум3Посл3М");
                 s60_1Ab += getD(sum1);
                 s60_2Ab += getD(sum2);
                 s60_3Ab += getD(sum3);
-                PanelMul prapor2a;
+                PanelMul strokaOms;
                 foreach (string item in panels12)
                 {
-                    prapor2a = prapor2.findPanelByTagName(item);
-                    TextBox1 sum1За3м = prapor2a.findTextBoxByTagName("СумВсегоПосл3М");
-                    TextBox1 sumВсегоПер = prapor2a.findTextBoxByTagName("СумВсегоПер");
+                    strokaOms = raschSvOms.findPanelByTagName(item);
+                    TextBox1 sum1За3м = strokaOms.findTextBoxByTagName("СумВсегоПосл3М");
+                    TextBox1 sumВсегоПер = strokaOms.findTextBoxByTagName("СумВсегоПер");
                     if (!sumВсегоПер.AC)
                     {
                         continue;
@@ -216,34 +216,34 @@ namespace WpfFormsRes.forms.fns.rsv
             });
 
             // обяз плат
-            PanelMul zdOb = findRazdelByTagNameStart("ОбязПлатСВ");
-            PanelMul prapor3 = zdOb.findPanelByTagName("УплПерОПС");
-            prapor3.setValueToTextBoxByTagNameIfAC("СумСВУпл1М", s46_1Ab.ToString());
-            prapor3.setValueToTextBoxByTagNameIfAC("СумСВУпл2М", s46_2Ab.ToString());
-            prapor3.setValueToTextBoxByTagNameIfAC("СумСВУпл3М", s46_3Ab.ToString());
+            PanelMul razdelObyaz = findRazdelByTagNameStart("ОбязПлатСВ");
+            PanelMul uplPerOps = razdelObyaz.findPanelByTagName("УплПерОПС");
+            uplPerOps.setValueToTextBoxByTagNameIfAC("СумСВУпл1М", s46_1Ab.ToString());
+            uplPerOps.setValueToTextBoxByTagNameIfAC("СумСВУпл2М", s46_2Ab.ToString());
+            uplPerOps.setValueToTextBoxByTagNameIfAC("СумСВУпл3М", s46_3Ab.ToString());
 
-            PanelMul prapor4 = zdOb.findPanelByTagName("УплПерОМС");
-            prapor4.setValueToTextBoxByTagNameIfAC("СумСВУпл1М", s60_1Ab.ToString());
-            prapor4.setValueToTextBoxByTagNameIfAC("СумСВУпл2М", s60_2Ab.ToString());
-            prapor4.setValueToTextBoxByTagNameIfAC("СумСВУпл3М", s60_3Ab.ToString());
+            PanelMul uplPerOms = razdelObyaz.findPanelByTagName("УплПерОМС");
+            uplPerOms.setValueToTextBoxByTagNameIfAC("СумСВУпл1М", s60_1Ab.ToString());
+            uplPerOms.setValueToTextBoxByTagNameIfAC("СумСВУпл2М", s60_2Ab.ToString());
+            uplPerOms.setValueToTextBoxByTagNameIfAC("СумСВУпл3М", s60_3Ab.ToString());
 
-            PanelMul zd1 = getRazdelByTagName(tab1, "РасчСВ_ОСС.ВНМ");
-            PanelMul prikr = zd1.findPanelByTagName("УплСВПрев");
-            string sum86 = prikr.findPanelByTagName("Упл1Посл3М").findTextBoxValueByTagNameTrimmed("Сумма");
-            string sum87 = prikr.findPanelByTagName("Упл2Посл3М").findTextBoxValueByTagNameTrimmed("Сумма");
-            string sum88 = prikr.findPanelByTagName("Упл3Посл3М").findTextBoxValueByTagNameTrimmed("Сумма");
+            PanelMul razdelOss = getRazdelByTagName(tab1, "РасчСВ_ОСС.ВНМ");
+            PanelMul uplSvPrev = razdelOss.findPanelByTagName("УплСВПрев");
+            string sum86 = uplSvPrev.findPanelByTagName("Упл1Посл3М").findTextBoxValueByTagNameTrimmed("Сумма");
+            string sum87 = uplSvPrev.findPanelByTagName("Упл2Посл3М").findTextBoxValueByTagNameTrimmed("Сумма");
+            string sum88 = uplSvPrev.findPanelByTagName("Упл3Посл3М").findTextBoxValueByTagNameTrimmed("Сумма");
 
-            string priz1 = prikr.findPanelByTagName("Упл1Посл3М").findTextBoxValueByTagNameTrimmed("Признак");
-            string priz2 = prikr.findPanelByTagName("Упл2Посл3М").findTextBoxValueByTagNameTrimmed("Признак");
-            string priz3 = prikr.findPanelByTagName("Упл3Посл3М").findTextBoxValueByTagNameTrimmed("Признак");
+            string priz1 = uplSvPrev.findPanelByTagName("Упл1Посл3М").findTextBoxValueByTagNameTrimmed("Признак");
+            string priz2 = uplSvPrev.findPanelByTagName("Упл2Посл3М").findTextBoxValueByTagNameTrimmed("Признак");
+            string priz3 = uplSvPrev.findPanelByTagName("Упл3Посл3М").findTextBoxValueByTagNameTrimmed("Признак");
 
             // выплата
-            PanelMul prapor7a;
+            PanelMul strokaOss;
             foreach (string item in panels13)
             {
-                prapor7a = zd1.findPanelByTagName(item);
-                TextBox1 sum1За3м = prapor7a.findTextBoxByTagName("СумВсегоПосл3М");
-                TextBox1 sumВсегоПер = prapor7a.findTextBoxByTagName("СумВсегоПер");
+                strokaOss = razdelOss.findPanelByTagName(item);
+                TextBox1 sum1За3м = strokaOss.findTextBoxByTagName("СумВсегоПосл3М");
+                TextBox1 sumВсегоПер = strokaOss.findTextBoxByTagName("СумВсегоПер");
                 if (!sumВсегоПер.AC)
                 {
                     continue;
@@ -254,14 +254,14 @@ namespace WpfFormsRes.forms.fns.rsv
                 sumВсегоПер.Text = valPrev.ToString().Replace(",", ".");
             }
             // упл
-            PanelMul prapor6 = zdOb.findPanelByTagName("УплПревОСС").findPanelByTagName("УплПерОСС");
-            PanelMul zd10 = zdOb.findPanelByTagName("УплПревОСС").findPanelByTagName("ПревРасхОСС");
-            TextBox1 s36 = prapor6.findTextBoxByTagName("СумСВУпл1М");
-            TextBox1 s37 = prapor6.findTextBoxByTagName("СумСВУпл2М");
-            TextBox1 s38 = prapor6.findTextBoxByTagName("СумСВУпл3М");
-            TextBox1 s41 = zd10.findTextBoxByTagName("ПревРасхСВ1М");
-            TextBox1 s42 = zd10.findTextBoxByTagName("ПревРасхСВ2М");
-            TextBox1 s43 = zd10.findTextBoxByTagName("ПревРасхСВ3М");
+            PanelMul uplPerOss = razdelObyaz.findPanelByTagName("УплПревОСС").findPanelByTagName("УплПерОСС");
+            PanelMul prevRashOss = razdelObyaz.findPanelByTagName("УплПревОСС").findPanelByTagName("ПревРасхОСС");
+            TextBox1 s36 = uplPerOss.findTextBoxByTagName("СумСВУпл1М");
+            TextBox1 s37 = uplPerOss.findTextBoxByTagName("СумСВУпл2М");
+            TextBox1 s38 = uplPerOss.findTextBoxByTagName("СумСВУпл3М");
+            TextBox1 s41 = prevRashOss.findTextBoxByTagName("ПревРасхСВ1М");
+            TextBox1 s42 = prevRashOss.findTextBoxByTagName("ПревРасхСВ2М");
+            TextBox1 s43 = prevRashOss.findTextBoxByTagName("ПревРасхСВ3М");
 
 
             // All six monthly fields are cleared first, so a field whose flag has changed since
@@ -420,8 +420,8 @@ namespace WpfFormsRes.forms.fns.rsv
 
             checkPomestu(list);
 
-            PanelMul zdOb = findRazdelByTagNameStart("ОбязПлатСВ");
-            if (!zdOb.Excluded)
+            PanelMul razdelObyaz = findRazdelByTagNameStart("ОбязПлатСВ");
+            if (!razdelObyaz.Excluded)
             {
                 // Lines 110–113 and 120–123 are pairwise exclusive. Each conflict is reported on
                 // both fields so either one can be corrected from its own error.
@@ -522,8 +522,8 @@ namespace WpfFormsRes.forms.fns.rsv
         private void check_razdel3_period_month(List<ErrorItem> a)
         {
 
-            PanelMul[] zdels = getRazdelsByTagName(tab1, "ПерсСвСтрахЛиц");
-            foreach (PanelMul panel1 in zdels)
+            PanelMul[] razdelsPers = getRazdelsByTagName(tab1, "ПерсСвСтрахЛиц");
+            foreach (PanelMul panel1 in razdelsPers)
             {
                 IEditableAtrib period_tag = panel1.findAtribByTagName("Период");
                 List<PanelMul> pans = panel1.findPanelsByTagName("СвВыплМК");
@@ -555,17 +555,17 @@ namespace WpfFormsRes.forms.fns.rsv
         {
             base.loadReferences();
 
-            PanelMul zdOb = getRazdelByTagName(tab1, "ОбязПлатСВ");
-            tb110 = zdOb.findTextBoxById("110");
-            tb111 = zdOb.findTextBoxById("111");
-            tb112 = zdOb.findTextBoxById("112");
-            tb113 = zdOb.findTextBoxById("113");
+            PanelMul razdelObyaz = getRazdelByTagName(tab1, "ОбязПлатСВ");
+            tb110 = razdelObyaz.findTextBoxById("110");
+            tb111 = razdelObyaz.findTextBoxById("111");
+            tb112 = razdelObyaz.findTextBoxById("112");
+            tb113 = razdelObyaz.findTextBoxById("113");
 
-            tb120 = zdOb.findTextBoxById("120");
-            tb121 = zdOb.findTextBoxById("121");
-            tb122 = zdOb.findTextBoxById("122");
-            tb123 = zdOb.findTextBoxById("123");
-            panelУплПревОСС = zdOb.findPanelByTagName("УплПревОСС");
+            tb120 = razdelObyaz.findTextBoxById("120");
+            tb121 = razdelObyaz.findTextBoxById("121");
+            tb122 = razdelObyaz.findTextBoxById("122");
+            tb123 = razdelObyaz.findTextBoxById("123");
+            panelУплПревОСС = razdelObyaz.findPanelByTagName("УплПревОСС");
         }
 
         /// <summary>
@@ -577,16 +577,16 @@ namespace WpfFormsRes.forms.fns.rsv
             TextBox1 tb = findTextBoxById(pageFirst, "ПоМесту");
             if (tb.IsNonEmpty)
             {
-                PanelMul zd1 = findRazdelByTagNameStart("ОбязПлатСВ");
-                PanelMul zd3 = findRazdelByTagNameStart("ОбязПлатСВ_КФХ");
+                PanelMul razdelObyaz = findRazdelByTagNameStart("ОбязПлатСВ");
+                PanelMul razdelKfh = findRazdelByTagNameStart("ОбязПлатСВ_КФХ");
                 if (tb.Text == "124" || tb.Text == "240")
                 {
-                    if (zd3.Excluded) addError(a, zd3, "при значении поля", tb, "равном 124 или 240, раздел 2 обязателен");
+                    if (razdelKfh.Excluded) addError(a, razdelKfh, "при значении поля", tb, "равном 124 или 240, раздел 2 обязателен");
                 }
                 else
                 {
-                    if (!zd3.Excluded) addError(a, zd3, "при значении поля", tb, "не равном 124 или 240, раздел 2 не может выгружаться");
-                    if (zd1.Excluded) addError(a, zd1, "при значении поля", tb, "не равном 124 или 240, раздел 1 обязателен");
+                    if (!razdelKfh.Excluded) addError(a, razdelKfh, "при значении поля", tb, "не равном 124 или 240, раздел 2 не может выгружаться");
+                    if (razdelObyaz.Excluded) addError(a, razdelObyaz, "при значении поля", tb, "не равном 124 или 240, раздел 1 обязателен");
                 }
             }
         }
@@ -702,9 +702,9 @@ namespace WpfFormsRes.forms.fns.rsv
 
                 xmlLoadRazdel(obPlat, "СвПримТариф1.3.422");
 
-                PanelMul zdelS1 = findRazdelByTagNameStart("СвПримТариф1.3.422");
-                PanelMul p1 = zdelS1.findPanelByTagName("СправСтудОтряд");
-                PanelMul p2 = zdelS1.findPanelByTagName("СправФормОбуч");
+                PanelMul svPrimTarif = findRazdelByTagNameStart("СвПримТариф1.3.422");
+                PanelMul p1 = svPrimTarif.findPanelByTagName("СправСтудОтряд");
+                PanelMul p2 = svPrimTarif.findPanelByTagName("СправФормОбуч");
                 // With only the training-form certificate filled, the student-brigade panel is
                 // excluded.
                 if (p1.IsEmptyText && !p2.IsEmptyText) p1.Excluded = true;
@@ -715,8 +715,8 @@ namespace WpfFormsRes.forms.fns.rsv
             XmlNodeList pers = node.SelectNodes("ПерсСвСтрахЛиц");
             xmlLoadRazdel(tab1, pers, "ПерсСвСтрахЛиц");
 
-            PanelMul zdel = getRazdelByTagName(tab1, "СвПримТариф1.3.422");
-            List<PanelMul> pansSprav = zdel.findPanelsByTagName("СведОбуч");
+            PanelMul razdelTarif = getRazdelByTagName(tab1, "СвПримТариф1.3.422");
+            List<PanelMul> pansSprav = razdelTarif.findPanelsByTagName("СведОбуч");
             // For each entry with only one certificate filled, that one stays included and the
             // other is excluded. Entries with both or neither filled are left as they are.
             foreach (PanelMul panel in pansSprav)
@@ -789,8 +789,8 @@ namespace WpfFormsRes.forms.fns.rsv
             DatePicker1 dataDoc = findDatePickerById(base.PageFirst, "ДатаДок1");
             if (!dataDoc.SelectedDate.HasValue) return;
             DateTime dt = dataDoc.SelectedDate.Value;
-            PanelMul[] zdels = getRazdelsByTagName(tab1, "ПерсСвСтрахЛиц");
-            foreach (PanelMul d in zdels)
+            PanelMul[] razdelsPers = getRazdelsByTagName(tab1, "ПерсСвСтрахЛиц");
+            foreach (PanelMul d in razdelsPers)
             {
                 if (d.Excluded)
                 {
