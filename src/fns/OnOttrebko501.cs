@@ -40,12 +40,12 @@ namespace WpfFormsRes.forms.fns
         protected override void afterCreateHierar()
         {
             base.afterCreateHierar();
-            PanelHierar pev_ul = hierarMain.getChildRazdelByXpath("Документ/ИстребДок/ДокЮЛ");
-            PanelHierar pev_fl = hierarMain.getChildRazdelByXpath("Документ/ИстребДок/ДокФЛ");
+            PanelHierar dokUl = hierarMain.getChildRazdelByXpath("Документ/ИстребДок/ДокЮЛ");
+            PanelHierar dokFl = hierarMain.getChildRazdelByXpath("Документ/ИстребДок/ДокФЛ");
             if (!abn.isUl())
             {
-                pev_ul.Light.Excluded = true;
-                pev_fl.Light.Excluded = false;
+                dokUl.Light.Excluded = true;
+                dokFl.Light.Excluded = false;
             }
         }
         protected override void initLegacy(XmlDocument doc)
