@@ -92,14 +92,14 @@ namespace WpfFormsRes.forms.fns.prib
 
                 if (obRaschCodes.Contains("5") && obRaschCodes.Count == 1)
                 {
-                    List<PanelHierar> spredInNeObol = phInvNalVych.getChildsByTagName("ПредВелИнвНеОб");
-                    List<PanelHierar> onlyIncludedNeObol = spredInNeObol.Where(x => !x.Light.Excluded).ToList();
+                    List<PanelHierar> predVelInvNeOb = phInvNalVych.getChildsByTagName("ПредВелИнвНеОб");
+                    List<PanelHierar> onlyIncludedNeObol = predVelInvNeOb.Where(x => !x.Light.Excluded).ToList();
 
                     // The error is attached to the first entry, even if it is excluded. This needs
                     // at least one such entry to exist in the hierarchy.
                     if (onlyIncludedNeObol.Count == 0)
                     {
-                        addErrorHierarObjects(res, spredInNeObol[0].Light, @"обязательно к заполнению  если значение поля Расчет составлен(код) (в прил. 7 к листу 02(А)) = 5");
+                        addErrorHierarObjects(res, predVelInvNeOb[0].Light, @"обязательно к заполнению  если значение поля Расчет составлен(код) (в прил. 7 к листу 02(А)) = 5");
                     }
                 }
 
@@ -107,12 +107,12 @@ namespace WpfFormsRes.forms.fns.prib
                 // also report this error.
                 if (obRaschCodes.Contains("1") || obRaschCodes.Contains("2") || obRaschCodes.Contains("3") || obRaschCodes.Contains("4"))
                 {
-                    List<PanelHierar> sobOob = phInvNalVych.getChildsByTagName("ПредВелИнвОб");
+                    List<PanelHierar> predVelInvOb = phInvNalVych.getChildsByTagName("ПредВелИнвОб");
 
-                    List<PanelHierar> onlyIncludedOb = sobOob.Where(x => !x.Light.Excluded).ToList();
+                    List<PanelHierar> onlyIncludedOb = predVelInvOb.Where(x => !x.Light.Excluded).ToList();
                     if (onlyIncludedOb.Count == 0)
                     {
-                        addErrorHierarObjects(res, sobOob[0].Light, @"обязательно к заполнению  если значение поля Расчет составлен(код) (в прил. 7 к листу 02(А)) 1..4");
+                        addErrorHierarObjects(res, predVelInvOb[0].Light, @"обязательно к заполнению  если значение поля Расчет составлен(код) (в прил. 7 к листу 02(А)) 1..4");
                     }
                 }
             }
