@@ -509,17 +509,17 @@ namespace WpfFormsRes.forms.fns.buhotch {
             god = p01.findPanelByTagName("ОтчетГод");
             loadGod(balRas, god, izm, "ОтчетГод");
             //
-            var kk = pageIzmKap.findPanelByTagName("Коррект");
+            var korrekt = pageIzmKap.findPanelByTagName("Коррект");
             //
-            var pan1 = kk.findPanelByTagName("КапитВс");
+            var pan1 = korrekt.findPanelByTagName("КапитВс");
             var nod1 = izm.SelectSingleNode("Коррект/КапитВс");
             load1(pan1, nod1, balRas);
             //
-            pan1 = kk.findPanelByTagName("НераспПриб");
+            pan1 = korrekt.findPanelByTagName("НераспПриб");
             nod1 = izm.SelectSingleNode("Коррект/НераспПриб");
             load1(pan1, nod1, balRas);
             //
-            pan1 = kk.findPanelByTagName("ДрСтатКап");
+            pan1 = korrekt.findPanelByTagName("ДрСтатКап");
             nod1 = izm.SelectSingleNode("Коррект/ДрСтатКап");
             load1(pan1, nod1, balRas);
             //
@@ -538,11 +538,11 @@ namespace WpfFormsRes.forms.fns.buhotch {
         }
         protected void
           loadSingle(XmlDocument doc, string xpath, PanelMul panBase) {
-            var xx = doc.DocumentElement.SelectSingleNode(xpath);
+            var node = doc.DocumentElement.SelectSingleNode(xpath);
             var sarr = xpath.Split('/');
             var tag = sarr[sarr.Length - 1];
             var pan1 = panBase.findPanelByTagName(tag);
-            setValuesToPanelWithStates(pan1, xx);
+            setValuesToPanelWithStates(pan1, node);
         }
 
         protected void
