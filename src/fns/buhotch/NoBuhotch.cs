@@ -230,15 +230,15 @@ namespace WpfFormsRes.forms.fns.buhotch {
          if (tag == KAP_RES) { theId = "ВПокКапРез"; itogo = "itogo4"; } else { theId = "ВПокЦелФин"; itogo = "itogo5"; }
          PanelMul itog4 = pkap.findPanelByTagName(itogo);
          setValuesToPanelWithStates(itog4, nKap);
-         XmlNodeList lic = nKap.SelectNodes("ВПокКапРез");
-         XmlNodeList lic1 = nKap.SelectNodes("ВПокЦелФин");
+         XmlNodeList nodesKapRez = nKap.SelectNodes("ВПокКапРез");
+         XmlNodeList nodesCelFin = nKap.SelectNodes("ВПокЦелФин");
          // In a database load both blocks are read, but the added rows are built only for the
          // block that is active; the excluded one keeps its plain fields and gets no cloned rows.
          bool iskap = IsDatabaseSaveLoad && xpath.Equals(xpKap) && blockKapRez.Excluded;
          bool iscel = IsDatabaseSaveLoad && xpath.Equals(xpCel) && blockCelevFin.Excluded;
          if (iskap | iscel) return;
-         runKapOrCel(balanceRas, lic);
-         runKapOrCel(balanceRas, lic1);
+         runKapOrCel(balanceRas, nodesKapRez);
+         runKapOrCel(balanceRas, nodesCelFin);
       }
 
       private void runKapOrCel(PanelMul balanceRas, XmlNodeList listAdd) {
@@ -258,9 +258,9 @@ namespace WpfFormsRes.forms.fns.buhotch {
          if (nodeVneOb == null) return;
          XmlNodeList vinVpok = nodeVneOb.SelectNodes(ADD_Xpath);
          if (vinVpok.Count == 0) return;
-         PanelMul lic1 = balanceRas.findPanelByTagName(ADD_Xpath);
-         if (lic1 != null) {
-            List<PanelMul> lowerVpoks = xmlClonePanelsFromNodesList(lic1, vinVpok);
+         PanelMul pVpok = balanceRas.findPanelByTagName(ADD_Xpath);
+         if (pVpok != null) {
+            List<PanelMul> lowerVpoks = xmlClonePanelsFromNodesList(pVpok, vinVpok);
             for (int w = 0; w < lowerVpoks.Count; w++) {
                setValuesToPanelWithStates(lowerVpoks[w], vinVpok[w]);
             }
