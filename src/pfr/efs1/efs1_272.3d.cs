@@ -502,13 +502,11 @@ namespace WpfFormsRes.forms.pfr.efs1
             {
                 // СЗПГос keeps the year as an attribute of ОтчетныйПериод, while the other reports
                 // use the value of ОтчетныйПериод itself.
-                var atr = light.findAtribByXpath(@"ОтчетныйПериод/@Год");
-                return atr;
+                return light.findAtribByXpath(@"ОтчетныйПериод/@Год");
             }
             else
             {
-                var atr = light.getAtribByTagname("ОтчетныйПериод");
-                return atr;
+                return light.getAtribByTagname("ОтчетныйПериод");
             }
         }
 
@@ -1006,8 +1004,7 @@ namespace WpfFormsRes.forms.pfr.efs1
         List<PanelLight> getChildsLgotStazhIncluded(PanelLight sp)
         {
             var hs = sp.ParentHierar.getChildsByTagName("ЛьготныйСтаж");
-            var ps = hs.Where(h => h.Light.Excluded == false).Select(h => h.Light).ToList();
-            return ps;
+            return hs.Where(h => h.Light.Excluded == false).Select(h => h.Light).ToList();
         }
         [CodeInnerAttribute("ВС.ЕФС-СЗВ-СТАЖ.1.34")]
         public void _stazh_1_34(CheckInfo pa1, List<PanelError> res)
@@ -1100,8 +1097,7 @@ namespace WpfFormsRes.forms.pfr.efs1
         private string getVlOsnFromLgotRazdel(PanelLight lgot)
         {
             var vl = lgot.getPanelOwnByTagName("ЕФС:ВЛ");
-            var s = vl.findAtribValueByXpath(@"ЕФС:Основание\@attr1");
-            return s;
+            return vl.findAtribValueByXpath(@"ЕФС:Основание\@attr1");
         }
 
         [CodeInnerAttribute("ВС.ЕФС-СЗВ-СТАЖ.1.37")]
@@ -1335,9 +1331,7 @@ namespace WpfFormsRes.forms.pfr.efs1
             // The key joins the fields in a fixed order, parted by control characters that no value
             // holds (\u0001 between the fields, \u0002 after each list value), so different fields
             // never join into the same text. Reordering the parts changes which records match.
-            var res1 = string.Join("\u0001", t1, t2, t3, t4, t5, t6, t7, t8, socuzText, razmText, tm1, tm2);
-
-            return res1;
+            return string.Join("\u0001", t1, t2, t3, t4, t5, t6, t7, t8, socuzText, razmText, tm1, tm2);
         }
 
         //ВС.ЕФС-СЗПГос.1.9
