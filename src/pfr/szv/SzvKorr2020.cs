@@ -162,8 +162,7 @@ namespace WpfFormsRes.forms.pfr.szv {
             PanelAtribDate atr2 = atr as PanelAtribDate;
             if (string.IsNullOrWhiteSpace(atr2.Value)) return null;
             // Parses with the current culture; a non-empty value that is not a date throws.
-            DateTime dt = DateTime.Parse(atr2.Value);
-            return dt;
+            return DateTime.Parse(atr2.Value);
         }
         private class StazhKeeper {
             public PanelLight panelStazh;

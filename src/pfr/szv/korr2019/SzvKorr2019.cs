@@ -276,8 +276,7 @@ namespace WpfFormsRes.forms.pfr.szv.korr2019
                         sarr = s1.Split('.');
                     else
                         sarr = s2.Split('.');
-                    DateTime d = new DateTime(int.Parse(year), int.Parse(sarr[1]), int.Parse(sarr[0]));
-                    return d;
+                    return new DateTime(int.Parse(year), int.Parse(sarr[1]), int.Parse(sarr[0]));
 
                 }
                 catch (Exception)
