@@ -115,8 +115,7 @@ namespace WpfFormsRes.forms.pfr.szv
 		{
 			// Only a literal "xmlns:АФ2" prefix declaration counts as the newer layout; a document
 			// declaring that namespace under another prefix is read with the oldest namespace.
-			bool res = doc.DocumentElement.OuterXml.Contains("xmlns:АФ2");
-			return res;
+			return doc.DocumentElement.OuterXml.Contains("xmlns:АФ2");
 		}
 
 		public override Abonent readAbonentDataFromXml(XmlDocument doc)
@@ -139,9 +138,8 @@ namespace WpfFormsRes.forms.pfr.szv
 		{
 			// An import matches the current abonent only if the legal-entity flag, the ИНН and the
 			// registration number are all equal.
-			bool res0 = ab2.isUl() == abCurr.isUl() &&
+			return ab2.isUl() == abCurr.isUl() &&
 						ab2.Inn == abCurr.Inn && abCurr.PfrRegNom == ab2.PfrRegNom;
-			return res0;
 		}
 
 		private bool getIs2017(XmlDocument doc)
@@ -151,8 +149,7 @@ namespace WpfFormsRes.forms.pfr.szv
 			// A root without a default xmlns is treated as not 2017; the namespace choice then
 			// falls back to the 2016 URIs.
 			if (xaXmlns == null) return false;
-			bool is2017 = xaXmlns.Value.EndsWith("2017-01-01");
-			return is2017;
+			return xaXmlns.Value.EndsWith("2017-01-01");
 		}
 
 		/// <summary>
@@ -490,8 +487,7 @@ namespace WpfFormsRes.forms.pfr.szv
 			// "ПФР_087-123-456789_087001_СЗВ-М_20240115_<guid>.xml"; dashes are stripped only from
 			// the КодТО part. The same guid is written in СлужебнаяИнформация, so the file name
 			// and its content stay linked.
-			string s1 = string.Format("ПФР_{0}_{1}_СЗВ-М_{2}_{3}.xml", r, k, DateTime.Now.ToString("yyyyMMdd"), guid);
-			return s1;
+			return string.Format("ПФР_{0}_{1}_СЗВ-М_{2}_{3}.xml", r, k, DateTime.Now.ToString("yyyyMMdd"), guid);
 		}
 
 		protected override List<LinkSetting> getRequiredRequisites()
