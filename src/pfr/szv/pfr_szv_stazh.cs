@@ -259,8 +259,7 @@ namespace WpfFormsRes.forms.pfr.szv
         private XmlNamespaceManager getManager(XmlDocument doc)
         {
             SzvTypes t = getTypeByInnerTag(doc);
-            XmlNamespaceManager nsm = getManager(doc, t);
-            return nsm;
+            return getManager(doc, t);
         }
 
         protected override XmlNode getNodeViaNsm(XmlDocument doc)
@@ -268,8 +267,7 @@ namespace WpfFormsRes.forms.pfr.szv
             XmlNamespaceManager nsm = getManager(doc);
 
             string s = "a:extra_node_rennefen_uchet/a:excludedPages";
-            XmlNode node = doc.DocumentElement.SelectSingleNode(s, nsm);
-            return node;
+            return doc.DocumentElement.SelectSingleNode(s, nsm);
 
         }
 
@@ -1399,8 +1397,7 @@ namespace WpfFormsRes.forms.pfr.szv
         public override string getFilename()
         {
             string ss = abn.PfrCodeTO.Replace("-","");
-            string s = $@"ПФР_{abn.PfrRegNom}_{ss}_{getCode()}_{DateTime.Now.ToString("yyyyMMdd")}_{guid}.xml";
-            return s;
+            return $@"ПФР_{abn.PfrRegNom}_{ss}_{getCode()}_{DateTime.Now.ToString("yyyyMMdd")}_{guid}.xml";
         }
         public override string getFilterForImportFile(WpfFormsLib.classes.Abonent abn1)
         {
@@ -1420,8 +1417,7 @@ namespace WpfFormsRes.forms.pfr.szv
                     type1 = SzvTypes.Stazh;
                 }
             }
-            string s = $@"Файлы ПФР|ПФР_*{getCode(type1)}*.xml";
-            return s;
+            return $@"Файлы ПФР|ПФР_*{getCode(type1)}*.xml";
         }
 
         private string getCode()
@@ -1462,9 +1458,7 @@ namespace WpfFormsRes.forms.pfr.szv
         }
         public override List<ImportCheckItem> checkImportingFormat(System.Xml.XmlDocument doc)
         {
-            List<ImportCheckItem> list = new List<ImportCheckItem>();
-
-            return list;
+            return new List<ImportCheckItem>();
         }
 
         public override bool isUseModernCloning()
