@@ -197,7 +197,7 @@ namespace WpfFormsRes.forms.pfr.szvtd
 
         public override string[] getHeaders()
         {
-            string[] s = new string[]
+            return new string[]
             {
                 "Фамилия", "Имя", "Отчество", 
                 "СНИЛС",
@@ -207,7 +207,6 @@ namespace WpfFormsRes.forms.pfr.szvtd
                 "Идентификатор",
                 "Период"
             };
-            return s;
         }
 
 

@@ -175,8 +175,7 @@ namespace WpfFormsRes.forms.pfr.szvtd
         /// </summary>
         protected virtual XmlNamespaceManager getNsmForSzvTd(proc2018_hierar ph)
             {
-            XmlNamespaceManager nsm_sz = ph.getNsm("http://пф.рф/СЗВ-ТД/2019-12-20");
-            return nsm_sz;
+            return ph.getNsm("http://пф.рф/СЗВ-ТД/2019-12-20");
             }
         /// <summary>
         /// Same as getList244 but for documents in the current form's namespace, which also carry
@@ -278,8 +277,7 @@ namespace WpfFormsRes.forms.pfr.szvtd
             }
         protected virtual PanelAtrib getAtribSnils(PanelLight light_zl)
             {
-            PanelAtrib atrib_snils = light_zl.findAtribByXpath("УТ2:СНИЛС/@#snils");
-            return atrib_snils;
+            return light_zl.findAtribByXpath("УТ2:СНИЛС/@#snils");
             }
         protected virtual PanelLight getZlFromLightOtme(PanelLight lightOtme)
             {
@@ -291,8 +289,7 @@ namespace WpfFormsRes.forms.pfr.szvtd
             {
             // For example "MADPREFIX:СЗВ-ТД/MADPREFIX:ЗЛ", the person nodes directly under the
             // root element.
-            string xp1 = pr + ":СЗВ-ТД/" + pr + ":ЗЛ";
-            return xp1;
+            return pr + ":СЗВ-ТД/" + pr + ":ЗЛ";
             }
 
 
@@ -326,8 +323,7 @@ namespace WpfFormsRes.forms.pfr.szvtd
 
         public override string[] getHeaders()
             {
-            string[] arr1 = { "Фамилия", "Имя", "Отчество", "СНИЛС", "Дата мероприятия", "Вид мероприятия", "Является совместителем", "Работа в условиях КС", "Идентификатор", "Период" };
-            return arr1;
+            return new string[] { "Фамилия", "Имя", "Отчество", "СНИЛС", "Дата мероприятия", "Вид мероприятия", "Является совместителем", "Работа в условиях КС", "Идентификатор", "Период" };
             }
 
         public override List<object> getListExt(FormProcGeneric proc1)
@@ -477,9 +473,8 @@ namespace WpfFormsRes.forms.pfr.szvtd
 
         public override string[] getHeaders()
             {
-            string[] arr1 = { "Фамилия", "Имя", "Отчество", "СНИЛС", "Дата мероприятия", "Вид мероприятия",
+            return new string[] { "Фамилия", "Имя", "Отчество", "СНИЛС", "Дата мероприятия", "Вид мероприятия",
                 "Является совместителем", "Работа в условиях КС", "Идентификатор","Период" };
-            return arr1;
             }
 
         public override List<object> getListExt(FormProcGeneric proc1)
@@ -492,8 +487,7 @@ namespace WpfFormsRes.forms.pfr.szvtd
         private string getXpForZLpages(string pr)
             {
             //xpath до ЕФС-1/СЗВ/ЗЛ
-            string xp1 = pr + ":ЕФС-1/" + pr + ":СЗВ/" + pr + ":ЗЛ";
-            return xp1;
+            return pr + ":ЕФС-1/" + pr + ":СЗВ/" + pr + ":ЗЛ";
             }
         private PanelLight getZlFromLightOtme(PanelLight lightOtme)
             {
@@ -504,8 +498,7 @@ namespace WpfFormsRes.forms.pfr.szvtd
         private PanelAtrib getAtribSnils(PanelLight light_zl)
             {
             // Here the SNILS is an attribute of the person panel itself, not a child element.
-            PanelAtrib atrib_snils = light_zl.findAtribByXpath("@УТ2:СНИЛС");
-            return atrib_snils;
+            return light_zl.findAtribByXpath("@УТ2:СНИЛС");
             }
         /// <summary>
         /// получить xpath до узла Мероприятие из ЗЛ
