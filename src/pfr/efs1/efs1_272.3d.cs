@@ -1026,8 +1026,8 @@ namespace WpfFormsRes.forms.pfr.efs1
             string osn = stazhs[0].findAtribValueByXpath(@"ЕФС:ТУ/@ЕФС:Основание");
 
             // This combination of code, basis and position exempts the whole group.
-            var ok11 = kod == "27-2" && osn.isOneOf("Ч31,Ч33,Ч34,Ч35,Ч36,СЕЛО") && posit == "23307000-17541";
-            if (ok11)
+            var exempt = kod == "27-2" && osn.isOneOf("Ч31,Ч33,Ч34,Ч35,Ч36,СЕЛО") && posit == "23307000-17541";
+            if (exempt)
                 return;
 
             var descr = getDescr(pa1.formula, out bool isError);
@@ -1117,18 +1117,18 @@ namespace WpfFormsRes.forms.pfr.efs1
 
                 if (d2.IsEmpty || d1.IsEmpty) continue;
 
-                var psk1 = isNoValues(plt1);
-                var psk2 = isNoValues(plt2);
+                var noValues1 = isNoValues(plt1);
+                var noValues2 = isNoValues(plt2);
                 // The ordering is checked only when both neighbouring periods have no included
                 // ЛьготныйСтаж carrying one of the listed ДопСведенияИС values.
-                if (psk1 && psk2)
+                if (noValues1 && noValues2)
                 {
                     var da1 = d1.getDateTime().Value;
                     var da2 = d2.getDateTime().Value;
                     // The strict comparison means the next period must begin after the previous
                     // one ends. A start on the same day as the previous end is reported.
-                    var ok11 = da1 > da2;
-                    if (!ok11)
+                    var startsAfter = da1 > da2;
+                    if (!startsAfter)
                     {
                         var descr = getDescr(pa1.formula, out bool isError);
                         addErrorHierarObjects(res, plt2, isError, descr);
@@ -1172,8 +1172,8 @@ namespace WpfFormsRes.forms.pfr.efs1
             foreach (var stazh in stazhs)
             {
 
-                var psk = isNoValues(stazh);
-                if (psk)
+                var noValues = isNoValues(stazh);
+                if (noValues)
                 {
                     var d1 = stazh.findAtribByXpath(@"Период/@УТ2:С");
                     var d2 = stazh.findAtribByXpath(@"Период/@УТ2:По");
