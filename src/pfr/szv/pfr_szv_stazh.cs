@@ -966,12 +966,12 @@ namespace WpfFormsRes.forms.pfr.szv
                     WpfFormsLib.classes.nabivalka.IEditableAtrib pSvStraho = p2.findAtribByTagName("СВстрахователя");
                     WpfFormsLib.classes.nabivalka.IEditableAtrib pSvZarabotok = p2.findAtribByTagName("СВизЗаработка");
                     WpfFormsLib.classes.nabivalka.IEditableAtrib pTarifPer = p2.findAtribByTagName("СВпоТарифу");
-                    WpfFormsLib.classes.nabivalka.IEditableAtrib pPortionDelivered = p2.findAtribByTagName("СВпоДопТарифу");
+                    WpfFormsLib.classes.nabivalka.IEditableAtrib pDopTarif = p2.findAtribByTagName("СВпоДопТарифу");
                     WpfFormsLib.classes.nabivalka.IEditableAtrib pStrahovaya = p2.findAtribByTagName("Страховая");
                     WpfFormsLib.classes.nabivalka.IEditableAtrib pNakopit = p2.findAtribByTagName("Накопительная");
 
                     setRequireForPair(pSvStraho, pSvZarabotok);
-                    setRequireForPair(pTarifPer, pPortionDelivered);
+                    setRequireForPair(pTarifPer, pDopTarif);
                     setRequireForPair(pStrahovaya, pNakopit);
                 }
             }
@@ -1025,7 +1025,7 @@ namespace WpfFormsRes.forms.pfr.szv
                 if (pRazdel.Excluded) continue;
 
                 List<PanelMul> list = pRazdel.findPanelsByTagName("Суммы");
-                int n5 = 1;
+                int blockNum = 1;
                 foreach (PanelMul panelZL in list)
                 {
                     PanelMul p2 = panelZL.findPanelByTagName("ДоначисленоСВ");
@@ -1033,8 +1033,8 @@ namespace WpfFormsRes.forms.pfr.szv
                         n2 = getValuesOfPair(p2, "Страховая", "Накопительная"),
                         n3 = getValuesOfSingle(p2, "СВпоТарифу");
                     int nSum = n1 + n2 + n3;
-                    if (nSum > 1) addError(a, panelZL, $"В блоке [4. Сведения о корректировке данных о заработке (вознаграждении), доходе, сумме выплат и иных вознаграждений, начисленных и уплаченных страховых взносах][{n5}] могут быть заполнены только столбцы 7 и 8, 9 и 10 или 11");
-                    n5++;
+                    if (nSum > 1) addError(a, panelZL, $"В блоке [4. Сведения о корректировке данных о заработке (вознаграждении), доходе, сумме выплат и иных вознаграждений, начисленных и уплаченных страховых взносах][{blockNum}] могут быть заполнены только столбцы 7 и 8, 9 и 10 или 11");
+                    blockNum++;
                 }
                 PanelMul p = pRazdel.findPanelById("ТипСведений");
                 string s = p.getAllText();
