@@ -294,7 +294,7 @@ namespace WpfFormsRes.forms.pfr.szv
 		/// </summary>
 		private void checkZL(List<ErrorItem> a)
 		{
-			bool hasZl = false;
+			bool hasZlWithoutName = false;
 			PanelMul[] pm2Zl = findPanelMulById("ЗЛ");
 			foreach (PanelMul pm in pm2Zl)
 			{
@@ -312,10 +312,10 @@ namespace WpfFormsRes.forms.pfr.szv
 				});
 				if (fio == "")
 				{
-					hasZl = true;
+					hasZlWithoutName = true;
 				}
 			}
-			if (hasZl)
+			if (hasZlWithoutName)
 			{
 				PanelMul pmSpisZL = findFirstPanelMulById("СписокЗЛ");
 				ErrorItem ei = ErrorItem.create(pmSpisZL, "Для одного или нескольких застрахованных лиц не заполнено хотя бы имя или фамилия");
