@@ -363,8 +363,8 @@ namespace WpfFormsRes.forms.pfr.szv
         {
             pfr_szv_stazh pp = proc as pfr_szv_stazh;
 
-            MemoryStream str = new MemoryStream();
-            XmlTextWriter w = new XmlTextWriter(str, proc.getEncoding());
+            MemoryStream ms = new MemoryStream();
+            XmlTextWriter w = new XmlTextWriter(ms, proc.getEncoding());
             w.WriteStartDocument();
 
             w.WriteStartElement("root");
@@ -382,10 +382,10 @@ namespace WpfFormsRes.forms.pfr.szv
             w.WriteEndDocument();
             w.Flush();
             w.Close();
-            byte[] b = str.ToArray();
-            str = new MemoryStream(b);
+            byte[] b = ms.ToArray();
+            ms = new MemoryStream(b);
             XmlDocument res = new XmlDocument();
-            res.Load(str);
+            res.Load(ms);
 
             nsm = pp.getManager(res, getTypeOfPage());
             return res;
