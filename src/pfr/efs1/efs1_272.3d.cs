@@ -1351,7 +1351,7 @@ namespace WpfFormsRes.forms.pfr.efs1
             TimeSpan totalSp = dend - dbegin;
 
             List<DatePair> dpairs = new List<DatePair>();
-            TimeSpan spArr = new TimeSpan();
+            TimeSpan spSum = new TimeSpan();
 
             foreach (var itm in pa1.pl.ParentHierar.listChildHierarhs)
             {
@@ -1371,7 +1371,7 @@ namespace WpfFormsRes.forms.pfr.efs1
                 dpairs.Add(new DatePair() { dt1 = dt03, dt2 = dt04 });
                 // Only contracts whose Договор/@Вид is "1" are summed. Each adds По minus С, again
                 // without the end day.
-                spArr = spArr + (dt04 - dt03);
+                spSum = spSum + (dt04 - dt03);
             }
 
 
@@ -1401,7 +1401,7 @@ namespace WpfFormsRes.forms.pfr.efs1
             }
             // A single overlapping pair, or a duration total above the month span, produces one
             // error for the whole section.
-            if (isError || spArr > totalSp)
+            if (isError || spSum > totalSp)
             {
                 addErrorHierarObjectsWithInnerDescr(res, pa1);
             }
