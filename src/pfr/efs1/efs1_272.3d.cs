@@ -502,13 +502,11 @@ namespace WpfFormsRes.forms.pfr.efs1
             {
                 // СЗПГос keeps the year as an attribute of ОтчетныйПериод, while the other reports
                 // use the value of ОтчетныйПериод itself.
-                var atr = light.findAtribByXpath(@"ОтчетныйПериод/@Год");
-                return atr;
+                return light.findAtribByXpath(@"ОтчетныйПериод/@Год");
             }
             else
             {
-                var atr = light.getAtribByTagname("ОтчетныйПериод");
-                return atr;
+                return light.getAtribByTagname("ОтчетныйПериод");
             }
         }
 
@@ -1006,8 +1004,7 @@ namespace WpfFormsRes.forms.pfr.efs1
         List<PanelLight> getChildsLgotStazhIncluded(PanelLight sp)
         {
             var hs = sp.ParentHierar.getChildsByTagName("ЛьготныйСтаж");
-            var ps = hs.Where(h => h.Light.Excluded == false).Select(h => h.Light).ToList();
-            return ps;
+            return hs.Where(h => h.Light.Excluded == false).Select(h => h.Light).ToList();
         }
         [CodeInnerAttribute("ВС.ЕФС-СЗВ-СТАЖ.1.34")]
         public void _stazh_1_34(CheckInfo pa1, List<PanelError> res)
@@ -1029,8 +1026,8 @@ namespace WpfFormsRes.forms.pfr.efs1
             string osn = stazhs[0].findAtribValueByXpath(@"ЕФС:ТУ/@ЕФС:Основание");
 
             // This combination of code, basis and position exempts the whole group.
-            var ok11 = kod == "27-2" && osn.isOneOf("Ч31,Ч33,Ч34,Ч35,Ч36,СЕЛО") && posit == "23307000-17541";
-            if (ok11)
+            var exempt = kod == "27-2" && osn.isOneOf("Ч31,Ч33,Ч34,Ч35,Ч36,СЕЛО") && posit == "23307000-17541";
+            if (exempt)
                 return;
 
             var descr = getDescr(pa1.formula, out bool isError);
@@ -1100,8 +1097,7 @@ namespace WpfFormsRes.forms.pfr.efs1
         private string getVlOsnFromLgotRazdel(PanelLight lgot)
         {
             var vl = lgot.getPanelOwnByTagName("ЕФС:ВЛ");
-            var s = vl.findAtribValueByXpath(@"ЕФС:Основание\@attr1");
-            return s;
+            return vl.findAtribValueByXpath(@"ЕФС:Основание\@attr1");
         }
 
         [CodeInnerAttribute("ВС.ЕФС-СЗВ-СТАЖ.1.37")]
@@ -1121,18 +1117,18 @@ namespace WpfFormsRes.forms.pfr.efs1
 
                 if (d2.IsEmpty || d1.IsEmpty) continue;
 
-                var psk1 = isNoValues(plt1);
-                var psk2 = isNoValues(plt2);
+                var noValues1 = isNoValues(plt1);
+                var noValues2 = isNoValues(plt2);
                 // The ordering is checked only when both neighbouring periods have no included
                 // ЛьготныйСтаж carrying one of the listed ДопСведенияИС values.
-                if (psk1 && psk2)
+                if (noValues1 && noValues2)
                 {
                     var da1 = d1.getDateTime().Value;
                     var da2 = d2.getDateTime().Value;
                     // The strict comparison means the next period must begin after the previous
                     // one ends. A start on the same day as the previous end is reported.
-                    var ok11 = da1 > da2;
-                    if (!ok11)
+                    var startsAfter = da1 > da2;
+                    if (!startsAfter)
                     {
                         var descr = getDescr(pa1.formula, out bool isError);
                         addErrorHierarObjects(res, plt2, isError, descr);
@@ -1176,8 +1172,8 @@ namespace WpfFormsRes.forms.pfr.efs1
             foreach (var stazh in stazhs)
             {
 
-                var psk = isNoValues(stazh);
-                if (psk)
+                var noValues = isNoValues(stazh);
+                if (noValues)
                 {
                     var d1 = stazh.findAtribByXpath(@"Период/@УТ2:С");
                     var d2 = stazh.findAtribByXpath(@"Период/@УТ2:По");
@@ -1335,9 +1331,7 @@ namespace WpfFormsRes.forms.pfr.efs1
             // The key joins the fields in a fixed order, parted by control characters that no value
             // holds (\u0001 between the fields, \u0002 after each list value), so different fields
             // never join into the same text. Reordering the parts changes which records match.
-            var res1 = string.Join("\u0001", t1, t2, t3, t4, t5, t6, t7, t8, socuzText, razmText, tm1, tm2);
-
-            return res1;
+            return string.Join("\u0001", t1, t2, t3, t4, t5, t6, t7, t8, socuzText, razmText, tm1, tm2);
         }
 
         //ВС.ЕФС-СЗПГос.1.9
@@ -1357,7 +1351,7 @@ namespace WpfFormsRes.forms.pfr.efs1
             TimeSpan totalSp = dend - dbegin;
 
             List<DatePair> dpairs = new List<DatePair>();
-            TimeSpan spArr = new TimeSpan();
+            TimeSpan spSum = new TimeSpan();
 
             foreach (var itm in pa1.pl.ParentHierar.listChildHierarhs)
             {
@@ -1377,7 +1371,7 @@ namespace WpfFormsRes.forms.pfr.efs1
                 dpairs.Add(new DatePair() { dt1 = dt03, dt2 = dt04 });
                 // Only contracts whose Договор/@Вид is "1" are summed. Each adds По minus С, again
                 // without the end day.
-                spArr = spArr + (dt04 - dt03);
+                spSum = spSum + (dt04 - dt03);
             }
 
 
@@ -1407,7 +1401,7 @@ namespace WpfFormsRes.forms.pfr.efs1
             }
             // A single overlapping pair, or a duration total above the month span, produces one
             // error for the whole section.
-            if (isError || spArr > totalSp)
+            if (isError || spSum > totalSp)
             {
                 addErrorHierarObjectsWithInnerDescr(res, pa1);
             }

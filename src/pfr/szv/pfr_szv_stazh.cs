@@ -259,8 +259,7 @@ namespace WpfFormsRes.forms.pfr.szv
         private XmlNamespaceManager getManager(XmlDocument doc)
         {
             SzvTypes t = getTypeByInnerTag(doc);
-            XmlNamespaceManager nsm = getManager(doc, t);
-            return nsm;
+            return getManager(doc, t);
         }
 
         protected override XmlNode getNodeViaNsm(XmlDocument doc)
@@ -268,8 +267,7 @@ namespace WpfFormsRes.forms.pfr.szv
             XmlNamespaceManager nsm = getManager(doc);
 
             string s = "a:extra_node_rennefen_uchet/a:excludedPages";
-            XmlNode node = doc.DocumentElement.SelectSingleNode(s, nsm);
-            return node;
+            return doc.DocumentElement.SelectSingleNode(s, nsm);
 
         }
 
@@ -968,12 +966,12 @@ namespace WpfFormsRes.forms.pfr.szv
                     WpfFormsLib.classes.nabivalka.IEditableAtrib pSvStraho = p2.findAtribByTagName("СВстрахователя");
                     WpfFormsLib.classes.nabivalka.IEditableAtrib pSvZarabotok = p2.findAtribByTagName("СВизЗаработка");
                     WpfFormsLib.classes.nabivalka.IEditableAtrib pTarifPer = p2.findAtribByTagName("СВпоТарифу");
-                    WpfFormsLib.classes.nabivalka.IEditableAtrib pPortionDelivered = p2.findAtribByTagName("СВпоДопТарифу");
+                    WpfFormsLib.classes.nabivalka.IEditableAtrib pDopTarif = p2.findAtribByTagName("СВпоДопТарифу");
                     WpfFormsLib.classes.nabivalka.IEditableAtrib pStrahovaya = p2.findAtribByTagName("Страховая");
                     WpfFormsLib.classes.nabivalka.IEditableAtrib pNakopit = p2.findAtribByTagName("Накопительная");
 
                     setRequireForPair(pSvStraho, pSvZarabotok);
-                    setRequireForPair(pTarifPer, pPortionDelivered);
+                    setRequireForPair(pTarifPer, pDopTarif);
                     setRequireForPair(pStrahovaya, pNakopit);
                 }
             }
@@ -1027,7 +1025,7 @@ namespace WpfFormsRes.forms.pfr.szv
                 if (pRazdel.Excluded) continue;
 
                 List<PanelMul> list = pRazdel.findPanelsByTagName("Суммы");
-                int n5 = 1;
+                int blockNum = 1;
                 foreach (PanelMul panelZL in list)
                 {
                     PanelMul p2 = panelZL.findPanelByTagName("ДоначисленоСВ");
@@ -1035,8 +1033,8 @@ namespace WpfFormsRes.forms.pfr.szv
                         n2 = getValuesOfPair(p2, "Страховая", "Накопительная"),
                         n3 = getValuesOfSingle(p2, "СВпоТарифу");
                     int nSum = n1 + n2 + n3;
-                    if (nSum > 1) addError(a, panelZL, $"В блоке [4. Сведения о корректировке данных о заработке (вознаграждении), доходе, сумме выплат и иных вознаграждений, начисленных и уплаченных страховых взносах][{n5}] могут быть заполнены только столбцы 7 и 8, 9 и 10 или 11");
-                    n5++;
+                    if (nSum > 1) addError(a, panelZL, $"В блоке [4. Сведения о корректировке данных о заработке (вознаграждении), доходе, сумме выплат и иных вознаграждений, начисленных и уплаченных страховых взносах][{blockNum}] могут быть заполнены только столбцы 7 и 8, 9 и 10 или 11");
+                    blockNum++;
                 }
                 PanelMul p = pRazdel.findPanelById("ТипСведений");
                 string s = p.getAllText();
@@ -1399,8 +1397,7 @@ namespace WpfFormsRes.forms.pfr.szv
         public override string getFilename()
         {
             string ss = abn.PfrCodeTO.Replace("-","");
-            string s = $@"ПФР_{abn.PfrRegNom}_{ss}_{getCode()}_{DateTime.Now.ToString("yyyyMMdd")}_{guid}.xml";
-            return s;
+            return $@"ПФР_{abn.PfrRegNom}_{ss}_{getCode()}_{DateTime.Now.ToString("yyyyMMdd")}_{guid}.xml";
         }
         public override string getFilterForImportFile(WpfFormsLib.classes.Abonent abn1)
         {
@@ -1420,8 +1417,7 @@ namespace WpfFormsRes.forms.pfr.szv
                     type1 = SzvTypes.Stazh;
                 }
             }
-            string s = $@"Файлы ПФР|ПФР_*{getCode(type1)}*.xml";
-            return s;
+            return $@"Файлы ПФР|ПФР_*{getCode(type1)}*.xml";
         }
 
         private string getCode()
@@ -1462,9 +1458,7 @@ namespace WpfFormsRes.forms.pfr.szv
         }
         public override List<ImportCheckItem> checkImportingFormat(System.Xml.XmlDocument doc)
         {
-            List<ImportCheckItem> list = new List<ImportCheckItem>();
-
-            return list;
+            return new List<ImportCheckItem>();
         }
 
         public override bool isUseModernCloning()
