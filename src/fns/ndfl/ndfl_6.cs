@@ -361,7 +361,6 @@ namespace WpfFormsRes.forms.fns.ndfl
             // database save or load, where it is always written.
             if (!string.IsNullOrWhiteSpace(val) || IsDatabaseSaveLoad)
             {
-                bool b = panSvReorg.Pass;
                 processTags(w, panSvReorg); 
             }
         }
@@ -483,7 +482,6 @@ namespace WpfFormsRes.forms.fns.ndfl
             // не пустой и не ноль
             if (!string.IsNullOrWhiteSpace(val) && val != "0")
             {
-                object[] obm = new object[] {"обязателен при", tbFormReorg, "равном " + reorgDigits};
                 object[] obm2 = new object[] {"обязателен при", tbFormReorg, "не равном 0"};
 
                 if (tbInnReorg.IsEmpty)

@@ -82,7 +82,6 @@ namespace WpfFormsRes.forms.fns.ndfl2.ver505
             resDic = tab1.Resources;
             object templ = engineLib.getResource("tabControlNdfl2Template");
             doc1 = doc;
-            string ss = doc1.OuterXml;
             IsDatabaseSaveLoad = false;
             nodeCuTempl = doc1.DocumentElement.SelectSingleNode("tabs/tab/GridSplittered2");
             dock = new DockPanel2018();
