@@ -87,7 +87,7 @@ namespace WpfFormsRes.forms.pfr.szv {
         private StazhKeeper getKeeper(PanelLight pStazhPer) {
             StazhKeeper st = new StazhKeeper();
             st.panelStazh = pStazhPer;
-            var d1 = getDate(pStazhPer, "@УТ2:С"); ;
+            var d1 = getDate(pStazhPer, "@УТ2:С");
             var d2 = getDate(pStazhPer, "@УТ2:По");
             if (d1 != null && d2 != null) {
                 var dops = getDops(pStazhPer);

@@ -15,7 +15,7 @@ namespace WpfFormsRes.forms.pfr.szvtd
         /// </summary>
         public override List<object> getListExt(FormProcGeneric proc1)
         {
-            return listObjects; ;
+            return listObjects;
         }
 
         Dictionary<string, string> mapVid = new Dictionary<string, string>()
