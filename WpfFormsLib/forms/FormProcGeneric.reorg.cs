@@ -249,8 +249,7 @@ namespace WpfFormsLib.forms
         {
             GridSplittered2 g = new GridSplittered2();
             g.initFromXml(node);
-            TabItem ti = addTabPure(AttribFakeGeneric.readAttr(node.ParentNode, "text"), getElementFromIFake(g));
-            return ti;
+            return addTabPure(AttribFakeGeneric.readAttr(node.ParentNode, "text"), getElementFromIFake(g));
         }
 
         public static TabItem getTabItemByElement(FrameworkElement e)
