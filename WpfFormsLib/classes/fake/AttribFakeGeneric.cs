@@ -158,7 +158,7 @@ namespace WpfFormsLib.classes.fake
                     break;
                 case "date":
                     DateTime dt;
-                    if (!DateTime.TryParseExact(text, "dd.MM.yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out dt))
+                    if (!DateTime.TryParseExact(text, DatePicker1.FORMAT, CultureInfo.InvariantCulture, DateTimeStyles.None, out dt))
                         return "Значение должно быть датой ДД.ММ.ГГГГ";
                     break;
             }

@@ -124,9 +124,9 @@ namespace WpfFormsLib.classes.fake
                     TabControlFake t = new TabControlFake();
                     t.initFromXml(node);
                     return t;
-                case "TextBlock1":
+                case AttribFakeGeneric.KIND_LABEL:
                 case "TextBox1":
-                case "DatePicker1":
+                case AttribFakeGeneric.KIND_DATE:
                 case AttribFakeGeneric.KIND_BARCODE:
                 case AttribFakeGeneric.KIND_BUTTON:
                     return new AttribFakeGeneric(node);
