@@ -394,7 +394,7 @@ namespace WpfFormsLib.forms
         {
             mapRefsLocal = new Dictionary<string, string>();
             if (abn != null && !string.IsNullOrEmpty(abn.Oktmo))
-                mapRefsLocal["ОКТМОabn"] = abn.Oktmo.Replace(";", "\r\n");
+                mapRefsLocal[uc.PanelReference.REF_OKTMO_ABN] = abn.Oktmo.Replace(";", "\r\n");
             loadListNameLocal();
         }
 

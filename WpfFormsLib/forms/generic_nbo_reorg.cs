@@ -43,7 +43,7 @@ namespace WpfFormsLib.forms
             mapRefsLocal["periods"] = string.Join("\r\n", getPeriodLinesAll());
             string tag = getHashtagForKbk();
             if (tag != null)
-                mapRefsLocal["kbk"] = string.Join("\r\n", getReferenceLines("kbkrefauto")
+                mapRefsLocal["kbk"] = string.Join("\r\n", getReferenceLines(uc.PanelReference.REF_KBK)
                     .Where(l => l.Contains("#" + tag)).Select(l => l.Substring(0, l.IndexOf('#')).Trim()));
             tbPoMestu = findTextBoxByIdFree(pageFirst, "ПоМесту");
             tbPeriod = findTextBoxByIdFree(pageFirst, "Период");
